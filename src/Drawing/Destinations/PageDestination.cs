@@ -1,0 +1,182 @@
+namespace Dalronia.Drawing.Destinations
+{
+    using System;
+
+    /// <summary>
+    /// Immutable link target: page, fit mode, edge positions and zoom, compared by value.
+    /// </summary>
+    internal class PageDestination : JumpLabel, IEquatable<PageDestination>
+    {
+        private readonly Dalronia.Export.Svg.Page _XmlPDFResource;
+
+        private readonly double _Left;
+
+        private readonly double _Right;
+
+        private readonly double _Bottom;
+
+        private readonly double _Top;
+
+        private readonly double _Zoom;
+
+        private readonly PageDestination.DestinationMode _PageMode;
+
+        /// <summary>
+        /// Coordinates are taken in left, bottom, right, top order, the same order ToString writes
+        /// them.
+        /// </summary>
+        internal PageDestination(PageDestination.DestinationMode pageMode, Dalronia.Export.Svg.Page xmlPDFResource, double left, double bottom, double right, double top, double zoom)
+        {
+            this._PageMode = pageMode;
+            this._XmlPDFResource = xmlPDFResource;
+            this._Left = left;
+            this._Bottom = bottom;
+            this._Right = right;
+            this._Top = top;
+            this._Zoom = zoom;
+        }
+
+        public Dalronia.Export.Svg.Page Page
+        {
+            get
+            {
+                return this._XmlPDFResource;
+            }
+        }
+
+        public double Left
+        {
+            get
+            {
+                return this._Left;
+            }
+        }
+
+        public double Top
+        {
+            get
+            {
+                return this._Top;
+            }
+        }
+
+        public double Bottom
+        {
+            get
+            {
+                return this._Bottom;
+            }
+        }
+
+        public double Right
+        {
+            get
+            {
+                return this._Right;
+            }
+        }
+
+        public double Zoom
+        {
+            get
+            {
+                return this._Zoom;
+            }
+        }
+
+        public PageDestination.DestinationMode PageMode
+        {
+            get
+            {
+                return this._PageMode;
+            }
+        }
+
+        public bool Equals(PageDestination other)
+        {
+            if (object.ReferenceEquals(other, null))
+            {
+                return false;
+            }
+            if (object.ReferenceEquals(other, this))
+            {
+                return true;
+            }
+            if (object.Equals(this._XmlPDFResource, other._XmlPDFResource))
+            {
+                double left = this._Left;
+                // double.Equals treats NaN as equal to NaN, unlike ==, so two destinations with
+                // the same NaN coordinates still compare equal.
+                if (left.Equals(other._Left))
+                {
+                    double right = this._Right;
+                    if (right.Equals(other._Right))
+                    {
+                        double top = this._Top;
+                        if (top.Equals(other._Top))
+                        {
+                            double bottom = this._Bottom;
+                            if (bottom.Equals(other._Bottom))
+                            {
+                                if (this._Zoom.Equals(other._Zoom))
+                                {
+                                    return object.Equals(this._PageMode, other._PageMode);
+                                }
+                                return false;
+                            }
+                            return false;
+                        }
+                        return false;
+                    }
+                    return false;
+                }
+                return false;
+            }
+            return false;
+        }
+
+        public override bool Equals(object obj)
+        {
+            // Any object that is not a PageDestination, or null, becomes null here and compares
+            // unequal.
+            return this.Equals(obj as PageDestination);
+        }
+
+        public override int GetHashCode()
+        {
+            // Zoom is left out, so destinations that differ only in zoom share a hash. This stays
+            // consistent with Equals, because equal objects still get equal hashes.
+            return this._XmlPDFResource.GetHashCode() ^ this._Left.GetHashCode() ^ this._Right.GetHashCode() ^ this._Top.GetHashCode() ^ this._Bottom.GetHashCode() ^ this._PageMode.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            // Output example: each number carries its own leading space from " {0}", so a value of
+            // 1 shows as a double space before "1". A NaN adds nothing, leaving only the
+            // separator.
+            return string.Format("{0} {1} {2} {3} {4} {5} {6}", new object[] { this._XmlPDFResource, this._PageMode, PageDestination.ToString(this._Left), PageDestination.ToString(this._Bottom), PageDestination.ToString(this._Right), PageDestination.ToString(this._Top), PageDestination.ToString(this._Zoom) });
+        }
+
+        private static string ToString(double value)
+        {
+            if (double.IsNaN(value))
+            {
+                // NaN prints as nothing rather than "NaN".
+                return string.Empty;
+            }
+            return Formatter.Format<double>(" {0}", value);
+        }
+
+        public enum DestinationMode
+        {
+            XYZ,
+            Fit,
+            FitH,
+            FitV,
+            FitR,
+            FitB,
+            FitBH,
+            FitBV
+        }
+    }
+}

@@ -1,0 +1,210 @@
+#region Using directives
+
+using System;
+using System.Text;
+
+using Dalronia.Export.Svg;
+using Dalronia.Drawing;
+using System.Drawing;
+using Dalronia.Export.Output.Graphics;
+using Dalronia.Configuration;
+using System.IO;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+
+#endregion
+
+namespace Dalronia.Drawing.Fonts {
+	/// <summary>
+	/// Writes every page into one multi-page TIFF, adding page frames in order to the image that
+	/// holds the first page.
+	/// </summary>
+	class TiffWriter : GdiRenderer, Dalronia.Export.Svg.DocumentOptions {
+		#region Variables
+
+		private ImageCodecInfo[] encoders;
+		private ImageCodecInfo tiffCodec;
+		private System.Drawing.Imaging.EncoderParameter saveFlagParameter;
+		private System.Drawing.Imaging.EncoderParameter compressionParameter;
+		private Bitmap multiPageImage;
+		EncoderValue compression;
+		#endregion
+
+		public TiffWriter(RenderContext document)
+			: base(document) {
+			Dalronia.Configuration.TiffOptions cfg=document.Config[ConfigurationKey.TiffOptions]
+				as Dalronia.Configuration.TiffOptions;
+			if(cfg!=null) {
+				compression=cfg.Compression;
+			} else
+				compression=EncoderValue.CompressionNone;
+		}
+
+		public void PrepareEncoder(System.IO.Stream output, Log log, double weight) {
+			encoders=ImageCodecInfo.GetImageEncoders();
+			tiffCodec=null;
+			foreach(ImageCodecInfo ici in encoders)
+				if(ici.MimeType=="image/tiff") {
+					tiffCodec=ici;
+					break;
+				}
+			saveFlagParameter=new System.Drawing.Imaging.EncoderParameter(saveFlagEncoder,
+				(long)EncoderValue.MultiFrame);
+			compressionParameter=new System.Drawing.Imaging.EncoderParameter(compressionEncoder,
+				(long)compression);
+			// Slot 1 holds the save flag. It is swapped from MultiFrame to FrameDimensionPage and
+			// then Flush as pages are written; slot 0 keeps the compression setting.
+			encoderParameters.Param[0]=compressionParameter;
+			encoderParameters.Param[1]=saveFlagParameter;
+		}
+
+		EncoderParameters encoderParameters=new EncoderParameters(2);
+		System.Drawing.Imaging.Encoder saveFlagEncoder=System.Drawing.Imaging.Encoder.SaveFlag;
+		System.Drawing.Imaging.Encoder compressionEncoder=System.Drawing.Imaging.Encoder.Compression;
+		public void SavePage(Page page) {
+			if(multiPageImage==null) {
+				// The first page starts the file. With CCITT4 it is converted to 1 bit per pixel
+				// first, since that compression needs bitonal input.
+				multiPageImage=RenderBitmap(page, System.Drawing.Imaging.ImageFormat.Tiff);
+				if(compression==EncoderValue.CompressionCCITT4)
+					multiPageImage=ToBitonal(multiPageImage);
+				multiPageImage.Save(stream, tiffCodec, encoderParameters);
+			} else {
+				saveFlagParameter.Dispose();
+				saveFlagParameter=new System.Drawing.Imaging.EncoderParameter(saveFlagEncoder, (long)EncoderValue.FrameDimensionPage);
+				encoderParameters.Param[1]=saveFlagParameter;
+				// Each later page is rendered, appended as a new frame, and disposed; only the
+				// first bitmap stays alive until the flush.
+				using(Bitmap BS=RenderBitmap(page, System.Drawing.Imaging.ImageFormat.Tiff)) {
+					if(compression==EncoderValue.CompressionCCITT4)
+						multiPageImage.SaveAdd(ToBitonal(BS), encoderParameters);
+					else
+						multiPageImage.SaveAdd(BS, encoderParameters);
+				}
+			}
+		}
+
+		public void FinishMultiPage() {
+			saveFlagParameter.Dispose();
+			saveFlagParameter=new System.Drawing.Imaging.EncoderParameter(saveFlagEncoder, (long)EncoderValue.Flush);
+			encoderParameters.Param[1]=saveFlagParameter;
+			// Flush completes the file. Before it, the save flag and compression parameters must
+			// still be valid; the encoder objects and first image are released only after it.
+			multiPageImage.SaveAdd(encoderParameters);
+
+			compressionParameter.Dispose();
+			saveFlagParameter.Dispose();
+			encoderParameters.Dispose();
+			multiPageImage.Dispose();
+		}
+
+		#region Save
+		public void Save(System.IO.Stream output, Log log, double weight) {
+			stream=output;
+			int ls=log.StartStage("Saving", weight);
+			try {
+				PrepareEncoder(output, log, weight);
+				// Each page reports an equal share of progress. For example, 4 pages report 0.25
+				// each.
+				double ww=1/(double)document.Pages.Count;
+				foreach(Page page in document.Pages) {
+					SavePage(page);
+					log.Progress(ww);
+				}
+				FinishMultiPage();
+			} catch(OutOfMemoryException) { throw; } catch(Exception ex) {
+				log.LogError(ex, ls);
+				throw;
+			}
+			log.EndStage(ls);
+		}
+		#endregion
+
+		#region ToBitonal
+		/// <summary>
+		/// Converts an image into a 1bppIndexed image using a fixed threshold.
+		/// Images in other formats are first redrawn as 32bppArgb.
+		/// </summary>
+		/// <param name="image"></param>
+		/// <returns></returns>
+		public Bitmap ToBitonal(Bitmap image) {
+			Bitmap source32=null;
+			if(image.PixelFormat!=System.Drawing.Imaging.PixelFormat.Format32bppArgb) {
+				source32=new Bitmap(image.Width, image.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+				source32.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+				using(System.Drawing.Graphics gr=System.Drawing.Graphics.FromImage(source32)) {
+					gr.DrawImageUnscaled(image, 0, 0);
+				}
+			} else
+				source32=image;
+			System.Drawing.Imaging.BitmapData bd1=source32.LockBits(new System.Drawing.Rectangle(0, 0, source32.Width, source32.Height),
+				System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			int data=bd1.Stride*bd1.Height;
+			byte[] source=new byte[data];
+			int row=0;
+			int index=0;
+
+			int value;		// summed value of the pixel's bytes
+			int threshold=500; 	// monochrome threshold
+			int height;		// image height
+			int width;		// image width
+			byte bt=0;	// byte value for 1-bit pixels
+			byte pixel=128;	// current pixel
+			Marshal.Copy(bd1.Scan0, source, 0, data);
+			source32.UnlockBits(bd1);
+
+			Bitmap tiff=new Bitmap(source32.Width, source32.Height, System.Drawing.Imaging.PixelFormat.Format1bppIndexed);
+			tiff.SetResolution(source32.HorizontalResolution, source32.VerticalResolution);
+			System.Drawing.Imaging.BitmapData bd2=tiff.LockBits(new System.Drawing.Rectangle(0, 0, tiff.Width, tiff.Height),
+								System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format1bppIndexed);
+			data=bd2.Stride*bd2.Height;
+			byte[] bytes=new byte[data];
+			height=source32.Height;
+
+			width=source32.Width;
+
+			for(int y=0; y<height; y++) {
+				row=y*bd1.Stride;
+				index=y*bd2.Stride;
+
+				bt=0;
+				pixel=128;
+				for(int i=0; i<width; ++i) {
+					// Sums the three bytes after the first byte of each 32-bit pixel; the pixel
+					// sets its bit when the sum is above 500.
+					value=source[row+1]+source[row+2]+source[row+3];
+					if(value>threshold)
+						bt+=(byte)pixel;
+
+					// write 8 pixels as a byte, if we have a full byte
+					if(pixel==1) {
+						bytes[index]=bt;
+						index++;
+						bt=0;
+						pixel=128;
+					}
+						// else shift bits
+					else
+						pixel>>=1;
+					// advance to the next 32-bit pixel
+					row+=4;
+				}
+
+				// A partial last byte on the row is written out with its unused low bits left at
+				// zero.
+				if(pixel!=128) {
+					bytes[index]=bt;
+				}
+			}
+			Marshal.Copy(bytes, 0, bd2.Scan0, data);
+			tiff.UnlockBits(bd2);
+			return tiff;
+		}
+		#endregion
+
+		/// <summary>
+		/// Appending is not supported; all pages are written in a single Save call.
+		/// </summary>
+		public bool SupportsAppend { get { return false; } }
+	}
+}

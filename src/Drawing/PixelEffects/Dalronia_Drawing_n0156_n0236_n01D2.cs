@@ -1,0 +1,109 @@
+using Dalronia.Drawing.n0156;
+using System;
+
+namespace Dalronia.Drawing.PixelEffects
+{
+    /// <summary>
+    /// Runs n01D3 with the stored percent. When neither format is the shared 32bpp ARGB instance,
+    /// the pixels are routed through scratch buffers.
+    /// </summary>
+    internal class PercentOffsetFilter : FilterBase
+    {
+        private readonly int percent;
+        /// <summary>
+        /// Only -100 to +100 is accepted. Anything else throws, so Apply never sees an out-of-range
+        /// percent.
+        /// </summary>
+        public PercentOffsetFilter(int percent) : base(2)
+        {
+            if (percent < -100 || percent > 100)
+            {
+                throw new ArgumentException("Percent value should be from -100 to +100");
+            }
+            this.percent = percent;
+        }
+        public override void Apply(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count, PixelData[][] buffers)
+        {
+            PixelFormat2 format32bppArgb = Dalronia.Drawing.PixelConversion.Format32bppArgb.n0180;
+            // Formats are matched by reference to the shared ARGB instance, so an equal but
+            // separate format object takes the buffered path.
+            if (ReferenceEquals(sourceFormat, format32bppArgb))
+            {
+                if (ReferenceEquals(targetFormat, format32bppArgb))
+                {
+                    Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
+                    return;
+                }
+                // One scratch buffer is enough because only the target side needs a conversion
+                // after n01D3.
+                FilterBase.n01CC(1, count, ref buffers);
+                Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
+                targetFormat.n016C.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
+                return;
+            }
+            if (ReferenceEquals(targetFormat, format32bppArgb))
+            {
+                FilterBase.n01CC(1, count, ref buffers);
+                sourceFormat.n016C.CopyPixels(source, sourceIndex, format32bppArgb, buffers[0], 0, format32bppArgb, count);
+                Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
+                return;
+            }
+            // Neither side is ARGB, so there are two buffers: one for the converted input and one
+            // for the n01D3 output before FromArgb.
+            FilterBase.n01CC(2, count, ref buffers);
+            sourceFormat.n016C.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
+            Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
+            targetFormat.n016C.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
+        }
+    }
+
+    /// <summary>
+    /// Same routing as PercentOffsetFilter, but calls n01CF with a percent from 0 to 100.
+    /// </summary>
+    internal class PercentScaleFilter : FilterBase
+    {
+        private readonly int percent;
+        public PercentScaleFilter(int percent) : base(2)
+        {
+            if (percent < 0 || percent > 100)
+            {
+                throw new ArgumentException("Percent value should be from 0 to +100");
+            }
+            this.percent = percent;
+        }
+        /// <summary>
+        /// With no argument, percent defaults to 50.
+        /// </summary>
+        public PercentScaleFilter() : base(2)
+        {
+            percent = 50;
+        }
+        public override void Apply(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count, PixelData[][] buffers)
+        {
+            PixelFormat2 format32bppArgb = Dalronia.Drawing.PixelConversion.Format32bppArgb.n0180;
+            if (ReferenceEquals(sourceFormat, format32bppArgb))
+            {
+                if (ReferenceEquals(targetFormat, format32bppArgb))
+                {
+                    Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
+                    return;
+                }
+                FilterBase.n01CC(1, count, ref buffers);
+                Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
+                targetFormat.n016C.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
+                return;
+            }
+            if (ReferenceEquals(targetFormat, format32bppArgb))
+            {
+                FilterBase.n01CC(1, count, ref buffers);
+                sourceFormat.n016C.CopyPixels(source, sourceIndex, format32bppArgb, buffers[0], 0, format32bppArgb, count);
+                Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
+                return;
+            }
+            FilterBase.n01CC(2, count, ref buffers);
+            sourceFormat.n016C.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
+            Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
+            targetFormat.n016C.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
+        }
+    }
+}

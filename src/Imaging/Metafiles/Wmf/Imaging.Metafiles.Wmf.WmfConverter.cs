@@ -1,0 +1,72 @@
+using System;
+using Dalronia.IO;
+using Dalronia.Export.Svg;
+
+namespace Dalronia.Imaging.Metafiles.Wmf
+{
+
+    internal class WmfConverter : InputFormat, FormatDescriptor
+    {
+        private WmfFallbackConverter fallback;
+
+        public WmfConverter(WmfFallbackConverter fallback)
+        {
+            this.fallback = fallback;
+        }
+
+        protected string[] Extensions = new string[] {".wmf"};
+
+        protected string[] ContentTypes = new string[] { "image/wmf", "image/x-wmf" };
+
+        /// <summary>
+        /// Gets the supported file extensions.
+        /// </summary>
+        public string[] FileExtensions {
+            get { return Extensions; }
+        }
+
+        /// <summary>
+        /// Gets the supported MIME-types.
+        /// </summary>
+        public string[] MimeTypes {
+            get { return ContentTypes; }
+        }
+
+        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, FormatOptions formatOptions)
+        {
+            // When the settings ask for raster WMF handling, the whole job goes to the fallback
+            // converter and nothing else in this method runs.
+            if (readOptions.Context.Settings[Configuration.ConfigurationKey.GeneralInput].RasterWmf)
+                return fallback.Convert(source, readOptions, log, formatOptions);
+
+            FormattedResult image = new FormattedResult(source);
+            ImagePage page = new ImagePage(image, new FormatOptions(0, 0, 0, 0));
+            // The state returned here has to be passed to EndPage so the page bracket stays
+            // balanced.
+            int state = readOptions.BeginPage(formatOptions, page);
+            if (readOptions.Dest != null)
+            {
+                // Parsing is skipped when there is no destination, and the page is still added
+                // empty.
+                new Dalronia.Drawing.n02A9.n02AC.WmfParser().Parse(source.GetStream(), readOptions.Dest);
+            }
+            if (readOptions.Dest != null)
+                page.BBox = readOptions.Dest.BBox;
+            image.Pages.Add(page);
+            readOptions.EndPage(state);
+            return image;
+        }
+
+        /// <summary>
+        /// Gets the name of the plugin.
+        /// </summary>
+        public string Name
+        {
+            get { return "WMF"; }
+        }
+
+        public bool IsVector {
+            get { return true; }
+        }
+    }
+}

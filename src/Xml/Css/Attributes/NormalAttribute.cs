@@ -1,0 +1,75 @@
+using System;
+using Dalronia.Collections;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	/// <summary>
+	/// Class defines an attribute represented by the <c>normal</c> keyword.
+	/// </summary>
+	internal class NormalAttribute : KeywordAttributeBase
+    {
+        #region Public constants
+
+        /// <summary>
+        /// Defines inherit value.
+        /// </summary>
+        public const int Inherit = 0;
+
+        /// <summary>
+        /// Defines normal value.
+        /// </summary>
+        public const int Normal = 1;
+
+        #endregion Public constants
+
+        #region Fields
+
+        /// <summary>
+        /// Numbers match the Inherit and Normal constants.
+        /// </summary>
+        private readonly KeywordTable<AttributeValue> keywords =
+            KeywordTableFactory.Create(0, "inherit", 1, "normal");
+
+        #endregion Fields
+
+        #region Constructors
+
+        /// <summary>
+        /// Creates and initializes an instance of <see cref="NormalAttribute"/>.
+        /// </summary>
+        /// <param name="name">Attribute name.</param>
+        /// <param name="element">Element name.</param>
+        public NormalAttribute(Tag name, Tag element) :
+            base(name, element)
+        {
+        }
+
+        #endregion Constructors
+
+        #region Public members
+
+        /// <summary>
+        /// Parses the attribute value.
+        /// </summary>
+        public override void Parse(TokenStream data, ParseState context, System.Xml.IXmlLineInfo info, ParseReporter element)
+        {
+            // Same order as AutoNoneAttribute: inherit first, then the table, with a match setting
+            // the flag.
+            if (MatchInherit(data, context) || MatchKeyword(data, context, keywords))
+            {
+				ApplyFlags(context);
+                return;
+            }
+
+            ReportInvalid(data, context, info, element);
+        }
+
+		public override void ApplyFlags(ParseState context)
+		{
+			// Adds bit 4 to the context flags.
+			context.Flags |= 4;
+		}
+
+        #endregion Public members
+    }
+}

@@ -1,0 +1,280 @@
+using Dalronia.Drawing.Colors;
+using System.Xml;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    #region Page
+
+    /// <summary>
+    /// A keyword match also sets flag 0x20 on the node through n2575.
+    /// </summary>
+    internal class PageBreakInsideAttribute : KeywordAttributeBase
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        public const int Avoid = 2;
+        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", Auto, "auto", Avoid, "avoid");
+
+        public PageBreakInsideAttribute(Tag name, Tag alias) : base(name, alias)
+        {
+        }
+        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        {
+            if (n1912(p, node, keywords))
+            {
+                n2575(node);
+            }
+            else
+            {
+                n1913(p, node, lineInfo, result);
+            }
+        }
+
+        public override void n2575(ParseState node)
+        {
+            node.n2576 |= 0x20;
+        }
+    }
+
+    internal class ShadowAttribute : KeywordAttributeBase
+    {
+        public const int Inherit = 0;
+        public const int None = 1;
+        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", None, "none");
+
+        public ShadowAttribute(Tag name, Tag alias) : base(name, alias)
+        {
+        }
+        /// <summary>
+        /// Accepts a keyword, or a comma-separated list of entries. Each entry is a value from
+        /// n1881, or two or three lengths from n3491.
+        /// </summary>
+        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        {
+            if (n1912(p, node, keywords))
+            {
+                return;
+            }
+
+            int position = 0;
+            var list = new n252AAttribute();
+            while (!p.n187E(ref position))
+            {
+                n2529Attribute length = n3491(p, ref position, node);
+                n0057Attribute value = length;
+
+                // When there is no leading length, the token must be an n1881 value followed by a
+                // comma or the end of input.
+                if (length == null)
+                {
+                    value = n1881(p, ref position, node);
+                    if (value != null)
+                    {
+                        if (p.n1888(',', ref position) || !p.n187E(ref position))
+                        {
+                            list.n0030.Add(value);
+                            continue;
+                        }
+                    }
+
+                    n1913(p, node, lineInfo, result);
+                    return;
+                }
+
+                list.n0030.Add(value);
+
+                // A second length is required once a first is found. The third one is optional.
+                length = n3491(p, ref position, node);
+                value = length;
+                if (length == null)
+                {
+                    n1913(p, node, lineInfo, result);
+                    return;
+                }
+
+                list.n0030.Add(value);
+
+                length = n3491(p, ref position, node);
+                value = length;
+                if (length != null)
+                {
+                    list.n0030.Add(value);
+                }
+
+                // After an entry, the next token must be a comma or the end of input. Anything
+                // else rejects the whole attribute.
+                if (!p.n1888(',', ref position) && p.n187E(ref position))
+                {
+                    n1913(p, node, lineInfo, result);
+                    return;
+                }
+            }
+
+            // An empty list counts as invalid, and nothing is stored.
+            if (list.n0030.Count == 0)
+            {
+                n1913(p, node, lineInfo, result);
+                return;
+            }
+
+            // The attribute is stored only after every entry has parsed.
+            node.Attributes[this] = list;
+        }
+    }
+
+    internal class ColorListAttribute : KeywordAttributeBase
+    {
+        public const int Inherit = 0;
+        public const int None = 1;
+
+        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", None, "none");
+
+        internal ColorListAttribute(Tag name, Tag alias) : base(name, alias)
+        {
+        }
+
+        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        {
+            if (n1912(p, node, keywords))
+            {
+                return;
+            }
+
+            int position = 0;
+
+            // A value from n1881 may come before or after the n356F list. Trailing tokens make the
+            // input invalid.
+            n0057Attribute value = n1881(p, ref position, node);
+            var list = n356F(p, ref position, node);
+            if (value == null)
+            {
+                value = n1881(p, ref position, node);
+            }
+
+            if (value == null || p.n187E(ref position))
+            {
+                n1913(p, node, lineInfo, result);
+            }
+            else
+            {
+                list.n0030.Add(value);
+                // Keeps the raw token text alongside the parsed list.
+                list.n3460 = p.ToString();
+                node.Attributes[this] = list;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Only the listed keywords are valid. Nothing is stored here beyond what n1912 does.
+    /// </summary>
+    internal class RenderingIntentAttribute : KeywordAttributeBase
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        public const int Perceptual = 2;
+        public const int RelativeColorimetric = 3;
+        public const int Saturation = 4;
+        public const int AbsoluteColorimetric = 5;
+
+        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", Auto, "auto", Perceptual, "perceptual", RelativeColorimetric, "relative-colorimetric", Saturation, "saturation", AbsoluteColorimetric, "absolute-colorimetric");
+
+        public RenderingIntentAttribute(Tag name, Tag alias) : base(name, alias)
+        {
+        }
+        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        {
+            if (n1912(p, node, keywords))
+            {
+                return;
+            }
+            n1913(p, node, lineInfo, result);
+        }
+    }
+
+    internal class NormalKeywordAttribute : KeywordAttributeBase
+    {
+        public const int Inherit = 0;
+        public const int Normal = 1;
+
+        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", Normal, "normal");
+
+        public NormalKeywordAttribute(Tag name, Tag alias) : base(name, alias)
+        {
+        }
+
+        /// <summary>
+        /// "normal" is the default value, and the property is inherited.
+        /// </summary>
+        protected override n0057Attribute n2584
+        {
+            get
+            {
+                return keywords["normal"];
+            }
+        }
+
+        public override bool Inherited
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        {
+            // Accepts n34AC input or one of the keywords. Either way flag 0x100 is set.
+            if (!n34AC(p, node) && !n1912(p, node, keywords))
+            {
+                n1913(p, node, lineInfo, result);
+                return;
+            }
+            n2575(node);
+        }
+
+        public override void n2575(ParseState node)
+        {
+            node.n2576 |= 0x100;
+        }
+    }
+
+    #endregion
+
+    #region Table
+
+    internal class TextEmphasisStyleAttribute : KeywordAttributeBase, n34A3
+    {
+        public const int Inherit = 0;
+        public const int None = 1;
+        public const int Accent = 2;
+        public const int Dot = 3;
+        public const int Circle = 4;
+        public const int Disc = 5;
+
+        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", None, "none", Accent, "accent", Dot, "dot", Circle, "circle", Disc, "disc");
+
+        internal TextEmphasisStyleAttribute(Tag name, Tag alias) : base(name, alias)
+        {
+        }
+
+        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        {
+            if (!n1912(p, node, keywords))
+            {
+                n1913(p, node, lineInfo, result);
+            }
+        }
+
+        /// <summary>
+        /// Lets other parsers read an emphasis keyword at a given position, using the same keyword
+        /// table.
+        /// </summary>
+        public n0057Attribute Read(TokenStream p, ref int position, ref int end, ParseState node)
+        {
+            return KeywordAttributeBase.n2566(p, ref position, ref end, node, keywords);
+        }
+    }
+    #endregion
+}
