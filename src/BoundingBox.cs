@@ -18,7 +18,7 @@ namespace Dalronia {
             this.yRightTop = yRightTop;
         }
 
-        public static bool TryParse(PdfArray array, out BoundingBox result) {
+        public static bool TryParse(DataSpan array, out BoundingBox result) {
             result = null;
 
             if (array == null)
@@ -31,15 +31,15 @@ namespace Dalronia {
             double yHeight;
             // Takes exactly four numbers, the last two as width and height, and fails on any fifth
             // entry. Example: [10 20 30 40] gives right 40 and top 60.
-            if (array.CheckNext(ref i) &&
-                array.GetNumber(ref i, out xLeftBottom) &&
-                array.CheckNext(ref i) &&
-                array.GetNumber(ref i, out yLeftBottom) &&
-                array.CheckNext(ref i) &&
-                array.GetNumber(ref i, out xWidth) &&
-                array.CheckNext(ref i) &&
-                array.GetNumber(ref i, out yHeight) &&
-                !array.CheckNext(ref i))
+            if (array.SkipSpaces(ref i) &&
+                array.ReadNumber(ref i, out xLeftBottom) &&
+                array.SkipSpaces(ref i) &&
+                array.ReadNumber(ref i, out yLeftBottom) &&
+                array.SkipSpaces(ref i) &&
+                array.ReadNumber(ref i, out xWidth) &&
+                array.SkipSpaces(ref i) &&
+                array.ReadNumber(ref i, out yHeight) &&
+                !array.SkipSpaces(ref i))
             {
                 result = new BoundingBox(xLeftBottom, yLeftBottom, xLeftBottom + xWidth, yLeftBottom + yHeight);
                 return true;
@@ -190,7 +190,7 @@ namespace Dalronia {
         #endregion
 
         public void ExpandAlongSegment(Point2 from, Point2 to, double weight) {
-            if (to.IsAlmostZero()) {
+            if (new Point2(to.X - from.X, to.Y - from.Y).IsAlmostZero()) {
                 IncludePoint(new Point2(from.X + weight / 2, from.Y + weight / 2));
                 IncludePoint(new Point2(from.X - weight / 2, from.Y - weight / 2));
                 return;

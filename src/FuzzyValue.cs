@@ -411,9 +411,9 @@ namespace Dalronia
                         set.Insert(hash, func, 1);
                         return func;
                     }
-                    else
-                        Reset();
-                    return new Data(this);
+                    Data result = new Data(this);
+                    Reset();
+                    return result;
                 }
             }
         }

@@ -128,9 +128,14 @@ namespace Dalronia
             writer.WriteString(this.message);
             writer.WriteEndElement();
 
-            writer.WriteStartElement("source");
-            writer.WriteString(this.source);
-            writer.WriteEndElement();
+            // Left out when null or empty, because ReadElementText rejects an element with no
+            // text.
+            if (!string.IsNullOrEmpty(this.source))
+            {
+                writer.WriteStartElement("source");
+                writer.WriteString(this.source);
+                writer.WriteEndElement();
+            }
 
             writer.WriteEndElement();
         }
@@ -169,7 +174,6 @@ namespace Dalronia
                         }
                         break;
                     case XmlNodeType.EndElement:
-                        reader.Read();
                         return;
                     case XmlNodeType.Comment:
                     case XmlNodeType.Whitespace:
@@ -188,7 +192,7 @@ namespace Dalronia
 
 		/// <summary>
 		/// Keeps only the last text node and throws when the element holds no text. The reader ends
-		/// one node past the closing tag.
+		/// on the closing tag.
 		/// </summary>
 		private string ReadElementText(XmlReader reader)
 		{
@@ -202,7 +206,6 @@ namespace Dalronia
 						message = reader.Value;
 						break;
 					case XmlNodeType.EndElement:
-						reader.Read();
 						if (string.IsNullOrEmpty(message))
 						{
 							throw new SerializationException("Corrupted file.");
@@ -249,7 +252,7 @@ namespace Dalronia
                     return MessageKind.Unknown;
             }
 
-            throw new NotImplementedException("LogWarning");
+            throw new NotImplementedException("LogMessage");
         }
 
 		#endregion

@@ -109,8 +109,9 @@ namespace Dalronia
             if (reader.IsEmptyElement)
                 return;
 
-            // The loop begins on the stage's own start element, which is an Element node, so that
-            // element goes through the name switch first.
+            // The loop begins on the first node inside the stage; each child's ReadXml ends on the
+            // child's end tag, which the read at the bottom of the loop moves past.
+            reader.Read();
             while (true)
             {
                 switch (reader.NodeType)

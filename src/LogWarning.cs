@@ -181,7 +181,6 @@ namespace Dalronia
 						}
 						break;
 					case XmlNodeType.EndElement:
-						reader.Read();
 						return;
 					case XmlNodeType.Comment:
 					case XmlNodeType.Whitespace:
@@ -201,7 +200,7 @@ namespace Dalronia
 
 		/// <summary>
 		/// Returns the last text node, so text split by a comment keeps only the part after it.
-		/// Empty or absent text throws. The reader ends one node past the closing tag.
+		/// Empty or absent text throws. The reader ends on the closing tag.
 		/// </summary>
 		private string ReadElementText(XmlReader reader)
 		{
@@ -215,7 +214,6 @@ namespace Dalronia
 						message = reader.Value;
 						break;
 					case XmlNodeType.EndElement:
-						reader.Read();
 						if (string.IsNullOrEmpty(message))
 						{
 							throw new SerializationException("Corrupted file.");

@@ -13,7 +13,6 @@ namespace Dalronia.Collections
             // The range length is int.MaxValue - 1 - start, so it never reaches the int.MaxValue
             // limit; with start 0 it covers indexes 0 through int.MaxValue - 2.
             AddRange(int.MaxValue - 1 - start, value);
-            Values.Add(value);
         }
         internal Set<T> Values = new Set<T>();
 

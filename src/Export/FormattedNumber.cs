@@ -528,11 +528,11 @@ namespace Dalronia.Export
                 this.uppercase = false;
                 // Only these exact strings count as the standard alphabet; any other set makes the
                 // format non-plain.
-                if (symbolSet == "abcdefghigklmnopqrstuvwxyz")
+                if (symbolSet == "abcdefghijklmnopqrstuvwxyz")
                 {
                     this.isStandard = true;
                 }
-                else if (symbolSet == "ABCDEFGHIGKLMNOPQRSTUVWXYZ")
+                else if (symbolSet == "ABCDEFGHIJKLMNOPQRSTUVWXYZ")
                 {
                     this.isStandard = true;
                     this.uppercase = true;
@@ -569,9 +569,7 @@ namespace Dalronia.Export
                 }
                 int sl = symbolSet.Length;
                 int first = (number - 1) % sl;
-                // The letter is taken from lowercase ASCII 'a' onward, not from symbolSet, so only
-                // the set's length affects output.
-                char maxch = Convert.ToChar(97 + first);
+                char maxch = symbolSet[first];
                 int count = (number - first - 1) / sl;
                 for (int j = 0; j < count + 1; j++) {
                     sb.Append(maxch);
@@ -629,11 +627,11 @@ namespace Dalronia.Export
                 this.symbolSet = symbolSet;
 
                 this.uppercase = false;
-                if (symbolSet == "abcdefghigklmnopqrstuvwxyz")
+                if (symbolSet == "abcdefghijklmnopqrstuvwxyz")
                 {
                     this.isStandard = true;
                 }
-                else if (symbolSet == "ABCDEFGHIGKLMNOPQRSTUVWXYZ")
+                else if (symbolSet == "ABCDEFGHIJKLMNOPQRSTUVWXYZ")
                 {
                     this.isStandard = true;
                     this.uppercase = true;
@@ -730,9 +728,9 @@ namespace Dalronia.Export
                 this.symbolSet = symbolSet;
 
                 uppercase = false;
-                if (symbolSet == "abcdefghigklmnopqrstuvwxyz") {
+                if (symbolSet == "abcdefghijklmnopqrstuvwxyz") {
                     isStandard = true;
-                } else if (symbolSet == "ABCDEFGHIGKLMNOPQRSTUVWXYZ") {
+                } else if (symbolSet == "ABCDEFGHIJKLMNOPQRSTUVWXYZ") {
                     isStandard = true;
                     uppercase = true;
                 } else {

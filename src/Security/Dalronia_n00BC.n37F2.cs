@@ -16,15 +16,15 @@ namespace Dalronia.Security
             // Null or empty text leaves value null, so ToString returns an empty string.
             if (!string.IsNullOrEmpty(text))
             {
-                // Each character becomes two bytes holding 4-bit nibbles, so the buffer is twice
-                // the text length.
+                // Each character becomes two bytes, its high and its low byte, so the buffer is
+                // twice the text length.
                 byte[] data = new byte[text.Length * 2];
 
                 for (int i = 0; i < text.Length; i++)
                 {
                     int code = text[i];
-                    data[i * 2] = (byte)((code >> 4) & 0x0F);
-                    data[i * 2 + 1] = (byte)(code & 0x0F);
+                    data[i * 2] = (byte)(code >> 8);
+                    data[i * 2 + 1] = (byte)(code & 0xFF);
                 }
 
                 cipher.GenerateIV();
@@ -37,7 +37,7 @@ namespace Dalronia.Security
 
         /// <summary>
         /// Decrypts with the same cipher instance and puts each character back together from its
-        /// pair of nibbles.
+        /// pair of bytes.
         /// </summary>
         public override string ToString()
         {
@@ -49,7 +49,7 @@ namespace Dalronia.Security
                 var builder = new System.Text.StringBuilder();
                 for (int i = 0; i < decrypted.Length / 2; i++)
                 {
-                    builder.Append((char)((decrypted[i * 2] * 16) + decrypted[i * 2 + 1]));
+                    builder.Append((char)((decrypted[i * 2] * 256) + decrypted[i * 2 + 1]));
                 }
                 return builder.ToString();
             }

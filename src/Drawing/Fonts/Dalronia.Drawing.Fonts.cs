@@ -405,7 +405,7 @@ namespace Dalronia.Drawing.Fonts {
 			try {
 				SaveImage(format);
 			} catch(OutOfMemoryException) { throw; } catch(Exception ex) {
-				log.LogError(ex, ls);
+				log.ReportError(ex, ls);
 				throw;
 			}
 			log.EndStage(ls);

@@ -113,7 +113,7 @@ namespace Dalronia.Drawing.Fonts {
 				}
 				FinishMultiPage();
 			} catch(OutOfMemoryException) { throw; } catch(Exception ex) {
-				log.LogError(ex, ls);
+				log.ReportError(ex, ls);
 				throw;
 			}
 			log.EndStage(ls);

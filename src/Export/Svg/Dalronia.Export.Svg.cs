@@ -149,7 +149,7 @@ namespace Dalronia.Export.Svg {
 				result = this.Writer.Append(source, (ReadOptions)sink, log, bounds);
 			}
 			catch (System.Exception ex) {
-				log.n002B(ex, stage);
+				log.ReportError(ex, stage);
 				throw;
 			}
 			log.EndStage(stage);
@@ -171,7 +171,7 @@ namespace Dalronia.Export.Svg {
 				throw;
 			}
 			catch (System.Exception ex) {
-				log.n002B(ex, stage);
+				log.ReportError(ex, stage);
 				throw;
 			}
 			log.EndStage(stage);

@@ -940,7 +940,7 @@ namespace Dalronia.Export.Svg
 				foreach (Page page in document.Pages)
 				{
 					WritePage(page);
-					log.AddProgress(step);
+					log.Progress(step);
 				}
 				Finish();
 			}

@@ -84,7 +84,7 @@ namespace Dalronia.Security.Compression
 			{
 				// Bytes accumulate across calls; an incomplete group stays in tuple until the next
 				// call or Flush.
-				tuple += (long)Powers256[tupleLength++] * data[i];
+				tuple += (long)Powers256[tupleLength++] * data[offset + i];
 
 				if (tupleLength == groupSize)
 				{

@@ -1,0 +1,87 @@
+namespace Dalronia.Collections
+{
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// A hash map whose entry array is open to callers, so that a found entry can be changed in
+    /// place through its index.
+    /// </summary>
+    internal class CountedMap<TKey, TValue>
+    {
+        internal struct CountedEntry
+        {
+            public int hash;
+            public int next;
+            public TKey key;
+            public TValue value;
+        }
+
+        internal CountedEntry[] entries = new CountedEntry[4];
+        private int[] buckets = new int[4];
+        private int count;
+
+        public CountedMap()
+        {
+            for (int i = 0; i < this.buckets.Length; i++)
+            {
+                this.buckets[i] = -1;
+            }
+        }
+
+        public int Count
+        {
+            get { return this.count; }
+        }
+
+        public int GetHashCode(TKey key)
+        {
+            return key == null ? 0 : key.GetHashCode() & 0x7FFFFFFF;
+        }
+
+        /// <summary>
+        /// The index of the key's entry, or -1.
+        /// </summary>
+        public int FindIndex(TKey key, int hash)
+        {
+            for (int i = this.buckets[hash % this.buckets.Length]; i >= 0; i = this.entries[i].next)
+            {
+                if (this.entries[i].hash == hash && EqualityComparer<TKey>.Default.Equals(this.entries[i].key, key))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Adds an entry for a key that is not in the map yet, with the hash from GetHashCode.
+        /// </summary>
+        public void Insert(int hash, TKey key, TValue value)
+        {
+            if (this.count == this.entries.Length)
+            {
+                Array.Resize(ref this.entries, this.count * 2);
+                this.buckets = new int[this.count * 2];
+                for (int i = 0; i < this.buckets.Length; i++)
+                {
+                    this.buckets[i] = -1;
+                }
+                for (int i = 0; i < this.count; i++)
+                {
+                    int bucket = this.entries[i].hash % this.buckets.Length;
+                    this.entries[i].next = this.buckets[bucket];
+                    this.buckets[bucket] = i;
+                }
+            }
+
+            int index = this.count++;
+            int target = hash % this.buckets.Length;
+            this.entries[index].hash = hash;
+            this.entries[index].key = key;
+            this.entries[index].value = value;
+            this.entries[index].next = this.buckets[target];
+            this.buckets[target] = index;
+        }
+    }
+}

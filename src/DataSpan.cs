@@ -1,0 +1,80 @@
+namespace Dalronia
+{
+    using System.Globalization;
+
+    /// <summary>
+    /// A read cursor over attribute text: numbers and tokens are read at a position that the
+    /// caller carries along.
+    /// </summary>
+    internal class DataSpan
+    {
+        private readonly string text;
+
+        private DataSpan(string text)
+        {
+            this.text = text;
+        }
+
+        public static explicit operator DataSpan(string text)
+        {
+            return text == null ? null : new DataSpan(text);
+        }
+
+        public override string ToString()
+        {
+            return this.text;
+        }
+
+        /// <summary>
+        /// Skips white space; true when text remains after it.
+        /// </summary>
+        public bool SkipSpaces(ref int position)
+        {
+            while (position < this.text.Length && char.IsWhiteSpace(this.text[position]))
+            {
+                position++;
+            }
+            return position < this.text.Length;
+        }
+
+        /// <summary>
+        /// Reads a decimal number (sign, digits, fraction, exponent) and moves past it; the
+        /// position stays where it was when no number stands there.
+        /// </summary>
+        public bool ReadNumber(ref int position, out double value)
+        {
+            int end = position;
+            if (end < this.text.Length && (this.text[end] == '-' || this.text[end] == '+'))
+                end++;
+            int digits = end;
+            while (end < this.text.Length && char.IsDigit(this.text[end]))
+                end++;
+            if (end < this.text.Length && this.text[end] == '.')
+            {
+                end++;
+                while (end < this.text.Length && char.IsDigit(this.text[end]))
+                    end++;
+            }
+            if (end - digits == 0 || (end - digits == 1 && this.text[digits] == '.'))
+            {
+                value = 0;
+                return false;
+            }
+            if (end < this.text.Length && (this.text[end] == 'e' || this.text[end] == 'E'))
+            {
+                int exponent = end + 1;
+                if (exponent < this.text.Length && (this.text[exponent] == '-' || this.text[exponent] == '+'))
+                    exponent++;
+                if (exponent < this.text.Length && char.IsDigit(this.text[exponent]))
+                {
+                    end = exponent;
+                    while (end < this.text.Length && char.IsDigit(this.text[end]))
+                        end++;
+                }
+            }
+            value = double.Parse(this.text.Substring(position, end - position), NumberStyles.Float, CultureInfo.InvariantCulture);
+            position = end;
+            return true;
+        }
+    }
+}

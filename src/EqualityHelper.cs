@@ -1,0 +1,108 @@
+namespace Dalronia
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Text;
+
+    /// <summary>
+    /// Null-safe equality, hashing and search helpers shared across the library.
+    /// </summary>
+    internal static class EqualityHelper
+    {
+        public static int GetHashCode(object value)
+        {
+            return value == null ? 0 : value.GetHashCode();
+        }
+
+        public static int GetHashCode<T>(T[] values)
+        {
+            int hash = 0;
+            if (values != null)
+            {
+                foreach (T value in values)
+                {
+                    hash = hash * 31 + GetHashCode(value);
+                }
+            }
+            return hash;
+        }
+
+        public static bool Equals<T>(T first, T second)
+        {
+            return EqualityComparer<T>.Default.Equals(first, second);
+        }
+
+        /// <summary>
+        /// Compares two arrays item by item; two null arrays are equal.
+        /// </summary>
+        public static bool Equals<T>(T[] first, T[] second)
+        {
+            if (ReferenceEquals(first, second))
+            {
+                return true;
+            }
+            if (first == null || second == null || first.Length != second.Length)
+            {
+                return false;
+            }
+            for (int i = 0; i < first.Length; i++)
+            {
+                if (!Equals<T>(first[i], second[i]))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The length of an array, 0 for null.
+        /// </summary>
+        public static int Count<T>(T[] values)
+        {
+            return values == null ? 0 : values.Length;
+        }
+
+        /// <summary>
+        /// Reverses the text in place and returns the same builder.
+        /// </summary>
+        public static StringBuilder Invert(StringBuilder text)
+        {
+            for (int i = 0, j = text.Length - 1; i < j; i++, j--)
+            {
+                char c = text[i];
+                text[i] = text[j];
+                text[j] = c;
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// Binary search of a sorted list by a key; returns the index of the item whose CompareTo
+        /// gives 0, or -1 when there is none.
+        /// </summary>
+        public static int BinarySearch<TItem, TKey>(List<TItem> list, TKey key) where TItem : IComparable<TKey>
+        {
+            int low = 0;
+            int high = list.Count - 1;
+            while (low <= high)
+            {
+                int middle = low + (high - low) / 2;
+                int order = list[middle].CompareTo(key);
+                if (order == 0)
+                {
+                    return middle;
+                }
+                if (order < 0)
+                {
+                    low = middle + 1;
+                }
+                else
+                {
+                    high = middle - 1;
+                }
+            }
+            return -1;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Dalronia.n1A18
+{
+    using System;
+
+    /// <summary>
+    /// Marks a parameter that must not be null.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Parameter)]
+    internal sealed class NonNullAttribute : Attribute
+    {
+    }
+}
