@@ -76,5 +76,35 @@ namespace Dalronia
             position = end;
             return true;
         }
+
+        /// <summary>
+        /// The character at the position, or '\0' past the end, so readers may look ahead
+        /// without bounds checks.
+        /// </summary>
+        public char this[int position]
+        {
+            get { return position < this.text.Length ? this.text[position] : '\0'; }
+        }
+
+        public int Length
+        {
+            get { return this.text.Length; }
+        }
+
+        /// <summary>
+        /// Skips white space, the separator when it follows, and the white space after it; true
+        /// when the separator was there. Otherwise the position stays where it was.
+        /// </summary>
+        public bool SkipChar(char separator, ref int position)
+        {
+            int next = position;
+            if (!this.SkipSpaces(ref next) || this.text[next] != separator)
+            {
+                return false;
+            }
+            position = next + 1;
+            this.SkipSpaces(ref position);
+            return true;
+        }
     }
 }

@@ -104,5 +104,13 @@ namespace Dalronia
             }
             return -1;
         }
+
+        /// <summary>
+        /// Formats the number culture-invariantly, rounded to at most the given decimals.
+        /// </summary>
+        public static string FormatNumber(double value, int decimals)
+        {
+            return Math.Round(value, decimals).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }

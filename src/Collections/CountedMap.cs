@@ -83,5 +83,46 @@ namespace Dalronia.Collections
             this.entries[index].next = this.buckets[target];
             this.buckets[target] = index;
         }
+
+        public CountedMap(int capacity)
+            : this()
+        {
+            this.entries = new CountedEntry[capacity];
+        }
+
+        /// <summary>
+        /// Adds an entry for a key that is not in the map yet.
+        /// </summary>
+        public void Add(TKey key, TValue value)
+        {
+            this.Insert(this.GetHashCode(key), key, value);
+        }
+
+        public bool TryGetValue(TKey key, out TValue value)
+        {
+            int index = this.FindIndex(key, this.GetHashCode(key));
+            value = index == -1 ? default(TValue) : this.entries[index].value;
+            return index != -1;
+        }
+
+        /// <summary>
+        /// Replaces the value of the key, or adds the key when it is not in the map.
+        /// </summary>
+        public TValue this[TKey key]
+        {
+            set
+            {
+                int hash = this.GetHashCode(key);
+                int index = this.FindIndex(key, hash);
+                if (index == -1)
+                {
+                    this.Insert(hash, key, value);
+                }
+                else
+                {
+                    this.entries[index].value = value;
+                }
+            }
+        }
     }
 }

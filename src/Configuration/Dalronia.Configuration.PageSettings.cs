@@ -162,13 +162,13 @@ namespace Dalronia.Configuration
         {
           return st.CropLeftValue.ToString();
         }
-        ValueBuilder builder = new ValueBuilder();
+        TextBuilder builder = new TextBuilder();
         st.CropTopValue.ToString(builder);
         builder.Append(' ');
         st.CropRightValue.ToString(builder);
         return builder.ToString();
       }
-      ValueBuilder fullBuilder = new ValueBuilder();
+      TextBuilder fullBuilder = new TextBuilder();
       st.CropTopValue.ToString(fullBuilder);
       fullBuilder.Append(' ');
       st.CropRightValue.ToString(fullBuilder);

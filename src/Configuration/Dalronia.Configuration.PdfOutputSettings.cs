@@ -211,6 +211,8 @@ namespace Dalronia.Configuration
       {
         case PdfConformance.Default:
           return "default";
+        case PdfConformance.PdfX1a:
+          return "PDF/X-1a";
         case PdfConformance.PdfX1a2001:
           return "PDF/X-1a 2001";
         case PdfConformance.PdfX1a2003:
@@ -234,6 +236,8 @@ namespace Dalronia.Configuration
     {
       if (name == "default")
         return PdfConformance.Default;
+      if (name == "PDF/X-1a")
+        return PdfConformance.PdfX1a;
       if (name == "PDF/X-1a 2001")
         return PdfConformance.PdfX1a2001;
       if (name == "PDF/X-1a 2003")
@@ -257,9 +261,9 @@ namespace Dalronia.Configuration
     /// </summary>
     private static string[] GetRegistryNames()
     {
-      string[] strArray = new string[Dalronia.PDF.IccRegistry.n4D83.n4D89.Count + 1];
+      string[] strArray = new string[Dalronia.PDF.IccRegistry.Instance.Items.Count + 1];
       strArray.SetValue("custom", 0);
-      Dalronia.PDF.IccRegistry.n4D83.n4D89.Keys.CopyTo(strArray, 1);
+      Dalronia.PDF.IccRegistry.Instance.Items.Keys.CopyTo(strArray, 1);
       return strArray;
     }
 
@@ -310,10 +314,10 @@ namespace Dalronia.Configuration
     }
 
     /// <summary>
-    /// Clamps both resolutions to n0293 when n0295 is set, and returns true only when a value was
-    /// lowered. The product of Width times HorizontalResolution/72 and Height times
-    /// VerticalResolution/72 is compared against 1e8. Example: n0293 = 150 and xResolution = 300
-    /// gives 150 and returns true; 100 stays 100.
+    /// Clamps both resolutions to MaxResolution when LimitResolution is set, and returns true only
+    /// when a value was lowered. The product of Width times HorizontalResolution/72 and Height times
+    /// VerticalResolution/72 is compared against 1e8. Example: MaxResolution = 150 and xResolution
+    /// = 300 gives 150 and returns true; 100 stays 100.
     /// </summary>
     public bool ApplyImageResolutionLimit(Image image, ref double xResolution, ref double yResolution)
     {
@@ -321,20 +325,20 @@ namespace Dalronia.Configuration
       {
         double val1_1 = xResolution;
         double val1_2 = yResolution;
-        if (this.documentOptions.n0295)
+        if (this.documentOptions.LimitResolution)
         {
-          val1_1 = Math.Min(this.documentOptions.n0293, val1_1);
-          val1_2 = Math.Min(this.documentOptions.n0293, val1_2);
+          val1_1 = Math.Min(this.documentOptions.MaxResolution, val1_1);
+          val1_2 = Math.Min(this.documentOptions.MaxResolution, val1_2);
         }
         bool flag = val1_1 != xResolution || val1_2 != yResolution;
         xResolution = val1_1;
         yResolution = val1_2;
         return flag;
       }
-      if (this.documentOptions.n0295)
+      if (this.documentOptions.LimitResolution)
       {
-        double num1 = Math.Min(this.documentOptions.n0293, xResolution);
-        double num2 = Math.Min(this.documentOptions.n0293, yResolution);
+        double num1 = Math.Min(this.documentOptions.MaxResolution, xResolution);
+        double num2 = Math.Min(this.documentOptions.MaxResolution, yResolution);
         bool flag = num1 != xResolution || num2 != yResolution;
         xResolution = num1;
         yResolution = num2;

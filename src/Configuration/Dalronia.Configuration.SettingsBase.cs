@@ -54,14 +54,14 @@ namespace Dalronia.Configuration
     }
 
     /// <summary>
-    /// Copies the effective value of every property in Properties from source, including values
-    /// source only inherits. The copies become local values on this instance. Throws if this
-    /// instance is read-only. SerializedProperties is not used here, so entries found only in that
-    /// list are not copied.
+    /// Copies the effective value of every property in SerializedProperties from source, including
+    /// values source only inherits. The copies become local values on this instance. Throws if this
+    /// instance is read-only. The grid list (Properties) may hold composite callback properties
+    /// that cannot be set, so the stored properties are copied instead.
     /// </summary>
     public void Set(SettingsBase source)
     {
-      foreach (SettingsProperty property in this.Properties)
+      foreach (SettingsProperty property in this.SerializedProperties)
         property.Set(this, property.Get(source));
     }
 
@@ -461,9 +461,9 @@ namespace Dalronia.Configuration
       {
         // Uses the local value when present, otherwise GetInheritedValue.
         int hashCode = settings.values.GetHashCode(this.key);
-        int index = settings.values.n19C3(this.key, hashCode);
+        int index = settings.values.FindIndex(this.key, hashCode);
         if (index != -1)
-          return (T) settings.values.n003C[index].value;
+          return (T) settings.values.entries[index].value;
         return this.GetInheritedValue(settings);
       }
 
@@ -551,9 +551,9 @@ namespace Dalronia.Configuration
         {
           settings = settings.parent;
           int hashCode = settings.values.GetHashCode(this.key);
-          int index = settings.values.n19C3(this.key, hashCode);
+          int index = settings.values.FindIndex(this.key, hashCode);
           if (index != -1)
-            return (T) settings.values.n003C[index].value;
+            return (T) settings.values.entries[index].value;
         }
         return this.defaultValue;
       }
@@ -579,10 +579,10 @@ namespace Dalronia.Configuration
         if (settings != null)
         {
           int hashCode = settings.values.GetHashCode(this.key);
-          int index = settings.values.n19C3(this.key, hashCode);
+          int index = settings.values.FindIndex(this.key, hashCode);
           if (index == -1)
             return false;
-          return !FormatUtility.Equals<T>(this.GetInheritedValue(settings), (T) settings.values.n003C[index].value);
+          return !EqualityHelper.Equals<T>(this.GetInheritedValue(settings), (T) settings.values.entries[index].value);
         }
         throw new ArgumentException("Invalid component");
       }
@@ -781,7 +781,7 @@ namespace Dalronia.Configuration
 
       public double GetLength(SettingsBase settings)
       {
-        return this.GetValue(settings).n213B;
+        return this.GetValue(settings).BaseValue;
       }
 
       public void SetLength(SettingsBase settings, double value)
@@ -793,20 +793,21 @@ namespace Dalronia.Configuration
       /// <summary>
       /// Accepts a number followed by a two-letter unit, case-insensitive: pt, px, mm, cm or in. A
       /// number with no recognised unit gives FormatException. Example: "12mm" is parsed as 12 in
-      /// Millimeter.
+      /// Millimeter. The unit letters are read through the scanner, which gives '\0' past the end,
+      /// so a short text such as "12" or "12p" also ends in FormatException.
       /// </summary>
       protected override Exception ParseCore(string text, out LengthValue value)
       {
-        ValueScanner scanner = (ValueScanner) text;
+        DataSpan scanner = (DataSpan) text;
         int position = 0;
         double number;
-        if (scanner.n187E(ref position) && scanner.n187D(ref position, out number))
+        if (scanner.SkipSpaces(ref position) && scanner.ReadNumber(ref position, out number))
         {
           LengthUnit unit = LengthUnit.None;
-          switch (char.ToLower(text[position]))
+          switch (char.ToLower(scanner[position]))
           {
             case 'p':
-              switch (char.ToLower(text[position + 1]))
+              switch (char.ToLower(scanner[position + 1]))
               {
                 case 't':
                   unit = LengthUnit.Point2;
@@ -819,7 +820,7 @@ namespace Dalronia.Configuration
               }
               break;
             case 'm':
-              if (char.ToLower(text[position + 1]) == 'm')
+              if (char.ToLower(scanner[position + 1]) == 'm')
               {
                 unit = LengthUnit.Millimeter;
                 position += 2;
@@ -827,7 +828,7 @@ namespace Dalronia.Configuration
               }
               break;
             case 'c':
-              if (char.ToLower(text[position + 1]) == 'm')
+              if (char.ToLower(scanner[position + 1]) == 'm')
               {
                 unit = LengthUnit.Centimeter;
                 position += 2;
@@ -835,7 +836,7 @@ namespace Dalronia.Configuration
               }
               break;
             case 'i':
-              if (char.ToLower(text[position + 1]) == 'n')
+              if (char.ToLower(scanner[position + 1]) == 'n')
               {
                 unit = LengthUnit.Inch;
                 position += 2;
@@ -843,7 +844,7 @@ namespace Dalronia.Configuration
               }
               break;
           }
-          if (!scanner.n187E(ref position) && unit != LengthUnit.None)
+          if (!scanner.SkipSpaces(ref position) && unit != LengthUnit.None)
           {
             value = new LengthValue(number, unit);
             return (Exception) null;
@@ -860,11 +861,11 @@ namespace Dalronia.Configuration
 
       protected override Exception ValidateValue(SettingsBase settings, LengthValue value)
       {
-        // Bounds are compared against n213B, and the message shows the bound in Point2. Both
+        // Bounds are compared against BaseValue, and the message shows the bound in Point2. Both
         // bounds are infinite by default, so no limit applies until Minimum or Maximum is set.
-        if (this.minimum > value.n213B)
+        if (this.minimum > value.BaseValue)
           return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non less than {0}", (object) new LengthValue(this.minimum, LengthUnit.Point2)));
-        if (this.maximum < value.n213B)
+        if (this.maximum < value.BaseValue)
           return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non greater than {0}", (object) new LengthValue(this.maximum, LengthUnit.Point2)));
         return base.ValidateValue(settings, value);
       }
@@ -909,26 +910,26 @@ namespace Dalronia.Configuration
       protected override Exception ValidateValue(SettingsBase settings, double value)
       {
         // Bounds default to the infinities, so every non-NaN value passes until Min or Max is set.
-        // Bounds in the message are formatted with n1952 and 2.
+        // Bounds in the message are formatted with FormatNumber and 2 decimals.
         if (this.min > value)
-          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non less than {0}", (object) FormatUtility.n1952(this.min, 2)));
+          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non less than {0}", (object) EqualityHelper.FormatNumber(this.min, 2)));
         if (this.max < value)
-          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non greater than {0}", (object) FormatUtility.n1952(this.max, 2)));
+          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non greater than {0}", (object) EqualityHelper.FormatNumber(this.max, 2)));
         return base.ValidateValue(settings, value);
       }
 
       protected override string FormatCore(double value)
       {
-        return FormatUtility.n1952(value, 2);
+        return EqualityHelper.FormatNumber(value, 2);
       }
 
       protected override Exception ParseCore(string text, out double value)
       {
-        ValueScanner scanner = (ValueScanner) text;
+        DataSpan scanner = (DataSpan) text;
         int position = 0;
-        // Fails unless the scanner reads a number and the n187E checks around it succeed. A failed
-        // parse sets the out value to NaN.
-        if (scanner.n187E(ref position) && scanner.n187D(ref position, out value) && !scanner.n187E(ref position))
+        // Fails unless the scanner reads a number and the SkipSpaces checks around it succeed. A
+        // failed parse sets the out value to NaN.
+        if (scanner.SkipSpaces(ref position) && scanner.ReadNumber(ref position, out value) && !scanner.SkipSpaces(ref position))
           return (Exception) null;
         value = double.NaN;
         return (Exception) new FormatException("data");

@@ -256,15 +256,15 @@ namespace Dalronia.Drawing.Fonts {
 				double resolutionX=0;
 				double resolutionY=0;
 				bool resample=false;
-				if(image is Bitmap && settings.DownsampleImages) {
+				if(image is Bitmap && settings.LimitResolution) {
 					// Effective resolution = pixels per inch at the drawn size. For example, 600
 					// pixels across a 144-point width gives 600*72/144 = 300 dpi.
 					resolutionX=bitmapElement.Bitmap.ResolutionX*72/bitmapElement.Position.Width;
 					resolutionY=bitmapElement.Bitmap.ResolutionY*72/bitmapElement.Position.Height;
-					double limitedX=Math.Min(settings.Resolution, resolutionX);
-					double limitedY=Math.Min(settings.Resolution, resolutionY);
+					double limitedX=Math.Min(settings.MaxResolution, resolutionX);
+					double limitedY=Math.Min(settings.MaxResolution, resolutionY);
 					// Resampling happens only when the effective resolution is above
-					// settings.Resolution; images already at or below that limit are drawn
+					// settings.MaxResolution; images already at or below that limit are drawn
 					// unchanged.
 					resample=limitedX!=resolutionX || limitedY!=resolutionY;
 					resolutionX=limitedX;
@@ -348,7 +348,7 @@ namespace Dalronia.Drawing.Fonts {
 		protected System.Drawing.Bitmap RenderBitmap(Page page, ImageFormat format) {
 			System.Drawing.Bitmap r=null;
 			try {
-				Double res=settings.Resolution;
+				Double res=settings.MaxResolution;
 				// GIF output always renders at 72 dpi, whatever resolution the settings ask for.
 				if(format==ImageFormat.Gif)
 					res=72;
@@ -382,7 +382,7 @@ namespace Dalronia.Drawing.Fonts {
 				System.Drawing.Printing.PageSettings psettings=new System.Drawing.Printing.PageSettings();
 				psettings.PrinterResolution=new System.Drawing.Printing.PrinterResolution() 
 				{ Kind=System.Drawing.Printing.PrinterResolutionKind.Custom,
-					X=(int)settings.Resolution, Y=(int)settings.Resolution};
+					X=(int)settings.MaxResolution, Y=(int)settings.MaxResolution};
 				using(System.Drawing.Graphics grb=printerSettings.CreateMeasurementGraphics(psettings)) {
 					Metafile mb=new Metafile(stream, grb.GetHdc());
 					using(graphics=System.Drawing.Graphics.FromImage(mb)) {

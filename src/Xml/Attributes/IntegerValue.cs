@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Attributes
     /// <summary>
     /// Immutable integer attribute; equality and hashing use only the stored value.
     /// </summary>
-    internal class IntegerValue : n0057Attribute, IEquatable<n0057Attribute>, IEquatable<IntegerValue>
+    internal class IntegerValue : AttributeValue, IEquatable<AttributeValue>, IEquatable<IntegerValue>
     {
         private readonly int value;
 
@@ -26,7 +26,7 @@ namespace Dalronia.Xml.Attributes
             get { return value; }
         }
         
-        #region n0057Attribute Members
+        #region AttributeValue Members
 
         /// <summary>
         /// Type<br></br>
@@ -47,16 +47,16 @@ namespace Dalronia.Xml.Attributes
             builder.Append(value);
         }
         #endregion
-        #region IEquatable<n0057Attribute> Members
+        #region IEquatable<AttributeValue> Members
 
         /// <summary>
         /// Equals
         /// </summary>
         /// <param name="other"></param>
         /// <returns></returns>
-        public bool Equals(n0057Attribute other)
+        public bool Equals(AttributeValue other)
         {
-            // Only another IntegerValue can be equal. Any other n0057Attribute, even one whose
+            // Only another IntegerValue can be equal. Any other AttributeValue, even one whose
             // Type is also -3, gives false.
             return Equals(other as IntegerValue);
         }

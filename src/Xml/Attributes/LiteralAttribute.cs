@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Attributes {
 	/// <summary>
 	/// The attribute value representation.
 	/// </summary>
-	internal class LiteralAttribute : n0057Attribute, IEquatable<n0057Attribute>, IEquatable<LiteralAttribute> {
+	internal class LiteralAttribute : AttributeValue, IEquatable<AttributeValue>, IEquatable<LiteralAttribute> {
 		private readonly string value;
 		/// <summary>
 		/// Initializes a new instance of the <see cref="LiteralAttribute"/> class.
@@ -28,9 +28,9 @@ namespace Dalronia.Xml.Attributes {
 		}
 		
 		/// <summary>
-		/// Gets the actual type of the <see cref="n0057Attribute"/>
+		/// Gets the actual type of the <see cref="AttributeValue"/>
 		/// </summary>
-		/// <returns>the actual type of the <see cref="n0057Attribute"/></returns>
+		/// <returns>the actual type of the <see cref="AttributeValue"/></returns>
 		public int Type {
 			get {
 				return -2;
@@ -46,13 +46,13 @@ namespace Dalronia.Xml.Attributes {
 		}
 		
 		/// <summary>
-		/// Determines whether the specified <see cref="n0057Attribute"/> is equal to the current <see cref="LiteralAttribute"/>.
+		/// Determines whether the specified <see cref="AttributeValue"/> is equal to the current <see cref="LiteralAttribute"/>.
 		/// </summary>
 		/// <returns>
-		/// true if the specified <see cref="n0057Attribute"/> is equal to the current <see cref="LiteralAttribute"/>; otherwise, false.
+		/// true if the specified <see cref="AttributeValue"/> is equal to the current <see cref="LiteralAttribute"/>; otherwise, false.
 		/// </returns>
-		/// <param name="other">The <see cref="n0057Attribute"/> to compare.</param>
-		public bool Equals(n0057Attribute other) {
+		/// <param name="other">The <see cref="AttributeValue"/> to compare.</param>
+		public bool Equals(AttributeValue other) {
 			// Any other attribute kind casts to null and so compares unequal.
 			return Equals(other as LiteralAttribute);
 		}

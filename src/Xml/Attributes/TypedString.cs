@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Attributes
     /// <summary>
     /// Immutable text attribute; equality needs both text and type to match.
     /// </summary>
-    internal class TypedString : n0057Attribute, IEquatable<n0057Attribute>, IEquatable<TypedString>
+    internal class TypedString : AttributeValue, IEquatable<AttributeValue>, IEquatable<TypedString>
     {
         private readonly int type;
         private readonly string text;
@@ -33,16 +33,16 @@ namespace Dalronia.Xml.Attributes
             builder.Append(text);
         }
 
-        #region IEquatable<n0057Attribute> Members
+        #region IEquatable<AttributeValue> Members
 
         /// <summary>
         /// Equals
         /// </summary>
         /// <param name="other"></param>
         /// <returns></returns>
-        public bool Equals(n0057Attribute other)
+        public bool Equals(AttributeValue other)
         {
-            // Null, or any other n0057Attribute such as an IntegerValue, gives false through the
+            // Null, or any other AttributeValue such as an IntegerValue, gives false through the
             // failed cast.
             return Equals(other as TypedString);
         }

@@ -5,10 +5,10 @@ namespace Dalronia.Xml.Css.Attributes {
         public AngleUnitAttribute(Tag firstTag, Tag secondTag) : base(firstTag, secondTag) {
         }
 
-        public override void Parse(TokenStream tokens, ParseState state, System.Xml.IXmlLineInfo lineInfo, ParseReporter reporter) {
-            // A global keyword is tried first, then a number with a unit. The value is reported as
+        public override void Parse(DataSpan tokens, ParseState state, System.Xml.IXmlLineInfo lineInfo, ParseReporter reporter) {
+            // Inherit is tried first, then a number with a unit. The value is reported as
             // invalid only when neither reading succeeds.
-            if(!TryParseGlobalKeyword(tokens, state) && !TryParseUnitValue(tokens, state)) {
+            if(!TryParseInherit(tokens, state) && !TryParseUnitValue(tokens, state)) {
                 ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// Matches a unit suffix letter by letter. Position moves past the suffix only on a match,
         /// so on None it still points at the unread text.
         /// </summary>
-        protected override Dalronia.Xml.Attributes.LengthUnit ParseKeyword(TokenStream tokens,ref int position) {
+        protected override Dalronia.Xml.Attributes.LengthUnit ParseKeyword(DataSpan tokens,ref int position) {
             switch(tokens[position]) {
                 // Each unit starts with a different letter, so the first character picks the
                 // single candidate to check.

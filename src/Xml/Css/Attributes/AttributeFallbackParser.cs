@@ -8,14 +8,14 @@ namespace Dalronia.Xml.Css.Attributes
             : base(primaryTag, secondaryTag)
         { }
 
-        public override void Parse(TokenStream tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            // Keywords are tried only when inherit fails; the general value parser runs last.
+            // Keywords are tried only when inherit fails; the invalid-value report comes last.
             if (!TryParseInherit(tokens, state)
                  && !TryParseKeyword(tokens, state))
             {
                 // Only this path receives the reporter and line info.
-                ParseValue(tokens, state, lineInfo, reporter);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
     }

@@ -57,17 +57,17 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// Parses the attribute value.
         /// </summary>
-        public override void Parse(TokenStream data, ParseState context, IXmlLineInfo info, ParseReporter element)
+        public override void Parse(DataSpan data, ParseState context, IXmlLineInfo info, ParseReporter element)
         {
 			// Inherit is tried before the keyword table; any match sets the flag, and anything
 			// else is reported as invalid.
-			if (MatchInherit(data, context) || MatchKeyword(data, context, keywords))
+			if (TryParseInherit(data, context) || MatchKeyword(data, context, keywords))
             {
 				ApplyFlags(context);
                 return;
             }
 
-            ReportInvalid(data, context, info, element);
+            ReportInvalidValue(data, context, info, element);
         }
 
 		public override void ApplyFlags(ParseState context)

@@ -26,7 +26,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// No keyword matching here; the whole value is read as a dimension through ReadValue.
 		/// </summary>
-		protected internal override bool Read(TokenStream data, ref int index, ref int end, bool draft, ParseState context, out AttributeValue value)
+		protected internal override bool Read(DataSpan data, ref int index, ref int end, bool draft, ParseState context, out AttributeValue value)
 		{
 			return ReadValue(data, ref index, ref end, draft, out value);
 		}

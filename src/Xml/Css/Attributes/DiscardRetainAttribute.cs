@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
             keywords.Add("retain", RetainValue);
         }
 
-        protected internal override bool Read(TokenStream tokens, ref int position, 
+        protected internal override bool Read(DataSpan tokens, ref int position, 
             ref int end, bool strict, ParseState state, out Dalronia.Xml.AttributeValue value)
         {
             return ReadKeyword(tokens, ref position, ref end, strict, out value, keywords);

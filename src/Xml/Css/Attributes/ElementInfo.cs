@@ -9,13 +9,13 @@ namespace Dalronia.Xml.Css.Attributes
         {
         }
 
-        public override void Parse(TokenStream lexer, ParseState parser, IXmlLineInfo lineInfo, ParseReporter node)
+        public override void Parse(DataSpan lexer, ParseState parser, IXmlLineInfo lineInfo, ParseReporter node)
         {
-            // Member value is tried before variable, and short-circuiting skips the variable check
-            // once it succeeds; the keyword is parsed only when both return false.
-            if (!MemberValue(lexer, parser) && !IsVariable(lexer, parser))
+            // Inherit is tried before a keyword, and short-circuiting skips the keyword check once it
+            // succeeds; the value is reported invalid only when both return false.
+            if (!TryParseInherit(lexer, parser) && !TryParseKeyword(lexer, parser))
             {
-                ParseKeyword(lexer, parser, lineInfo, node);
+                ReportInvalidValue(lexer, parser, lineInfo, node);
             }
         }
     }
@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
         }
 
-        protected override XslCompiledAttribute Lifetime
+        protected override AttributeValue Descriptor
         {
             get
             {
@@ -42,12 +42,12 @@ namespace Dalronia.Xml.Css.Attributes
                 return true;
             }
         }
-        public override void Parse(TokenStream lexer, ParseState parser, IXmlLineInfo lineInfo, ParseReporter node)
+        public override void Parse(DataSpan lexer, ParseState parser, IXmlLineInfo lineInfo, ParseReporter node)
         {
-            // Same order as the default handler, but an expression replaces the variable check.
-            if (!MemberValue(lexer, parser) && !ExpressionValue(lexer, parser))
+            // Same order as the default handler, but a number replaces the keyword check.
+            if (!TryParseInherit(lexer, parser) && !TryParseUnitValue(lexer, parser))
             {
-                ParseKeyword(lexer, parser, lineInfo, node);
+                ReportInvalidValue(lexer, parser, lineInfo, node);
             }
         }
     }

@@ -1,6 +1,4 @@
 namespace Dalronia.Xml.Css.Attributes {
-	using n0577;
-	using n1707;
 	using System.Xml;
 	
 	
@@ -8,11 +6,11 @@ namespace Dalronia.Xml.Css.Attributes {
 		internal FallbackAttributeHandler(Tag tag, Tag alternateTag) : 
 				base(tag, alternateTag) {
 		}
-		public override void Parse(TokenStream tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) 
+		public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) 
 		{
-			// Second form runs only if the first fails; default parse only if both fail.
-			if ((!(n2546(tokens, state) || n3550(tokens, state)))) {
-				n1913(tokens, state, lineInfo, reporter);
+			// A number is read only if inherit fails; the value is reported invalid only if both fail.
+			if ((!(TryParseInherit(tokens, state) || TryParseUnitValue(tokens, state)))) {
+				ReportInvalidValue(tokens, state, lineInfo, reporter);
 			}
 		}
 	}

@@ -6,11 +6,10 @@ namespace Dalronia.Xml.Css.Attributes {
             : base(tag, fallbackTag) {
         }
 
-        public override void Parse(TokenStream stream, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) {
-            // Global keywords are tried before the tag's own keywords; value parsing runs only if
-            // both fail.
-            if(!TryParseGlobalKeyword(stream, state) && !TryParseKeyword(stream, state)) {
-                ParseValue(stream, state, lineInfo, reporter);
+        public override void Parse(DataSpan stream, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) {
+            // Inherit is tried before a keyword; the value is reported invalid only if both fail.
+            if(!TryParseInherit(stream, state) && !TryParseKeyword(stream, state)) {
+                ReportInvalidValue(stream, state, lineInfo, reporter);
             }
         }
     }

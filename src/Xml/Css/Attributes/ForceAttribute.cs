@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
             keywords.Add("force", ForceValue);
         }
 
-        protected internal override bool Read(TokenStream tokens, ref int position, ref int end, bool strict,
+        protected internal override bool Read(DataSpan tokens, ref int position, ref int end, bool strict,
             ParseState state, out Dalronia.Xml.AttributeValue value)
         {
             // Only the keyword force or the inherit keyword is accepted; any other token fails the

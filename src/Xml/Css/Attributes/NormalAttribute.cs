@@ -51,17 +51,17 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// Parses the attribute value.
         /// </summary>
-        public override void Parse(TokenStream data, ParseState context, System.Xml.IXmlLineInfo info, ParseReporter element)
+        public override void Parse(DataSpan data, ParseState context, System.Xml.IXmlLineInfo info, ParseReporter element)
         {
             // Same order as AutoNoneAttribute: inherit first, then the table, with a match setting
             // the flag.
-            if (MatchInherit(data, context) || MatchKeyword(data, context, keywords))
+            if (TryParseInherit(data, context) || MatchKeyword(data, context, keywords))
             {
 				ApplyFlags(context);
                 return;
             }
 
-            ReportInvalid(data, context, info, element);
+            ReportInvalidValue(data, context, info, element);
         }
 
 		public override void ApplyFlags(ParseState context)

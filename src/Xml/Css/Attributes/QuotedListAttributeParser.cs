@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Reads quoted strings until the tokens end or a non-quote token appears. Only two or four
         /// strings are accepted; any other count goes to the fallback parser.
         /// </summary>
-        public override void Parse(TokenStream tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
             int position = 0;
 
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
 
             while (position < tokens.Length)
             {
-                if (!tokens.SkipWhitespace(ref position)
+                if (!tokens.SkipSpaces(ref position)
                     || (tokens[position] != '\'' && tokens[position] != '"'))
                 {
                     break;
@@ -47,7 +47,7 @@ namespace Dalronia.Xml.Css.Attributes
                 state.Flags |= 16384;
             }
             else
-                ParseFallback(tokens, state, lineInfo, reporter);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
         }
 
         #endregion

@@ -93,7 +93,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Parses the attribute value.
 		/// </summary>
-		public override void Parse(TokenStream data, ParseState context, IXmlLineInfo info, ParseReporter element)
+		public override void Parse(DataSpan data, ParseState context, IXmlLineInfo info, ParseReporter element)
 		{
 			// Unlike the other keyword attributes here, a match sets no context flags, and inherit
 			// is matched only through the table.
@@ -102,7 +102,7 @@ namespace Dalronia.Xml.Css.Attributes
 				return;
 			}
 
-			ReportInvalid(data, context, info, element);
+			ReportInvalidValue(data, context, info, element);
 		}
 
 		#endregion Public members

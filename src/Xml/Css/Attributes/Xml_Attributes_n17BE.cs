@@ -1,4 +1,3 @@
-using Dalronia.Drawing.Colors;
 using System.Xml;
 using Dalronia.Xml.Attributes;
 
@@ -7,33 +6,33 @@ namespace Dalronia.Xml.Css.Attributes
     #region Page
 
     /// <summary>
-    /// A keyword match also sets flag 0x20 on the node through n2575.
+    /// A keyword match also sets flag 0x20 on the node through ApplyFlags.
     /// </summary>
     internal class PageBreakInsideAttribute : KeywordAttributeBase
     {
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int Avoid = 2;
-        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", Auto, "auto", Avoid, "avoid");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Auto, "auto", Avoid, "avoid");
 
         public PageBreakInsideAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
-        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
         {
-            if (n1912(p, node, keywords))
+            if (MatchKeyword(p, node, keywords))
             {
-                n2575(node);
+                ApplyFlags(node);
             }
             else
             {
-                n1913(p, node, lineInfo, result);
+                ReportInvalidValue(p, node, lineInfo, result);
             }
         }
 
-        public override void n2575(ParseState node)
+        public override void ApplyFlags(ParseState node)
         {
-            node.n2576 |= 0x20;
+            node.Flags |= 0x20;
         }
     }
 
@@ -41,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
     {
         public const int Inherit = 0;
         public const int None = 1;
-        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", None, "none");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none");
 
         public ShadowAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -50,19 +49,19 @@ namespace Dalronia.Xml.Css.Attributes
         /// Accepts a keyword, or a comma-separated list of entries. Each entry is a value from
         /// n1881, or two or three lengths from n3491.
         /// </summary>
-        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
         {
-            if (n1912(p, node, keywords))
+            if (MatchKeyword(p, node, keywords))
             {
                 return;
             }
 
             int position = 0;
-            var list = new n252AAttribute();
-            while (!p.n187E(ref position))
+            var list = new ListAttribute();
+            while (p.SkipSpaces(ref position))
             {
-                n2529Attribute length = n3491(p, ref position, node);
-                n0057Attribute value = length;
+                LengthAttribute length = n3491(p, ref position, node);
+                AttributeValue value = length;
 
                 // When there is no leading length, the token must be an n1881 value followed by a
                 // comma or the end of input.
@@ -71,50 +70,50 @@ namespace Dalronia.Xml.Css.Attributes
                     value = n1881(p, ref position, node);
                     if (value != null)
                     {
-                        if (p.n1888(',', ref position) || !p.n187E(ref position))
+                        if (p.SkipChar(',', ref position) || !p.SkipSpaces(ref position))
                         {
-                            list.n0030.Add(value);
+                            list.Items.Add(value);
                             continue;
                         }
                     }
 
-                    n1913(p, node, lineInfo, result);
+                    ReportInvalidValue(p, node, lineInfo, result);
                     return;
                 }
 
-                list.n0030.Add(value);
+                list.Items.Add(value);
 
                 // A second length is required once a first is found. The third one is optional.
                 length = n3491(p, ref position, node);
                 value = length;
                 if (length == null)
                 {
-                    n1913(p, node, lineInfo, result);
+                    ReportInvalidValue(p, node, lineInfo, result);
                     return;
                 }
 
-                list.n0030.Add(value);
+                list.Items.Add(value);
 
                 length = n3491(p, ref position, node);
                 value = length;
                 if (length != null)
                 {
-                    list.n0030.Add(value);
+                    list.Items.Add(value);
                 }
 
                 // After an entry, the next token must be a comma or the end of input. Anything
                 // else rejects the whole attribute.
-                if (!p.n1888(',', ref position) && p.n187E(ref position))
+                if (!p.SkipChar(',', ref position) && p.SkipSpaces(ref position))
                 {
-                    n1913(p, node, lineInfo, result);
+                    ReportInvalidValue(p, node, lineInfo, result);
                     return;
                 }
             }
 
             // An empty list counts as invalid, and nothing is stored.
-            if (list.n0030.Count == 0)
+            if (list.Items.Count == 0)
             {
-                n1913(p, node, lineInfo, result);
+                ReportInvalidValue(p, node, lineInfo, result);
                 return;
             }
 
@@ -128,15 +127,15 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int None = 1;
 
-        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", None, "none");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none");
 
         internal ColorListAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
 
-        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
         {
-            if (n1912(p, node, keywords))
+            if (MatchKeyword(p, node, keywords))
             {
                 return;
             }
@@ -145,20 +144,20 @@ namespace Dalronia.Xml.Css.Attributes
 
             // A value from n1881 may come before or after the n356F list. Trailing tokens make the
             // input invalid.
-            n0057Attribute value = n1881(p, ref position, node);
+            AttributeValue value = n1881(p, ref position, node);
             var list = n356F(p, ref position, node);
             if (value == null)
             {
                 value = n1881(p, ref position, node);
             }
 
-            if (value == null || p.n187E(ref position))
+            if (value == null || p.SkipSpaces(ref position))
             {
-                n1913(p, node, lineInfo, result);
+                ReportInvalidValue(p, node, lineInfo, result);
             }
             else
             {
-                list.n0030.Add(value);
+                list.Items.Add(value);
                 // Keeps the raw token text alongside the parsed list.
                 list.n3460 = p.ToString();
                 node.Attributes[this] = list;
@@ -167,7 +166,7 @@ namespace Dalronia.Xml.Css.Attributes
     }
 
     /// <summary>
-    /// Only the listed keywords are valid. Nothing is stored here beyond what n1912 does.
+    /// Only the listed keywords are valid. Nothing is stored here beyond what MatchKeyword does.
     /// </summary>
     internal class RenderingIntentAttribute : KeywordAttributeBase
     {
@@ -178,18 +177,18 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Saturation = 4;
         public const int AbsoluteColorimetric = 5;
 
-        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", Auto, "auto", Perceptual, "perceptual", RelativeColorimetric, "relative-colorimetric", Saturation, "saturation", AbsoluteColorimetric, "absolute-colorimetric");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Auto, "auto", Perceptual, "perceptual", RelativeColorimetric, "relative-colorimetric", Saturation, "saturation", AbsoluteColorimetric, "absolute-colorimetric");
 
         public RenderingIntentAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
-        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
         {
-            if (n1912(p, node, keywords))
+            if (MatchKeyword(p, node, keywords))
             {
                 return;
             }
-            n1913(p, node, lineInfo, result);
+            ReportInvalidValue(p, node, lineInfo, result);
         }
     }
 
@@ -198,7 +197,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Normal = 1;
 
-        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", Normal, "normal");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Normal, "normal");
 
         public NormalKeywordAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -207,7 +206,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// "normal" is the default value, and the property is inherited.
         /// </summary>
-        protected override n0057Attribute n2584
+        protected override AttributeValue Descriptor
         {
             get
             {
@@ -223,20 +222,20 @@ namespace Dalronia.Xml.Css.Attributes
             }
         }
 
-        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
         {
-            // Accepts n34AC input or one of the keywords. Either way flag 0x100 is set.
-            if (!n34AC(p, node) && !n1912(p, node, keywords))
+            // Accepts inherit or one of the keywords. Either way flag 0x100 is set.
+            if (!TryParseInherit(p, node) && !MatchKeyword(p, node, keywords))
             {
-                n1913(p, node, lineInfo, result);
+                ReportInvalidValue(p, node, lineInfo, result);
                 return;
             }
-            n2575(node);
+            ApplyFlags(node);
         }
 
-        public override void n2575(ParseState node)
+        public override void ApplyFlags(ParseState node)
         {
-            node.n2576 |= 0x100;
+            node.Flags |= 0x100;
         }
     }
 
@@ -253,17 +252,17 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Circle = 4;
         public const int Disc = 5;
 
-        private readonly Dalronia.Collections.KeywordTable<n0057Attribute> keywords = KeywordTableFactory.n1911(0, "inherit", None, "none", Accent, "accent", Dot, "dot", Circle, "circle", Disc, "disc");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none", Accent, "accent", Dot, "dot", Circle, "circle", Disc, "disc");
 
         internal TextEmphasisStyleAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
 
-        public override void Parse(TokenStream p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
         {
-            if (!n1912(p, node, keywords))
+            if (!MatchKeyword(p, node, keywords))
             {
-                n1913(p, node, lineInfo, result);
+                ReportInvalidValue(p, node, lineInfo, result);
             }
         }
 
@@ -271,7 +270,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Lets other parsers read an emphasis keyword at a given position, using the same keyword
         /// table.
         /// </summary>
-        public n0057Attribute Read(TokenStream p, ref int position, ref int end, ParseState node)
+        public AttributeValue Read(DataSpan p, ref int position, ref int end, ParseState node)
         {
             return KeywordAttributeBase.n2566(p, ref position, ref end, node, keywords);
         }

@@ -4,9 +4,10 @@ using System.Xml;
 namespace Dalronia.Xml.XLink.Attributes
 {
     /// <summary>
-    /// Parses xlink:type keywords. Text that is not one of the listed keywords is passed to n1913.
+    /// Parses xlink:type keywords. Text that is not one of the listed keywords is passed to
+    /// ReportInvalidValue.
     /// </summary>
-    internal class XLinkTypeAttribute : n37CC
+    internal class XLinkTypeAttribute : KeywordAttributeBase
     {
         public const int Simple = 1;
         public const int Extended = 2;
@@ -16,7 +17,7 @@ namespace Dalronia.Xml.XLink.Attributes
         public const int Title = 6;
         public const int None = 7;
 
-        private readonly KeywordTable<n0057Attribute> keywords = NameIndex.n1911(Simple, ("simple"), Extended, ("extended"), Locator, ("locator"), Arc, ("arc"), Resource, ("resource"), Title, ("title"), None, ("none"));
+        private readonly KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Simple, ("simple"), Extended, ("extended"), Locator, ("locator"), Arc, ("arc"), Resource, ("resource"), Title, ("title"), None, ("none"));
 
         public XLinkTypeAttribute()
         {
@@ -25,11 +26,11 @@ namespace Dalronia.Xml.XLink.Attributes
         public XLinkTypeAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
-        public override void Parse(n0055 p, XmlNode node, IXmlLineInfo lineInfo, ParseResult result)
+        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
         {
-            if (!n1912(p, node, keywords))
+            if (!MatchKeyword(p, node, keywords))
             {
-                n1913(p, node, lineInfo, result);
+                ReportInvalidValue(p, node, lineInfo, result);
             }
         }
     }
