@@ -204,7 +204,7 @@ namespace Dalronia.Mapping
 		/// <param name="secondControlY">The y-coordinate of the second control handle for the curve.</param>
 		/// <param name="endX">The x-coordinate of the endpoint for the curve.</param>
 		/// <param name="endY">The y-coordinate of the endpoint for the curve.</param>
-		public override void CubicTo(double firstControlX, double firstControlY, double secondControlX, double secondControlY, double endX, double endY)
+		public override void CurveTo(double firstControlX, double firstControlY, double secondControlX, double secondControlY, double endX, double endY)
 		{
 			// The cubic is broken into pieces of three points each, stored like quadratic
 			// segments.

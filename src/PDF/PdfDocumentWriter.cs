@@ -770,7 +770,7 @@ namespace Dalronia.PDF
 			// and the caller uses the result to choose even-odd or nonzero painting.
 			this.evenOddFill = false;
 			foreach (PathSegment<double> current in path.Segments)
-				current.Accept(this);
+				current.Replay(this);
 			return this.evenOddFill;
 		}
 

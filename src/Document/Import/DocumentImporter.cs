@@ -269,7 +269,7 @@ namespace Dalronia.Document.Import
 						y2 = ReadDouble(data, ref i);
 						x = lastPoint.X = ReadDouble(data, ref i);
 						y = lastPoint.Y = ReadDouble(data, ref i);
-						p.BezierTo(x1, y1, x2, y2, x, y);
+						p.CurveTo(x1, y1, x2, y2, x, y);
 						break;
 					case 'D':
 						break;

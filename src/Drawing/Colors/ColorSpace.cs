@@ -2,7 +2,7 @@ using System;
 
 namespace Dalronia.Drawing.Colors
 {
-	abstract class ColorSpace : IEquatable<ColorSpace>
+	abstract partial class ColorSpace : IEquatable<ColorSpace>
 	{
 		protected double[] components;
 

@@ -1,7 +1,7 @@
 using System;
 
 namespace Dalronia.Drawing.Colors {
-    internal class Lab : ComponentColor {
+    internal partial class Lab : ComponentColor {
         private readonly double[] whitePoint;
         private readonly double[] blackPoint;
         private readonly double[] range;
@@ -16,11 +16,14 @@ namespace Dalronia.Drawing.Colors {
         public override ColorSpaceKind Type {
             get { return ColorSpaceKind.Lab; }
         }
-        public override int ChannelCount {
+        public override int ComponentCount {
             get { return 3; }
         }
+        /// <summary>
+        /// Valid when the range holds a min, max pair for a and for b, each min not above its max.
+        /// </summary>
         public override bool IsValid {
-            get { throw new Exception(); }
+            get { return range != null && range.Length == 4 && range[0] <= range[1] && range[2] <= range[3]; }
         }
         public override bool Equals(ColorSpace other) {
             Lab otherLab = other as Lab;

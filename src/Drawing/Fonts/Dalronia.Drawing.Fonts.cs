@@ -214,7 +214,7 @@ namespace Dalronia.Drawing.Fonts {
 				using(currentPath=new System.Drawing.Drawing2D.GraphicsPath()) {
 					currentPath.StartFigure();
 					currentPath.FillMode=System.Drawing.Drawing2D.FillMode.Winding;
-					foreach(PathData<double> segment in path.Path.Segments)
+					foreach(PathSegment<double> segment in path.Path.Segments)
 						segment.Replay(this);
 					BoundingBox box=BoundingBox.Empty();
 					// Bounds are gathered only for shading fills or strokes, since only the
@@ -240,7 +240,7 @@ namespace Dalronia.Drawing.Fonts {
 			// becomes the active transform while the form draws.
 			AffineTransform m2=new AffineTransform(1, 0, 0, -1, 0, nBox.Bottom+nBox.Height);
 			AffineTransform im=this.transform;
-			GdiMatrix m=ApplyTransform(AffineTransform.MapBox(formGraphics.Form.Parent.BBox, formGraphics.Position), transform, m2);
+			GdiMatrix m=ApplyTransform(AffineTransform.CreateMapping(formGraphics.Form.Parent.BBox, formGraphics.Position), transform, m2);
 			this.transform=m2;
 			this.DrawFormObject(formGraphics.Form);
 			if(m!=null)
@@ -292,7 +292,7 @@ namespace Dalronia.Drawing.Fonts {
 					using(currentPath=new System.Drawing.Drawing2D.GraphicsPath()) {
 						currentPath.StartFigure();
 						currentPath.FillMode=System.Drawing.Drawing2D.FillMode.Winding;
-						foreach(PathData<double> prim in path.Segments)
+						foreach(PathSegment<double> prim in path.Segments)
 							prim.Replay(this);
 						// Each clip item intersects the clip further, so several items narrow the
 						// visible area rather than add to it.
@@ -420,7 +420,7 @@ namespace Dalronia.Drawing.Fonts {
 			// Scale factor that converts the target rectangle's units before the page box is
 			// mapped onto it.
 			double dotsPerMM=0.75;
-			graphics.Transform=(GdiMatrix)AffineTransform.MapBox(page.BBox, new BoundingBox(rect.Left*dotsPerMM, rect.Bottom*dotsPerMM, rect.Right*dotsPerMM, rect.Top*dotsPerMM));
+			graphics.Transform=(GdiMatrix)AffineTransform.CreateMapping(page.BBox, new BoundingBox(rect.Left*dotsPerMM, rect.Bottom*dotsPerMM, rect.Right*dotsPerMM, rect.Top*dotsPerMM));
 			graphics.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
 			RenderPageContent((StatefulGraphics)page);
 		}
@@ -429,9 +429,9 @@ namespace Dalronia.Drawing.Fonts {
 			base.MoveTo(x, y);
 		}
 		public override void LineTo(double x, double y) {
-			// The start point is read before base.LineTo, because that call updates currentX and
-			// currentY.
-			Point2 p1=transform.Transform(currentX, currentY);
+			// The start point is read before base.LineTo, because that call updates LastX and
+			// LastY.
+			Point2 p1=transform.Transform(LastX, LastY);
 			base.LineTo(x, y);
 			transform.Transform(ref x, ref y);
 			currentPath.AddLine(
@@ -439,7 +439,7 @@ namespace Dalronia.Drawing.Fonts {
 				(float)x, (float)y); 
 		}
 		public override void CurveTo(double x1, double y1, double x2, double y2, double x3, double y3) {
-			Point2 p1=transform.Transform(currentX, currentY);
+			Point2 p1=transform.Transform(LastX, LastY);
 			base.CurveTo(x1, y1, x2, y2, x3, y3);
 			transform.Transform(ref x1, ref y1);
 			transform.Transform(ref x2, ref y2);

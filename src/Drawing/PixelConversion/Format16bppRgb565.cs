@@ -17,7 +17,7 @@ namespace Dalronia.Drawing.PixelConversion
 		/// The wrapped masks select the same channels when the pixel sits in the upper half of a
 		/// 32-bit word.
 		/// </summary>
-		public const uint WrappedGreenMask = 66060288u;
+		public const uint WrappedGreenMask = 132120576u;
 		public const uint WrappedRedMask = 4160749568u;
 
 		private Format16bppRgb565()

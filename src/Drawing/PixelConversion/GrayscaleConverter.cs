@@ -1,4 +1,4 @@
-using Dalronia.Drawing.n0156;
+using Dalronia.Drawing.Imaging;
 
 namespace Dalronia.Drawing.PixelConversion
 {
@@ -13,10 +13,10 @@ namespace Dalronia.Drawing.PixelConversion
         /// </summary>
         public override void Convert(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count)
         {
-            var dstOffset = targetFormat.n0181();
-            // When both formats share the same n0181 value, no rescaling is needed. Otherwise each
-            // channel is scaled into the target range.
-            bool sameRange = dstOffset == sourceFormat.n0181();
+            var dstOffset = targetFormat.GetPixelMask();
+            // When both formats share the same GetPixelMask value, no rescaling is needed. Otherwise
+            // each channel is scaled into the target range.
+            bool sameRange = dstOffset == sourceFormat.GetPixelMask();
 
             // Every written pixel gets this target-format value in Packed, whatever the source
             // held.
@@ -38,11 +38,11 @@ namespace Dalronia.Drawing.PixelConversion
             {
                 // When all three source channel values are equal, the rescale can be folded into
                 // one multiply and one divide per pixel.
-                if (sourceFormat.n0167 == sourceFormat.n0168 && sourceFormat.n0168 == sourceFormat.n0169)
+                if (sourceFormat.maxRed == sourceFormat.pixelMask && sourceFormat.pixelMask == sourceFormat.maxBlue)
                 {
                     // The 100 from the weights is folded into the divisor, so rounding happens
                     // only once.
-                    var f100 = sourceFormat.n0167 * 100;
+                    var f100 = sourceFormat.maxRed * 100;
                     for (int i = sourceIndex, j = targetIndex; i < end; ++i, ++j)
                     {
                         PixelData src = source[i];
@@ -61,7 +61,7 @@ namespace Dalronia.Drawing.PixelConversion
 
                         // Channel values differ here, so each channel is rescaled on its own
                         // before weighting. Each step truncates.
-                        dst.Red = (30 * (src.Red * dstOffset / sourceFormat.n0167) + 59 * (src.Green * dstOffset / sourceFormat.n0168) + 11 * (src.Blue * dstOffset / sourceFormat.n0169)) / 100;
+                        dst.Red = (30 * (src.Red * dstOffset / sourceFormat.maxRed) + 59 * (src.Green * dstOffset / sourceFormat.pixelMask) + 11 * (src.Blue * dstOffset / sourceFormat.maxBlue)) / 100;
                         dst.Packed = oldAlpha;
                     }
                 }
@@ -73,9 +73,9 @@ namespace Dalronia.Drawing.PixelConversion
         /// </summary>
         public override void ConvertBack(PixelData[] gray, int grayIndex, PixelFormat2 grayFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count)
         {
-            var dstOffset = grayFormat.n0181();
-            bool sameRange = dstOffset == targetFormat.n0181();
-            int end = count + targetIndex;
+            var dstOffset = grayFormat.GetPixelMask();
+            bool sameRange = dstOffset == targetFormat.GetPixelMask();
+            int end = count + grayIndex;
 
             if (sameRange)
             {
@@ -87,9 +87,9 @@ namespace Dalronia.Drawing.PixelConversion
             }
             else
             {
-                if (targetFormat.n0167 == targetFormat.n0168 && targetFormat.n0168 == targetFormat.n0169)
+                if (targetFormat.maxRed == targetFormat.pixelMask && targetFormat.pixelMask == targetFormat.maxBlue)
                 {
-                    var maxValue = targetFormat.n0167;
+                    var maxValue = targetFormat.maxRed;
                     for (int i = targetIndex, j = grayIndex; j < end; ++i, ++j)
                     {
                         PixelData dst = target[i];
@@ -101,23 +101,23 @@ namespace Dalronia.Drawing.PixelConversion
                     for (int i = targetIndex, j = grayIndex; j < end; ++i, ++j)
                     {
                         PixelData dst = target[i];
-                        dst.Red = gray[j].Red * targetFormat.n0167 / dstOffset;
-                        dst.Green = gray[j].Red * targetFormat.n0168 / dstOffset;
-                        dst.Blue = gray[j].Red * targetFormat.n0169 / dstOffset;
+                        dst.Red = gray[j].Red * targetFormat.maxRed / dstOffset;
+                        dst.Green = gray[j].Red * targetFormat.pixelMask / dstOffset;
+                        dst.Blue = gray[j].Red * targetFormat.maxBlue / dstOffset;
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Channels are copied one by one and rescaled only when the n0181 values differ.
+        /// Channels are copied one by one and rescaled only when the GetPixelMask values differ.
         /// </summary>
         public override void CopyPixels(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count)
         {
-            int end = count + sourceIndex;
+            int end = count + targetIndex;
             uint newAlpha = targetFormat.n0166;
 
-            if (sourceFormat.n0181() == targetFormat.n0181())
+            if (sourceFormat.GetPixelMask() == targetFormat.GetPixelMask())
             {
                 for (int si = sourceIndex, di = targetIndex; di < end; ++si, ++di)
                 {
@@ -138,9 +138,9 @@ namespace Dalronia.Drawing.PixelConversion
                     d.Packed = newAlpha;
                     // Scaling multiplies before dividing, so small ranges keep precision. For
                     // example, 128 from a range of 255 into a range of 31 gives 128*31/255 = 15.
-                    d.Red = s.Red * targetFormat.n0167 / sourceFormat.n0167;
-                    d.Green = s.Green * targetFormat.n0168 / sourceFormat.n0168;
-                    d.Blue = s.Blue * targetFormat.n0169 / sourceFormat.n0169;
+                    d.Red = s.Red * targetFormat.maxRed / sourceFormat.maxRed;
+                    d.Green = s.Green * targetFormat.pixelMask / sourceFormat.pixelMask;
+                    d.Blue = s.Blue * targetFormat.maxBlue / sourceFormat.maxBlue;
                 }
             }
         }
@@ -150,9 +150,9 @@ namespace Dalronia.Drawing.PixelConversion
         /// </summary>
         public override void FromArgb(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count)
         {
-            int end = count + targetIndex;
+            int end = count + sourceIndex;
 
-            if (targetFormat.n0181() == sourceFormat.n0181())
+            if (targetFormat.GetPixelMask() == sourceFormat.GetPixelMask())
             {
                 for (int si = sourceIndex, di = targetIndex; si < end; ++si, ++di)
                 {
@@ -169,9 +169,9 @@ namespace Dalronia.Drawing.PixelConversion
                 {
                     PixelData s = source[si];
                     PixelData d = target[di];
-                    d.Red = s.Red * targetFormat.n0167 / sourceFormat.n0167;
-                    d.Green = s.Green * targetFormat.n0168 / sourceFormat.n0168;
-                    d.Blue = s.Blue * targetFormat.n0169 / sourceFormat.n0169;
+                    d.Red = s.Red * targetFormat.maxRed / sourceFormat.maxRed;
+                    d.Green = s.Green * targetFormat.pixelMask / sourceFormat.pixelMask;
+                    d.Blue = s.Blue * targetFormat.maxBlue / sourceFormat.maxBlue;
                 }
             }
         }

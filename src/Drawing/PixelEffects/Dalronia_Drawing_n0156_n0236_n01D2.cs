@@ -1,4 +1,4 @@
-using Dalronia.Drawing.n0156;
+using Dalronia.Drawing.Imaging;
 using System;
 
 namespace Dalronia.Drawing.PixelEffects
@@ -24,7 +24,7 @@ namespace Dalronia.Drawing.PixelEffects
         }
         public override void Apply(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count, PixelData[][] buffers)
         {
-            PixelFormat2 format32bppArgb = Dalronia.Drawing.PixelConversion.Format32bppArgb.n0180;
+            PixelFormat2 format32bppArgb = Dalronia.Drawing.PixelConversion.Format32bppArgb.Instance;
             // Formats are matched by reference to the shared ARGB instance, so an equal but
             // separate format object takes the buffered path.
             if (ReferenceEquals(sourceFormat, format32bppArgb))
@@ -36,24 +36,24 @@ namespace Dalronia.Drawing.PixelEffects
                 }
                 // One scratch buffer is enough because only the target side needs a conversion
                 // after n01D3.
-                FilterBase.n01CC(1, count, ref buffers);
+                FilterBase.EnsureBuffers(1, count, ref buffers);
                 Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
-                targetFormat.n016C.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
+                targetFormat.Converter.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
                 return;
             }
             if (ReferenceEquals(targetFormat, format32bppArgb))
             {
-                FilterBase.n01CC(1, count, ref buffers);
-                sourceFormat.n016C.CopyPixels(source, sourceIndex, format32bppArgb, buffers[0], 0, format32bppArgb, count);
+                FilterBase.EnsureBuffers(1, count, ref buffers);
+                sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
                 Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
                 return;
             }
             // Neither side is ARGB, so there are two buffers: one for the converted input and one
             // for the n01D3 output before FromArgb.
-            FilterBase.n01CC(2, count, ref buffers);
-            sourceFormat.n016C.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
+            FilterBase.EnsureBuffers(2, count, ref buffers);
+            sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
             Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
-            targetFormat.n016C.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
+            targetFormat.Converter.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
         }
     }
 
@@ -80,7 +80,7 @@ namespace Dalronia.Drawing.PixelEffects
         }
         public override void Apply(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count, PixelData[][] buffers)
         {
-            PixelFormat2 format32bppArgb = Dalronia.Drawing.PixelConversion.Format32bppArgb.n0180;
+            PixelFormat2 format32bppArgb = Dalronia.Drawing.PixelConversion.Format32bppArgb.Instance;
             if (ReferenceEquals(sourceFormat, format32bppArgb))
             {
                 if (ReferenceEquals(targetFormat, format32bppArgb))
@@ -88,22 +88,22 @@ namespace Dalronia.Drawing.PixelEffects
                     Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
                     return;
                 }
-                FilterBase.n01CC(1, count, ref buffers);
+                FilterBase.EnsureBuffers(1, count, ref buffers);
                 Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
-                targetFormat.n016C.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
+                targetFormat.Converter.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
                 return;
             }
             if (ReferenceEquals(targetFormat, format32bppArgb))
             {
-                FilterBase.n01CC(1, count, ref buffers);
-                sourceFormat.n016C.CopyPixels(source, sourceIndex, format32bppArgb, buffers[0], 0, format32bppArgb, count);
+                FilterBase.EnsureBuffers(1, count, ref buffers);
+                sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
                 Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
                 return;
             }
-            FilterBase.n01CC(2, count, ref buffers);
-            sourceFormat.n016C.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
+            FilterBase.EnsureBuffers(2, count, ref buffers);
+            sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
             Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
-            targetFormat.n016C.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
+            targetFormat.Converter.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
         }
     }
 }

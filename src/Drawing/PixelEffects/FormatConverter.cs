@@ -16,7 +16,7 @@ namespace Dalronia.Drawing.PixelEffects
 		/// Every path passes through 32 bpp ARGB: a straight copy when both sides are ARGB,
 		/// otherwise one or two scratch buffers.
 		/// </summary>
-		public override void Convert(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count, PixelData[][] buffers)
+		public override void Apply(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count, PixelData[][] buffers)
 		{
 			PixelFormat2 argb = Format32bppArgb.Instance;
 
@@ -37,7 +37,7 @@ namespace Dalronia.Drawing.PixelEffects
 			if (ReferenceEquals(targetFormat, argb))
 			{
 				EnsureBuffers(1, count, ref buffers);
-				sourceFormat.Converter.CopyPixels(source, sourceIndex, argb, buffers[0], 0, argb, count);
+				sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, argb, count);
 				PixelCopier.Instance2.Copy(buffers[0], 0, argb, target, targetIndex, count);
 				return;
 			}

@@ -141,7 +141,7 @@ namespace Dalronia.Export.Svg {
 		/// The stage is ended only on success; on failure the exception is logged against the stage
 		/// and rethrown unchanged.
 		/// </summary>
-		public Dalronia.Imaging.Metafiles.FormattedResult Append(Dalronia.IO.ImageSource source, Log log, Rect bounds) {
+		public Dalronia.Imaging.Metafiles.FormattedResult Append(Dalronia.IO.ImageSource source, Log log, BoundingBox bounds) {
 			Dalronia.Imaging.Metafiles.FormattedResult result;
 			int stage = log.StartStage("Formatting", 1);
 			try {
@@ -160,7 +160,7 @@ namespace Dalronia.Export.Svg {
 		/// Unlike the other overload, an out-of-memory exception is rethrown without being logged,
 		/// so the handler does no further work when memory is exhausted.
 		/// </summary>
-		public Dalronia.Imaging.Metafiles.FormattedResult Append(Dalronia.IO.ImageSource source, string name, Log log, double weight, Rect bounds) {
+		public Dalronia.Imaging.Metafiles.FormattedResult Append(Dalronia.IO.ImageSource source, string name, Log log, double weight, BoundingBox bounds) {
 			Dalronia.Imaging.Metafiles.FormatSink sink = new Dalronia.Imaging.Metafiles.FormatSink(bounds, this, log);
 			Dalronia.Imaging.Metafiles.FormattedResult result;
 			int stage = log.StartStage(("Formatting " + name), weight);

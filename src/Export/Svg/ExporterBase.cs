@@ -257,7 +257,7 @@ namespace Dalronia.Export.Svg
 		protected abstract int GetFontIndex(Dalronia.Text.TextObject textObject);
 		protected abstract void OnTextFragment(Drawing.AffineTransform matrix, Drawing.Text.TextRenderer.TextRun run);
 		protected abstract string GetFormName(FormObject form);
-		protected abstract string GetFormMatrix(FormObject form, Rect bounds);
+		protected abstract string GetFormMatrix(FormObject form, BoundingBox bounds);
 		protected abstract void WriteImage(XmlWriter writer, Output.Graphics.BitmapElement image);
 		protected abstract void WritePageHeader(XmlWriter writer, Page page);
 		protected abstract Drawing.AffineTransform GetPageMatrix(Page page);
@@ -675,7 +675,7 @@ namespace Dalronia.Export.Svg
 			OnPathStart(pathBuilder);
 
 			foreach (Dalronia.Drawing.PathSegment<double> item in path.Segments)
-				item.Accept(this);
+				item.Replay(this);
 
 			// Drops the last character, which is the trailing space every path command appends. An
 			// empty path has length 0, so this throws; at least one segment must write something
@@ -734,12 +734,12 @@ namespace Dalronia.Export.Svg
 			WriteEndElement(writer, AttributeName.Text);
 		}
 
-		protected virtual string GetFormExtra(FormObject form, Rect bounds)
+		protected virtual string GetFormExtra(FormObject form, BoundingBox bounds)
 		{
 			return null;
 		}
 
-		protected virtual void WriteForm(XmlWriter writer, FormObject form, Rect bounds)
+		protected virtual void WriteForm(XmlWriter writer, FormObject form, BoundingBox bounds)
 		{
 			WriteStartElement(writer, AttributeName.Form);
 			WriteAttribute(writer, AttributeName.FormName, GetFormName(form));
@@ -775,7 +775,7 @@ namespace Dalronia.Export.Svg
 		{
 			string path = string.Empty;
 			bool first = true;
-			foreach (Dalronia.Drawing.Graphics.PathGeometry<double> item in clip.Paths)
+			foreach (Dalronia.Drawing.Graphics.PathGeometry<double> item in clip.Items)
 			{
 				// Multiple clip paths are joined with ";".
 				if (!first) path += ";";

@@ -19,7 +19,7 @@ namespace Dalronia.Export.Svg
         private bool brandingDrawn;
         private bool pageFitted;
 
-        internal Page(RenderContext context, Rect bounds, Canvas canvas, int pageNumber)
+        internal Page(RenderContext context, BoundingBox bounds, Canvas canvas, int pageNumber)
             :
             base(context, bounds, canvas)
         {
@@ -59,7 +59,7 @@ public void VisitObjectLinks(DisposableGraphics graphics, AffineTransform transf
 		FormGraphics formGraphics = (FormGraphics)graphics;
 		// Links inside a form are in the form's own space. Map its BBox onto the placed position
 		// before visiting, so each link arrives in the caller's coordinates.
-		transform = transform.Multiply(AffineTransform.Map(formGraphics.Form.Parent.BBox, formGraphics.Position));
+		transform = transform.Multiply(AffineTransform.CreateMapping(formGraphics.Form.Parent.BBox, formGraphics.Position));
 		foreach (Link link in formGraphics.Form.Parent.Layers)
 		{
 			visitor.VisitLink(link, transform);
@@ -351,7 +351,7 @@ public void DrawBranding()
 	{
 		// These are the outer extents of the logo path in path coordinates, used to build the link
 		// rectangle.
-		Rect logoArea = new Rect(213.04785, 417.52783, 453.6001, 324.50391);
+		BoundingBox logoArea = new BoundingBox(213.04785, 417.52783, 453.6001, 324.50391);
 		// The link is added to Layers, which VisitLinks reports with the identity transform. The
 		// link rectangle is therefore transformed into page space here.
 		Layers.Add(new Link(logoTransform.Transform(logoArea), null, Context.Names.ResolveUri("http://www.vendor.example/", null, true, null), null));
@@ -399,7 +399,7 @@ public void DrawBranding()
 	StrokePath();
 	// Finish is called only after both layouts have been drawn from the builder's marks.
 	builder.Finish(0, false, Resources.Default);
-	Rect linkArea = new Rect(linkX, linkY, linkX + underlineWidth, linkY + linkHeight);
+	BoundingBox linkArea = new BoundingBox(linkX, linkY, linkX + underlineWidth, linkY + linkHeight);
 	Layers.Add(new Link(linkArea, null, Context.Names.ResolveUri("http://www.vendor.example/", null, true, null), null));
 	Restore(textState);
 }
@@ -445,7 +445,7 @@ public void LoadAndFitPage()
 	// 480x480, centred on the page.
 	double marginY = (0.8 * BBox.Height - template.Parent.BBox.Height * scale) / 2.0 + BBox.Height / 10.0;
 	// The margin is taken from both sides, so the bounds keep the template's scaled size.
-	Rect bounds = new Rect(BBox.Left + marginX, BBox.Bottom + marginY, BBox.Right - marginX, BBox.Top - marginY);
+	BoundingBox bounds = new BoundingBox(BBox.Left + marginX, BBox.Bottom + marginY, BBox.Right - marginX, BBox.Top - marginY);
 	target.ApplyState(template, bounds);
 	pageFitted = true;
 }

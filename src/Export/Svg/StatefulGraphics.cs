@@ -13,7 +13,7 @@ namespace Dalronia.Export.Svg
     internal class StatefulGraphics : GlyphPathSink
     {
         private readonly RenderContext context;
-        private Rect bbox;
+        private BoundingBox bbox;
         private FormObjectCollection states;
         private Canvas state;
         private FormObject activeState;
@@ -26,7 +26,7 @@ namespace Dalronia.Export.Svg
         /// </summary>
         internal StatefulGraphics(
             RenderContext context,
-            Rect bbox,
+            BoundingBox bbox,
             Canvas state)
         {
             this.context = context;
@@ -72,7 +72,7 @@ namespace Dalronia.Export.Svg
                 return context.Writer;
             }
         }
-        public Rect BBox
+        public BoundingBox BBox
         {
             get
             {
@@ -132,8 +132,8 @@ namespace Dalronia.Export.Svg
                 point);
             var y = state.Matrix.TransformDistance(
                 weight);
-            bbox.Add(
-                x, Point2.Zero, y);
+            bbox.ExpandAlongSegment(
+                x, x, y);
         }
 
         public void AddToBounds(
@@ -143,8 +143,8 @@ namespace Dalronia.Export.Svg
                 x, y);
             var radius = state.Matrix.TransformDistance(
                 weight);
-            bbox.Add(
-                point, Point2.Zero, radius);
+            bbox.ExpandAlongSegment(
+                point, point, radius);
         }
 
         public double Flatness
@@ -295,7 +295,7 @@ namespace Dalronia.Export.Svg
         }
 
         public void AddPath(
-            Dalronia.Drawing.PathData<double> path)
+            Dalronia.Drawing.PathSegment<double> path)
         {
             activeState.AddPath(path);
         }
@@ -311,7 +311,7 @@ namespace Dalronia.Export.Svg
         }
 
         public void Rect(
-            Rect rect)
+            BoundingBox rect)
         {
             Rect(
                 rect.Left,
@@ -380,29 +380,12 @@ namespace Dalronia.Export.Svg
                 clockwise);
         }
 
-        public override void BezierCurveTo(
-            double x1,
-            double y1,
-            double x2,
-            double y2,
-            double x3,
-            double y3)
-        {
-            activeState.BezierCurveTo(
-                x1,
-                y1,
-                x2,
-                y2,
-                x3,
-                y3);
-        }
-
-        public void BezierCurveTo(
+        public void CurveTo(
             Point2 p1,
             Point2 p2,
             Point2 p3)
         {
-            BezierCurveTo(
+            CurveTo(
                 p1.X,
                 p1.Y,
                 p2.X,
@@ -528,7 +511,7 @@ namespace Dalronia.Export.Svg
 
         public virtual void DrawImage(
             Image2 image,
-            Rect bounds)
+            BoundingBox bounds)
         {
             activeState.DrawImage(
                 image,
@@ -537,7 +520,7 @@ namespace Dalronia.Export.Svg
 
         public virtual void LoadImage(
             System.IO.Stream stream,
-            Rect bounds)
+            BoundingBox bounds)
         {
             activeState.LoadImage(
                 stream,
@@ -545,7 +528,7 @@ namespace Dalronia.Export.Svg
         }
 
         public virtual void ApplyState(
-            FormObject state, Rect bounds)
+            FormObject state, BoundingBox bounds)
         {
             activeState.ApplyState(
                 state,
@@ -558,7 +541,7 @@ namespace Dalronia.Export.Svg
         /// is the same after the call.
         /// </summary>
         public virtual void AppendState(StatefulGraphics source,
-            Rect bounds)
+            BoundingBox bounds)
         {
             var previousKey = activeState.Key;
             foreach (var sourceState in source.states)

@@ -57,7 +57,7 @@ namespace Dalronia.Imaging.Metafiles
         /// <summary>
         /// Creates an object model of the image in the specified stream object.
         /// </summary>
-        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, FormatOptions formatOptions) {
+        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions) {
             ImageSource image = null;
             Stream uncompressed = null;
             try

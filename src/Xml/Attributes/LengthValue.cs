@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Attributes
     /// <summary>
     /// A length attribute value: a number together with its unit.
     /// </summary>
-    internal class LengthValue : n2529Attribute, IEquatable<LengthValue>
+    internal class LengthValue : LengthAttribute, IEquatable<LengthValue>
     {
         /// <summary>
         /// Both fields are set only in the constructors, so an instance never changes once built.
@@ -57,9 +57,9 @@ namespace Dalronia.Xml.Attributes
         /// </summary>
         public double BaseValue
         {
-            // Scaled by the factor from n0067.n299F from this unit to Point2; no selector or
-            // context is passed, unlike GetLength.
-            get { return number * n0067.n299F(unit, LengthUnit.Point2); }
+            // Scaled by the factor from UnitResolver.GetConversionFactor from this unit to Point2; no
+            // selector or context is passed, unlike GetLength.
+            get { return number * UnitResolver.GetConversionFactor(unit, LengthUnit.Point2); }
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Dalronia.Xml.Attributes
         {
             // The factor lookup gets the selector and context; this method only multiplies the
             // stored number by the result.
-            return number * n0067.n2531(unit, targetUnit, selector, context);
+            return number * UnitResolver.n2531(unit, targetUnit, selector, context);
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.Attributes
             if (unit == LengthUnit.n258F)
             {
                 resolvedUnit = LengthUnit.Point2;
-                return number * n0067.n2531(unit, resolvedUnit, selector, context);
+                return number * UnitResolver.n2531(unit, resolvedUnit, selector, context);
             }
             else
             {
@@ -122,7 +122,7 @@ namespace Dalronia.Xml.Attributes
         {
             // Number and unit text are written one after the other with no separator.
             builder.Append(number);
-            builder.Append(n0067.ToString(unit));
+            builder.Append(UnitResolver.ToString(unit));
         }
 
         /// <summary>
@@ -137,14 +137,14 @@ namespace Dalronia.Xml.Attributes
             // compares unequal. double.Equals treats NaN as equal to NaN.
             return number.Equals(other.number) && unit.Equals(other.unit);
         }
-        #region n2529Attribute Members
+        #region LengthAttribute Members
 
         /// <summary>
         /// Equals<br></br>
         /// </summary>
         /// <param name="other"></param>
         /// <returns></returns>
-        public override bool Equals(n2529Attribute other)
+        public override bool Equals(LengthAttribute other)
         {
             // Null, or any attribute that is not a LengthValue, gives false through the failed
             // cast.

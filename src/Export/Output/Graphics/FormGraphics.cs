@@ -9,7 +9,7 @@ namespace Dalronia.Export.Output.Graphics
     /// </summary>
     internal class FormGraphics : DisposableGraphics
     {
-        internal FormGraphics(FormModel form, FormPosition position)
+        internal FormGraphics(FormModel form, BoundingBox position)
         {
             this.form = form;
             EqualityHelper.n1BA9<StatefulGraphics>(form.n0597);
@@ -27,7 +27,7 @@ namespace Dalronia.Export.Output.Graphics
             }
         }
 
-        public FormPosition Position
+        public BoundingBox Position
         {
             get
             {
@@ -62,6 +62,6 @@ namespace Dalronia.Export.Output.Graphics
         }
 
         private FormModel form;
-        private readonly FormPosition position;
+        private readonly BoundingBox position;
     }
 }

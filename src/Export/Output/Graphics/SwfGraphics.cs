@@ -5,8 +5,8 @@ namespace Dalronia.Export.Output.Graphics
     internal class SwfGraphics : DisposableGraphics
     {
         private Stream stream;
-        private readonly FormPosition position;
-        internal SwfGraphics(Stream stream, FormPosition position)
+        private readonly BoundingBox position;
+        internal SwfGraphics(Stream stream, BoundingBox position)
         {
             this.stream = stream;
             this.position = position;
@@ -23,7 +23,7 @@ namespace Dalronia.Export.Output.Graphics
             }
         }
 
-        public FormPosition Position
+        public BoundingBox Position
         {
             get
             {

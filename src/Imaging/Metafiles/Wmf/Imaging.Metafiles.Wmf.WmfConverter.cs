@@ -32,7 +32,7 @@ namespace Dalronia.Imaging.Metafiles.Wmf
             get { return ContentTypes; }
         }
 
-        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, FormatOptions formatOptions)
+        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions)
         {
             // When the settings ask for raster WMF handling, the whole job goes to the fallback
             // converter and nothing else in this method runs.
@@ -40,7 +40,7 @@ namespace Dalronia.Imaging.Metafiles.Wmf
                 return fallback.Convert(source, readOptions, log, formatOptions);
 
             FormattedResult image = new FormattedResult(source);
-            ImagePage page = new ImagePage(image, new FormatOptions(0, 0, 0, 0));
+            ImagePage page = new ImagePage(image, new BoundingBox(0, 0, 0, 0));
             // The state returned here has to be passed to EndPage so the page bracket stays
             // balanced.
             int state = readOptions.BeginPage(formatOptions, page);

@@ -61,7 +61,7 @@ namespace Dalronia.Xml.Css.Attributes
             var list = new n252AAttribute();
             while (!p.n187E(ref position))
             {
-                n2529Attribute length = n3491(p, ref position, node);
+                LengthAttribute length = n3491(p, ref position, node);
                 n0057Attribute value = length;
 
                 // When there is no leading length, the token must be an n1881 value followed by a

@@ -1,0 +1,67 @@
+namespace Dalronia.Drawing
+{
+    /// <summary>
+    /// A 2-D affine matrix in PDF and GDI+ order: x' = m11*x + m21*y + dx, y' = m12*x + m22*y + dy.
+    /// </summary>
+    internal class AffineTransform
+    {
+        private readonly double m11, m12, m21, m22, dx, dy;
+
+        public AffineTransform() : this(1, 0, 0, 1, 0, 0)
+        {
+        }
+
+        public AffineTransform(double m11, double m12, double m21, double m22, double dx, double dy)
+        {
+            this.m11 = m11;
+            this.m12 = m12;
+            this.m21 = m21;
+            this.m22 = m22;
+            this.dx = dx;
+            this.dy = dy;
+        }
+
+        /// <summary>
+        /// Maps box from onto box to, corner for corner, e.g. (0 0 1 1) onto (10 20 110 70)
+        /// scales by 100 and 50 and moves by (10, 20).
+        /// </summary>
+        public static AffineTransform CreateMapping(BoundingBox from, BoundingBox to)
+        {
+            double sx = to.Width / from.Width;
+            double sy = to.Height / from.Height;
+            return new AffineTransform(sx, 0, 0, sy, to.Left - from.Left * sx, to.Bottom - from.Bottom * sy);
+        }
+
+        /// <summary>
+        /// The result applies other first and then this, so a.Multiply(b) maps p to a(b(p)).
+        /// </summary>
+        public AffineTransform Multiply(AffineTransform other)
+        {
+            return new AffineTransform(
+                m11 * other.m11 + m21 * other.m12, m12 * other.m11 + m22 * other.m12,
+                m11 * other.m21 + m21 * other.m22, m12 * other.m21 + m22 * other.m22,
+                m11 * other.dx + m21 * other.dy + dx, m12 * other.dx + m22 * other.dy + dy);
+        }
+
+        /// <summary>
+        /// A singular matrix gives infinite or NaN entries.
+        /// </summary>
+        public AffineTransform Invert()
+        {
+            double det = m11 * m22 - m12 * m21;
+            return new AffineTransform(
+                m22 / det, -m12 / det, -m21 / det, m11 / det,
+                (m21 * dy - m22 * dx) / det, (m12 * dx - m11 * dy) / det);
+        }
+
+        public Point2 Transform(double x, double y)
+        {
+            return new Point2(m11 * x + m21 * y + dx, m12 * x + m22 * y + dy);
+        }
+
+        public static explicit operator System.Drawing.Drawing2D.Matrix(AffineTransform t)
+        {
+            return new System.Drawing.Drawing2D.Matrix((float)t.m11, (float)t.m12, (float)t.m21, (float)t.m22, (float)t.dx, (float)t.dy);
+        }
+    }
+}
