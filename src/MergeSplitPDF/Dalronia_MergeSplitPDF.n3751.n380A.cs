@@ -12,25 +12,25 @@ namespace Dalronia.MergeSplitPDF
         /// <summary>
         /// Owned by this source, and closed at most once through Dispose.
         /// </summary>
-        internal Dalronia.PDF.n000E.PDFDocument document;
+        internal Dalronia.PDF.Documents.PDFDocument document;
         internal PDFEngine engine;
         private bool disposed;
 
         internal PDFSource(PDFEngine engine)
         {
-            document = new Dalronia.PDF.n000E.PDFDocument();
+            document = new Dalronia.PDF.Documents.PDFDocument();
             this.engine = engine;
         }
 
         internal PDFSource(PDFEngine engine, Stream source)
         {
-            document = new Dalronia.PDF.n000E.PDFDocument(source);
+            document = new Dalronia.PDF.Documents.PDFDocument(source);
             this.engine = engine;
         }
 
         internal PDFSource(PDFEngine engine, string source)
         {
-            document = new Dalronia.PDF.n000E.PDFDocument(source);
+            document = new Dalronia.PDF.Documents.PDFDocument(source);
             this.engine = engine;
         }
 
@@ -79,11 +79,12 @@ namespace Dalronia.MergeSplitPDF
                 }
             }
             // All pages go into one list, so only the first resulting document is used.
-            Dalronia.PDF.n000E.PDFDocument[] documents = document.Split(pageLists, log.n0013, weight);
+            Dalronia.PDF.Documents.PDFDocument[] documents = document.Split(pageLists, log.n0013, weight);
 
             // The result lives in memory and is handed to PDFDestination.
             Stream destStream = new MemoryStream();
             documents[0].Save(destStream, new Log(), (PdfOutputSettings)null);
+            destStream.Position = 0;
             return new PDFDestination(engine, destStream);
         }
 
@@ -91,10 +92,11 @@ namespace Dalronia.MergeSplitPDF
         {
             List<int>[] pageLists = new List<int>[] { new List<int>() };
             pageLists[0].AddRange(range.GetPageNumbers(document.Count));
-            Dalronia.PDF.n000E.PDFDocument[] documents = document.Split(pageLists, log.n0013, weight);
+            Dalronia.PDF.Documents.PDFDocument[] documents = document.Split(pageLists, log.n0013, weight);
 
             Stream destStream = new MemoryStream();
             documents[0].Save(destStream, new Log(), (PdfOutputSettings)null);
+            destStream.Position = 0;
             return new PDFDestination(engine, destStream);
         }
 
