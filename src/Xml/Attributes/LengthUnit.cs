@@ -2,7 +2,8 @@ namespace Dalronia.Xml.Attributes
 {
     /// <summary>
     /// Units of lengths and angles; None marks a bare number. UnitResolver gives each its suffix
-    /// and conversion factor.
+    /// and conversion factor. Percent and Relative lengths need a reference to resolve; Ratio is a
+    /// plain number.
     /// </summary>
     internal enum LengthUnit
     {
@@ -16,6 +17,10 @@ namespace Dalronia.Xml.Attributes
         Degree,
         Grad,
         Radian,
-        Fd
+        Fd,
+        PC,
+        Percent,
+        Relative,
+        Ratio
     }
 }

@@ -8,8 +8,8 @@ namespace Dalronia.Xml.Attributes
     internal static class UnitResolver
     {
         /// <summary>
-        /// Lengths convert through points (1 px = 0.75 pt at 96 px per inch) and angles through
-        /// degrees; any other pair of different units gives NaN.
+        /// Lengths convert through points (1 in = 72 pt = 25.4 mm, 1 pc = 12 pt, 1 px = 0.75 pt at
+        /// 96 px per inch) and angles through degrees; any other pair of different units gives NaN.
         /// </summary>
         public static double GetConversionFactor(LengthUnit from, LengthUnit to)
         {
@@ -34,6 +34,22 @@ namespace Dalronia.Xml.Attributes
             return selector.ResolveFactor(from, to, context);
         }
 
+        /// <summary>
+        /// Converts as far as it can, as n2531 does. When there is no factor the value stays in its
+        /// own unit (factor 1 and resolved = from), for the caller to act on.
+        /// </summary>
+        public static double ResolveFactor(LengthUnit from, LengthUnit to, FontInfo font, out LengthUnit resolved, IAttributeSelector selector, object context)
+        {
+            double factor = n2531(from, to, selector, context);
+            if (double.IsNaN(factor))
+            {
+                resolved = from;
+                return 1;
+            }
+            resolved = to;
+            return factor;
+        }
+
         public static string ToString(LengthUnit unit)
         {
             switch (unit)
@@ -48,6 +64,8 @@ namespace Dalronia.Xml.Attributes
                     return "cm";
                 case LengthUnit.Inch:
                     return "in";
+                case LengthUnit.PC:
+                    return "pc";
                 case LengthUnit.n258F:
                     return "ex";
                 case LengthUnit.Degree:
@@ -82,6 +100,8 @@ namespace Dalronia.Xml.Attributes
                     return 72 / 2.54;
                 case LengthUnit.Inch:
                     return 72;
+                case LengthUnit.PC:
+                    return 12;
             }
             kind = 2;
             switch (unit)
