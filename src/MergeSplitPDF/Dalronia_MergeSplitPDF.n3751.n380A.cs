@@ -79,7 +79,7 @@ namespace Dalronia.MergeSplitPDF
                 }
             }
             // All pages go into one list, so only the first resulting document is used.
-            Dalronia.PDF.Documents.PDFDocument[] documents = document.Split(pageLists, log.n0013, weight);
+            Dalronia.PDF.Documents.PDFDocument[] documents = document.Split(pageLists, log.InnerLog, weight);
 
             // The result lives in memory and is handed to PDFDestination.
             Stream destStream = new MemoryStream();
@@ -92,7 +92,7 @@ namespace Dalronia.MergeSplitPDF
         {
             List<int>[] pageLists = new List<int>[] { new List<int>() };
             pageLists[0].AddRange(range.GetPageNumbers(document.Count));
-            Dalronia.PDF.Documents.PDFDocument[] documents = document.Split(pageLists, log.n0013, weight);
+            Dalronia.PDF.Documents.PDFDocument[] documents = document.Split(pageLists, log.InnerLog, weight);
 
             Stream destStream = new MemoryStream();
             documents[0].Save(destStream, new Log(), (PdfOutputSettings)null);
@@ -114,11 +114,11 @@ namespace Dalronia.MergeSplitPDF
         }
 
         /// <summary>
-        /// Throws unless engine.n0016(2) allows it for the current edition.
+        /// Throws unless engine.IsFeatureAvailable(2) allows it for the current edition.
         /// </summary>
         public void DeleteJavaScript()
         {
-            if (!engine.n0016(2))
+            if (!engine.IsFeatureAvailable(2))
             {
                 throw new InvalidOperationException("delete java scripts is not available for the current product edition.");
             }

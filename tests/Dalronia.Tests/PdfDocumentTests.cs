@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using Dalronia.Configuration;
 using Dalronia.PDF.Cos;
 using Dalronia.PDF.Documents;
 using Xunit;
@@ -16,7 +17,7 @@ namespace Dalronia.Tests
     public class PdfDocumentTests
     {
         // A classic-xref PDF: object i + 1 is objects[i]; the trailer has /Root 1 0 R and extra.
-        private static byte[] Classic(string extra, params string[] objects)
+        internal static byte[] Classic(string extra, params string[] objects)
         {
             StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
             List<int> offsets = new List<int>();
@@ -34,7 +35,7 @@ namespace Dalronia.Tests
             return Encoding.Latin1.GetBytes(pdf.ToString());
         }
 
-        private static string Stream(string data)
+        internal static string Stream(string data)
         {
             return "<< /Length " + data.Length + " >>\nstream\n" + data + "\nendstream";
         }
@@ -54,7 +55,7 @@ namespace Dalronia.Tests
             return new PDFDocument(new MemoryStream(Classic("", objects.ToArray())));
         }
 
-        private static string Content(PDFDocument document, int index)
+        internal static string Content(PDFDocument document, int index)
         {
             PDFObject contents = document.Pages[index].Get("Contents");
             List<PDFObject> streams = contents is PDFArray ? ((PDFArray)contents).Items : new List<PDFObject> { contents };
@@ -67,8 +68,17 @@ namespace Dalronia.Tests
         private static byte[] Save(PDFDocument document)
         {
             MemoryStream output = new MemoryStream();
-            document.Save(output, new Log());
+            document.Save(output, new Log(), null);
             return output.ToArray();
+        }
+
+        private static PdfOutputSettings Signing(string path, string password)
+        {
+            PdfOutputSettings settings = new PdfOutputSettings(new SecuritySettings(), new DocumentOptions());
+            settings.Security.CertificatePath = path;
+            settings.Security.CertificatePassword = password;
+            settings.Security.SignerName = "Tester";
+            return settings;
         }
 
         private static byte[] Deflate(byte[] data)
@@ -243,7 +253,7 @@ namespace Dalronia.Tests
             try
             {
                 MemoryStream output = new MemoryStream();
-                Pages("A1").Save(output, new Log(), path, "secret", "Tester", "Lab", "Testing");
+                Pages("A1").Save(output, new Log(), Signing(path, "secret"));
                 byte[] pdf = output.ToArray();
                 string text = Encoding.Latin1.GetString(pdf);
                 int start = text.IndexOf("/ByteRange [") + 12;
@@ -269,7 +279,7 @@ namespace Dalronia.Tests
                 // A wrong password saves unsigned and logs the error.
                 Log log = new Log();
                 output = new MemoryStream();
-                Pages("A1").Save(output, log, path, "wrong", null, null, null);
+                Pages("A1").Save(output, log, Signing(path, "wrong"));
                 Assert.DoesNotContain("/ByteRange", Encoding.Latin1.GetString(output.ToArray()));
                 Assert.IsType<LogError>(log.Root.Children[0]);
             }

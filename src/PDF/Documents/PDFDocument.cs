@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using Dalronia.Configuration;
 using Dalronia.PDF.Cos;
 
 namespace Dalronia.PDF.Documents
@@ -431,31 +432,28 @@ namespace Dalronia.PDF.Documents
 			this.cos.Close();
 		}
 
-		public void Save(Stream stream, Log log)
-		{
-			this.Save(stream, log, (PdfSigner)null);
-		}
-
 		/// <summary>
-		/// Saves signed with the PKCS#12 certificate. As in PdfDocumentWriter, an empty path or
+		/// Saves with the settings' defaults when they are null. With a PKCS#12 certificate in the
+		/// security settings the save is signed; as in PdfDocumentWriter, an empty path or
 		/// password, or a certificate that does not load, gives an unsigned save (the last with
 		/// an error in the log).
 		/// </summary>
-		public void Save(Stream stream, Log log, string certificatePath, string certificatePassword, string signerName, string signerLocation, string signingReason)
+		public void Save(Stream stream, Log log, PdfOutputSettings settings)
 		{
 			PdfSigner signer = null;
-			if (!string.IsNullOrEmpty(certificatePath) && !string.IsNullOrEmpty(certificatePassword))
+			SecuritySettings security = settings == null ? null : settings.Security;
+			if (security != null && !string.IsNullOrEmpty(security.CertificatePath) && !string.IsNullOrEmpty(security.CertificatePassword))
 			{
 				PdfSigner.CertificateSigner certificate = new PdfSigner.CertificateSigner();
-				if (certificate.Load(certificatePath, certificatePassword))
+				if (certificate.Load(security.CertificatePath, security.CertificatePassword))
 				{
-					certificate.SignerName = signerName;
-					certificate.SignerLocation = signerLocation;
-					certificate.SigningReason = signingReason;
+					certificate.SignerName = security.SignerName;
+					certificate.SignerLocation = security.SignerLocation;
+					certificate.SigningReason = security.SigningReason;
 					signer = new PdfSigner { Signer = certificate };
 				}
 				else
-					log.Write(Log.PriorityEnum.Error, "The certificate could not be loaded; the document is saved unsigned.", certificatePath);
+					log.Write(Log.PriorityEnum.Error, "The certificate could not be loaded; the document is saved unsigned.", security.CertificatePath);
 			}
 			this.Save(stream, log, signer);
 		}
