@@ -104,5 +104,45 @@ namespace Dalronia
             }
             return -1;
         }
+
+        /// <summary>
+        /// Whether the byte is an ASCII hex digit.
+        /// </summary>
+        public static bool n289E(byte value)
+        {
+            return HexDigit(value) >= 0;
+        }
+
+        /// <summary>
+        /// The byte that a high and a low hex digit make; a character that is no hex digit (such as
+        /// the 0 passed for a missing low digit) counts as 0.
+        /// </summary>
+        public static int n289F(int high, int low)
+        {
+            return Math.Max(HexDigit(high), 0) * 16 + Math.Max(HexDigit(low), 0);
+        }
+
+        private static int HexDigit(int c)
+        {
+            if (c >= '0' && c <= '9')
+            {
+                return c - '0';
+            }
+            c |= 0x20;
+            return c >= 'a' && c <= 'f' ? c - 'a' + 10 : -1;
+        }
+
+        /// <summary>
+        /// The text as Latin-1 bytes: each character's low byte.
+        /// </summary>
+        public static byte[] n04CB(string text)
+        {
+            byte[] bytes = new byte[text.Length];
+            for (int i = 0; i < text.Length; i++)
+            {
+                bytes[i] = (byte)text[i];
+            }
+            return bytes;
+        }
     }
 }

@@ -26,6 +26,12 @@ namespace Dalronia.Drawing
             LastY = y3;
         }
 
+        public virtual void QuadraticCurveTo(double x1, double y1, double x2, double y2)
+        {
+            LastX = x2;
+            LastY = y2;
+        }
+
         /// <summary>
         /// Closing a figure brings the current point back to its start.
         /// </summary>

@@ -191,7 +191,7 @@ namespace Dalronia.Mapping {
 					}
 					start = 0;
 					if (header[1] == 1) {
-						while ((ignoreCRLF && ((block[start] == 13 || block[start] == 10) && start < read))) {
+						while (ignoreCRLF && start < read && (block[start] == 13 || block[start] == 10)) {
 							start++;
 						}
 						retVal.Write(block, start, read - start);

@@ -13,8 +13,8 @@ namespace Dalronia.Mapping
 	internal class GlyphPathBuilder : GlyphPathSink
 	{
 		/// <summary>
-		/// Source of the outline and of the start and current points that BeginSegment and LineTo
-		/// read; the bounding box is copied from it once in the constructor.
+		/// Source of the outline and of the start and current points that BeginSegment
+		/// reads; the bounding box is copied from it once in the constructor.
 		/// </summary>
 		private readonly GlyphSource m_path;
 		private int m_figureCount;
@@ -93,8 +93,8 @@ namespace Dalronia.Mapping
 			m_y.Add(p2.Y - p1.Y);
 			m_y.Add(p3.Y - p2.Y);
 
-			m_currentX = p3.X;
-			m_currentY = p3.Y;
+			LastX = p3.X;
+			LastY = p3.Y;
 		}
 
 		#endregion Private functions
@@ -173,8 +173,8 @@ namespace Dalronia.Mapping
 			m_x.Add((int)x-start.X);
 			m_y.Add((int)y-start.Y);
 			m_slist.Add(1);
-			m_startX = m_currentX = x;
-			m_startY = m_currentY = y;
+			StartX = LastX = x;
+			StartY = LastY = y;
 		}
 
 		/// <summary>
@@ -186,12 +186,11 @@ namespace Dalronia.Mapping
 		public override void LineTo(double x, double y)
 		{
 			m_slist.Add(1);
-			// Line points are offsets from the path start, not from the previous point as in
-			// EndSegment.
-			m_x.Add((int)x-m_path.Start.X);
-			m_y.Add((int)y-m_path.Start.Y);
-			m_currentX = x;
-			m_currentY = y;
+			// Line points are offsets from the previous point, as in EndSegment.
+			m_x.Add((int)x-(int)LastX);
+			m_y.Add((int)y-(int)LastY);
+			LastX = x;
+			LastY = y;
 		}
 
 		/// <summary>
@@ -209,7 +208,7 @@ namespace Dalronia.Mapping
 			// The cubic is broken into pieces of three points each, stored like quadratic
 			// segments.
 			List<BezierPoints> pts = CurveSplitter.Split(
-				(int)m_currentX, (int)m_currentY,
+				(int)LastX, (int)LastY,
 				(int)firstControlX, (int)firstControlY,
 				(int)secondControlX, (int)secondControlY,
 				(int)endX, (int)endY);
@@ -228,10 +227,10 @@ namespace Dalronia.Mapping
 		/// <param name="controlY">The y-coordinate of the control handle for the curve.</param>
 		/// <param name="endX">The x-coordinate of the endpoint for the curve.</param>
 		/// <param name="endY">The y-coordinate of the endpoint for the curve.</param>
-		public override void QuadraticTo(double controlX, double controlY, double endX, double endY)
+		public override void QuadraticCurveTo(double controlX, double controlY, double endX, double endY)
 		{
 			EndSegment(
-				new Point((int)m_currentX, (int)m_currentY),
+				new Point((int)LastX, (int)LastY),
 				new Point((int)controlX, (int)controlY),
 				new Point((int)endX, (int)endY));
 		}

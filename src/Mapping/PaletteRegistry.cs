@@ -23,7 +23,7 @@ namespace Dalronia.Mapping
                 case StandardFontKind.Symbol:
                 case StandardFontKind.SymbolAlt:
                     return GetOrCreate(ref symbolMap, symbolTable);
-                case StandardFontKind.Dingbats:
+                case StandardFontKind.ZapfDingbats:
                 case StandardFontKind.DingbatsAlt:
                     return GetOrCreate(ref dingbatsMap, dingbatsTable);
                 case StandardFontKind.Wingdings:

@@ -1,0 +1,14 @@
+namespace Dalronia.Mapping
+{
+	/// <summary>
+	/// Weight names that a face also answers to besides its own.
+	/// </summary>
+	internal enum GlyphNames
+	{
+		Light,
+		Medium,
+		Normal,
+		Regular,
+		Book
+	}
+}
