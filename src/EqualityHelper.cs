@@ -64,6 +64,31 @@ namespace Dalronia
         }
 
         /// <summary>
+        /// Guards an argument that must be set: null throws, anything else comes back unchanged.
+        /// </summary>
+        public static T n1BA9<T>(T value) where T : class
+        {
+            if (value == null)
+            {
+                throw new ArgumentNullException(typeof(T).Name);
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Lets go of an object no longer used: a disposable one is disposed, any other is left to
+        /// the collector.
+        /// </summary>
+        public static void Release<T>(T value)
+        {
+            IDisposable disposable = value as IDisposable;
+            if (disposable != null)
+            {
+                disposable.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Reverses the text in place and returns the same builder.
         /// </summary>
         public static StringBuilder Invert(StringBuilder text)

@@ -7,7 +7,7 @@ namespace Dalronia.Collections
     /// A hash map whose entry array is open to callers, so that a found entry can be changed in
     /// place through its index.
     /// </summary>
-    internal class CountedMap<TKey, TValue>
+    internal class CountedMap<TKey, TValue> : IEnumerable<KeyValuePair<TKey, TValue>>
     {
         internal struct CountedEntry
         {
@@ -52,6 +52,27 @@ namespace Dalronia.Collections
                 }
             }
             return -1;
+        }
+
+        public bool ContainsKey(TKey key)
+        {
+            return this.FindIndex(key, this.GetHashCode(key)) != -1;
+        }
+
+        /// <summary>
+        /// Entries come in the order they were added.
+        /// </summary>
+        public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
+        {
+            for (int i = 0; i < this.count; i++)
+            {
+                yield return new KeyValuePair<TKey, TValue>(this.entries[i].key, this.entries[i].value);
+            }
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
         }
 
         /// <summary>
@@ -107,9 +128,16 @@ namespace Dalronia.Collections
 
         /// <summary>
         /// Replaces the value of the key, or adds the key when it is not in the map.
+        /// A missing key reads as the default value.
         /// </summary>
         public TValue this[TKey key]
         {
+            get
+            {
+                TValue value;
+                this.TryGetValue(key, out value);
+                return value;
+            }
             set
             {
                 int hash = this.GetHashCode(key);

@@ -21,17 +21,5 @@ namespace Dalronia.Collections
                 this.Insert(hash, key, value);
             }
         }
-
-        public bool ContainsKey(int key)
-        {
-            return this.FindIndex(key, this.GetHashCode(key)) != -1;
-        }
-
-        public bool TryGetValue(int key, out T value)
-        {
-            int index = this.FindIndex(key, this.GetHashCode(key));
-            value = index == -1 ? default(T) : this.entries[index].value;
-            return index != -1;
-        }
     }
 }

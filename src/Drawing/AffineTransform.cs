@@ -54,9 +54,38 @@ namespace Dalronia.Drawing
                 (m21 * dy - m22 * dx) / det, (m12 * dx - m11 * dy) / det);
         }
 
+        public static readonly AffineTransform Identity = new AffineTransform();
+
+        public static bool IsIdentity(AffineTransform t)
+        {
+            return t.m11 == 1 && t.m12 == 0 && t.m21 == 0 && t.m22 == 1 && t.dx == 0 && t.dy == 0;
+        }
+
         public Point2 Transform(double x, double y)
         {
             return new Point2(m11 * x + m21 * y + dx, m12 * x + m22 * y + dy);
+        }
+
+        public Point2 Transform(Point2 point)
+        {
+            return Transform(point.X, point.Y);
+        }
+
+        /// <summary>
+        /// The four corners are mapped one by one, so a turned box stays a true quadrilateral.
+        /// </summary>
+        public IGeometry Transform(IGeometry area)
+        {
+            return new Quad(Transform(area.X0, area.Y0), Transform(area.X1, area.Y1), Transform(area.X2, area.Y2), Transform(area.X3, area.Y3));
+        }
+
+        /// <summary>
+        /// A length scaled by the mean of the two axis scales (the root of the determinant), e.g. 2 for
+        /// a uniform scale by 2 whatever the rotation.
+        /// </summary>
+        public double TransformDistance(double distance)
+        {
+            return distance * System.Math.Sqrt(System.Math.Abs(m11 * m22 - m12 * m21));
         }
 
         public static explicit operator System.Drawing.Drawing2D.Matrix(AffineTransform t)

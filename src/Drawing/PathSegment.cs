@@ -9,7 +9,7 @@ namespace Dalronia.Drawing
     {
         internal enum Operation
         {
-            MoveTo, LineTo, CurveTo, ClosePath
+            MoveTo, LineTo, CurveTo, ClosePath, EvenOdd
         }
 
         private readonly Operation operation;
@@ -33,6 +33,9 @@ namespace Dalronia.Drawing
                     break;
                 case Operation.CurveTo:
                     sink.CurveTo(this[0], this[1], this[2], this[3], this[4], this[5]);
+                    break;
+                case Operation.EvenOdd:
+                    sink.SetEvenOddFillMode();
                     break;
                 default:
                     sink.ClosePath();

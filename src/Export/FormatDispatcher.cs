@@ -11,7 +11,6 @@ namespace Dalronia.Export
     using Dalronia.Export.Svg;
     using Dalronia.Text;
     using Dalronia.Xml;
-    using Dalronia.Xml.n17BE;
     using Dalronia.Mapping.n0532;
 
     /// <summary>
@@ -414,12 +413,12 @@ namespace Dalronia.Export
             {
                 // All parsers share the dispatcher's root list, name table and tag map, so formats
                 // registered later are visible to parsers created earlier.
-                return new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, NameIndex>)this.xmlContext.NameIndexes);
+                return new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, KeywordAttributeBase>)this.xmlContext.NameIndexes);
             }
             else
             {
                 if (this.xmlParser == null)
-                    this.xmlParser = new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, NameIndex>)this.xmlContext.NameIndexes);
+                    this.xmlParser = new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, KeywordAttributeBase>)this.xmlContext.NameIndexes);
                 return this.xmlParser;
             }
         }

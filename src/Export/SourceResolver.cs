@@ -1,7 +1,6 @@
 using Dalronia.Configuration;
 using Dalronia.Imaging.Metafiles;
 using Dalronia.Export.Svg;
-using Dalronia.Mapping.Resources;
 using Dalronia.IO;
 using Dalronia.Xml;
 using Dalronia.Xml.Css;
@@ -13,7 +12,7 @@ namespace Dalronia.Export
     /// Loads source documents and caches them by key; the cached documents' sources are disposed
     /// along with this object.
     /// </summary>
-    internal class SourceResolver : System.IDisposable
+    internal partial class SourceResolver : System.IDisposable
     {
         private readonly RenderContext context;
         internal readonly FormatDispatcher loader;

@@ -11,5 +11,13 @@ namespace Dalronia.IO
         {
             Folder = folder;
         }
+
+        /// <summary>
+        /// A location without a folder. The flag is the dispatcher's parser caching, which a
+        /// location does not use.
+        /// </summary>
+        public BaseLocation(bool cacheParsers) : this(null)
+        {
+        }
     }
 }

@@ -213,7 +213,7 @@ namespace Dalronia.PDF
 			var sb = new StringBuilder();
 			sb.Append("");
 
-			string creationDateString = ((Dalronia.Configuration.DocumentOptions)this.context.Config[ConfigurationKey.Document]).CreationDate;
+			string creationDateString = ((Dalronia.Configuration.DocumentOptions)this.context.Config[ConfigurationKey.DocumentOptions]).CreationDate;
 			// An unparsable or missing creation date falls back to the current time. This value
 			// also seeds the ID, the Info dates and the font subset tags.
 			if (string.IsNullOrEmpty(creationDateString) || !DateTime.TryParse(creationDateString, out documentDate))
@@ -311,7 +311,7 @@ namespace Dalronia.PDF
 			LastY = StartY;
 		}
 
-		public override void MarkShading()
+		public override void SetEvenOddFillMode()
 		{
 			this.evenOddFill = true;
 		}
@@ -392,7 +392,7 @@ namespace Dalronia.PDF
 				page.LoadAndFitPage();
 			PrepareFonts(page);
 			this.resources = new PageResources(this.writer);
-			this.WriteContents(page.FormObjects);
+			this.WriteContents(page.States);
 			this.pageResources.Add(page, this.resources);
 		}
 
@@ -440,7 +440,7 @@ namespace Dalronia.PDF
 		private void WriteFormObject(FormObject formObject)
 		{
 			this.writer.Content.Comment("z-index = " + formObject.ZIndex);
-			this.WriteGroup(formObject.Root);
+			this.WriteGroup(formObject.Content);
 			if (this.inTextObject)
 			{
 				this.inTextObject = false;
@@ -504,7 +504,7 @@ namespace Dalronia.PDF
 					this.writer.Content.DrawXObject(this.resources.GetName(group as PDFGrCustomObj));
 					return;
 				}
-				foreach (GraphicsElement current in group.Items)
+				foreach (DisposableGraphics current in group.Children)
 				{
 					// Consecutive text elements share one BT/ET block. The block is closed as soon
 					// as a non-text element appears, and the font cache is cleared because font
@@ -766,7 +766,7 @@ namespace Dalronia.PDF
 		{
 			if (path == null)
 				return false;
-			// The flag is reset for each path. MarkShading, called from segment visitors, sets it,
+			// The flag is reset for each path. SetEvenOddFillMode, called from segment visitors, sets it,
 			// and the caller uses the result to choose even-odd or nonzero painting.
 			this.evenOddFill = false;
 			foreach (PathSegment<double> current in path.Segments)
@@ -895,7 +895,7 @@ namespace Dalronia.PDF
 					
 					// The mask always uses the first page's box, whatever page is being written.
 					form.Mask = new StatefulGraphics(context, context.Pages[0].BBox, new Canvas(objClone, (StrokeStyle)null));
-					form.Mask.SetColor(objClone.color);
+					form.Mask.SetFillColor(objClone.color);
 					form.Mask.Rect(context.Pages[0].BBox);
 					form.Mask.FillPath();
 					states.Peek().ExtState.Mask = form.Mask;
@@ -1044,7 +1044,7 @@ namespace Dalronia.PDF
 				this.writer.GetEntry(this.writer.sRGB).Writing += PageResources.WriteColorSpace;
 				this.writer.Dictionary.Close();
 			}
-			this.writer.Dictionary.AddReference("/Contents", page.FormObjects);
+			this.writer.Dictionary.AddReference("/Contents", page.States);
 			if (this.conformance.AllowsAnnotations())
 			{
 				this.writer.Dictionary.BeginArray("/Annots");
@@ -1893,7 +1893,7 @@ namespace Dalronia.PDF
 
 		private static void PrepareFonts(Page page)
 		{
-			foreach (FormObject current in page.FormObjects)
+			foreach (FormObject current in page.States)
 				PrepareFonts(current.Content);
 		}
 
@@ -1902,7 +1902,7 @@ namespace Dalronia.PDF
 			switch (cell.Kind)
 			{
 				case GraphicsKind.Group:
-					foreach (DisposableGraphics current in ((GroupElement)cell).Items)
+					foreach (DisposableGraphics current in ((GroupElement)cell).Children)
 						PrepareFonts(current);
 					break;
 				case GraphicsKind.Form:

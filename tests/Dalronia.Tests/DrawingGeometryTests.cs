@@ -133,12 +133,12 @@ namespace Dalronia.Tests
         public void GotoPairsCompareBySourceAndLabel()
         {
             Label label = new Label();
-            FormattedResult source = new FormattedResult();
+            FormattedResult source = new FormattedResult(null);
             GotoPair pair = new GotoPair(label, source);
             Assert.True(pair.Equals((object)new GotoPair(label, source)));
             Assert.Equal(pair.GetHashCode(), new GotoPair(label, source).GetHashCode());
             Assert.False(pair.Equals(new GotoPair(new Label(), source)));
-            Assert.False(pair.Equals(new GotoPair(label, new FormattedResult())));
+            Assert.False(pair.Equals(new GotoPair(label, new FormattedResult(null))));
             Assert.False(pair.Equals((object)label));
             Assert.True(new GotoPair(label, null).Equals(new GotoPair(label, null)));
             Assert.Equal("goto:" + label, pair.ToString());

@@ -30,7 +30,7 @@ namespace Dalronia.Document.Import
 		{
 			names = resourceNames;
 		}
-		private string GetAttribute(XmlElement element, Dalronia.Xml.NameIndex name)
+		private string GetAttribute(XmlElement element, Dalronia.Xml.KeywordAttributeBase name)
 		{
 			XmlAttribute attribute = element.Attributes[name];
 			if (attribute == null)
@@ -294,7 +294,7 @@ namespace Dalronia.Document.Import
 						break;
 					case 'F'://end path
 						ReadDouble(data, ref i);
-						p.EndPath();
+						p.SetEvenOddFillMode();
 						break;
 					case 'G':
 						break;
@@ -603,13 +603,13 @@ namespace Dalronia.Document.Import
 		}
 		private void ReadLayer(XmlElement layer, bool isForm)
 		{
-			StateKey key;
-			if (!StateKey.TryParse((DataSpan)layer.Attributes[names.ZIndex].ToString(), out key))
+			Zoom2 key;
+			if (!Zoom2.TryParse((DataSpan)layer.Attributes[names.ZIndex].ToString(), out key))
 				throw new System.Exception("Incorrect z-index");
 			if (isForm)
 				graphics.ActiveState = graphics.States[key];
 			else
-				graphics.SetActiveState(key);
+				graphics.SelectState(key);
 			if (layer.Children.Count != 1)
 				throw new System.Exception("Incorrect root group");
 			graphics.ActiveState.Content = ReadGroup(layer.Children[0] as XmlElement);

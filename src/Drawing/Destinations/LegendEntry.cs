@@ -10,10 +10,10 @@ private readonly ObjectCollection entries;
 private readonly Boolean isVisible;
 private readonly String title;
 private readonly Color2 color;
-private readonly SeriesStyle style;
+private readonly BookmarkStyle style;
 private readonly FormattedResult host;
 private readonly Int32 id;
-public LegendEntry ( String title, SeriesStyle style, Color2 color, FormattedResult host, JumpNodeBase marker, Boolean isVisible, RenderContext context ) {
+public LegendEntry ( String title, BookmarkStyle style, Color2 color, FormattedResult host, JumpNodeBase marker, Boolean isVisible, RenderContext context ) {
 this.title = title;
 this.color = color;
 this.style = style;
@@ -35,7 +35,7 @@ get {
 return color;
 }
 }
-public SeriesStyle Style {
+public BookmarkStyle Style {
 get {
 return style;
 }

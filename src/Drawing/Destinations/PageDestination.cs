@@ -164,7 +164,7 @@ namespace Dalronia.Drawing.Destinations
                 // NaN prints as nothing rather than "NaN".
                 return string.Empty;
             }
-            return Formatter.Format<double>(" {0}", value);
+            return Formatter.Format(" {0}", value);
         }
 
         public enum DestinationMode

@@ -18,7 +18,7 @@ namespace Dalronia.Drawing.Fonts {
 	/// matrices.
 	/// </summary>
 	class GdiRenderer : GlyphPathSink,IDisposable {
-		protected OptionalContent.OptionalContentState ocContext;
+		protected OptionalContent.OptionalContentContext ocContext;
 		private Colors.ToSrgbTransform colorTransform = new Colors.ToSrgbTransform();
 		private Text.TextRenderer textRenderer = new Text.TextRenderer(false);
 		protected Dalronia.Configuration.DocumentOptions settings;
@@ -37,7 +37,7 @@ namespace Dalronia.Drawing.Fonts {
 			this.document = document;
 			settings=(Dalronia.Configuration.DocumentOptions)document.Config[ConfigurationKey.DocumentOptions];
 			textRenderer.RunReady+=new Text.TextRenderer.TextRunHandler(DrawGlyph);
-			ocContext=new OptionalContent.OptionalContentState(document.OC.Default);
+			ocContext=new OptionalContent.OptionalContentContext(document.OC.Default);
 		}
 		void DrawText(TextElement textElement) {
 			if(textElement.Text.IsEmpty)
@@ -301,7 +301,7 @@ namespace Dalronia.Drawing.Fonts {
 					}
 				}
 			}
-			foreach(GraphicsElement prim in groupElement.Items) {
+			foreach(DisposableGraphics prim in groupElement.Children) {
 				if(prim is GroupElement)
 					DrawGroup(prim as GroupElement);
 				else if(prim is PathElement)

@@ -13,5 +13,25 @@ namespace Dalronia.Drawing.Graphics
         {
             get { return items; }
         }
+
+        /// <summary>
+        /// The starting clip of a graphics state: no paths, so nothing is clipped away.
+        /// </summary>
+        public static GeometryFactory n2984()
+        {
+            return new GeometryFactory();
+        }
+
+        /// <summary>
+        /// Narrows clip by path. A new set replaces clip, so a state saved with the old set keeps it.
+        /// </summary>
+        public static void Intersect(ref GeometryFactory clip, PathGeometry<double> path)
+        {
+            GeometryFactory result = new GeometryFactory();
+            if (clip != null)
+                result.items.AddRange(clip.items);
+            result.items.Add(path);
+            clip = result;
+        }
     }
 }

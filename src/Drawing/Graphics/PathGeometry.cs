@@ -34,5 +34,15 @@ namespace Dalronia.Drawing.Graphics
         {
             segments.Add(new PathSegment<T>(PathSegment<T>.Operation.ClosePath));
         }
+
+        public void SetEvenOddFillMode()
+        {
+            segments.Add(new PathSegment<T>(PathSegment<T>.Operation.EvenOdd));
+        }
+
+        public bool IsEmpty
+        {
+            get { return segments.Count == 0; }
+        }
     }
 }

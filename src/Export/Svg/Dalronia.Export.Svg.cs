@@ -59,7 +59,7 @@ namespace Dalronia.Export.Svg {
 			// Cache bounded to 100 entries; the second argument and the flag below are set before
 			// any collection can use it.
 			this.Cache = new Dalronia.Collections.BoundedCache(100, true);
-			this.Cache.n1A00 = true;
+			this.Cache.EnableMetadata = true;
 			this.names = new Dalronia.Pdf.OptionalContent.Collections.NameTree(this);
 			// Created after the collections it receives through this context, since the resolver
 			// is built from the finished context.
@@ -73,14 +73,14 @@ namespace Dalronia.Export.Svg {
 		/// </summary>
 		internal Dalronia.Export.Output.Graphics.Canvas CreateDefaultGraphicsState() {
 			Dalronia.Export.Output.Graphics.Canvas temp = new Dalronia.Export.Output.Graphics.Canvas();
-			temp.n0F75.color = this.colors.Black;
-			temp.n17FE.color = this.colors.Black;
-			temp.n17FE.n0093 = 1;
-			temp.n17FE.n188F = 10;
-			temp.n322A = Dalronia.Drawing.AffineTransform.Identity;
-			temp.n322B = Dalronia.Drawing.AffineTransform.Identity;
-			temp.n322C = Dalronia.Drawing.Graphics.GeometryFactory.n2984();
-			temp.n322D = Dalronia.Drawing.Graphics.GeometryFactory.n2984();
+			temp.Fill.color = this.colors.Black;
+			temp.Stroke.color = this.colors.Black;
+			temp.Stroke.Width = 1;
+			temp.Stroke.MiterLimit = 10;
+			temp.Matrix = Dalronia.Drawing.AffineTransform.Identity;
+			temp.BoundsMatrix = Dalronia.Drawing.AffineTransform.Identity;
+			temp.Clip = Dalronia.Drawing.Graphics.GeometryFactory.n2984();
+			temp.BoundsClip = Dalronia.Drawing.Graphics.GeometryFactory.n2984();
 			return temp;
 		}
 		

@@ -361,7 +361,7 @@ namespace Dalronia.Export.Svg
 			CollectResources(group.Mask);
 			CollectResources(group.Clip);
 
-			foreach (Dalronia.Export.Output.Graphics.GraphicsElement item in group.Items)
+			foreach (Dalronia.Export.Output.Graphics.DisposableGraphics item in group.Children)
 				if (item is Output.Graphics.GroupElement)
 					CollectResources(item as Output.Graphics.GroupElement);
 				else if (item is Output.Graphics.PathElement)
@@ -386,7 +386,7 @@ namespace Dalronia.Export.Svg
 			colorSpaceKeys.Clear();
 			clipKeys.Clear();
 
-			foreach (FormObject item in page.Forms)
+			foreach (FormObject item in page.States)
 			{
 				CollectResources(item.Content);
 			}
@@ -553,9 +553,9 @@ namespace Dalronia.Export.Svg
 			AppendParts("Z ");
 		}
 
-		public override void EndPath()
+		public override void SetEvenOddFillMode()
 		{
-			// EndPath sets the even-odd flag for the whole path, so WritePath writes fill-rule
+			// This sets the even-odd flag for the whole path, so WritePath writes fill-rule
 			// "evenodd" when any segment ended this way. BuildPathData resets the flag to false
 			// before each path.
 			useEvenOdd = true;
@@ -827,7 +827,7 @@ namespace Dalronia.Export.Svg
 				WriteAttribute(writer, AttributeName.Mask, GetMaskReference(group.Mask));
 			WriteClipPath(group.Clip, writer);
 
-			foreach (Output.Graphics.GraphicsElement item in group.Items)
+			foreach (Output.Graphics.DisposableGraphics item in group.Children)
 				if (item is Output.Graphics.GroupElement)
 					WriteGroup(writer, item as Output.Graphics.GroupElement);
 				else if (item is Output.Graphics.PathElement)
@@ -893,7 +893,7 @@ namespace Dalronia.Export.Svg
 			// change transform, and forms must be written with the page matrix.
 			this.transform = GetPageMatrix(page);
 
-			WriteForms(writer, page.Forms);
+			WriteForms(writer, page.States);
 
 			WriteExtras(writer, page);
 

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using Dalronia.Export.Output.Graphics;
-using Dalronia.Resources;
 using Dalronia.Text;
-using Dalronia.XmlConverter;
 using Dalronia.Mapping;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
@@ -14,7 +12,7 @@ namespace Dalronia.Export.Svg
 {
     internal class Page : StatefulGraphics
     {
-        private PageNumber number;
+        private FormattedNumber number;
         private int id;
         private bool brandingDrawn;
         private bool pageFitted;
@@ -24,7 +22,7 @@ namespace Dalronia.Export.Svg
             base(context, bounds, canvas)
         {
             // Maps the given number through a scheme starting at 1 with default formatting.
-            this.number = new PageNumber.Scheme(1, null, null)[pageNumber];
+            this.number = new FormattedNumber.DecimalFormat(1, null, null)[pageNumber];
 
             // Ids come from a counter shared through the context, so every page created from one
             // context gets a distinct id.
@@ -33,13 +31,13 @@ namespace Dalronia.Export.Svg
 
 public void VisitLinks(ILinkVisitor visitor)
 {
-	// States without content are skipped. Each state's links start from that content's own
-	// transform.
+	// States without content are skipped. Each state's links start from the identity: the Group
+	// case applies the content's own transform, once.
 	foreach (FormObject state in States)
 	{
 		if (state.Content != null)
 		{
-			VisitObjectLinks((DisposableGraphics)state.Content, state.Content.Transform, visitor);
+			VisitObjectLinks((DisposableGraphics)state.Content, AffineTransform.Identity, visitor);
 		}
 	}
 	// Links added straight to the page are already in page space and use the identity transform.
@@ -64,9 +62,10 @@ public void VisitObjectLinks(DisposableGraphics graphics, AffineTransform transf
 		{
 			visitor.VisitLink(link, transform);
 		}
-		// The form's content is visited with its own transform rather than the accumulated one.
-		// The accumulated transform applies only to the form's direct links above.
-		VisitObjectLinks((DisposableGraphics)formGraphics.Form.Content, formGraphics.Form.Content.Transform, visitor);
+		// The form's content is visited with its own transform (applied once, by the Group case)
+		// rather than the accumulated one. The accumulated transform applies only to the form's
+		// direct links above.
+		VisitObjectLinks((DisposableGraphics)formGraphics.Form.Content, AffineTransform.Identity, visitor);
 		break;
 	}
 	case GraphicsKind.Group:
@@ -98,9 +97,9 @@ public void DrawBranding()
 	Zoom2 zoom = null;
 	foreach (FormObject state in States)
 	{
-		zoom = state.Zoom;
+		zoom = state.ZIndex;
 	}
-	SetZoom(zoom ?? new Zoom2(0.0));
+	SelectState(zoom ?? new Zoom2(0.0));
 	double unit = 14.0;
 	double size = unit * 2.5;
 	// Both axes scale by 14/100 = 0.14, since size/250 = 35/250 also equals 0.14.
@@ -255,7 +254,7 @@ public void DrawBranding()
 	CurveTo(363.6001, 350.06396, 364.03223, 350.64014, 364.60791, 351.21582);
 	ClosePath();
 	MoveTo(395.42383, 350.42383);
-	CurveTo(0, 0, 395.42383, 350.42383, 395.35205, 350.42383);
+	CurveTo(395.42383, 350.42383, 395.42383, 350.42383, 395.35205, 350.42383);
 	LineTo(395.35205, 355.68018);
 	CurveTo(395.42383, 355.68018, 395.42383, 355.68018, 395.42383, 355.68018);
 	CurveTo(397.87207, 355.68018, 399.81592, 355.46387, 401.18408, 355.03223);
@@ -270,7 +269,7 @@ public void DrawBranding()
 	CurveTo(404.49609, 333.35986, 403.05615, 332.42383, 401.32813, 331.7041);
 	CurveTo(400.39209, 331.34375, 399.45605, 331.05615, 398.52002, 330.83984);
 	CurveTo(397.58398, 330.62402, 396.57617, 330.47998, 395.42383, 330.47998);
-	CurveTo(0, 0, 395.42383, 330.47998, 395.35205, 330.47998);
+	CurveTo(395.42383, 330.47998, 395.42383, 330.47998, 395.35205, 330.47998);
 	LineTo(395.35205, 335.73584);
 	LineTo(395.42383, 335.73584);
 	CurveTo(396.86426, 335.80811, 397.94385, 336.31201, 398.73584, 337.03223);
@@ -379,7 +378,7 @@ public void DrawBranding()
 	// end.
 	int textState = Save();
 
-	TextStyle style = new TextStyle(new FontDescriptor(new FontFamily2("Times New Roman"), 400, FontStyle.Normal, 100, FontWeight.Normal, FontSlant.Normal, false), fontSize);
+	TextStyle style = new TextStyle(new FontDescriptor(new FontFamily2("Times New Roman"), 400, FontStyle.Regular, 100, FontWeight.Normal, FontSlant.Normal, false), fontSize);
 	TextBuilder builder = new TextBuilder();
 	// Marks taken between appends delimit each run, so the two parts can be drawn in different
 	// colours at different positions.
@@ -416,7 +415,7 @@ public void LoadAndFitPage()
 	{
 		using (Stream stream = typeof(Page).Assembly.GetManifestResourceStream("Aliases.dat"))
 		{
-			using (ImageSource source = new ImageSource(stream, new Uri("http://www.vendor.example"), null, null, "wtm", true, false, Context.Writer.Settings.Resolver))
+			using (ImageSource source = new ImageSource(stream, new Uri("http://www.vendor.example"), null, null, "wtm", true, false, Context.Writer.Options))
 			{
 				Context.Output = Context.Resources.Load(source, new Log(), null);
 			}
@@ -456,7 +455,7 @@ public int PageIndex
 		return number.Value;
 	}
 }
-public PageNumber.Style Numbering
+public FormattedNumber.NumberFormat Numbering
 {
 	get
 	{
@@ -468,7 +467,7 @@ public PageNumber.Style Numbering
 		number = value[number.Value];
 	}
 }
-public PageNumber CurrentPage
+public FormattedNumber CurrentPage
 {
 	get
 	{

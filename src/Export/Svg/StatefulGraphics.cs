@@ -45,17 +45,13 @@ namespace Dalronia.Export.Svg
         private double flatness = -1;
 
         /// <summary>
-        /// This constructor leaves state, states and activeState null. Drawing, paint and state
-        /// calls need them set first.
+        /// Starts like a new form: the default graphics state, the empty-key state active, and
+        /// bounds that grow with what is drawn.
         /// </summary>
         public StatefulGraphics(
             RenderContext context)
+            : this(context, BoundingBox.Empty(), context.CreateDefaultGraphicsState())
         {
-            this.context = context;
-            bbox = null;
-            state = null;
-            states = null;
-            activeState = null;
         }
         public RenderContext Context
         {
@@ -122,13 +118,13 @@ namespace Dalronia.Export.Svg
         }
 
         /// <summary>
-        /// The point goes through DeviceMatrix, but the weight is scaled only by Matrix as a
+        /// The point goes through BoundsMatrix, but the weight is scaled only by Matrix as a
         /// distance. The weight acts as a radius grown around the transformed point.
         /// </summary>
         public void AddToBounds(
             Point2 point, double weight)
         {
-            var x = state.DeviceMatrix.Transform(
+            var x = state.BoundsMatrix.Transform(
                 point);
             var y = state.Matrix.TransformDistance(
                 weight);
@@ -139,7 +135,7 @@ namespace Dalronia.Export.Svg
         public void AddToBounds(
             double x, double y, double weight)
         {
-            var point = state.DeviceMatrix.Transform(
+            var point = state.BoundsMatrix.Transform(
                 x, y);
             var radius = state.Matrix.TransformDistance(
                 weight);
@@ -183,7 +179,7 @@ namespace Dalronia.Export.Svg
                 throw new ArgumentNullException();
             }
 
-            Zoom2 previous = activeState.Key;
+            Zoom2 previous = activeState.ZIndex;
             activeState = states[key];
             return previous;
         }
@@ -206,7 +202,7 @@ namespace Dalronia.Export.Svg
                 throw new ArgumentNullException();
             }
 
-            Zoom2 previous = activeState.Key;
+            Zoom2 previous = activeState.ZIndex;
             activeState = states[
                 Zoom2.Create(previous, key)];
             return previous;
@@ -423,9 +419,9 @@ namespace Dalronia.Export.Svg
             activeState.ClosePath();
         }
 
-        public override void EndPath()
+        public override void SetEvenOddFillMode()
         {
-            activeState.EndPath();
+            activeState.SetEvenOddFillMode();
         }
 
         public virtual void Paint(
@@ -543,15 +539,15 @@ namespace Dalronia.Export.Svg
         public virtual void AppendState(StatefulGraphics source,
             BoundingBox bounds)
         {
-            var previousKey = activeState.Key;
+            var previousKey = activeState.ZIndex;
             foreach (var sourceState in source.states)
             {
-                // The key is built from activeState.Key, which changes on every pass. Each source
+                // The key is built from activeState.ZIndex, which changes on every pass. Each source
                 // key therefore nests under the previous one rather than under previousKey.
                 SelectState(
                     Zoom2.Create(
-                        activeState.Key,
-                        sourceState.Key));
+                        activeState.ZIndex,
+                        sourceState.ZIndex));
                 activeState.ApplyState(
                     sourceState,
                     bounds);
@@ -735,7 +731,7 @@ namespace Dalronia.Export.Svg
         {
             if (!activeState.PendingClip.IsEmpty)
             {
-                PathGeometry clip = activeState.PendingClip;
+                PathGeometry<double> clip = activeState.PendingClip;
                 activeState.PendingClip = new PathGeometry<double>();
                 IntersectClip(clip);
             }
@@ -785,8 +781,8 @@ namespace Dalronia.Export.Svg
                 pendingFlags = StatefulGraphics.PendingFlags.None;
                 // Visibility is combined with the enclosing expression rather than replaced, so
                 // nested optional content is visible only when every level is visible.
-                state.Visibility = context.OC.Combine(new OptionalContentExpression[] { state.Visibility, expression });
-                state.BoundsVisibility = context.OC.Combine(new OptionalContentExpression[] { state.BoundsVisibility, expression });
+                state.Visibility = context.OC.And(new OptionalContentExpression[] { state.Visibility, expression });
+                state.BoundsVisibility = context.OC.And(new OptionalContentExpression[] { state.BoundsVisibility, expression });
                 return stateStack.Count - 1;
             }
             return stateStack.Count;
@@ -881,9 +877,9 @@ namespace Dalronia.Export.Svg
 
                 foreach (var layerState in states)
                 {
-                    layerState.Surface.Dispose();
-                    layerState.Surface = null;
-                    layerState.Owner = null;
+                    layerState.Content.Dispose();
+                    layerState.Content = null;
+                    layerState.Parent = null;
                 }
             }
         }

@@ -5,22 +5,22 @@ using System;
 namespace Dalronia.Export.Output.Graphics
 {
     /// <summary>
-    /// Accessors throw ObjectDisposedException once n0012 is set.
+    /// Accessors throw ObjectDisposedException once disposed is set.
     /// </summary>
     internal class FormGraphics : DisposableGraphics
     {
-        internal FormGraphics(FormModel form, BoundingBox position)
+        internal FormGraphics(FormObject form, BoundingBox position)
         {
             this.form = form;
-            EqualityHelper.n1BA9<StatefulGraphics>(form.n0597);
+            EqualityHelper.n1BA9<StatefulGraphics>(form.Parent);
             this.position = position;
         }
 
-        public FormModel Form
+        public FormObject Form
         {
             get
             {
-                if (n0012)
+                if (disposed)
                     throw new ObjectDisposedException("GrForm");
 
                 return form;
@@ -31,7 +31,7 @@ namespace Dalronia.Export.Output.Graphics
         {
             get
             {
-                if (n0012)
+                if (disposed)
                     throw new ObjectDisposedException("GrForm");
 
                 return position;
@@ -52,7 +52,7 @@ namespace Dalronia.Export.Output.Graphics
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && !n0012)
+            if (disposing && !disposed)
             {
                 if (!object.ReferenceEquals(form, null))
                     form = null;
@@ -61,7 +61,7 @@ namespace Dalronia.Export.Output.Graphics
             base.Dispose(disposing);
         }
 
-        private FormModel form;
+        private FormObject form;
         private readonly BoundingBox position;
     }
 }

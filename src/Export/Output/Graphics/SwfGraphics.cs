@@ -34,7 +34,7 @@ namespace Dalronia.Export.Output.Graphics
             }
         }
 
-        public override GraphicsKind Format
+        public override GraphicsKind Kind
         {
             get { return GraphicsKind.Swf; }
         }

@@ -1,5 +1,6 @@
 using Dalronia.Collections;
 using Dalronia.Drawing.OptionalContent;
+using Dalronia.Export.Svg;
 
 namespace Dalronia.Pdf.OptionalContent.Collections
 {
@@ -9,14 +10,14 @@ namespace Dalronia.Pdf.OptionalContent.Collections
   /// </summary>
   internal class OptionalContentConfiguration
   {
-    private PdfDocument document;
+    private RenderContext document;
     private readonly Set<OptionalContentEntry> groups = new Set<OptionalContentEntry>();
     private readonly Set<OptionalContentPolicy> policies = new Set<OptionalContentPolicy>();
     private int nextKey;
     private CountedMap<string, OptionalContentGroup> namedGroups;
     private OptionalContentGroup defaultGroup;
 
-    public OptionalContentConfiguration(PdfDocument document, Set<OptionalContentEntry> groups)
+    public OptionalContentConfiguration(RenderContext document, Set<OptionalContentEntry> groups)
     {
       this.document = document;
       // This replaces the field's own empty set, so entries added here go into the caller's set.
@@ -24,7 +25,7 @@ namespace Dalronia.Pdf.OptionalContent.Collections
       defaultGroup = new OptionalContentGroup();
     }
 
-    internal PdfDocument Document
+    internal RenderContext Document
     {
       get { return document; }
     }

@@ -1,0 +1,9 @@
+namespace Dalronia.Configuration
+{
+  /// <summary>
+  /// The settings section of resource resolution.
+  /// </summary>
+  internal class ResolverSettings
+  {
+  }
+}

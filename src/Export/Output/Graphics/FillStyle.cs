@@ -1,0 +1,17 @@
+namespace Dalronia.Export.Output.Graphics
+{
+    using Dalronia.Drawing.Colors;
+
+    /// <summary>
+    /// How an area is filled.
+    /// </summary>
+    internal class FillStyle
+    {
+        internal Color2 color;
+
+        public FillStyle(Color2 color)
+        {
+            this.color = color;
+        }
+    }
+}

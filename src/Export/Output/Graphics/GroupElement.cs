@@ -1,0 +1,63 @@
+namespace Dalronia.Export.Output.Graphics
+{
+    using System.Collections.Generic;
+    using Dalronia.Drawing;
+    using Dalronia.Drawing.Graphics;
+    using Dalronia.Drawing.OptionalContent;
+
+    /// <summary>
+    /// Elements drawn under one transform, clip and visibility; disposing the group disposes them.
+    /// </summary>
+    internal class GroupElement : DisposableGraphics
+    {
+        private readonly AffineTransform transform;
+        private readonly GeometryFactory clip;
+        private readonly OptionalContentExpression optionalContent;
+        private readonly List<DisposableGraphics> children = new List<DisposableGraphics>();
+
+        /// <summary>
+        /// A null clip means no clipping and a null expression means always visible.
+        /// </summary>
+        public GroupElement(AffineTransform transform, GeometryFactory clip, OptionalContentExpression optionalContent)
+        {
+            this.transform = transform;
+            this.clip = clip;
+            this.optionalContent = optionalContent;
+        }
+
+        public AffineTransform Transform
+        {
+            get { return transform; }
+        }
+
+        public GeometryFactory Clip
+        {
+            get { return clip; }
+        }
+
+        public OptionalContentExpression OptionalContent
+        {
+            get { return optionalContent; }
+        }
+
+        public List<DisposableGraphics> Children
+        {
+            get { return children; }
+        }
+
+        public override GraphicsKind Kind
+        {
+            get { return GraphicsKind.Group; }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && !disposed)
+            {
+                foreach (DisposableGraphics child in children)
+                    child.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
