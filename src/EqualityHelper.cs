@@ -3,6 +3,7 @@ namespace Dalronia
     using System;
     using System.Collections.Generic;
     using System.Text;
+    using Dalronia.Drawing;
 
     /// <summary>
     /// Null-safe equality, hashing and search helpers shared across the library.
@@ -136,6 +137,56 @@ namespace Dalronia
         public static string FormatNumber(double value, int decimals)
         {
             return Math.Round(value, decimals).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public static void FormatNumber(double value, StringBuilder target, int decimals)
+        {
+            target.Append(FormatNumber(value, decimals));
+        }
+
+        /// <summary>
+        /// The numbers formatted as FormatNumber does, joined by the separator, e.g. "3,1".
+        /// </summary>
+        public static string FormatArray(double[] values, string separator, int decimals)
+        {
+            StringBuilder text = new StringBuilder();
+            for (int i = 0; i < values.Length; i++)
+            {
+                if (i > 0)
+                {
+                    text.Append(separator);
+                }
+                FormatNumber(values[i], text, decimals);
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// The join as SVG names it; compact output leaves out the default, miter, as null.
+        /// </summary>
+        public static string FormatLineJoin(LineJoinStyle join, bool compact)
+        {
+            if (compact && join == LineJoinStyle.Miter)
+            {
+                return null;
+            }
+            return join.ToString().ToLowerInvariant();
+        }
+
+        /// <summary>
+        /// The cap as SVG names it; compact output leaves out the default, butt, as null.
+        /// </summary>
+        public static string FormatLineCap(LineCap2 cap, bool compact)
+        {
+            switch (cap)
+            {
+                case LineCap2.Round:
+                    return "round";
+                case LineCap2.Projecting:
+                    return "square";
+                default:
+                    return compact ? null : "butt";
+            }
         }
 
         /// <summary>

@@ -119,6 +119,16 @@ namespace Dalronia.Collections
             this.Insert(this.GetHashCode(key), key, value);
         }
 
+        public void Clear()
+        {
+            Array.Clear(this.entries, 0, this.count);
+            for (int i = 0; i < this.buckets.Length; i++)
+            {
+                this.buckets[i] = -1;
+            }
+            this.count = 0;
+        }
+
         public bool TryGetValue(TKey key, out TValue value)
         {
             int index = this.FindIndex(key, this.GetHashCode(key));

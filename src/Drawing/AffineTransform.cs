@@ -21,6 +21,18 @@ namespace Dalronia.Drawing
             this.dy = dy;
         }
 
+        public double M11 { get { return m11; } }
+
+        public double M12 { get { return m12; } }
+
+        public double M21 { get { return m21; } }
+
+        public double M22 { get { return m22; } }
+
+        public double OffsetX { get { return dx; } }
+
+        public double OffsetY { get { return dy; } }
+
         /// <summary>
         /// Maps box from onto box to, corner for corner, e.g. (0 0 1 1) onto (10 20 110 70)
         /// scales by 100 and 50 and moves by (10, 20).
@@ -64,6 +76,13 @@ namespace Dalronia.Drawing
         public Point2 Transform(double x, double y)
         {
             return new Point2(m11 * x + m21 * y + dx, m12 * x + m22 * y + dy);
+        }
+
+        public void Transform(ref double x, ref double y)
+        {
+            double tx = m11 * x + m21 * y + dx;
+            y = m12 * x + m22 * y + dy;
+            x = tx;
         }
 
         public Point2 Transform(Point2 point)

@@ -1,7 +1,7 @@
 namespace Dalronia.Drawing
 {
     /// <summary>
-    /// The shape at the ends (and, for SetLineJoin, the corners) of a stroke.
+    /// The shape at the ends of a stroke.
     /// </summary>
     internal enum LineCap2
     {

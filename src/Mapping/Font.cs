@@ -43,6 +43,27 @@ namespace Dalronia.Mapping
 			get { return fontName; }
 		}
 
+		public FontFamilyNames Kind
+		{
+			get { return family; }
+		}
+
+		/// <summary>
+		/// The family the face belongs to, e.g. Times for Times-Bold.
+		/// </summary>
+		public string FontFamily
+		{
+			get { return boldBase; }
+		}
+
+		/// <summary>
+		/// The font program; null for a built-in font.
+		/// </summary>
+		public FontFile Source
+		{
+			get { return data == null ? null : new FontFile(null, data); }
+		}
+
 		public FontStyle Style
 		{
 			get

@@ -6,6 +6,9 @@ namespace Dalronia.Mapping
 	internal enum FontFamilyNames
 	{
 		/// <summary>One of the built-in standard PDF fonts.</summary>
-		Standard
+		Standard,
+		TrueType,
+		/// <summary>One font of a collection, whose program is its parent's.</summary>
+		CollectionFont
 	}
 }

@@ -2070,7 +2070,7 @@ namespace Dalronia.PDF
 		}
 		#endregion
 
-		public bool IsRasterized
+		public bool SupportsAppend
 		{
 			get { return false; }
 		}

@@ -24,6 +24,11 @@ namespace Dalronia.Text
             get { return end; }
         }
 
+        public bool IsEmpty
+        {
+            get { return end.Index <= start.Index; }
+        }
+
         /// <summary>
         /// The sum of the glyph advances; 0 until the text is finished.
         /// </summary>

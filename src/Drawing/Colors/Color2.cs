@@ -38,5 +38,22 @@ namespace Dalronia.Drawing.Colors
 		{
 			get { return alpha; }
 		}
+
+		/// <summary>
+		/// Whether this is opaque black in a space that mixes like light, where black is every
+		/// component at 0: the colour drawing starts with.
+		/// </summary>
+		public bool IsDefault
+		{
+			get
+			{
+				if (alpha != 1 || components == null || !colorSpace.IsAdditive)
+					return false;
+				foreach (double component in components)
+					if (component != 0)
+						return false;
+				return true;
+			}
+		}
 	}
 }

@@ -52,13 +52,13 @@ namespace Dalronia.Drawing.Fonts
       {
         // A font from a collection is loaded through its parent, so all members share one family
         // entry.
-        if (font.FontFamilyNames == Dalronia.Mapping.FontFamilyNames.CollectionFont)
+        if (font.Kind == Dalronia.Mapping.FontFamilyNames.CollectionFont)
         {
           font = ((Dalronia.Mapping.CollectionFont)font).Parent;
         }
         if (!families.ContainsKey(font))
         {
-          switch (font.FontFamilyNames)
+          switch (font.Kind)
           {
             case Dalronia.Mapping.FontFamilyNames.TrueType:
               if (!string.IsNullOrEmpty(font.Source.Path))
@@ -130,12 +130,13 @@ namespace Dalronia.Drawing.Fonts
         FontStyle style = FontStyle.Regular;
         if ((run.Font.Style & Dalronia.Mapping.FontStyle.Italic) != 0)
           style = FontStyle.Italic;
-        // A weight of 600 or more sets Bold and replaces Italic instead of adding to it.
+        // A weight of 600 or more adds Bold to Italic.
         if (run.Font.Weight >= 600)
-          style = FontStyle.Bold;
-        FontFamily family = this[run.Font];
+          style |= FontStyle.Bold;
         try
         {
+          // A font that cannot be loaded, or whose family GDI+ names otherwise, falls back to Arial.
+          FontFamily family = this[run.Font];
           font = new Font(family, (float)run.FontSizes[0],
             style, GraphicsUnit.Point);
         }

@@ -22,7 +22,7 @@ namespace Dalronia.Drawing.Fonts {
 		private Colors.ToSrgbTransform colorTransform = new Colors.ToSrgbTransform();
 		private Text.TextRenderer textRenderer = new Text.TextRenderer(false);
 		protected Dalronia.Configuration.DocumentOptions settings;
-		private FontMapper fontMapper = new FontMapper();
+		private GlyphFontCache fontMapper = new GlyphFontCache();
 		protected System.Drawing.Graphics graphics;
 		private Brush fillBrush = Brushes.Black;
 		private System.Drawing.Pen strokePen;
@@ -42,7 +42,7 @@ namespace Dalronia.Drawing.Fonts {
 		void DrawText(TextElement textElement) {
 			if(textElement.Text.IsEmpty)
 				return;
-			TextEnumerator te=new TextEnumerator(textElement.Text.Characters);
+			TextEnumerator te=new TextEnumerator(textElement.Text.Start.Owner);
 			if(!te.MoveNext(textElement.Text.Start, 65535))
 				return;
 			// This size is passed to the text renderer as-is; the glyph size used for stroked text
@@ -52,21 +52,22 @@ namespace Dalronia.Drawing.Fonts {
 			if(textElement.Fill!=null) {
 				// A null fill leaves fillBrush null, so the non-stroked DrawString call receives
 				// no brush.
-				fillBrush=CreateBrush(textElement.Fill.Color, new BoundingBox(nn.X, nn.Y, textElement.Width, 0));
+				fillBrush=CreateBrush(textElement.Fill.color, new BoundingBox(nn.X, nn.Y, textElement.Text.Width, 0));
 			} else
 				fillBrush=null;
 			if(textElement.Stroke!=null) {
-				strokePen=CreatePen(textElement.Stroke, new BoundingBox(nn.X, nn.Y, textElement.Width, 0));
+				strokePen=CreatePen(textElement.Stroke, new BoundingBox(nn.X, nn.Y, textElement.Text.Width, 0));
 				strokeText=true;
 			}
 			textRenderer.Render(textElement, fontSize);
 			// The pen and the fill brush are created per element and disposed here, after every
-			// run has been drawn through the RunReady handler.
+			// run has been drawn through the RunReady handler; the shared black brush of a fill
+			// without a colour is not ours to dispose.
 			if(textElement.Stroke!=null) {
 				strokePen.Dispose();
 				strokeText=false;
 			}
-			if(textElement.Fill!=null)
+			if(textElement.Fill!=null && fillBrush!=Brushes.Black)
 				fillBrush.Dispose();
 		}
 		void DrawGlyph(AffineTransform runTransform, Text.TextRenderer.TextRun run) {
@@ -83,7 +84,7 @@ namespace Dalronia.Drawing.Fonts {
 				  run.Character.ToString(),
 				  f.FontFamily,
 				  (int)f.Style,
-				  (float)run.Scale[0],
+				  (float)run.FontSizes[0],
 				  new PointF((float)n.X, (float)n.Y-vDelta),
 				   StringFormat.GenericTypographic);
 				if(fillBrush!=null)
@@ -161,21 +162,21 @@ namespace Dalronia.Drawing.Fonts {
 			pen.MiterLimit=(float)stroke.MiterLimit;
 			ApplyDashStyle(stroke, pen);
 			switch(stroke.LineJoin) {
-				case LineCapStyle.Bevel: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Bevel; break;
-				case LineCapStyle.Miter: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Miter; break;
-				case LineCapStyle.Round: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Round; break;
+				case LineJoinStyle.Bevel: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Bevel; break;
+				case LineJoinStyle.Miter: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Miter; break;
+				case LineJoinStyle.Round: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Round; break;
 				default:
 					break;
 			}
 			switch(stroke.LineCap) {
 				case LineCap2.Cut:
-					pen.EndCap=pen.StartCap=System.Drawing.Drawing2D.LineCap.Custom;
+					pen.EndCap=pen.StartCap=System.Drawing.Drawing2D.LineCap.Flat;
 					break;
 				case LineCap2.Round:
 					pen.EndCap=pen.StartCap=System.Drawing.Drawing2D.LineCap.Round;
 					break;
 				case LineCap2.Projecting:
-					pen.EndCap=pen.StartCap=System.Drawing.Drawing2D.LineCap.Round;
+					pen.EndCap=pen.StartCap=System.Drawing.Drawing2D.LineCap.Square;
 					break;
 			}
 			return pen;
@@ -187,7 +188,7 @@ namespace Dalronia.Drawing.Fonts {
 				case LineCap2.Round: pen.DashCap=System.Drawing.Drawing2D.DashCap.Round; break;
 				case LineCap2.Projecting: pen.DashCap=System.Drawing.Drawing2D.DashCap.Flat; break;
 			}
-			double[] dashStyle=stroke.DashStyle.Pattern;
+			double[] dashStyle=stroke.DashStyle.Dashes;
 			if(dashStyle==null)
 				return;
 			if(dashStyle.Length<=1)
@@ -222,9 +223,9 @@ namespace Dalronia.Drawing.Fonts {
 					if((brush!=null && brush.color is Colors.ShadingParams)||
 						(pen!=null && pen.color is Colors.ShadingParams))
 						foreach(PointF pp in currentPath.PathPoints)
-							box.Include(new Point2(pp.X, pp.Y));
+							box.IncludePoint(new Point2(pp.X, pp.Y));
 					if(brush!=null) {
-						using(Brush brsh=CreateBrush(brush.Color, box))
+						using(Brush brsh=CreateBrush(brush.color, box))
 							graphics.FillPath(brsh, currentPath);
 					}
 					if(pen!=null) {
@@ -235,7 +236,7 @@ namespace Dalronia.Drawing.Fonts {
 			}
 		}                
 		void DrawForm(FormGraphics formGraphics) {
-			BoundingBox nBox=transform.Transform(formGraphics.Form.Content.BBox).BBox;
+			BoundingBox nBox=transform.Transform(formGraphics.Form.Parent.BBox).BBox;
 			// Flips Y around the form's box in device space; it is used as the inner transform and
 			// becomes the active transform while the form draws.
 			AffineTransform m2=new AffineTransform(1, 0, 0, -1, 0, nBox.Bottom+nBox.Height);
@@ -252,15 +253,15 @@ namespace Dalronia.Drawing.Fonts {
 		void DrawBitmap(BitmapElement bitmapElement) {
 			BoundingBox box=transform.Transform(bitmapElement.Position).BBox;
 			if(bitmapElement.Bitmap is Dalronia.Drawing.Graphics.ImageSource) {
-				System.Drawing.Image image=bitmapElement.Bitmap.GetImage();
+				System.Drawing.Image image=((Dalronia.Drawing.Graphics.ImageSource)bitmapElement.Bitmap).Image;
 				double resolutionX=0;
 				double resolutionY=0;
 				bool resample=false;
 				if(image is Bitmap && settings.LimitResolution) {
 					// Effective resolution = pixels per inch at the drawn size. For example, 600
 					// pixels across a 144-point width gives 600*72/144 = 300 dpi.
-					resolutionX=bitmapElement.Bitmap.ResolutionX*72/bitmapElement.Position.Width;
-					resolutionY=bitmapElement.Bitmap.ResolutionY*72/bitmapElement.Position.Height;
+					resolutionX=bitmapElement.Bitmap.PixelWidth*72/bitmapElement.Position.Width;
+					resolutionY=bitmapElement.Bitmap.PixelHeight*72/bitmapElement.Position.Height;
 					double limitedX=Math.Min(settings.MaxResolution, resolutionX);
 					double limitedY=Math.Min(settings.MaxResolution, resolutionY);
 					// Resampling happens only when the effective resolution is above
@@ -338,7 +339,7 @@ namespace Dalronia.Drawing.Fonts {
 			}
 		}
 		void DrawFormObject(FormObject formObject) {
-			DrawGroup(formObject.Group);
+			DrawGroup(formObject.Content);
 		}
 		protected void RenderPageContent(StatefulGraphics page) {
 			foreach(FormObject obj in page.States) {

@@ -40,7 +40,8 @@ namespace Dalronia.Drawing.Fonts {
 				compression=EncoderValue.CompressionNone;
 		}
 
-		public void PrepareEncoder(System.IO.Stream output, Log log, double weight) {
+		public void BeginDocument(System.IO.Stream output, Log log, double weight) {
+			stream=output;
 			encoders=ImageCodecInfo.GetImageEncoders();
 			tiffCodec=null;
 			foreach(ImageCodecInfo ici in encoders)
@@ -61,7 +62,7 @@ namespace Dalronia.Drawing.Fonts {
 		EncoderParameters encoderParameters=new EncoderParameters(2);
 		System.Drawing.Imaging.Encoder saveFlagEncoder=System.Drawing.Imaging.Encoder.SaveFlag;
 		System.Drawing.Imaging.Encoder compressionEncoder=System.Drawing.Imaging.Encoder.Compression;
-		public void SavePage(Page page) {
+		public void WritePage(Page page) {
 			if(multiPageImage==null) {
 				// The first page starts the file. With CCITT4 it is converted to 1 bit per pixel
 				// first, since that compression needs bitonal input.
@@ -84,7 +85,7 @@ namespace Dalronia.Drawing.Fonts {
 			}
 		}
 
-		public void FinishMultiPage() {
+		public void EndDocument() {
 			saveFlagParameter.Dispose();
 			saveFlagParameter=new System.Drawing.Imaging.EncoderParameter(saveFlagEncoder, (long)EncoderValue.Flush);
 			encoderParameters.Param[1]=saveFlagParameter;
@@ -103,15 +104,15 @@ namespace Dalronia.Drawing.Fonts {
 			stream=output;
 			int ls=log.StartStage("Saving", weight);
 			try {
-				PrepareEncoder(output, log, weight);
+				BeginDocument(output, log, weight);
 				// Each page reports an equal share of progress. For example, 4 pages report 0.25
 				// each.
 				double ww=1/(double)document.Pages.Count;
 				foreach(Page page in document.Pages) {
-					SavePage(page);
+					WritePage(page);
 					log.Progress(ww);
 				}
-				FinishMultiPage();
+				EndDocument();
 			} catch(OutOfMemoryException) { throw; } catch(Exception ex) {
 				log.ReportError(ex, ls);
 				throw;
@@ -170,9 +171,9 @@ namespace Dalronia.Drawing.Fonts {
 				bt=0;
 				pixel=128;
 				for(int i=0; i<width; ++i) {
-					// Sums the three bytes after the first byte of each 32-bit pixel; the pixel
-					// sets its bit when the sum is above 500.
-					value=source[row+1]+source[row+2]+source[row+3];
+					// Sums blue, green and red, the first three bytes of each 32-bit pixel (the
+					// fourth is alpha); the pixel sets its bit when the sum is above 500.
+					value=source[row]+source[row+1]+source[row+2];
 					if(value>threshold)
 						bt+=(byte)pixel;
 

@@ -6,7 +6,7 @@ namespace Dalronia.Drawing.Graphics
     /// </summary>
     internal class ImageSource : Image2
     {
-        private readonly System.Drawing.Image image;
+        private System.Drawing.Image image;
 
         public ImageSource(System.Drawing.Image image)
         {
@@ -16,6 +16,29 @@ namespace Dalronia.Drawing.Graphics
         public System.Drawing.Image Image
         {
             get { return image; }
+        }
+
+        /// <summary>
+        /// The format the image was read in; a resized image is a bitmap in memory.
+        /// </summary>
+        public System.Drawing.Imaging.ImageFormat Format
+        {
+            get { return image.RawFormat; }
+        }
+
+        public override int PixelWidth
+        {
+            get { return image.Width; }
+        }
+
+        public override int PixelHeight
+        {
+            get { return image.Height; }
+        }
+
+        public override void Resize(int width, int height)
+        {
+            image = new System.Drawing.Bitmap(image, width, height);
         }
     }
 }

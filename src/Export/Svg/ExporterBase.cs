@@ -285,13 +285,13 @@ namespace Dalronia.Export.Svg
 		private void CollectResources(Output.Graphics.FillStyle fill)
 		{
 			if (fill != null)
-				CollectResources(fill.Color);
+				CollectResources(fill.color);
 		}
 
 		private void CollectResources(Output.Graphics.StrokeStyle stroke)
 		{
 			if (stroke != null)
-				CollectResources(stroke.Color);
+				CollectResources(stroke.color);
 		}
 
 		private void CollectResources(Drawing.Graphics.GeometryFactory clip)
@@ -327,13 +327,13 @@ namespace Dalronia.Export.Svg
 
 			Dalronia.Text.TextLayout layout = text.Text;
 
-			Dalronia.Text.TextEnumerator enumerator = new Dalronia.Text.TextEnumerator(layout.Content);
+			Dalronia.Text.TextEnumerator enumerator = new Dalronia.Text.TextEnumerator(layout.Start.Owner);
 			// 0xFFFF is used as the upper bound on the run length to enumerate. A font is
 			// registered only when it differs from the previous glyph run's font, so consecutive
 			// runs do not repeat the lookup.
 			int count = 0xFFFF;
 			Dalronia.Mapping.Font oldFont = null;
-			while (enumerator.MoveNext(text.Text.Position, count))
+			while (enumerator.MoveNext(text.Text.Start, count))
 				if (enumerator.Current.IsGlyphRun && enumerator.Style.Font != oldFont)
 				{
 					oldFont = enumerator.Style.Font;
@@ -559,7 +559,6 @@ namespace Dalronia.Export.Svg
 			// "evenodd" when any segment ended this way. BuildPathData resets the flag to false
 			// before each path.
 			useEvenOdd = true;
-			AppendParts("F 0 ");
 		}
 
 		double SplitDashPattern(double[] dashes, double scale, out double[] result)
@@ -607,23 +606,19 @@ namespace Dalronia.Export.Svg
 
 		protected void WriteStrokeAttributes(XmlWriter writer, Dalronia.Export.Output.Graphics.StrokeStyle stroke)
 		{
-			if (stroke == null || stroke.Color == null) return;
+			if (stroke == null || stroke.color == null) return;
 
-			if (!stroke.Color.IsDefault || WriteDefaultColors)
-				WriteAttribute(writer, AttributeName.Fill, this[stroke.Color]);
+			if (!stroke.color.IsDefault || WriteDefaultColors)
+				WriteAttribute(writer, AttributeName.StrokeColor, this[stroke.color]);
 
-			if (stroke.Color.Alpha < 1)
-				WriteAttribute(writer, AttributeName.FillOpacity, EqualityHelper.FormatNumber(stroke.Color.Alpha, precision));
+			if (stroke.color.Alpha < 1)
+				WriteAttribute(writer, AttributeName.StrokeOpacity, EqualityHelper.FormatNumber(stroke.color.Alpha, precision));
 
 			bool mode = UseCompactNumbers;
 			string value = EqualityHelper.FormatLineJoin(stroke.LineJoin, mode);
 
 			if (value != null)
-				WriteAttribute(writer, AttributeName.StrokeColor, value);
-
-			value = EqualityHelper.FormatLineJoin(stroke.LineJoin, mode);
-			if (value != null)
-				WriteAttribute(writer, AttributeName.StrokeOpacity, value);
+				WriteAttribute(writer, AttributeName.StrokeLineJoin, value);
 
 			value = EqualityHelper.FormatLineCap(stroke.LineCap, mode);
 			if (value != null)
@@ -646,10 +641,6 @@ namespace Dalronia.Export.Svg
 			double[] arr = stroke.DashStyle.Dashes;
 			if (arr != null && arr.Length > 1 && stroke.Width > 0)
 			{
-				value = EqualityHelper.FormatLineJoin(stroke.LineJoin, mode);
-				if (value != null)
-					WriteAttribute(writer, AttributeName.StrokeDashColor, value);
-
 				double svgShift = 1;
 				if (ScaleDashes)
 					svgShift = stroke.Width;
@@ -729,7 +720,7 @@ namespace Dalronia.Export.Svg
 			currentWriter = writer;
 			// currentWriter must be set before Render, because OnTextFragment receives no writer
 			// and writes through this field.
-			textRenderer.Render(text, GetFontIndex(text.Text.Content.TextObject));
+			textRenderer.Render(text, GetFontIndex(text.Text.Start.Owner));
 
 			WriteEndElement(writer, AttributeName.Text);
 		}
@@ -908,12 +899,12 @@ namespace Dalronia.Export.Svg
 
 		#region DocumentOptions Members
 
-		public virtual bool IsSupported
+		public virtual bool SupportsAppend
 		{
 			get { return true; }
 		}
 
-		public virtual void Finish()
+		public virtual void EndDocument()
 		{
 			throw new NotImplementedException();
 		}
@@ -923,7 +914,7 @@ namespace Dalronia.Export.Svg
 			throw new NotImplementedException();
 		}
 
-		public virtual void Initialize(Stream stream, Log log, double weight)
+		public virtual void BeginDocument(Stream stream, Log log, double weight)
 		{
 			this.log = log;
 		}
@@ -933,7 +924,7 @@ namespace Dalronia.Export.Svg
 			int id = log.StartStage("Saving", weight);
 			try
 			{
-				Initialize(stream, log, weight);
+				BeginDocument(stream, log, weight);
 				// Each page adds an equal share of the stage's progress. For example, 4 pages add
 				// 0.25 each. With zero pages the step becomes infinity, but the loop does not run.
 				double step = 1d / document.Pages.Count;
@@ -942,7 +933,7 @@ namespace Dalronia.Export.Svg
 					WritePage(page);
 					log.Progress(step);
 				}
-				Finish();
+				EndDocument();
 			}
 			catch (OutOfMemoryException)
 			{

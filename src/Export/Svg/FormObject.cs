@@ -13,6 +13,7 @@ namespace Dalronia.Export.Svg
     internal class FormObject : GlyphPathSink
     {
         private readonly Zoom2 zIndex;
+        private readonly int id;
         private StatefulGraphics parent;
         private GroupElement content = new GroupElement(AffineTransform.Identity, null, null);
         private GroupElement group;
@@ -22,6 +23,15 @@ namespace Dalronia.Export.Svg
         {
             this.parent = parent;
             this.zIndex = zIndex;
+            id = parent.Context.NextId++;
+        }
+
+        /// <summary>
+        /// Distinct among the layers and pages of one context.
+        /// </summary>
+        public int Id
+        {
+            get { return id; }
         }
 
         public Zoom2 ZIndex

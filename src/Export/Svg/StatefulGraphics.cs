@@ -633,7 +633,7 @@ namespace Dalronia.Export.Svg
         }
 
         public virtual void SetLineJoin(
-            LineCap2 join)
+            LineJoinStyle join)
         {
             state.LineJoin = join;
         }

@@ -62,7 +62,7 @@ namespace Dalronia.Export.Output.Graphics
             set { EditStroke().MiterLimit = value; }
         }
 
-        public LineCap2 LineJoin
+        public LineJoinStyle LineJoin
         {
             set { EditStroke().LineJoin = value; }
         }

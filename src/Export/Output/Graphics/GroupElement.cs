@@ -4,6 +4,7 @@ namespace Dalronia.Export.Output.Graphics
     using Dalronia.Drawing;
     using Dalronia.Drawing.Graphics;
     using Dalronia.Drawing.OptionalContent;
+    using Dalronia.Export.Svg;
 
     /// <summary>
     /// Elements drawn under one transform, clip and visibility; disposing the group disposes them.
@@ -39,6 +40,11 @@ namespace Dalronia.Export.Output.Graphics
         {
             get { return optionalContent; }
         }
+
+        /// <summary>
+        /// The soft mask the group is seen through; null for none.
+        /// </summary>
+        public StatefulGraphics Mask { get; set; }
 
         public List<DisposableGraphics> Children
         {

@@ -14,9 +14,14 @@ namespace Dalronia.Export.Output.Graphics
 
         public double MiterLimit { get; set; }
 
-        public LineCap2 LineJoin { get; set; }
+        public LineJoinStyle LineJoin { get; set; }
 
-        public DashStyle DashStyle { get; set; }
+        public LineCap2 LineCap { get; set; }
+
+        /// <summary>
+        /// A solid line has a dash style without dashes.
+        /// </summary>
+        public DashStyle DashStyle { get; set; } = new DashStyle(null);
 
         internal StrokeStyle Clone()
         {
