@@ -177,5 +177,13 @@ namespace Dalronia
             }
             return bytes;
         }
+
+        /// <summary>
+        /// Copies the rest of the source stream into the target.
+        /// </summary>
+        public static void WriteTo(System.IO.Stream source, System.IO.Stream target)
+        {
+            source.CopyTo(target);
+        }
     }
 }

@@ -133,7 +133,7 @@ namespace Dalronia.Export
             // Registration order is the order the text-format scan tries readers in Append.
             this.inputFormats.Add(format);
 
-            var formatExtensions = format.Extensions;
+            var formatExtensions = format.FileExtensions;
             if (formatExtensions != null)
             {
                 foreach (var item in formatExtensions)
@@ -142,8 +142,7 @@ namespace Dalronia.Export
                     // lowercase too.
                     var ext = item.ToLowerInvariant();
                     // An extension claimed by two formats is set to a null entry, making it
-                    // ambiguous; TryGetValue then yields null, so callers see the key as present
-                    // with no format.
+                    // ambiguous; lookups pass over such an entry.
                     if (formatsByExtension.ContainsKey(ext))
                         formatsByExtension[ext] = null;
                     else
@@ -334,9 +333,8 @@ namespace Dalronia.Export
             string mime;
             string charset;
             SplitMime(source.ContentType, out mime, out charset);
-            // An ambiguous MIME type maps to null, so a shared type would lead to a null format
-            // here.
-            if (!String.IsNullOrEmpty(mime) && this.formatsByMime.TryGetValue(mime, out format))
+            // An ambiguous MIME type maps to null and is passed over like an unknown one.
+            if (!String.IsNullOrEmpty(mime) && this.formatsByMime.TryGetValue(mime, out format) && format != null)
             {
                 var mimeInput = format.Read(source, options, log, bounds);
                 if (mimeInput != null)
@@ -349,7 +347,7 @@ namespace Dalronia.Export
                     return this.fallbackReader.Read(source, options, log, bounds);
             }
 
-            if (source.HasExtension && this.formatsByExtension.TryGetValue(source.Extension, out format))
+            if (source.HasExtension && this.formatsByExtension.TryGetValue(source.Extension, out format) && format != null)
             {
                 var filtered = format.Read(source, options, log, bounds);
                 if (filtered != null)
@@ -413,12 +411,12 @@ namespace Dalronia.Export
             {
                 // All parsers share the dispatcher's root list, name table and tag map, so formats
                 // registered later are visible to parsers created earlier.
-                return new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, KeywordAttributeBase>)this.xmlContext.NameIndexes);
+                return new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, NameIndex>)this.xmlContext.NameIndexes);
             }
             else
             {
                 if (this.xmlParser == null)
-                    this.xmlParser = new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, KeywordAttributeBase>)this.xmlContext.NameIndexes);
+                    this.xmlParser = new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, NameIndex>)this.xmlContext.NameIndexes);
                 return this.xmlParser;
             }
         }

@@ -14,10 +14,13 @@ namespace Dalronia.IO
         private readonly string contentType;
         private readonly bool isCacheable;
         private readonly bool ownsStream;
+        private readonly ImageSource parent;
+        private readonly string key;
+        private readonly ResolverOptions settings;
 
         /// <summary>
-        /// The stream is closed with this source only when ownsStream is set. Nothing reads the
-        /// parent, key or settings yet.
+        /// The stream is closed with this source only when ownsStream is set. The extension is
+        /// taken from the location.
         /// </summary>
         public ImageSource(Stream stream, Uri location, string contentType, ImageSource parent, string key, bool isCacheable, bool ownsStream, ResolverOptions settings)
         {
@@ -26,6 +29,28 @@ namespace Dalronia.IO
             this.contentType = contentType;
             this.isCacheable = isCacheable;
             this.ownsStream = ownsStream;
+            this.parent = parent;
+            this.key = key;
+            this.settings = settings;
+            this.Extension = location == null ? "" : Path.GetExtension(location.IsAbsoluteUri ? location.AbsolutePath : location.OriginalString).ToLowerInvariant();
+        }
+
+        /// <summary>
+        /// The source this one was found through, or null.
+        /// </summary>
+        public ImageSource Parent
+        {
+            get { return parent; }
+        }
+
+        public string Key
+        {
+            get { return key; }
+        }
+
+        public ResolverOptions Settings
+        {
+            get { return settings; }
         }
 
         public string Uri
@@ -63,16 +88,13 @@ namespace Dalronia.IO
         }
 
         /// <summary>
-        /// The extension of the location's path, lower case and without the dot, e.g. "wmf".
+        /// The extension of the location's path, lower case with its dot, e.g. ".wmf", unless set.
         /// </summary>
-        public string Extension
-        {
-            get { return location == null ? "" : Path.GetExtension(location.AbsolutePath).TrimStart('.').ToLowerInvariant(); }
-        }
+        public string Extension { get; set; }
 
         public bool HasExtension
         {
-            get { return Extension.Length != 0; }
+            get { return !string.IsNullOrEmpty(Extension); }
         }
 
         public void Dispose()

@@ -1,19 +1,25 @@
+using System.Collections.Generic;
+using System.Globalization;
+
 namespace Dalronia.Xml
 {
     /// <summary>
-    /// The locale table read from the embedded locales.xml.
+    /// The locales documents may name, read from the embedded locales.xml: each locale's id with
+    /// the culture that formats its numbers and dates.
     /// </summary>
     internal class LocaleData
     {
-        /// <summary>
-        /// A document that is not well-formed XML throws.
-        /// </summary>
+        private readonly Dictionary<string, CultureInfo> cultures = new Dictionary<string, CultureInfo>(System.StringComparer.OrdinalIgnoreCase);
+
         public static LocaleData Create(System.Xml.XmlReader reader)
         {
-            while (reader.Read())
+            LocaleData data = new LocaleData();
+            while (reader.ReadToFollowing("locale"))
             {
+                string id = reader.GetAttribute("id");
+                data.cultures[id] = CultureInfo.GetCultureInfo(reader.GetAttribute("culture") ?? id);
             }
-            return new LocaleData();
+            return data;
         }
     }
 }

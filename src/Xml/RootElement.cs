@@ -1,30 +1,38 @@
+using System;
+
 namespace Dalronia.Xml
 {
-    using System;
-
     /// <summary>
-    /// The root element name by which an XML input format is chosen. Roots with the same local
-    /// name share a key.
+    /// The qualified name of an element: namespace URI and local name. XML formats are chosen by
+    /// the name of the document's root element.
     /// </summary>
-    internal class RootElement : IEquatable<RootElement>
+    internal sealed class RootElement : IEquatable<RootElement>
     {
         private readonly string namespaceUri;
-        private readonly string localName;
+        private readonly NameIndex localName;
 
-        public RootElement(string namespaceUri, string localName)
+        public RootElement(string namespaceUri, NameIndex localName)
         {
-            this.namespaceUri = namespaceUri ?? "";
+            this.namespaceUri = namespaceUri ?? string.Empty;
             this.localName = localName;
         }
 
+        public NameIndex LocalName
+        {
+            get { return localName; }
+        }
+
+        /// <summary>
+        /// The id of the local name; names in different namespaces share it.
+        /// </summary>
         public int Key
         {
-            get { return StringComparer.Ordinal.GetHashCode(localName); }
+            get { return localName.Id; }
         }
 
         public bool Equals(RootElement other)
         {
-            return !ReferenceEquals(other, null) && namespaceUri == other.namespaceUri && localName == other.localName;
+            return other != null && other.namespaceUri == namespaceUri && other.localName.Equals(localName);
         }
 
         public override bool Equals(object obj)
@@ -34,7 +42,12 @@ namespace Dalronia.Xml
 
         public override int GetHashCode()
         {
-            return Key ^ StringComparer.Ordinal.GetHashCode(namespaceUri);
+            return namespaceUri.GetHashCode() ^ localName.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return namespaceUri.Length == 0 ? localName.ToString() : "{" + namespaceUri + "}" + localName;
         }
     }
 }

@@ -1,41 +1,20 @@
 namespace Dalronia.Xml
 {
     /// <summary>
-    /// A parsed XML element: its name and where it stands in its document.
+    /// A node of a parsed XML document: an element or text.
     /// </summary>
-    internal class XmlNode
+    internal abstract class XmlNode
     {
-        private readonly RootElement name;
-        private readonly string baseUri;
-        private readonly int lineNumber;
-        private readonly int linePosition;
+        /// <summary>
+        /// The qualified name of an element; null for text.
+        /// </summary>
+        public RootElement Name { get; set; }
 
-        public XmlNode(RootElement name, string baseUri, int lineNumber, int linePosition)
-        {
-            this.name = name;
-            this.baseUri = baseUri;
-            this.lineNumber = lineNumber;
-            this.linePosition = linePosition;
-        }
+        // Where the node stands in its source; kept only when the parser's name table asks for it.
+        public string BaseURI { get; set; }
 
-        public RootElement Name
-        {
-            get { return name; }
-        }
+        public int LineNumber { get; set; }
 
-        public string BaseURI
-        {
-            get { return baseUri; }
-        }
-
-        public int LineNumber
-        {
-            get { return lineNumber; }
-        }
-
-        public int LinePosition
-        {
-            get { return linePosition; }
-        }
+        public int LinePosition { get; set; }
     }
 }

@@ -1,20 +1,9 @@
 namespace Dalronia.Xml
 {
     /// <summary>
-    /// How the rest of a parsed document is read: the reader stands on its root element.
+    /// What the XML parser hands on with a parsed document to the format that reads it.
     /// </summary>
     internal class XmlReadOptions
     {
-        private readonly System.Xml.XmlReader reader;
-
-        public XmlReadOptions(System.Xml.XmlReader reader)
-        {
-            this.reader = reader;
-        }
-
-        public System.Xml.XmlReader Reader
-        {
-            get { return reader; }
-        }
     }
 }

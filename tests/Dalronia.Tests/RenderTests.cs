@@ -215,11 +215,14 @@ namespace Dalronia.Tests
             Assert.True(AffineTransform.IsIdentity(state.Matrix));
             Assert.Empty(state.Clip.Items);
 
-            // A source no format takes is still kept, and given back while cached.
-            CountingStream stream = new CountingStream(new byte[] { (byte)'h', (byte)'i' });
-            Dalronia.IO.ImageSource source = new Dalronia.IO.ImageSource(stream, new Uri("http://example.com/a.txt"), null, null, "a", true, true, null);
+            // A source the fallback reads is kept, and given back while cached.
+            MemoryStream png = new MemoryStream();
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(1, 1))
+                bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            CountingStream stream = new CountingStream(png.ToArray());
+            Dalronia.IO.ImageSource source = new Dalronia.IO.ImageSource(stream, new Uri("http://example.com/a.png"), null, null, "a", true, true, null);
             FormattedResult read = context.Resources.Load(source, new Log(), Box(0, 0, 1, 1));
-            Assert.Empty(read.Pages);
+            Assert.Single(read.Pages);
             Assert.Same(read, context.Resources.Load(source, new Log(), Box(0, 0, 1, 1)));
 
             first.ApplyState(form.ActiveState, Box(1, 1, 2, 2));

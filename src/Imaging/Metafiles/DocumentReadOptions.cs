@@ -4,14 +4,19 @@ namespace Dalronia.Imaging.Metafiles
 
     /// <summary>
     /// Read options for a document loaded as a resource, such as an embedded one; Parent is the
-    /// document it is embedded in.
+    /// document it is embedded in. Its pages become forms of the context, not output pages.
     /// </summary>
     internal class DocumentReadOptions : ReadOptions
     {
-        public DocumentReadOptions(BoundingBox bounds, RenderContext context, Log log) : base(context)
+        public DocumentReadOptions(BoundingBox bounds, RenderContext context, Log log) : base(bounds, context)
         {
         }
 
         public FormattedResult Parent { get; set; }
+
+        protected override StatefulGraphics CreatePage(BoundingBox box)
+        {
+            return Context.Forms.Add(box);
+        }
     }
 }

@@ -7,8 +7,13 @@ namespace Dalronia.Imaging.Metafiles
     /// </summary>
     internal class FormatSink : ReadOptions
     {
-        public FormatSink(BoundingBox bounds, RenderContext context, Log log) : base(context)
+        public FormatSink(BoundingBox bounds, RenderContext context, Log log) : base(bounds, context)
         {
+        }
+
+        protected override StatefulGraphics CreatePage(BoundingBox box)
+        {
+            return Context.Pages.Add(box);
         }
     }
 }

@@ -1,22 +1,22 @@
+using Dalronia.Export.Svg;
+
 namespace Dalronia.Imaging.Metafiles
 {
-    using Dalronia.Export.Svg;
-
     /// <summary>
-    /// One page of a read document and the surface it was drawn on.
+    /// One page of a read document: its box and the graphics it was drawn into.
     /// </summary>
     internal class ImagePage
     {
-        private readonly StatefulGraphics dest;
-
-        public ImagePage(StatefulGraphics dest)
+        public ImagePage(FormattedResult document, BoundingBox bbox)
         {
-            this.dest = dest;
+            this.BBox = bbox;
         }
 
-        public StatefulGraphics Dest
-        {
-            get { return dest; }
-        }
+        public BoundingBox BBox { get; set; }
+
+        /// <summary>
+        /// Set when the page is begun.
+        /// </summary>
+        public StatefulGraphics Dest { get; set; }
     }
 }

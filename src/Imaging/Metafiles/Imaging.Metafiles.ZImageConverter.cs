@@ -57,7 +57,7 @@ namespace Dalronia.Imaging.Metafiles
         /// <summary>
         /// Creates an object model of the image in the specified stream object.
         /// </summary>
-        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions) {
+        public FormattedResult Read(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions) {
             ImageSource image = null;
             Stream uncompressed = null;
             try
@@ -86,7 +86,7 @@ namespace Dalronia.Imaging.Metafiles
 
                 // The "+z" suffix gives the decompressed image a key distinct from its compressed
                 // source.
-                image = new ImageSource(uncompressed, new Uri(source.Location), ct, source.Parent, source.Key + "+z", true, false, source.Settings);
+                image = new ImageSource(uncompressed, new Uri(source.Uri), ct, source.Parent, source.Key + "+z", true, false, source.Settings);
                 if (!string.IsNullOrEmpty(ext)) image.Extension = ext;
                 return readOptions.Context.Resources.Append(image, readOptions, log, formatOptions);
             }

@@ -1,16 +1,16 @@
 namespace Dalronia.Imaging.Metafiles
 {
-    using System.Collections.Generic;
     using Dalronia.IO;
 
     /// <summary>
-    /// A reader of a stream format. Read gives null for data that is not its format.
+    /// A reader of a stream format, chosen by extension (with its dot) or MIME type, either list
+    /// may be null, or by trying it. Read gives null for data that is not its format.
     /// </summary>
     internal interface InputFormat : FormatDescriptor
     {
-        IEnumerable<string> Extensions { get; }
+        string[] FileExtensions { get; }
 
-        IEnumerable<string> MimeTypes { get; }
+        string[] MimeTypes { get; }
 
         FormattedResult Read(ImageSource source, ReadOptions options, Log log, BoundingBox bounds);
     }

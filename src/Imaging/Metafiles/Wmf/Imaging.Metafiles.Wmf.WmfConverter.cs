@@ -32,11 +32,14 @@ namespace Dalronia.Imaging.Metafiles.Wmf
             get { return ContentTypes; }
         }
 
-        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions)
+        public FormattedResult Read(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions)
         {
+            // Other data is not this format's, also when it is tried on every source.
+            if (!Dalronia.Drawing.n02A9.n02AC.WmfParser.IsWmf(source.GetStream()))
+                return null;
             // When the settings ask for raster WMF handling, the whole job goes to the fallback
             // converter and nothing else in this method runs.
-            if (readOptions.Context.Settings[Configuration.ConfigurationKey.GeneralInput].RasterWmf)
+            if (((Configuration.GeneralInputOptions)readOptions.Context.Configuration[Configuration.ConfigurationKey.GeneralInput]).RasterWmf)
                 return fallback.Convert(source, readOptions, log, formatOptions);
 
             FormattedResult image = new FormattedResult(source);
