@@ -6,7 +6,7 @@ namespace Dalronia
     /// A read cursor over attribute text: numbers and tokens are read at a position that the
     /// caller carries along.
     /// </summary>
-    internal class DataSpan
+    internal partial class DataSpan
     {
         private readonly string text;
 

@@ -3,7 +3,7 @@ namespace Dalronia.Drawing
     /// <summary>
     /// A 2-D affine matrix in PDF and GDI+ order: x' = m11*x + m21*y + dx, y' = m12*x + m22*y + dy.
     /// </summary>
-    internal class AffineTransform
+    internal partial class AffineTransform
     {
         private readonly double m11, m12, m21, m22, dx, dy;
 

@@ -3,7 +3,7 @@ namespace Dalronia.Drawing
     /// <summary>
     /// Dash and gap lengths in turn; the last entry is the phase, e.g. { 3, 1, 0 }.
     /// </summary>
-    internal class DashStyle
+    internal partial class DashStyle
     {
         private readonly double[] dashes;
 

@@ -10,6 +10,8 @@ namespace Dalronia.Drawing
     {
         Fill = 1,
         Stroke = 2,
-        FillStroke = Fill | Stroke
+        FillStroke = Fill | Stroke,
+        // Every part the element has.
+        Default = FillStroke
     }
 }

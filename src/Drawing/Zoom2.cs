@@ -6,7 +6,7 @@ namespace Dalronia.Drawing
     /// The key of a drawing layer: a path of levels, compared level by level, so that layers are
     /// drawn in key order and a nested key sorts just after its parent (e.g. 1 &lt; 1.5 &lt; 2).
     /// </summary>
-    internal class Zoom2 : IEquatable<Zoom2>, IComparable<Zoom2>
+    internal partial class Zoom2 : IEquatable<Zoom2>, IComparable<Zoom2>
     {
         public static readonly Zoom2 Empty = new Zoom2(new double[0]);
 

@@ -8,7 +8,7 @@ namespace Dalronia.Mapping
 	/// A font face: its names, metrics in font units, encoding and glyphs. Subclasses fill the
 	/// protected fields in their constructors.
 	/// </summary>
-	internal abstract class Font
+	internal abstract partial class Font
 	{
 		protected FontFamilyNames family;
 		protected string fontName;

@@ -8,9 +8,9 @@ namespace Dalronia.Text
     /// Built text: its characters with their styles and, once finished, a glyph for each
     /// character.
     /// </summary>
-    internal class TextObject
+    internal partial class TextObject
     {
-        internal class GlyphInfo
+        internal partial class GlyphInfo
         {
             public char Character;
             public Font Font;

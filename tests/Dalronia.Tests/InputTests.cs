@@ -6,7 +6,9 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Dalronia.Configuration;
+using Dalronia.Document.Import;
 using Dalronia.Drawing;
+using Dalronia.Drawing.Colors;
 using Dalronia.Export;
 using Dalronia.Export.Output.Graphics;
 using Dalronia.Export.Svg;
@@ -290,6 +292,102 @@ namespace Dalronia.Tests
             new Random(1).NextBytes(noise);
             Assert.Throws<InvalidDataException>(() => context.Append(Source(noise, "file:///d/x.bin"), log, null));
             Assert.Contains("Unknown input format.", Messages(log.Root));
+        }
+
+        /// <summary>
+        /// The page-description format: the importer loads the resources and applies the layers
+        /// of one page.
+        /// </summary>
+        private class PageFormat : XmlInputFormat
+        {
+            private readonly FormatDispatcher dispatcher;
+
+            public PageFormat(FormatDispatcher dispatcher)
+            {
+                this.dispatcher = dispatcher;
+                RootElements = new[] { new RootElement("urn:page", dispatcher.XmlContext.GetName("page")) };
+            }
+
+            public string Name { get { return "page"; } }
+            public IEnumerable<RootElement> RootElements { get; private set; }
+            public IEnumerable<KeyValuePair<Tag, Tag>> TagMap { get { return new KeyValuePair<Tag, Tag>[0]; } }
+            public IEnumerable<string> MimeTypes { get { return null; } }
+
+            public FormattedResult Read(XmlNode root, XmlReadOptions xmlOptions, ReadOptions options, Log log, BoundingBox bounds)
+            {
+                XmlElement page = (XmlElement)root;
+                DocumentImporter importer = new DocumentImporter(new ResourceNames(dispatcher.XmlContext));
+                FormattedResult result = new FormattedResult(null);
+                ImagePage imagePage = new ImagePage(result, bounds);
+                int state = options.BeginPage(bounds, imagePage);
+                importer.LoadResources((XmlElement)page.Children[0], options.Context, dispatcher.Storage);
+                importer.ApplyLayers(page, options.Dest);
+                result.Pages.Add(imagePage);
+                options.EndPage(state);
+                return result;
+            }
+        }
+
+        [Fact]
+        public void ImporterAppliesResourcesAndLayersOfAPageDescription()
+        {
+            RenderContext context = NewContext();
+            FormatDispatcher dispatcher = context.Resources.loader;
+            dispatcher.Register(new PageFormat(dispatcher));
+            string afm = Convert.ToBase64String(Encoding.ASCII.GetBytes("StartFontMetrics 4.1\nFontName Helvetica\nEndFontMetrics\n"));
+            string xml = "<page xmlns='urn:page'><resources>" +
+                "<calgray name='g' white-point='0.95 1 1.09' black-point='0 0 0' gamma='2'/>" +
+                "<image name='i'>" + Convert.ToBase64String(Png(4, 2)) + "</image>" +
+                "<font name='f'>" + afm + "</font>" +
+                "<form name='fm' bounds='0 0 10 10'><layer z-index='1'><group><path d='M 0 0 L 10 10' stroke='sRGB(0,0,1)'/></group></layer></form>" +
+                "<gradient name='gr' transform='1 0 0 1 0 0' shading-type='0' extend='1' start='0 0 0' end='10 0 0' " +
+                "stops='0 sRGB(1,0,0) sRGB(1,0,0);1 sRGB(0,0,1) sRGB(0,0,1)'/>" +
+                "</resources><layers><layer z-index='1'><group transform='1 0 0 1 5 5'>" +
+                "<path d='M 0 0 L 100 0 L 100 50 Z' fill='{g}(0.5)' stroke='sRGB(1,0,0)' stroke-width='2' stroke-dasharray='3 1' stroke-dashoffset='1'/>" +
+                "<group clip='M 0 0 L 9 0 L 9 9 Z'><path d='M 0 0 Q 5 10 10 0 R 50 50 10' fill='{gr}'/></group>" +
+                "<text transform='1 0 0 1 30 40' fill='sRGB(0,0,0)' glyphs='Hi' fonts='{f}' advances='10;5'/>" +
+                "<bitmap id='i' bounds='0 0 20 10'/>" +
+                "<form form='{fm}' bounds='0 0 10 10'/>" +
+                "</group></layer></layers></page>";
+            FormattedResult result = context.Append(Source(Encoding.UTF8.GetBytes(xml), null), new Log(), new BoundingBox(0, 0, 200, 100));
+
+            GroupElement root = Single(result).ActiveState.Content;
+            Assert.Equal(5, root.Transform.Transform(0, 0).X);
+            List<DisposableGraphics> items = root.Children;
+            Assert.Equal(new[] { GraphicsKind.Path, GraphicsKind.Group, GraphicsKind.Text, GraphicsKind.Bitmap, GraphicsKind.Form }, items.Select(i => i.Kind).ToArray());
+
+            PathElement shape = (PathElement)items[0];
+            Assert.IsType<CalGray>(shape.Fill.color.ColorSpace);
+            Assert.Equal(new double[] { 0.5 }, shape.Fill.color.Components);
+            Assert.Equal(new double[] { 1, 0, 0 }, shape.Stroke.color.Components);
+            Assert.Equal(2, shape.Stroke.Width);
+            Assert.Equal(new double[] { 3, 1, 1 }, shape.Stroke.DashStyle.Dashes);
+            Assert.Equal(new[] { 0.0, 0, 100, 0, 100, 50 }, PointsOf(shape).SelectMany(p => new[] { p.X, p.Y }).ToArray());
+
+            GroupElement clipped = (GroupElement)items[1];
+            Assert.Single(clipped.Clip.Items);
+            PathElement curves = (PathElement)clipped.Children.Single();
+            Assert.Equal(2, ((GradientBrush)curves.Fill.color.ColorSpace).Stops.Count);
+            // The circle starts on its right.
+            Assert.Equal(new Point2(60, 50), PointsOf(curves)[1]);
+
+            TextElement text = (TextElement)items[2];
+            Assert.Equal(new Point2(30, 40), text.Transform.Transform(0, 0));
+            List<Dalronia.Text.TextObject.GlyphInfo> glyphs = text.Text.Start.Owner.Glyphs;
+            Assert.Equal("Hi", new string(glyphs.Select(g => g.Character).ToArray()));
+            Assert.Equal(new[] { 10.0, 5 }, glyphs.Select(g => g.Advance).ToArray());
+            Assert.Equal("Helvetica", glyphs[0].Font.FontName);
+
+            BitmapElement bitmap = (BitmapElement)items[3];
+            Assert.IsType<Dalronia.Drawing.Graphics.ImageSource>(bitmap.Bitmap);
+            Assert.Equal(20, bitmap.Position.Width);
+            FormGraphics form = (FormGraphics)items[4];
+            Assert.Equal(GraphicsKind.Path, ((GroupElement)form.Form.Content).Children.Single().Kind);
+        }
+
+        private static StatefulGraphics Single(FormattedResult result)
+        {
+            return result.Pages.Single().Dest;
         }
 
         private static string Messages(LogStage stage)

@@ -30,7 +30,7 @@ namespace Dalronia.Document.Import
 		{
 			names = resourceNames;
 		}
-		private string GetAttribute(XmlElement element, Dalronia.Xml.KeywordAttributeBase name)
+		private string GetAttribute(XmlElement element, Dalronia.Xml.NameIndex name)
 		{
 			XmlAttribute attribute = element.Attributes[name];
 			if (attribute == null)
@@ -132,7 +132,7 @@ namespace Dalronia.Document.Import
 				singleFloat = NumberParser.ReadDouble(value);
 			value = GetAttribute(element, names.StrokeDashArray);
 			if (value != null)
-				r.Dash = new DashPattern(NumberParser.ParseDoubles(value), singleFloat);
+				r.DashStyle = new DashStyle(NumberParser.ParseDoubles(value), singleFloat);
 			return r;
 		}
 		private int ReadRunInt(DataSpan value, ref int position, out int count)
@@ -320,10 +320,10 @@ namespace Dalronia.Document.Import
 						y1 = ReadDouble(data, ref i);
 						x = lastPoint.X = ReadDouble(data, ref i);
 						y = lastPoint.Y = ReadDouble(data, ref i);
-						p.QuadratcTo(x1, y1, x, y);
+						p.QuadraticCurveTo(x1, y1, x, y);
 						break;
 					case 'R':
-						p.Round(ReadDouble(data, ref i),
+						p.Circle(ReadDouble(data, ref i),
 						ReadDouble(data, ref i),
 						ReadDouble(data, ref i));
 						break;
@@ -534,7 +534,7 @@ namespace Dalronia.Document.Import
 				glyphInfos.Add(new TextObject.GlyphInfo(glyph, new FontEncoding(font, charCode), TextOptions.None, flags));
 			}
 			TextObject textObject = new TextObject(glyphInfos, advanceValues, offsetXValues, offsetYValues, charSpacingValues, wordSpacingValues, levelValues, codeValues, scaleValues);
-			TextLayout layout = new TextLayout(textObject.GetRuns(), textObject.GetMetrics());
+			TextLayout layout = new TextLayout(new TextRun(textObject, 0), new TextRun(textObject, textObject.Length));
 			return new TextElement(layout, DrawingDefaults.Default, new Canvas(fill, stroke), renderMode, transform);
 		}
 		private BitmapElement ReadBitmap(XmlElement bitmap)
@@ -584,19 +584,19 @@ namespace Dalronia.Document.Import
 				switch (child.Name.LocalName.Id)
 				{
 					case 3972:
-						r.Items.Add(ReadPath(child));
+						r.Children.Add(ReadPath(child));
 						break;
 					case 5454:
-						r.Items.Add(ReadText(child));
+						r.Children.Add(ReadText(child));
 						break;
 					case 473:
-						r.Items.Add(ReadBitmap(child));
+						r.Children.Add(ReadBitmap(child));
 						break;
 					case 2252:
-						r.Items.Add(ReadForm(child));
+						r.Children.Add(ReadForm(child));
 						break;
 					case 2384:
-						r.Items.Add(ReadGroup(child));
+						r.Children.Add(ReadGroup(child));
 						break;
 				}
 			return r;
@@ -741,7 +741,7 @@ namespace Dalronia.Document.Import
 							throw new Exception("Incorrect image");
 						if (content == null)
 						{
-							image = new ImageSource(uri, null);
+							image = new Dalronia.Drawing.Graphics.ImageSource(uri, null);
 							images[name] = image;
 						}
 						else
@@ -750,7 +750,7 @@ namespace Dalronia.Document.Import
 							bytes = Convert.FromBase64String(content);
 							stream.Write(bytes, 0, bytes.Length);
 							stream.Seek(0, System.IO.SeekOrigin.Begin);
-							image = new ImageSource(stream, uri, null);
+							image = new Dalronia.Drawing.Graphics.ImageSource(stream, uri, null);
 							images[name] = image;
 						}
 						break;

@@ -43,12 +43,12 @@ namespace Dalronia.Drawing.Colors {
         /// <summary>
         /// Linear light to the sRGB curve, clipped to 0..1.
         /// </summary>
-        private static double Encode(double v) {
+        internal static double Encode(double v) {
             v = Math.Min(Math.Max(v, 0), 1);
             return v <= 0.0031308 ? 12.92 * v : 1.055 * Math.Pow(v, 1 / 2.4) - 0.055;
         }
 
-        private static double Decode(double v) {
+        internal static double Decode(double v) {
             return v <= 0.04045 ? v / 12.92 : Math.Pow((v + 0.055) / 1.055, 2.4);
         }
     }

@@ -4,7 +4,7 @@ namespace Dalronia.Drawing.Graphics
     /// An image held as a GDI+ image; a loaded image reads its stream lazily, so the stream stays
     /// open while the image is used.
     /// </summary>
-    internal class ImageSource : Image2
+    internal partial class ImageSource : Image2
     {
         private readonly System.Drawing.Image image;
 

@@ -6,7 +6,7 @@ namespace Dalronia.Drawing.Graphics
     /// <summary>
     /// A path built call by call; each call is kept as a segment in call order.
     /// </summary>
-    internal class PathGeometry<T> : PathBase<T> where T : INumberBase<T>
+    internal partial class PathGeometry<T> : PathBase<T> where T : INumberBase<T>
     {
         private readonly List<PathSegment<T>> segments = new List<PathSegment<T>>();
 

@@ -9,7 +9,7 @@ namespace Dalronia.Export.Output.Graphics
     /// The graphics state. Its fill and stroke styles are copied before a change, so elements
     /// already drawn keep the styles they were drawn with.
     /// </summary>
-    internal class Canvas
+    internal partial class Canvas
     {
         private FillStyle fill = new FillStyle(null);
         private StrokeStyle stroke = new StrokeStyle();

@@ -5,7 +5,7 @@ namespace Dalronia.Export.Output.Graphics
     /// <summary>
     /// How an area is filled.
     /// </summary>
-    internal class FillStyle
+    internal partial class FillStyle
     {
         internal Color2 color;
 

@@ -8,10 +8,10 @@ namespace Dalronia.Export.Output.Graphics
     /// <summary>
     /// Elements drawn under one transform, clip and visibility; disposing the group disposes them.
     /// </summary>
-    internal class GroupElement : DisposableGraphics
+    internal partial class GroupElement : DisposableGraphics
     {
-        private readonly AffineTransform transform;
-        private readonly GeometryFactory clip;
+        private AffineTransform transform;
+        private GeometryFactory clip;
         private readonly OptionalContentExpression optionalContent;
         private readonly List<DisposableGraphics> children = new List<DisposableGraphics>();
 
@@ -28,11 +28,13 @@ namespace Dalronia.Export.Output.Graphics
         public AffineTransform Transform
         {
             get { return transform; }
+            set { transform = value; }
         }
 
         public GeometryFactory Clip
         {
             get { return clip; }
+            set { clip = value; }
         }
 
         public OptionalContentExpression OptionalContent

@@ -6,7 +6,7 @@ namespace Dalronia.Export.Output.Graphics
     /// <summary>
     /// How a line is drawn.
     /// </summary>
-    internal class StrokeStyle
+    internal partial class StrokeStyle
     {
         internal Color2 color;
 

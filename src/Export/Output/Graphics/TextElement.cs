@@ -7,7 +7,7 @@ namespace Dalronia.Export.Output.Graphics
     /// A line of text placed by a transform from text space; a null fill or stroke means that part
     /// is not painted.
     /// </summary>
-    internal class TextElement : DisposableGraphics
+    internal partial class TextElement : DisposableGraphics
     {
         private readonly TextLayout text;
         private readonly FillStyle fill;
