@@ -19,5 +19,21 @@ namespace Dalronia
         public abstract int Encode(byte[] data, int offset, int length);
 
         public abstract void Flush();
+
+        /// <summary>
+        /// The output of the last Encode call; its length is what Encode returned.
+        /// </summary>
+        internal byte[] EncodedData
+        {
+            get { return encodedData; }
+        }
+
+        /// <summary>
+        /// The name written in a stream's /Filter entry, e.g. "/FlateDecode".
+        /// </summary>
+        internal virtual string Name
+        {
+            get { return null; }
+        }
     }
 }

@@ -55,5 +55,16 @@ namespace Dalronia.PDF
     /// </summary>
     public const string W = "W n";
     public const string ClipEvenOddNoFill = "W* n";
+    public const string ConcatMatrix = "cm";
+    public const string BeginText = "BT";
+    public const string EndText = "ET";
+    public const string SetFont = "Tf";
+    public const string SetTextMatrix = "Tm";
+    public const string MoveText = "Td";
+    public const string SetCharacterSpacing = "Tc";
+    public const string SetWordSpacing = "Tw";
+    public const string SetHorizontalScaling = "Tz";
+    public const string SetTextRise = "Ts";
+    public const string SetTextRenderingMode = "Tr";
   }
 }

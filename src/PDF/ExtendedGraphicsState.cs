@@ -103,26 +103,26 @@ namespace Dalronia.PDF
 		internal void Save(PdfObjectWriter writer)
 		{
 			writer.BeginDictionary();
-			writer.Dictionary.WriteName("/Type", "/ExtGState");
-			writer.Dictionary.WriteNumber("/ca", fillAlpha);
-			writer.Dictionary.WriteNumber("/CA", strokeAlpha);
+			writer.Dictionary.AddName("/Type", "/ExtGState");
+			writer.Dictionary.AddNumber("/ca", fillAlpha);
+			writer.Dictionary.AddNumber("/CA", strokeAlpha);
 			// Fixed blend mode and overprint entries; only the alphas and the soft mask vary per
 			// state.
-			writer.Dictionary.WriteName("/BM", "/Compatible");
-			writer.Dictionary.WriteBoolean("/AIS", false);
-			writer.Dictionary.WriteBoolean("/OP", false);
-			writer.Dictionary.WriteBoolean("/op", false);
-			writer.Dictionary.WriteBoolean("/SA", true);
-			writer.Dictionary.WriteNumber("/OPM", 1);
+			writer.Dictionary.AddName("/BM", "/Compatible");
+			writer.Dictionary.AddBoolean("/AIS", false);
+			writer.Dictionary.AddBoolean("/OP", false);
+			writer.Dictionary.AddBoolean("/op", false);
+			writer.Dictionary.AddBoolean("/SA", true);
+			writer.Dictionary.AddNumber("/OPM", 1);
 
 			if (mask != null)
 			{
-				writer.Dictionary.WriteReference("/SMask", mask);
+				writer.Dictionary.AddReference("/SMask", mask);
 			}
 			else
 			{
 				// Writes /None explicitly when there is no mask.
-				writer.Dictionary.WriteName("/SMask", "/None");
+				writer.Dictionary.AddName("/SMask", "/None");
 			}
 
 			writer.Dictionary.Close();

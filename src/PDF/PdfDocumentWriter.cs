@@ -125,11 +125,11 @@ namespace Dalronia.PDF
 					profile = IccRegistry.Instance.Items[this.settings.RegistryName];
 				else if (this.settings.IccProfile != "")
 				{
-					iccProfile = new IccProfile(new FileStream(this.settings.IccProfile, FileMode.Open));
+					using (FileStream file = new FileStream(this.settings.IccProfile, FileMode.Open))
+						iccProfile = new IccProfile(file);
 				}
 				else
 				{
-					this.log.Write(Log.PriorityEnum.Error, "Invalid ICC Profile", this.settings);
 					string iccName = "sRGB_IEC61966-2-1_no_black_scaling.icc";
 					foreach (string str in System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceNames())
 					{
@@ -138,6 +138,8 @@ namespace Dalronia.PDF
 							iccProfile = new IccProfile(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(str));
 						}
 					}
+					if (iccProfile == null)
+						this.log.Write(Log.PriorityEnum.Error, "Invalid ICC Profile", this.settings);
 				}
 			}
 
@@ -146,9 +148,9 @@ namespace Dalronia.PDF
 				this.log.ReportError(new InvalidOperationException("Invalid ICC Profile"), this.stageId);
 			}
 
-			// Reached with a custom registry and no profile path; the bundled sRGB profile may
-			// still have been loaded above.
-			if (this.settings.RegistryName == "custom" && this.settings.IccProfile == "" && this.settings.Conformance != PdfConformance.Default)
+			// Reached with a custom registry and no profile path only when the bundled sRGB
+			// profile is missing too.
+			if (this.settings.RegistryName == "custom" && this.settings.IccProfile == "" && iccProfile == null && this.settings.Conformance != PdfConformance.Default)
 				this.log.Write(Log.PriorityEnum.Error, "Both registriy name and profile are empty. Conformance hasn't been applied.", this.settings);
 			// A registry profile is checked first, then a file or resource profile; whichever is
 			// found sets the conformance. Otherwise the default conformance stays.
@@ -478,7 +480,8 @@ namespace Dalronia.PDF
 			}
 			// The alpha cache is reset to opaque whenever the mask changes. A mask with Flatness
 			// other than -1 is written as a constant fill alpha instead of a soft mask.
-			if (!ReferenceEquals(this.states.Peek().ExtState.Mask, group.Mask) && this.conformance.AllowsTransparency)
+			bool masked = !ReferenceEquals(this.states.Peek().ExtState.Mask, group.Mask) && this.conformance.AllowsTransparency;
+			if (masked)
 			{
 				this.states.Peek().ExtState.FillAlpha = 1.0;
 				this.states.Peek().ExtState.StrokeAlpha = 1.0;
@@ -565,9 +568,8 @@ namespace Dalronia.PDF
 				this.writer.Content.EndText();
 			if (group.Clip != null && AffineTransform.IsIdentity(group.Transform))
 				this.writer.Content.RestoreState();
-			// This Q matches the q from the transparency step above only when the mask change was
-			// what triggered that q.
-			if (group.Mask != null && this.conformance.AllowsTransparency)
+			// This Q matches the q from the transparency step above.
+			if (masked)
 				this.writer.Content.RestoreState();
 			if (!AffineTransform.IsIdentity(group.Transform))
 				this.writer.Content.RestoreState();
@@ -1055,11 +1057,10 @@ namespace Dalronia.PDF
 					this.writer.Array.AddReference(this.signer.WriteSignatureField(this.writer));
 				}
 				// Links are gathered per page through VisitLink, which also adds each link's
-				// reference to /Annots, and are written out right after the page by WriteLinks.
+				// reference to /Annots (once), and are written out right after the page by
+				// WriteLinks.
 				this.links.Clear();
 				page.VisitLinks(this);
-				foreach (var link in page.Links)
-					this.writer.Array.AddReference(link);
 				this.writer.Array.Close();
 			}
 			this.writer.Dictionary.Close();
@@ -1311,9 +1312,13 @@ namespace Dalronia.PDF
 					this.writer.BeginDictionary();
 					this.writer.Dictionary.AddString("/Title", item.Title);
 					var goTo = item.Action as Actions.GoToAction;
-					if (goTo != null)
+					if (goTo != null && goTo.Target is Destination)
 					{
 						this.writer.Dictionary.AddString("/Dest", ((Destination)goTo.Target).Key.Name);
+					}
+					else if (goTo != null)
+					{
+						this.WriteExplicitDestination(goTo.Target as ExplicitDestination);
 					}
 					else
 					{
@@ -1793,7 +1798,6 @@ namespace Dalronia.PDF
 			this.writer.BeginDictionary();
 			string version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
 			this.writer.Dictionary.AddString("/Producer", "Dalronia XML2PDF " + version);
-			this.writer.Dictionary.AddString("/Title", string.Empty);
 			if (this.context.Metadata != null)
 			{
 				if (this.context.Metadata.Author != null)
@@ -1959,53 +1963,7 @@ namespace Dalronia.PDF
 						}
 						else
 						{
-							var bookmark = goTo.Target as ExplicitDestination;
-							this.writer.Dictionary.BeginArray("/Dest");
-							if (bookmark != null)
-							{
-								this.writer.Array.AddReference(bookmark.Page);
-								switch (bookmark.PageMode)
-								{
-									case ExplicitDestination.FitMode.Fit:
-										this.writer.Array.AddName("/Fit");
-										break;
-									case ExplicitDestination.FitMode.FitB:
-										this.writer.Array.AddName("/FitB");
-										break;
-									case ExplicitDestination.FitMode.FitBH:
-										this.writer.Array.AddName("/FitBH");
-										this.writer.Array.AddNumber(bookmark.Top);
-										break;
-									case ExplicitDestination.FitMode.FitBV:
-										this.writer.Array.AddName("/FitBV");
-										this.writer.Array.AddNumber(bookmark.Left);
-										break;
-									case ExplicitDestination.FitMode.FitH:
-										this.writer.Array.AddName("/FitH");
-										this.writer.Array.AddNumber(bookmark.Top);
-										break;
-									case ExplicitDestination.FitMode.FitR:
-										this.writer.Array.AddName("/FitR");
-										this.writer.Array.AddNumber(bookmark.Left);
-										this.writer.Array.AddNumber(bookmark.Bottom);
-										this.writer.Array.AddNumber(bookmark.Right);
-										this.writer.Array.AddNumber(bookmark.Top);
-										break;
-									case ExplicitDestination.FitMode.FitV:
-										this.writer.Array.AddName("/FitV");
-										this.writer.Array.AddNumber(bookmark.Left);
-										break;
-									case ExplicitDestination.FitMode.XYZ:
-										this.writer.Array.AddName("/XYZ");
-										this.writer.Array.AddNumber(bookmark.Left);
-										this.writer.Array.AddNumber(bookmark.Top);
-										this.writer.Array.AddNumber(bookmark.Zoom);
-										break;
-								}
-							}
-							else
-								throw new InvalidOperationException("Invaild explicit destination");
-							this.writer.Array.Close();
+							this.WriteExplicitDestination(goTo.Target as ExplicitDestination);
 						}
 					}
 					else
@@ -2025,6 +1983,59 @@ namespace Dalronia.PDF
 				this.writer.Dictionary.Close();
 				this.writer.EndObject();
 			}
+		}
+
+		/// <summary>
+		/// The /Dest array of an explicit destination, for links and bookmarks alike.
+		/// </summary>
+		private void WriteExplicitDestination(ExplicitDestination bookmark)
+		{
+			this.writer.Dictionary.BeginArray("/Dest");
+			if (bookmark != null)
+			{
+				this.writer.Array.AddReference(bookmark.Page);
+				switch (bookmark.PageMode)
+				{
+					case ExplicitDestination.FitMode.Fit:
+						this.writer.Array.AddName("/Fit");
+						break;
+					case ExplicitDestination.FitMode.FitB:
+						this.writer.Array.AddName("/FitB");
+						break;
+					case ExplicitDestination.FitMode.FitBH:
+						this.writer.Array.AddName("/FitBH");
+						this.writer.Array.AddNumber(bookmark.Top);
+						break;
+					case ExplicitDestination.FitMode.FitBV:
+						this.writer.Array.AddName("/FitBV");
+						this.writer.Array.AddNumber(bookmark.Left);
+						break;
+					case ExplicitDestination.FitMode.FitH:
+						this.writer.Array.AddName("/FitH");
+						this.writer.Array.AddNumber(bookmark.Top);
+						break;
+					case ExplicitDestination.FitMode.FitR:
+						this.writer.Array.AddName("/FitR");
+						this.writer.Array.AddNumber(bookmark.Left);
+						this.writer.Array.AddNumber(bookmark.Bottom);
+						this.writer.Array.AddNumber(bookmark.Right);
+						this.writer.Array.AddNumber(bookmark.Top);
+						break;
+					case ExplicitDestination.FitMode.FitV:
+						this.writer.Array.AddName("/FitV");
+						this.writer.Array.AddNumber(bookmark.Left);
+						break;
+					case ExplicitDestination.FitMode.XYZ:
+						this.writer.Array.AddName("/XYZ");
+						this.writer.Array.AddNumber(bookmark.Left);
+						this.writer.Array.AddNumber(bookmark.Top);
+						this.writer.Array.AddNumber(bookmark.Zoom);
+						break;
+				}
+			}
+			else
+				throw new InvalidOperationException("Invaild explicit destination");
+			this.writer.Array.Close();
 		}
 
 		internal long MeasureElementLength(FormObject formObject, PageResources pageResources)

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Text;
+using Dalronia.Configuration;
 
 namespace Dalronia.PDF
 {
@@ -11,7 +13,7 @@ namespace Dalronia.PDF
 	/// Buffer and on to the PDFBufferedStream, and the file ends with a classic cross-reference
 	/// table and the trailer.
 	/// </summary>
-	internal class PdfObjectWriter
+	internal partial class PdfObjectWriter
 	{
 		internal class XrefEntry
 		{
@@ -24,6 +26,18 @@ namespace Dalronia.PDF
 			{
 				this.Key = key;
 				this.Number = number;
+			}
+
+			/// <summary>
+			/// Raised by WriteCrossReference for an entry still unwritten, so that its handler
+			/// writes the object; a handler finds the entry written when another ran first.
+			/// </summary>
+			internal event Action<PdfObjectWriter, XrefEntry> Writing;
+
+			internal void RaiseWriting(PdfObjectWriter writer)
+			{
+				if (this.Writing != null)
+					this.Writing(writer, this);
 			}
 		}
 
@@ -78,6 +92,38 @@ namespace Dalronia.PDF
 				this.writer.WriteReference(target);
 			}
 
+			public void AddBoolean(string key, bool value)
+			{
+				this.writer.Write(key);
+				this.writer.Write(value ? "true" : "false");
+			}
+
+			/// <summary>
+			/// A hex string, encrypted like every string of the object unless encrypt is false.
+			/// </summary>
+			public void AddHexString(string key, byte[] value, bool encrypt)
+			{
+				this.writer.Write(key);
+				this.writer.WriteHexString(value, encrypt);
+			}
+
+			public void AddRectangle(string key, BoundingBox box)
+			{
+				this.AddNumbers(key, new double[] { box.Left, box.Bottom, box.Right, box.Top });
+			}
+
+			public void BeginArray(string key)
+			{
+				this.writer.Write(key);
+				this.writer.BeginArray();
+			}
+
+			public void BeginDictionary(string key)
+			{
+				this.writer.Write(key);
+				this.writer.BeginDictionary();
+			}
+
 			public void Close()
 			{
 				this.writer.CloseContainer(false);
@@ -93,6 +139,50 @@ namespace Dalronia.PDF
 				this.writer = writer;
 			}
 
+			public void AddReference(object target)
+			{
+				this.writer.WriteReference(target);
+			}
+
+			public void AddString(string value)
+			{
+				this.writer.WriteString(value);
+			}
+
+			public void AddName(string name)
+			{
+				this.writer.Write(name);
+			}
+
+			public void AddNumber(double value)
+			{
+				this.writer.Write(FormatNumber(value));
+			}
+
+			/// <summary>
+			/// The numbers as items of this array, without brackets of their own.
+			/// </summary>
+			public void AddNumbers(double[] values)
+			{
+				foreach (double value in values)
+					this.AddNumber(value);
+			}
+
+			public void AddHexString(byte[] value)
+			{
+				this.writer.WriteHexString(value, true);
+			}
+
+			public void BeginArray()
+			{
+				this.writer.BeginArray();
+			}
+
+			public void BeginDictionary()
+			{
+				this.writer.BeginDictionary();
+			}
+
 			public void Close()
 			{
 				this.writer.CloseContainer(true);
@@ -101,6 +191,14 @@ namespace Dalronia.PDF
 
 		private readonly PDFBufferedStream stream;
 		private readonly Dictionary<object, XrefEntry> entries = new Dictionary<object, XrefEntry>();
+		// The key that encrypts the strings and streams of the object being written; null
+		// outside objects, without encryption and in the encryption dictionary itself.
+		private EncryptionDictionary encryption;
+		private int objectNumber;
+		private bool encrypting;
+		// Where the data of the open stream starts in Buffer, and whether it skips the filters.
+		private int dataStart;
+		private bool rawData;
 		// true for an open array, false for an open dictionary.
 		private readonly Stack<bool> containers = new Stack<bool>();
 		private readonly DictionaryWriter dictionary;
@@ -116,6 +214,20 @@ namespace Dalronia.PDF
 		/// The numbered objects in number order (object n at index n - 1).
 		/// </summary>
 		internal readonly List<XrefEntry> Objects = new List<XrefEntry>();
+
+		/// <summary>
+		/// The filters the next stream's data goes through; WriteFilters names them in the
+		/// stream's dictionary and the data, once written, empties the list.
+		/// </summary>
+		internal readonly IList<StreamFilter> Filters = new List<StreamFilter>();
+
+		internal readonly PdfOutputSettings settings;
+
+		/// <summary>
+		/// The key of the ICC-based sRGB colour space that sRGB colours and transparency groups
+		/// refer to.
+		/// </summary>
+		internal readonly Drawing.Colors.ColorSpace sRGB = Drawing.Colors.sRGB.Instance;
 
 		internal PdfObjectWriter(PDFBufferedStream stream)
 		{
@@ -208,10 +320,11 @@ namespace Dalronia.PDF
 			{
 				if (c > '~')
 				{
-					StringBuilder hex = new StringBuilder("<FEFF");
-					foreach (char u in value)
-						hex.Append(((int)u).ToString("X4"));
-					this.Write(hex.Append('>').ToString());
+					byte[] bytes = new byte[2 + value.Length * 2];
+					bytes[0] = 0xFE;
+					bytes[1] = 0xFF;
+					Encoding.BigEndianUnicode.GetBytes(value, 0, value.Length, bytes, 2);
+					this.WriteHexString(bytes, true);
 					return;
 				}
 			}
@@ -219,10 +332,16 @@ namespace Dalronia.PDF
 		}
 
 		/// <summary>
-		/// A literal string of the bytes, with (, ) and \ escaped and CR written as \r.
+		/// A literal string of the bytes, with (, ) and \ escaped and CR written as \r; in hex
+		/// when it has to be encrypted.
 		/// </summary>
 		internal void WriteString(byte[] value)
 		{
+			if (this.encrypting)
+			{
+				this.WriteHexString(value, true);
+				return;
+			}
 			StringBuilder text = new StringBuilder("(");
 			foreach (byte b in value)
 			{
@@ -236,6 +355,29 @@ namespace Dalronia.PDF
 			this.Write(text.Append(')').ToString());
 		}
 
+		/// <summary>
+		/// A hex string; inside an encrypted object it is encrypted unless encrypt is false.
+		/// </summary>
+		internal void WriteHexString(byte[] value, bool encrypt)
+		{
+			if (encrypt && this.encrypting)
+				value = this.encryption.Encrypt(this.objectNumber, value);
+			this.Write("<" + Convert.ToHexString(value) + ">");
+		}
+
+		internal void WriteNumber(long value)
+		{
+			this.Write(value.ToString(CultureInfo.InvariantCulture));
+		}
+
+		/// <summary>
+		/// A date for XMP: 2024-01-31T14:25:00+01:00.
+		/// </summary>
+		internal static string FormatXmpDate(DateTime date)
+		{
+			return date.ToString("yyyy-MM-dd'T'HH:mm:ssK", CultureInfo.InvariantCulture);
+		}
+
 		internal void WriteHeader()
 		{
 			// The comment's bytes above 127 mark the file as binary.
@@ -247,12 +389,15 @@ namespace Dalronia.PDF
 			XrefEntry entry = this.GetEntry(key);
 			entry.Offset = this.Position;
 			this.Buffer.Append(entry.Number.ToString(CultureInfo.InvariantCulture)).Append(" 0 obj\n");
+			this.objectNumber = entry.Number;
+			this.encrypting = this.encryption != null && !ReferenceEquals(key, this.encryption);
 		}
 
 		internal void EndObject()
 		{
 			this.Buffer.Append("\nendobj\n");
 			this.Flush();
+			this.encrypting = false;
 		}
 
 		internal void BeginDictionary()
@@ -279,10 +424,98 @@ namespace Dalronia.PDF
 		/// </summary>
 		internal void WriteStream(byte[] data)
 		{
+			this.BeginStream();
+			this.WriteData(this.encrypting ? this.encryption.Encrypt(this.objectNumber, data) : data);
+			this.Buffer.Append('\r');
+			this.EndStream();
+		}
+
+		/// <summary>
+		/// Writes the data read from the stream (from its start when it can seek) through the
+		/// filters unless raw, and encrypted if encrypt; returns the length written.
+		/// </summary>
+		internal long WriteStream(Stream data, bool raw, bool encrypt)
+		{
+			MemoryStream copy = new MemoryStream();
+			if (data.CanSeek)
+				data.Position = 0;
+			data.CopyTo(copy);
+			byte[] bytes = raw ? copy.ToArray() : this.ApplyFilters(copy.GetBuffer(), (int)copy.Length);
+			if (encrypt && this.encrypting)
+				bytes = this.encryption.Encrypt(this.objectNumber, bytes);
+			this.BeginStream();
+			this.WriteData(bytes);
+			this.Buffer.Append('\r');
+			this.EndStream();
+			return bytes.Length;
+		}
+
+		/// <summary>
+		/// Names the filters of the next stream in the open dictionary.
+		/// </summary>
+		internal void WriteFilters()
+		{
+			if (this.Filters.Count == 0)
+				return;
+			this.Dictionary.BeginArray("/Filter");
+			foreach (StreamFilter filter in this.Filters)
+				this.Write(filter.Name);
+			this.Array.Close();
+		}
+
+		internal void BeginStream()
+		{
 			this.Buffer.Append("\nstream\r\n");
+		}
+
+		internal void EndStream()
+		{
+			this.Buffer.Append("\nendstream");
+		}
+
+		/// <summary>
+		/// Starts the data of a stream: what Buffer gets until EndData is the data, which goes
+		/// out through the filters (unless raw) and the encryption.
+		/// </summary>
+		internal void BeginData(bool raw)
+		{
+			this.Flush();
+			this.dataStart = this.Buffer.Length;
+			this.rawData = raw;
+		}
+
+		internal void EndData()
+		{
+			byte[] data = Encoding.Latin1.GetBytes(this.Buffer.ToString(this.dataStart, this.Buffer.Length - this.dataStart));
+			this.Buffer.Length = this.dataStart;
+			if (!this.rawData)
+				data = this.ApplyFilters(data, data.Length);
+			if (this.encrypting)
+				data = this.encryption.Encrypt(this.objectNumber, data);
+			this.WriteData(data);
+		}
+
+		private void WriteData(byte[] data)
+		{
 			this.Flush();
 			this.stream.Write(data, 0, data.Length);
-			this.Buffer.Append("\r\nendstream");
+		}
+
+		/// <summary>
+		/// Encodes with the filters, the last named first (decoding undoes them in the order
+		/// named), and empties the list.
+		/// </summary>
+		private byte[] ApplyFilters(byte[] data, int length)
+		{
+			for (int i = this.Filters.Count - 1; i >= 0; i--)
+			{
+				length = this.Filters[i].Encode(data, 0, length);
+				data = this.Filters[i].EncodedData;
+			}
+			this.Filters.Clear();
+			if (data.Length != length)
+				System.Array.Resize(ref data, length);
+			return data;
 		}
 
 		/// <summary>
@@ -299,6 +532,11 @@ namespace Dalronia.PDF
 		/// </summary>
 		internal void WriteCrossReference()
 		{
+			for (int i = 0; i < this.Objects.Count; i++)
+			{
+				if (this.Objects[i].Offset < 0)
+					this.Objects[i].RaiseWriting(this);
+			}
 			long start = this.Position;
 			this.Buffer.Append("xref\n0 ").Append(this.Objects.Count + 1).Append("\n0000000000 65535 f\r\n");
 			foreach (XrefEntry entry in this.Objects)

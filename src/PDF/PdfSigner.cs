@@ -8,12 +8,31 @@ using System.Text;
 namespace Dalronia.PDF
 {
 	/// <summary>
-	/// Signs a PDF while it is written: WriteSignatureField writes the signature field and the
-	/// signature dictionary with /ByteRange and /Contents placeholders, and Sign, given the
-	/// finished file, fills in the byte ranges and a detached CMS signature of them.
+	/// Signs a PDF while it is written: WriteSignatureField has the signature field and the
+	/// signature dictionary, with /ByteRange and /Contents placeholders, written among the last
+	/// objects, and Sign, given the finished file, fills in the byte ranges and a detached CMS
+	/// signature of them.
 	/// </summary>
 	internal class PdfSigner
 	{
+		internal enum SignatureType
+		{
+			Approval,
+			DocMDP
+		}
+
+		/// <summary>
+		/// The changes a certifying signature allows (the DocMDP /P value): none, filling in
+		/// forms and signing, or those and annotating.
+		/// </summary>
+		internal enum CertificationLevel
+		{
+			NotCertified,
+			NoChanges,
+			FormFilling,
+			FormFillingAndAnnotations
+		}
+
 		/// <summary>
 		/// The signing certificate (PKCS#12 with its private key) and the signer's details.
 		/// </summary>
@@ -23,6 +42,12 @@ namespace Dalronia.PDF
 			public string SignerName { get; set; }
 			public string SignerLocation { get; set; }
 			public string SigningReason { get; set; }
+			public CertificationLevel CertificationLevel { get; set; }
+
+			public SignatureType Type
+			{
+				get { return this.CertificationLevel == CertificationLevel.NotCertified ? SignatureType.Approval : SignatureType.DocMDP; }
+			}
 
 			/// <summary>
 			/// Loads the certificate; false when the file cannot be read with the password or
@@ -50,16 +75,71 @@ namespace Dalronia.PDF
 		private readonly object signature = new object();
 		private long byteRangeOffset;
 		private long contentsOffset;
+		private bool registered;
 
 		public CertificateSigner Signer { get; set; }
 
+		public bool IsEnabled
+		{
+			get { return this.Signer != null; }
+		}
+
 		/// <summary>
-		/// Writes the signature field (merged with an invisible widget) and the signature
-		/// dictionary, and returns the field's key for the page's /Annots and the form's /Fields.
-		/// Must be called between objects.
+		/// The page whose /Annots holds the signature widget (its /P).
+		/// </summary>
+		public object SignedPage { private get; set; }
+
+		/// <summary>
+		/// Returns the signature field's key for a page's /Annots and the form's /Fields; the
+		/// field and the signature dictionary are written when the cross-reference table is.
 		/// </summary>
 		public object WriteSignatureField(PdfObjectWriter writer)
 		{
+			if (!this.registered)
+			{
+				this.registered = true;
+				writer.GetEntry(this.field).Writing += this.WriteObjects;
+			}
+			return this.field;
+		}
+
+		/// <summary>
+		/// Called before the catalog's dictionary opens: makes sure the field is written even
+		/// when no page took the widget. The catalog's entries come from WriteAcroForm and
+		/// WritePermissions.
+		/// </summary>
+		public void Prepare(PdfObjectWriter writer, System.Collections.Generic.Dictionary<string, object> catalog)
+		{
+			this.WriteSignatureField(writer);
+		}
+
+		/// <summary>
+		/// The catalog's /AcroForm: the signature field, with SignaturesExist and AppendOnly.
+		/// </summary>
+		public void WriteAcroForm(PdfObjectWriter writer)
+		{
+			writer.Dictionary.BeginDictionary("/AcroForm");
+			writer.Dictionary.BeginArray("/Fields");
+			writer.Array.AddReference(this.field);
+			writer.Array.Close();
+			writer.Dictionary.AddNumber("/SigFlags", 3);
+			writer.Dictionary.Close();
+		}
+
+		/// <summary>
+		/// The catalog's /Perms of a certifying signature.
+		/// </summary>
+		public void WritePermissions(PdfObjectWriter writer)
+		{
+			writer.Dictionary.BeginDictionary("/Perms");
+			writer.Dictionary.AddReference("/DocMDP", this.signature);
+			writer.Dictionary.Close();
+		}
+
+		private void WriteObjects(PdfObjectWriter writer, PdfObjectWriter.XrefEntry entry)
+		{
+			if (entry.Offset >= 0)
+				return;
 			writer.BeginObject(this.field);
 			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/Annot");
@@ -70,6 +150,8 @@ namespace Dalronia.PDF
 			writer.Dictionary.AddNumber("/F", 132);
 			writer.Dictionary.AddNumbers("/Rect", new double[] { 0, 0, 0, 0 });
 			writer.Dictionary.AddReference("/V", this.signature);
+			if (this.SignedPage != null)
+				writer.Dictionary.AddReference("/P", this.SignedPage);
 			writer.Dictionary.Close();
 			writer.EndObject();
 
@@ -85,6 +167,20 @@ namespace Dalronia.PDF
 			if (!string.IsNullOrEmpty(this.Signer.SigningReason))
 				writer.Dictionary.AddString("/Reason", this.Signer.SigningReason);
 			writer.Dictionary.AddDate("/M", DateTime.Now);
+			if (this.Signer.Type == SignatureType.DocMDP)
+			{
+				writer.Dictionary.BeginArray("/Reference");
+				writer.Array.BeginDictionary();
+				writer.Dictionary.AddName("/Type", "/SigRef");
+				writer.Dictionary.AddName("/TransformMethod", "/DocMDP");
+				writer.Dictionary.BeginDictionary("/TransformParams");
+				writer.Dictionary.AddName("/Type", "/TransformParams");
+				writer.Dictionary.AddNumber("/P", (int)this.Signer.CertificationLevel);
+				writer.Dictionary.AddName("/V", "/1.2");
+				writer.Dictionary.Close();
+				writer.Dictionary.Close();
+				writer.Array.Close();
+			}
 			writer.Write("/ByteRange");
 			writer.Buffer.Append(' ');
 			this.byteRangeOffset = writer.Position;
@@ -95,7 +191,6 @@ namespace Dalronia.PDF
 			writer.Buffer.Append('<').Append('0', ContentsSize * 2).Append('>');
 			writer.Dictionary.Close();
 			writer.EndObject();
-			return this.field;
 		}
 
 		/// <summary>

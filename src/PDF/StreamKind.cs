@@ -1,0 +1,13 @@
+namespace Dalronia.PDF
+{
+	/// <summary>
+	/// What a stream holds, which decides the filters it is written with.
+	/// </summary>
+	internal enum StreamKind
+	{
+		Content,
+		File,
+		Encoded,
+		Image
+	}
+}
