@@ -21,5 +21,14 @@ namespace Dalronia.Collections
             this.Insert(hash, item, 1);
             return item;
         }
+
+        /// <summary>
+        /// The stored items (without their counts), in the order they were first added.
+        /// </summary>
+        public new System.Collections.Generic.IEnumerator<T> GetEnumerator()
+        {
+            foreach (System.Collections.Generic.KeyValuePair<T, int> entry in (CountedMap<T, int>)this)
+                yield return entry.Key;
+        }
     }
 }

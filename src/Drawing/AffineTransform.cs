@@ -56,6 +56,21 @@ namespace Dalronia.Drawing
 
         public static readonly AffineTransform Identity = new AffineTransform();
 
+        public double M11 { get { return m11; } }
+        public double M12 { get { return m12; } }
+        public double M21 { get { return m21; } }
+        public double M22 { get { return m22; } }
+        public double OffsetX { get { return dx; } }
+        public double OffsetY { get { return dy; } }
+
+        /// <summary>
+        /// second applied first and then first: Multiply(a, b) = a.Multiply(b).
+        /// </summary>
+        public static AffineTransform Multiply(AffineTransform first, AffineTransform second)
+        {
+            return first.Multiply(second);
+        }
+
         public static bool IsIdentity(AffineTransform t)
         {
             return t.m11 == 1 && t.m12 == 0 && t.m21 == 0 && t.m22 == 1 && t.dx == 0 && t.dy == 0;

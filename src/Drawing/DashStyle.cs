@@ -16,5 +16,16 @@ namespace Dalronia.Drawing
         {
             get { return dashes; }
         }
+
+        public override bool Equals(object obj)
+        {
+            DashStyle other = obj as DashStyle;
+            return other != null && EqualityHelper.Equals(dashes, other.dashes);
+        }
+
+        public override int GetHashCode()
+        {
+            return EqualityHelper.GetHashCode(dashes);
+        }
     }
 }

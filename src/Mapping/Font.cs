@@ -43,6 +43,28 @@ namespace Dalronia.Mapping
 			get { return fontName; }
 		}
 
+		public FontFamilyNames FontFamilyNames
+		{
+			get { return family; }
+		}
+
+		/// <summary>
+		/// A font with a program of its own can be written with only the glyphs used.
+		/// </summary>
+		public bool CanSubset
+		{
+			get { return data != null; }
+		}
+
+		/// <summary>
+		/// True for a font whose licence keeps it out of documents. None of the fonts read here
+		/// carries such a restriction: the standard fonts are never embedded.
+		/// </summary>
+		internal static bool IsRestricted(Font font)
+		{
+			return false;
+		}
+
 		public FontStyle Style
 		{
 			get

@@ -8,7 +8,7 @@ namespace Dalronia.Mapping
 	/// <summary>
 	/// Class to encapsulate the internal standard PDF Core 14 fonts.
 	/// </summary>
-	internal class StandardFont : Font
+	internal partial class StandardFont : Font
 	{
 		#region Private fields
 

@@ -7,7 +7,8 @@ using Dalronia.Configuration;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
-using Dalronia.Drawing.Navigation;
+using Dalronia.Drawing.Destinations;
+using Dalronia.Drawing.Jumps;
 using Dalronia.Drawing.OptionalContent;
 using Dalronia.Drawing.Text;
 using Dalronia.Export;
@@ -631,11 +632,9 @@ namespace Dalronia.PDF
 				this.writer.Content.SetTextRenderingMode(text.RenderingMode);
 				this.states.Peek().TextState.RenderingMode = text.RenderingMode;
 			}
-			var textUnprocessed = new Dalronia.Text.TextCursor(text.Text.Buffer);
-			int num = 65535;
-			if (!textUnprocessed.MoveNext(text.Text.End, num))
+			if (text.Text.End.Index <= text.Text.Start.Index)
 				return;
-			num = 234;
+			int num = 234;
 			this.textRenderer.Render(text, num);
 		}
 
@@ -656,13 +655,13 @@ namespace Dalronia.PDF
 		{
 			if (fill == null || IsInvisible(fill.color))
 				return;
-			Color2 color = fill.Color;
+			Color2 color = fill.color;
 			ExtendedGraphicsState extState = CreateFillState(fill);
 			if (extState != null)
 				this.writer.Content.SetGraphicsState(this.resources.GetName(extState));
 			// The colour operator is skipped when the cached fill colour is unchanged. The
 			// extended graphics state above is still applied, because alpha is tracked separately.
-			if (fill.Color.Equals(this.states.Peek().PathState.FillColor))
+			if (fill.color.Equals(this.states.Peek().PathState.FillColor))
 				return;
 			this.states.Peek().PathState.FillColor = fill.color;
 			color = this.conformance.ConvertColor(color);
@@ -690,6 +689,7 @@ namespace Dalronia.PDF
 					break;
 				case ColorSpaceKind.Shading:
 				case ColorSpaceKind.Pattern:
+				case ColorSpaceKind.Gradient:
 					this.writer.Content.SetFillColorSpace("/Pattern");
 					this.writer.Content.SetFillColor(this.resources.GetName(color.ColorSpace));
 					break;
@@ -710,11 +710,10 @@ namespace Dalronia.PDF
 		{
 			if (stroke == null || this.IsInvisible(stroke.color))
 				return;
-			this.ApplyStrokeColor(stroke.Color);
-			// The cache compares Thickness, but the operator writes Width.
-			if (this.states.Peek().PathState.LineWidth != stroke.Thickness)
+			this.ApplyStrokeColor(stroke.color);
+			if (this.states.Peek().PathState.LineWidth != stroke.Width)
 			{
-				this.states.Peek().PathState.LineWidth = stroke.Thickness;
+				this.states.Peek().PathState.LineWidth = stroke.Width;
 				this.writer.Content.SetLineWidth(stroke.Width);
 			}
 			if (this.states.Peek().PathState.LineCap != stroke.LineCap)
@@ -722,7 +721,7 @@ namespace Dalronia.PDF
 				this.states.Peek().PathState.LineCap = stroke.LineCap;
 				switch (stroke.LineCap)
 				{
-					case LineCap2.Square:
+					case LineCap2.Projecting:
 						this.writer.Content.SetLineCap(2);
 						break;
 					case LineCap2.Round:
@@ -735,16 +734,16 @@ namespace Dalronia.PDF
 			}
 			if (this.states.Peek().PathState.LineJoin != stroke.LineJoin)
 			{
-				this.states.Peek().PathState.LineJoin = stroke.Join;
+				this.states.Peek().PathState.LineJoin = stroke.LineJoin;
 				switch (stroke.LineJoin)
 				{
-					case LineJoinStyle.Bevel:
+					case LineCap2.Projecting:
 						this.writer.Content.SetLineJoin(2);
 						break;
-					case LineJoinStyle.Round:
+					case LineCap2.Round:
 						this.writer.Content.SetLineJoin(1);
 						break;
-					case LineJoinStyle.Miter:
+					case LineCap2.Cut:
 						this.writer.Content.SetLineJoin(0);
 						break;
 				}
@@ -786,6 +785,7 @@ namespace Dalronia.PDF
 				{
 					case ColorSpaceKind.Shading:
 					case ColorSpaceKind.Pattern:
+					case ColorSpaceKind.Gradient:
 						this.writer.Content.SetStrokeColorSpace("/Pattern");
 						this.writer.Content.SetStrokeColor(this.resources.GetName(color.ColorSpace));
 						break;
@@ -1221,16 +1221,16 @@ namespace Dalronia.PDF
 				{
 					if (dst is CosDestination)
 					{
-						writer.Array.AddString(dst.Key.Name);
+						writer.Array.AddString(dst.Label.Name);
 						((CosDestination)dst).Value.Save(writer);
 					}
 					else if (dst.Positions.Count > 0)
 					{
-						this.writer.Array.AddString(dst.Key.Name);
+						this.writer.Array.AddString(dst.Label.Name);
 						this.writer.Array.BeginArray();
 						// Named destinations use /XYZ with null left and null zoom, so only the
 						// top coordinate is fixed.
-						dst.GetLocation(out var page, out var point);
+						dst.TryGetTopPosition(out var page, out var point);
 						this.writer.Array.AddReference(page);
 						this.writer.Array.AddName("/XYZ");
 						this.writer.Array.AddName("null");
@@ -1278,9 +1278,9 @@ namespace Dalronia.PDF
 					{
 						Target = parent
 					};
-					// Integer keys index the COS dictionary for the parent, previous and next
-					// links; the targets are resolved when the dictionary is saved.
-					cosNode.Dictionary[205] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
+					// The parent, previous and next links point at writer keys; the targets are
+					// resolved when the dictionary is saved.
+					cosNode.Dictionary["Parent"] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
 
 					//check Prev
 					if (i != 0)
@@ -1289,7 +1289,7 @@ namespace Dalronia.PDF
 						{
 							Target = bookmarks.Items[i - 1]
 						};
-						cosNode.Dictionary[211] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
+						cosNode.Dictionary["Prev"] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
 					}
 
 					//check Next
@@ -1299,7 +1299,7 @@ namespace Dalronia.PDF
 						{
 							Target = bookmarks.Items[i + 1]
 						};
-						cosNode.Dictionary[175] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
+						cosNode.Dictionary["Next"] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
 					}
 					//save Node
 					this.writer.BeginObject(cosNode);
@@ -1311,20 +1311,20 @@ namespace Dalronia.PDF
 					this.writer.BeginObject(item);
 					this.writer.BeginDictionary();
 					this.writer.Dictionary.AddString("/Title", item.Title);
-					var goTo = item.Action as Actions.GoToAction;
-					if (goTo != null && goTo.Target is Destination)
+					var goTo = item.Marker as GotoPair;
+					if (goTo != null && goTo.Label is TagLayout)
 					{
-						this.writer.Dictionary.AddString("/Dest", ((Destination)goTo.Target).Key.Name);
+						this.writer.Dictionary.AddString("/Dest", ((TagLayout)goTo.Label).Label.Name);
 					}
 					else if (goTo != null)
 					{
-						this.WriteExplicitDestination(goTo.Target as ExplicitDestination);
+						this.WriteExplicitDestination(goTo.Label as PageDestination);
 					}
 					else
 					{
 						this.writer.Dictionary.BeginDictionary("/A");
 						this.writer.Dictionary.AddName("/S", "/URI");
-						this.writer.Dictionary.AddString("/URI", ((Actions.UriAction)item.Action).Uri);
+						this.writer.Dictionary.AddString("/URI", ((UriAction)item.Marker).Uri);
 						this.writer.Dictionary.Close();
 					}
 					this.writer.Dictionary.AddReference("/Parent", parent);
@@ -1336,13 +1336,13 @@ namespace Dalronia.PDF
 					{
 						this.writer.Dictionary.AddReference("/Next", bookmarks.Items[i + 1]);
 					}
-					if (item.Children.Items.Count != 0)
+					if (item.Entries.Items.Count != 0)
 					{
-						this.writer.Dictionary.AddReference("/First", bookmarks.Items[i].Children.Items[0]);
-						this.writer.Dictionary.AddReference("/Last", bookmarks.Items[i].Children.Items[bookmarks.Items[i].Children.Items.Count - 1]);
+						this.writer.Dictionary.AddReference("/First", bookmarks.Items[i].Entries.Items[0]);
+						this.writer.Dictionary.AddReference("/Last", bookmarks.Items[i].Entries.Items[bookmarks.Items[i].Entries.Items.Count - 1]);
 						// /Count is positive, which means children are shown open, and it counts
 						// only the direct children.
-						this.writer.Dictionary.AddNumber("/Count", bookmarks.Items[i].Children.Items.Count);
+						this.writer.Dictionary.AddNumber("/Count", bookmarks.Items[i].Entries.Items.Count);
 					}
 					if (item.Color != null)
 					{
@@ -1369,7 +1369,7 @@ namespace Dalronia.PDF
 			// Children are written after all their siblings, one level at a time.
 			for (int i = 0; i < bookmarks.Items.Count; i++)
 			{
-				WriteOutlineItems(bookmarks.Items[i].Children, bookmarks.Items[i]);
+				WriteOutlineItems(bookmarks.Items[i].Entries, bookmarks.Items[i]);
 			}
 		}
 
@@ -1386,7 +1386,7 @@ namespace Dalronia.PDF
 						this.writer.Content.SetLineWidth(outlineFont.StrokeWidth);
 						this.states.Peek().PathState.LineWidth = outlineFont.StrokeWidth;
 					}
-					this.writer.Content.SetTextRenderingMode(DrawingDefaults.StrokeMode);
+					this.writer.Content.SetTextRenderingMode(DrawingDefaults.Stroke);
 				}
 				this.ApplyStrokeColor(this.states.Peek().PathState.FillColor);
 			}	
@@ -1484,9 +1484,9 @@ namespace Dalronia.PDF
 
 		private void WriteGlyphs(TextRenderer.TextRun run, int from, int to)
 		{
-			FontFamilyNames fontType = run.Glyphs[0].Font.Kind;
+			FontFamilyNames fontType = run.Glyphs[0].Font.FontFamilyNames;
 			if(fontType == FontFamilyNames.Collection)
-				fontType = (run.Glyphs[0].Font as CollectionFont).Parent.Kind;
+				fontType = (run.Glyphs[0].Font as CollectionFont).Parent.FontFamilyNames;
 
 			if (to > from)
 			{
@@ -1510,7 +1510,7 @@ namespace Dalronia.PDF
 					writer.Buffer.Append('(');
 					for (int index = from; index < to; ++index)
 					{
-						char ch = run.Text.Buffer[index];
+						char ch = run.Text[index];
 						// PDF literal strings need (, ) and \ escaped. Characters of 256 and above
 						// are dropped, because a literal string only carries single bytes.
 						if(ch == '(' || ch == ')' || ch == '\\')
@@ -1534,7 +1534,7 @@ namespace Dalronia.PDF
 					// -1 means no glyph code was resolved, so the character code is written in its
 					// place.
 					if (code == -1)
-						code = current.CharCode;
+						code = current.Character;
 					writer.Buffer.AppendHex(code);
 				}
 				writer.Buffer.Append('>');
@@ -1915,16 +1915,13 @@ namespace Dalronia.PDF
 				case GraphicsKind.Text:
 					TextElement textElement = (TextElement)cell;
 					Dalronia.Text.TextObject textObject = textElement.Text.Start.Owner;
-					int index = textElement.Text.Start.Index;
-					int endIndex = textElement.Text.End.Index;
-					while (index != endIndex)
+					int endIndex = Math.Min(textElement.Text.End.Index, textObject.Glyphs.Count);
+					// The glyphs from the start index up to, not including, the end index.
+					for (int index = textElement.Text.Start.Index; index < endIndex; index++)
 					{
-						// Advances before reading, so the glyph at the start index is skipped and
-						// the glyph at the end index is included.
-						index = textObject.Glyphs.NextIndex(index);
-						Dalronia.Text.TextObject.GlyphInfo info = textObject.Glyphs.Items[index];
-						if (ResolveFontWidths && info.Glyph != null && info.Glyph.GlyphCode == -1 && info.Glyph.Font.CanSubset)
-							info.Glyph.GlyphCode = info.Glyph.Mapping.GetGlyphCode(info.Glyph.Character);
+						Dalronia.Text.TextObject.GlyphInfo info = textObject.Glyphs[index];
+						if (ResolveFontWidths && info.Font != null && info.GlyphCode == -1 && info.Font.CanSubset)
+							info.GlyphCode = info.Font.Encoding.GetGlyph(info.Character);
 					}
 					break;
 			}
@@ -1951,26 +1948,26 @@ namespace Dalronia.PDF
 				this.writer.Dictionary.AddRectangle("/Rect", position.BBox);
 				// /F 4 is the Print flag. /Border 0 0 0 below hides the border.
 				this.writer.Dictionary.AddNumber("/F", 4);
-				this.writer.Dictionary.AddNumbers("/QuadPoints", new double[]{position.X1, position.Y1, position.X2, position.Y2, position.X3, position.Y3, position.X4, position.Y4});
+				this.writer.Dictionary.AddNumbers("/QuadPoints", new double[]{position.X0, position.Y0, position.X1, position.Y1, position.X2, position.Y2, position.X3, position.Y3});
 				if (gp.Action != null)
 				{
-					var goTo = gp.Action as Actions.GoToAction;
+					var goTo = gp.Action as GotoPair;
 					if (goTo != null)
 					{
-						if (goTo.Target is Destination)
+						if (goTo.Label is TagLayout)
 						{
-							this.writer.Dictionary.AddString("/Dest", ((Destination)goTo.Target).Key.Name);
+							this.writer.Dictionary.AddString("/Dest", ((TagLayout)goTo.Label).Label.Name);
 						}
 						else
 						{
-							this.WriteExplicitDestination(goTo.Target as ExplicitDestination);
+							this.WriteExplicitDestination(goTo.Label as PageDestination);
 						}
 					}
 					else
 					{
 						this.writer.Dictionary.BeginDictionary("/A");
 						this.writer.Dictionary.AddName("/S", "/URI");
-						this.writer.Dictionary.AddString("/URI", ((Actions.UriAction)gp.Action).Uri);
+						this.writer.Dictionary.AddString("/URI", ((UriAction)gp.Action).Uri);
 						this.writer.Dictionary.Close();
 					}
 				}
@@ -1988,7 +1985,7 @@ namespace Dalronia.PDF
 		/// <summary>
 		/// The /Dest array of an explicit destination, for links and bookmarks alike.
 		/// </summary>
-		private void WriteExplicitDestination(ExplicitDestination bookmark)
+		private void WriteExplicitDestination(PageDestination bookmark)
 		{
 			this.writer.Dictionary.BeginArray("/Dest");
 			if (bookmark != null)
@@ -1996,36 +1993,36 @@ namespace Dalronia.PDF
 				this.writer.Array.AddReference(bookmark.Page);
 				switch (bookmark.PageMode)
 				{
-					case ExplicitDestination.FitMode.Fit:
+					case PageDestination.DestinationMode.Fit:
 						this.writer.Array.AddName("/Fit");
 						break;
-					case ExplicitDestination.FitMode.FitB:
+					case PageDestination.DestinationMode.FitB:
 						this.writer.Array.AddName("/FitB");
 						break;
-					case ExplicitDestination.FitMode.FitBH:
+					case PageDestination.DestinationMode.FitBH:
 						this.writer.Array.AddName("/FitBH");
 						this.writer.Array.AddNumber(bookmark.Top);
 						break;
-					case ExplicitDestination.FitMode.FitBV:
+					case PageDestination.DestinationMode.FitBV:
 						this.writer.Array.AddName("/FitBV");
 						this.writer.Array.AddNumber(bookmark.Left);
 						break;
-					case ExplicitDestination.FitMode.FitH:
+					case PageDestination.DestinationMode.FitH:
 						this.writer.Array.AddName("/FitH");
 						this.writer.Array.AddNumber(bookmark.Top);
 						break;
-					case ExplicitDestination.FitMode.FitR:
+					case PageDestination.DestinationMode.FitR:
 						this.writer.Array.AddName("/FitR");
 						this.writer.Array.AddNumber(bookmark.Left);
 						this.writer.Array.AddNumber(bookmark.Bottom);
 						this.writer.Array.AddNumber(bookmark.Right);
 						this.writer.Array.AddNumber(bookmark.Top);
 						break;
-					case ExplicitDestination.FitMode.FitV:
+					case PageDestination.DestinationMode.FitV:
 						this.writer.Array.AddName("/FitV");
 						this.writer.Array.AddNumber(bookmark.Left);
 						break;
-					case ExplicitDestination.FitMode.XYZ:
+					case PageDestination.DestinationMode.XYZ:
 						this.writer.Array.AddName("/XYZ");
 						this.writer.Array.AddNumber(bookmark.Left);
 						this.writer.Array.AddNumber(bookmark.Top);

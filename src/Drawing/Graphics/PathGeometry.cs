@@ -15,6 +15,11 @@ namespace Dalronia.Drawing.Graphics
             get { return segments; }
         }
 
+        /// <summary>
+        /// What the path shows, for readers of the output (a PDF writes it as a comment).
+        /// </summary>
+        public string Description { get; set; }
+
         public void MoveTo(T x, T y)
         {
             segments.Add(new PathSegment<T>(PathSegment<T>.Operation.MoveTo, x, y));

@@ -14,6 +14,22 @@ namespace Dalronia.Export.Output.Graphics
         private FillStyle fill = new FillStyle(null);
         private StrokeStyle stroke = new StrokeStyle();
 
+        public Canvas()
+        {
+        }
+
+        /// <summary>
+        /// A state painting with these styles (a null stroke keeps the empty one) under the
+        /// identity transform, without clip.
+        /// </summary>
+        public Canvas(FillStyle fill, StrokeStyle stroke)
+        {
+            this.fill = fill;
+            if (stroke != null)
+                this.stroke = stroke;
+            Matrix = BoundsMatrix = AffineTransform.Identity;
+        }
+
         /// <summary>
         /// Clips of the drawing and of the bounds tracking; Intersect replaces them, never changes
         /// them in place, so a saved state keeps its own.

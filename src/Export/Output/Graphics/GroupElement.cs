@@ -45,6 +45,12 @@ namespace Dalronia.Export.Output.Graphics
             get { return children; }
         }
 
+        /// <summary>
+        /// A soft mask over the group; with a Flatness other than -1 it stands for that constant
+        /// opacity instead.
+        /// </summary>
+        public Dalronia.Export.Svg.StatefulGraphics Mask { get; set; }
+
         public override GraphicsKind Kind
         {
             get { return GraphicsKind.Group; }

@@ -5,5 +5,10 @@ namespace Dalronia.Export.Svg.n239C
     /// </summary>
     internal class DocumentMetadata
     {
+        public string Author { get; set; }
+
+        public string Subject { get; set; }
+
+        public string Keywords { get; set; }
     }
 }
