@@ -1,18 +1,18 @@
 namespace Dalronia.Configuration
 {
     /// <summary>
-    /// Document information for the output, used when Enabled.
+    /// Document information for the output, used when Enabled; unset texts are empty.
     /// </summary>
     internal class MetadataOptions
     {
         public bool Enabled { get; set; }
 
-        public string Title { get; set; }
+        public string Title { get; set; } = string.Empty;
 
-        public string Author { get; set; }
+        public string Author { get; set; } = string.Empty;
 
-        public string Subject { get; set; }
+        public string Subject { get; set; } = string.Empty;
 
-        public string Keywords { get; set; }
+        public string Keywords { get; set; } = string.Empty;
     }
 }
