@@ -527,15 +527,25 @@ namespace Dalronia.PDF
 		}
 
 		/// <summary>
-		/// Writes the cross-reference table, the trailer and startxref. Objects numbered but
-		/// never written are listed as free.
+		/// Writes the objects still unwritten (through their Writing handlers, or as COS objects),
+		/// then the cross-reference table, the trailer and startxref. Objects numbered but never
+		/// written are listed as free.
 		/// </summary>
 		internal void WriteCrossReference()
 		{
 			for (int i = 0; i < this.Objects.Count; i++)
 			{
-				if (this.Objects[i].Offset < 0)
-					this.Objects[i].RaiseWriting(this);
+				XrefEntry entry = this.Objects[i];
+				if (entry.Offset < 0)
+					entry.RaiseWriting(this);
+				// A COS object nothing else wrote (one copied from another file) goes as it stands.
+				Cos.PDFObject value = entry.Key as Cos.PDFObject;
+				if (entry.Offset < 0 && value != null)
+				{
+					this.BeginObject(value);
+					value.Save(this);
+					this.EndObject();
+				}
 			}
 			long start = this.Position;
 			this.Buffer.Append("xref\n0 ").Append(this.Objects.Count + 1).Append("\n0000000000 65535 f\r\n");

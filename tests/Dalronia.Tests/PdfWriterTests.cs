@@ -266,6 +266,18 @@ namespace Dalronia.Tests
                 Fill(pages[0], Rgb(0, 0, 1), 100, 130 - 50 * i, 150, 170 - 50 * i);
                 pages[0].RestoreTo(section);
             }
+            // A bookmark and a destination copied from another file, with an indirect action.
+            CosDocument source = new CosDocument();
+            PDFDict imported = new PDFDict(source), action = new PDFDict(source);
+            imported["Title"] = new PDFString(Encoding.ASCII.GetBytes("Imported"));
+            action["S"] = new PDFName("URI");
+            action["URI"] = new PDFString(Encoding.ASCII.GetBytes("http://example.org/"));
+            imported["A"] = source.AddIndirect(action);
+            context.ObjectList.Items.Add(new Dalronia.PDF.Cos.CosLevel.CosBookmark(imported, context));
+            PDFArray fitFirst = new PDFArray();
+            fitFirst.Add(new PDFNumber(0));
+            fitFirst.Add(new PDFName("Fit"));
+            context.Outlines.Destinations.Add(new Dalronia.PDF.Cos.CosLevel.CosDestination(new Tag(0, "copied"), fitFirst));
             context.States.Items.Add(new EmbeddedFile("notes.txt", "Notes", new MemoryStream(Encoding.ASCII.GetBytes("embedded text"))));
             context.Config[ConfigurationKey.Metadata] = new MetadataOptions { Enabled = true, Title = "Report", Author = "Ann" };
 
@@ -282,8 +294,12 @@ namespace Dalronia.Tests
             Assert.Same(Page(cos, 2), Get(first, "First", "Dest", 0));
             Assert.Equal("FitH", ((PDFName)Get(first, "First", "Dest", 1)).Value);
             Assert.Equal("http://example.com/", String(Get(first, "Next", "A", "URI")));
+            PDFDict copied = (PDFDict)Get(first, "Next", "Next");
+            Assert.Equal("http://example.org/", String(Get(copied, "A", "URI")));
+            Assert.Same(first.Get("Next"), copied.Get("Prev"));
             PDFArray dests = (PDFArray)Get(catalog, "Names", "Dests", "Names");
-            Assert.Equal("intro", String(dests.Get(0)));
+            Assert.Equal(new[] { "intro", "copied" }, new[] { String(dests.Get(0)), String(dests.Get(2)) });
+            Assert.Equal("Fit", ((PDFName)Get(dests, 3, 1)).Value);
             Assert.Same(Page(cos, 1), Get(dests, 1, 0));
             Assert.Equal(150, ((PDFNumber)Get(dests, 1, 3)).Value);
 
