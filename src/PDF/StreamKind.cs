@@ -5,7 +5,6 @@ namespace Dalronia.PDF
 	/// </summary>
 	internal enum StreamKind
 	{
-		Content,
 		File,
 		Encoded,
 		Image
