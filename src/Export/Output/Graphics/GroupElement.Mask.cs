@@ -1,7 +1,6 @@
 namespace Dalronia.Export.Output.Graphics
 {
     using Dalronia.Drawing;
-    using Dalronia.Export.Svg;
 
     internal partial class GroupElement
     {
@@ -12,10 +11,5 @@ namespace Dalronia.Export.Output.Graphics
             : this(state.Matrix ?? AffineTransform.Identity, state.Clip, state.Visibility)
         {
         }
-
-        /// <summary>
-        /// The graphics whose content masks the group, or null.
-        /// </summary>
-        public StatefulGraphics Mask { get; set; }
     }
 }
