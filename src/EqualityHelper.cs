@@ -162,15 +162,20 @@ namespace Dalronia
         }
 
         /// <summary>
-        /// The join as SVG names it; compact output leaves out the default, miter, as null.
+        /// The join (by the numbers PDF gives joins: Cut for miter, Projecting for bevel) as SVG
+        /// names it; compact output leaves out the default, miter, as null.
         /// </summary>
-        public static string FormatLineJoin(LineJoinStyle join, bool compact)
+        public static string FormatLineJoin(LineCap2 join, bool compact)
         {
-            if (compact && join == LineJoinStyle.Miter)
+            switch (join)
             {
-                return null;
+                case LineCap2.Round:
+                    return "round";
+                case LineCap2.Projecting:
+                    return "bevel";
+                default:
+                    return compact ? null : "miter";
             }
-            return join.ToString().ToLowerInvariant();
         }
 
         /// <summary>
@@ -227,6 +232,14 @@ namespace Dalronia
                 bytes[i] = (byte)text[i];
             }
             return bytes;
+        }
+
+        /// <summary>
+        /// Copies the rest of the source stream into the target.
+        /// </summary>
+        public static void WriteTo(System.IO.Stream source, System.IO.Stream target)
+        {
+            source.CopyTo(target);
         }
     }
 }

@@ -3,7 +3,7 @@ namespace Dalronia.Drawing
     /// <summary>
     /// A 2-D affine matrix in PDF and GDI+ order: x' = m11*x + m21*y + dx, y' = m12*x + m22*y + dy.
     /// </summary>
-    internal class AffineTransform
+    internal partial class AffineTransform
     {
         private readonly double m11, m12, m21, m22, dx, dy;
 
@@ -20,18 +20,6 @@ namespace Dalronia.Drawing
             this.dx = dx;
             this.dy = dy;
         }
-
-        public double M11 { get { return m11; } }
-
-        public double M12 { get { return m12; } }
-
-        public double M21 { get { return m21; } }
-
-        public double M22 { get { return m22; } }
-
-        public double OffsetX { get { return dx; } }
-
-        public double OffsetY { get { return dy; } }
 
         /// <summary>
         /// Maps box from onto box to, corner for corner, e.g. (0 0 1 1) onto (10 20 110 70)
@@ -67,6 +55,21 @@ namespace Dalronia.Drawing
         }
 
         public static readonly AffineTransform Identity = new AffineTransform();
+
+        public double M11 { get { return m11; } }
+        public double M12 { get { return m12; } }
+        public double M21 { get { return m21; } }
+        public double M22 { get { return m22; } }
+        public double OffsetX { get { return dx; } }
+        public double OffsetY { get { return dy; } }
+
+        /// <summary>
+        /// second applied first and then first: Multiply(a, b) = a.Multiply(b).
+        /// </summary>
+        public static AffineTransform Multiply(AffineTransform first, AffineTransform second)
+        {
+            return first.Multiply(second);
+        }
 
         public static bool IsIdentity(AffineTransform t)
         {

@@ -3,7 +3,7 @@ namespace Dalronia.Drawing
     /// <summary>
     /// Dash and gap lengths in turn; the last entry is the phase, e.g. { 3, 1, 0 }.
     /// </summary>
-    internal class DashStyle
+    internal partial class DashStyle
     {
         private readonly double[] dashes;
 
@@ -15,6 +15,17 @@ namespace Dalronia.Drawing
         public double[] Dashes
         {
             get { return dashes; }
+        }
+
+        public override bool Equals(object obj)
+        {
+            DashStyle other = obj as DashStyle;
+            return other != null && EqualityHelper.Equals(dashes, other.dashes);
+        }
+
+        public override int GetHashCode()
+        {
+            return EqualityHelper.GetHashCode(dashes);
         }
     }
 }

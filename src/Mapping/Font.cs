@@ -8,7 +8,7 @@ namespace Dalronia.Mapping
 	/// A font face: its names, metrics in font units, encoding and glyphs. Subclasses fill the
 	/// protected fields in their constructors.
 	/// </summary>
-	internal abstract class Font
+	internal abstract partial class Font
 	{
 		protected FontFamilyNames family;
 		protected string fontName;
@@ -43,7 +43,7 @@ namespace Dalronia.Mapping
 			get { return fontName; }
 		}
 
-		public FontFamilyNames Kind
+		public FontFamilyNames FontFamilyNames
 		{
 			get { return family; }
 		}
@@ -57,11 +57,29 @@ namespace Dalronia.Mapping
 		}
 
 		/// <summary>
-		/// The font program; null for a built-in font.
+		/// A font with a program of its own can be written with only the glyphs used.
 		/// </summary>
-		public FontFile Source
+		public bool CanSubset
 		{
-			get { return data == null ? null : new FontFile(null, data); }
+			get { return data != null; }
+		}
+
+		/// <summary>
+		/// Writes the whole font program as it is, so the options, which name a subset, are not
+		/// used.
+		/// </summary>
+		public void Save(System.IO.Stream stream, FontSaveOptions options)
+		{
+			stream.Write(data, 0, data.Length);
+		}
+
+		/// <summary>
+		/// True for a font whose licence keeps it out of documents. None of the fonts read here
+		/// carries such a restriction: the standard fonts are never embedded.
+		/// </summary>
+		internal static bool IsRestricted(Font font)
+		{
+			return false;
 		}
 
 		public FontStyle Style

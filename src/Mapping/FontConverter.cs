@@ -3,20 +3,20 @@ using System;
 namespace Dalronia.Mapping
 {
 	/// <summary>
-	/// Gives a font's program in a form GDI+ loads. A Type 1 program is handed on as it is: FreeType,
+	/// Gives a font whose program GDI+ loads. A Type 1 program is handed on as it is: FreeType,
 	/// which libgdiplus loads fonts with, reads Type 1 itself.
 	/// </summary>
 	internal static class FontConverter
 	{
 		/// <summary>
-		/// A built-in font has no program to convert and throws NotSupportedException.
+		/// A font without a program of its own (a built-in font) has nothing to convert and throws
+		/// NotSupportedException.
 		/// </summary>
-		public static FontFile Convert(Font font)
+		public static Font Convert(Font font)
 		{
-			FontFile program = font.Source;
-			if (program == null)
+			if (!font.CanSubset)
 				throw new NotSupportedException("The font " + font.FontName + " has no program.");
-			return program;
+			return font;
 		}
 	}
 }

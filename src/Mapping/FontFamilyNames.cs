@@ -7,8 +7,11 @@ namespace Dalronia.Mapping
 	{
 		/// <summary>One of the built-in standard PDF fonts.</summary>
 		Standard,
+		Type1,
+		Type1C,
+		Type3,
 		TrueType,
-		/// <summary>One font of a collection, whose program is its parent's.</summary>
-		CollectionFont
+		/// <summary>A face drawn through another (CollectionFont), whose kind is its parent's.</summary>
+		Collection
 	}
 }

@@ -175,7 +175,7 @@ namespace Dalronia.Tests
             page.SetStrokeColor(Red);
             page.SetLineWidth(2);
             page.SetDashArray(3, 1);
-            page.SetLineJoin(LineJoinStyle.Round);
+            page.SetLineJoin(LineCap2.Round);
             page.State.Stroke.LineCap = LineCap2.Projecting;
             page.Concatenate(new AffineTransform(1, 0, 0, 1, 5, 0));
             page.Rect(0, 0, 10, 10);

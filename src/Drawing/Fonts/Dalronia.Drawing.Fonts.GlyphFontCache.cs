@@ -52,13 +52,13 @@ namespace Dalronia.Drawing.Fonts
       {
         // A font from a collection is loaded through its parent, so all members share one family
         // entry.
-        if (font.Kind == Dalronia.Mapping.FontFamilyNames.CollectionFont)
+        if (font.FontFamilyNames == Dalronia.Mapping.FontFamilyNames.Collection)
         {
           font = ((Dalronia.Mapping.CollectionFont)font).Parent;
         }
         if (!families.ContainsKey(font))
         {
-          switch (font.Kind)
+          switch (font.FontFamilyNames)
           {
             case Dalronia.Mapping.FontFamilyNames.TrueType:
               if (!string.IsNullOrEmpty(font.Source.Path))
@@ -125,7 +125,7 @@ namespace Dalronia.Drawing.Fonts
     {
       Font font;
       if (!fonts.TryGetValue(
-          new GlyphFontCache.FontKey(run.Font, run.FontSizes[0]), out font))
+          new GlyphFontCache.FontKey(run.Font, run.FontSize[0]), out font))
       {
         FontStyle style = FontStyle.Regular;
         if ((run.Font.Style & Dalronia.Mapping.FontStyle.Italic) != 0)
@@ -137,17 +137,17 @@ namespace Dalronia.Drawing.Fonts
         {
           // A font that cannot be loaded, or whose family GDI+ names otherwise, falls back to Arial.
           FontFamily family = this[run.Font];
-          font = new Font(family, (float)run.FontSizes[0],
+          font = new Font(family, (float)run.FontSize[0],
             style, GraphicsUnit.Point);
         }
         catch (Exception)
         {
           font = new Font(
             new FontFamily("Arial"),
-            (float)run.FontSizes[0],
+            (float)run.FontSize[0],
             GraphicsUnit.Point);
         }
-        fonts.Add(new GlyphFontCache.FontKey(run.Font, run.FontSizes[0]), font);
+        fonts.Add(new GlyphFontCache.FontKey(run.Font, run.FontSize[0]), font);
       }
       return font;
     }

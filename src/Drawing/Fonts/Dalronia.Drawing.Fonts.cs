@@ -81,10 +81,10 @@ namespace Dalronia.Drawing.Fonts {
 			if(strokeText) {
 				System.Drawing.Drawing2D.GraphicsPath path=new System.Drawing.Drawing2D.GraphicsPath();
 				path.AddString(
-				  run.Character.ToString(),
+				  run.Text.ToString(),
 				  f.FontFamily,
 				  (int)f.Style,
-				  (float)run.FontSizes[0],
+				  (float)run.FontSize[0],
 				  new PointF((float)n.X, (float)n.Y-vDelta),
 				   StringFormat.GenericTypographic);
 				if(fillBrush!=null)
@@ -92,7 +92,7 @@ namespace Dalronia.Drawing.Fonts {
 				graphics.DrawPath(strokePen, path);
 			} else {
 				graphics.DrawString(
-					run.Character.ToString(),
+					run.Text.ToString(),
 					f,
 					fillBrush,
 					(float)n.X,
@@ -162,9 +162,9 @@ namespace Dalronia.Drawing.Fonts {
 			pen.MiterLimit=(float)stroke.MiterLimit;
 			ApplyDashStyle(stroke, pen);
 			switch(stroke.LineJoin) {
-				case LineJoinStyle.Bevel: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Bevel; break;
-				case LineJoinStyle.Miter: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Miter; break;
-				case LineJoinStyle.Round: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Round; break;
+				case LineCap2.Projecting: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Bevel; break;
+				case LineCap2.Cut: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Miter; break;
+				case LineCap2.Round: pen.LineJoin=System.Drawing.Drawing2D.LineJoin.Round; break;
 				default:
 					break;
 			}
@@ -188,7 +188,7 @@ namespace Dalronia.Drawing.Fonts {
 				case LineCap2.Round: pen.DashCap=System.Drawing.Drawing2D.DashCap.Round; break;
 				case LineCap2.Projecting: pen.DashCap=System.Drawing.Drawing2D.DashCap.Flat; break;
 			}
-			double[] dashStyle=stroke.DashStyle.Dashes;
+			double[] dashStyle=stroke.Dashes.Dashes;
 			if(dashStyle==null)
 				return;
 			if(dashStyle.Length<=1)

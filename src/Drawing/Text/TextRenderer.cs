@@ -1,81 +1,99 @@
 namespace Dalronia.Drawing.Text
 {
     using System;
+    using System.Collections.Generic;
     using System.Text;
     using Dalronia.Export.Output.Graphics;
+    using Dalronia.Mapping;
     using Dalronia.Text;
 
     /// <summary>
-    /// Splits a text element into runs of glyphs of one font and size, and hands each run to
-    /// RunReady with the transform that puts the run's first glyph origin, on the baseline, where
-    /// the element places it.
+    /// Cuts the glyphs of a text element into runs that share a font and size and hands each run
+    /// to RunReady with the transform that puts its first glyph in place.
     /// </summary>
     internal class TextRenderer
     {
-        public delegate void TextRunHandler(AffineTransform transform, TextRun run);
+        internal delegate void TextRunHandler(AffineTransform transform, TextRun run);
 
         /// <summary>
-        /// Characters of one font and size drawn one after another from the run's origin.
+        /// Glyphs set in one font and size, with their characters. The text state values are
+        /// one-element arrays; Adjustments gives, for each glyph, how much further than the
+        /// font's own width the layout moves after it, in units of the font size.
         /// </summary>
         internal class TextRun
         {
-            public readonly string Character;
-            public readonly Dalronia.Mapping.Font Font;
-            /// <summary>
-            /// The size of each glyph, in text space units per em.
-            /// </summary>
-            public readonly double[] FontSizes;
-
-            internal TextRun(TextObject text, int start, int count)
-            {
-                StringBuilder characters = new StringBuilder(count);
-                FontSizes = new double[count];
-                for (int i = 0; i < count; i++)
-                {
-                    characters.Append(text.Glyphs[start + i].Character);
-                    FontSizes[i] = text.Glyphs[start + i].Size;
-                }
-                Character = characters.ToString();
-                Font = text.Glyphs[start].Font;
-            }
+            public Font Font;
+            public string Text;
+            public readonly List<TextObject.GlyphInfo> Glyphs = new List<TextObject.GlyphInfo>();
+            public readonly List<double> Adjustments = new List<double>();
+            public double[] FontSize;
+            public readonly double[] HorizontalScaling = { 1 };
+            public readonly double[] CharacterSpacing = { 0 };
+            public readonly double[] WordSpacing = { 0 };
+            public readonly double[] Rise = { 0 };
         }
+
+        private readonly bool resolveWidths;
 
         public event TextRunHandler RunReady;
 
-        private readonly bool asShapes;
+        /// <summary>
+        /// Glyphs of a font this returns false for are left out (their advance still counts).
+        /// </summary>
+        public event Func<Font, bool> FontFilter;
 
         /// <summary>
-        /// Drawing glyphs as shapes gives each glyph a run of its own.
+        /// With resolveWidths the runs carry the layout's advances as adjustments (kerning, for
+        /// one); without, the fonts' own widths place the glyphs.
         /// </summary>
-        public TextRenderer(bool asShapes)
+        public TextRenderer(bool resolveWidths)
         {
-            this.asShapes = asShapes;
+            this.resolveWidths = resolveWidths;
         }
 
         /// <summary>
-        /// A run holds at most maxGlyphs glyphs. Characters the font has no glyph for are not
-        /// handed on, but their advance (0) still counts. For example "AV" in Helvetica 10 gives
-        /// one run at x 0, or as shapes "A" at 0 and "V" at 6.67.
+        /// A run ends at a change of font or size, at a glyph left out, or after maxGlyphs glyphs.
         /// </summary>
-        public void Render(TextElement text, int maxGlyphs)
+        public void Render(TextElement element, int maxGlyphs)
         {
-            TextLayout layout = text.Text;
-            TextObject owner = layout.Start.Owner;
-            TextEnumerator runs = new TextEnumerator(owner);
-            int limit = asShapes || maxGlyphs < 1 ? 1 : maxGlyphs;
-            double x = 0;
-            while (runs.MoveNext(layout.Start, layout.End.Index - layout.Start.Index))
+            TextObject text = element.Text.Start.Owner;
+            int end = Math.Min(element.Text.End.Index, text.Glyphs.Count);
+            TextRun run = null;
+            StringBuilder characters = new StringBuilder();
+            double x = 0, runX = 0;
+            for (int i = element.Text.Start.Index; i < end; i++)
             {
-                TextEnumerator.Run run = runs.Current;
-                for (int i = run.Start; i < run.Start + run.Length; i += limit)
+                TextObject.GlyphInfo glyph = text.Glyphs[i];
+                bool accepted = glyph.Font != null && (FontFilter == null || FontFilter(glyph.Font));
+                if (run != null && (!accepted || !Equals(glyph.Font, run.Font) || glyph.Size != run.FontSize[0] || run.Glyphs.Count >= maxGlyphs))
                 {
-                    int count = Math.Min(limit, run.Start + run.Length - i);
-                    if (run.IsGlyphRun && RunReady != null)
-                        RunReady(text.Transform.Multiply(new AffineTransform(1, 0, 0, 1, x, 0)), new TextRun(owner, i, count));
-                    for (int j = i; j < i + count; j++)
-                        x += owner.Glyphs[j].Advance;
+                    Emit(element, run, characters, runX);
+                    run = null;
                 }
+                if (accepted)
+                {
+                    if (run == null)
+                    {
+                        run = new TextRun { Font = glyph.Font, FontSize = new double[] { glyph.Size } };
+                        runX = x;
+                    }
+                    run.Glyphs.Add(glyph);
+                    characters.Append(glyph.Character);
+                    double width = glyph.GlyphCode >= 0 ? glyph.Font.Width(glyph.GlyphCode) * glyph.Size / 1000.0 : 0;
+                    run.Adjustments.Add(resolveWidths && glyph.Size != 0 ? (glyph.Advance - width) / glyph.Size : 0);
+                }
+                x += glyph.Advance;
             }
+            if (run != null)
+                Emit(element, run, characters, runX);
+        }
+
+        private void Emit(TextElement element, TextRun run, StringBuilder characters, double x)
+        {
+            run.Text = characters.ToString();
+            characters.Clear();
+            if (RunReady != null)
+                RunReady(element.Transform.Multiply(new AffineTransform(1, 0, 0, 1, x, 0)), run);
         }
     }
 }

@@ -638,13 +638,13 @@ namespace Dalronia.Export.Svg
 					WriteAttribute(writer, AttributeName.StrokeWidth, EqualityHelper.FormatNumber(stroke.Width, 4));
 			}
 
-			double[] arr = stroke.DashStyle.Dashes;
+			double[] arr = stroke.Dashes.Dashes;
 			if (arr != null && arr.Length > 1 && stroke.Width > 0)
 			{
 				double svgShift = 1;
 				if (ScaleDashes)
 					svgShift = stroke.Width;
-				double v = SplitDashPattern(stroke.DashStyle.Dashes, svgShift, out arr);
+				double v = SplitDashPattern(stroke.Dashes.Dashes, svgShift, out arr);
 				string c = " ";
 				if (mode) c = ",";
 				WriteAttribute(writer, AttributeName.StrokeDashArray, EqualityHelper.FormatArray(arr, c, precision));

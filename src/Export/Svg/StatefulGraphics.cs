@@ -633,7 +633,7 @@ namespace Dalronia.Export.Svg
         }
 
         public virtual void SetLineJoin(
-            LineJoinStyle join)
+            LineCap2 join)
         {
             state.LineJoin = join;
         }

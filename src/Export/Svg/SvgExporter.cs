@@ -177,8 +177,8 @@ namespace Dalronia.Export.Svg
 		}
 
 		/// <summary>
-		/// A gradient, which SVG would need elements of its own for, is named by the colour it
-		/// starts with.
+		/// A gradient or a pattern, which SVG would need elements of their own for, is named by
+		/// the colour the gradient starts with or the pattern's base colour.
 		/// </summary>
 		protected override string GetColorName(Drawing.Colors.Color2 color)
 		{
@@ -188,6 +188,8 @@ namespace Dalronia.Export.Svg
 				Drawing.Colors.GradientStop first = gradient.Stops[0];
 				return GetColorName(first.Out ?? first.InColor);
 			}
+			if (color.ColorSpace is Drawing.Colors.FormPattern)
+				return GetColorName(((Drawing.Colors.FormPattern)color.ColorSpace).BaseColor);
 			double[] rgb = color.ColorSpace.ToStandard(color).Components;
 			return "#" + ToHexByte(rgb[0]) + ToHexByte(rgb[1]) + ToHexByte(rgb[2]);
 		}
@@ -222,12 +224,12 @@ namespace Dalronia.Export.Svg
 			currentWriter.WriteAttributeString("x", Number(origin.X));
 			currentWriter.WriteAttributeString("y", Number(origin.Y));
 			currentWriter.WriteAttributeString("font-family", run.Font.FontFamily);
-			currentWriter.WriteAttributeString("font-size", Number(run.FontSizes[0]));
+			currentWriter.WriteAttributeString("font-size", Number(run.FontSize[0]));
 			if ((run.Font.Style & Mapping.FontStyle.Bold) != 0)
 				currentWriter.WriteAttributeString("font-weight", "bold");
 			if ((run.Font.Style & Mapping.FontStyle.Italic) != 0)
 				currentWriter.WriteAttributeString("font-style", "italic");
-			currentWriter.WriteString(run.Character);
+			currentWriter.WriteString(run.Text);
 			currentWriter.WriteEndElement();
 		}
 

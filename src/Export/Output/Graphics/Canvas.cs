@@ -9,10 +9,26 @@ namespace Dalronia.Export.Output.Graphics
     /// The graphics state. Its fill and stroke styles are copied before a change, so elements
     /// already drawn keep the styles they were drawn with.
     /// </summary>
-    internal class Canvas
+    internal partial class Canvas
     {
         private FillStyle fill = new FillStyle(null);
         private StrokeStyle stroke = new StrokeStyle();
+
+        public Canvas()
+        {
+        }
+
+        /// <summary>
+        /// A state painting with these styles (a null stroke keeps the empty one) under the
+        /// identity transform, without clip.
+        /// </summary>
+        public Canvas(FillStyle fill, StrokeStyle stroke)
+        {
+            this.fill = fill;
+            if (stroke != null)
+                this.stroke = stroke;
+            Matrix = BoundsMatrix = AffineTransform.Identity;
+        }
 
         /// <summary>
         /// Clips of the drawing and of the bounds tracking; Intersect replaces them, never changes
@@ -62,7 +78,7 @@ namespace Dalronia.Export.Output.Graphics
             set { EditStroke().MiterLimit = value; }
         }
 
-        public LineJoinStyle LineJoin
+        public LineCap2 LineJoin
         {
             set { EditStroke().LineJoin = value; }
         }

@@ -4,15 +4,14 @@ namespace Dalronia.Export.Output.Graphics
     using Dalronia.Drawing;
     using Dalronia.Drawing.Graphics;
     using Dalronia.Drawing.OptionalContent;
-    using Dalronia.Export.Svg;
 
     /// <summary>
     /// Elements drawn under one transform, clip and visibility; disposing the group disposes them.
     /// </summary>
-    internal class GroupElement : DisposableGraphics
+    internal partial class GroupElement : DisposableGraphics
     {
-        private readonly AffineTransform transform;
-        private readonly GeometryFactory clip;
+        private AffineTransform transform;
+        private GeometryFactory clip;
         private readonly OptionalContentExpression optionalContent;
         private readonly List<DisposableGraphics> children = new List<DisposableGraphics>();
 
@@ -29,11 +28,13 @@ namespace Dalronia.Export.Output.Graphics
         public AffineTransform Transform
         {
             get { return transform; }
+            set { transform = value; }
         }
 
         public GeometryFactory Clip
         {
             get { return clip; }
+            set { clip = value; }
         }
 
         public OptionalContentExpression OptionalContent
@@ -41,15 +42,16 @@ namespace Dalronia.Export.Output.Graphics
             get { return optionalContent; }
         }
 
-        /// <summary>
-        /// The soft mask the group is seen through; null for none.
-        /// </summary>
-        public StatefulGraphics Mask { get; set; }
-
         public List<DisposableGraphics> Children
         {
             get { return children; }
         }
+
+        /// <summary>
+        /// A soft mask over the group; with a Flatness other than -1 it stands for that constant
+        /// opacity instead.
+        /// </summary>
+        public Dalronia.Export.Svg.StatefulGraphics Mask { get; set; }
 
         public override GraphicsKind Kind
         {

@@ -6,7 +6,7 @@ namespace Dalronia.Export.Output.Graphics
     /// <summary>
     /// How a line is drawn.
     /// </summary>
-    internal class StrokeStyle
+    internal partial class StrokeStyle
     {
         internal Color2 color;
 
@@ -14,14 +14,22 @@ namespace Dalronia.Export.Output.Graphics
 
         public double MiterLimit { get; set; }
 
-        public LineJoinStyle LineJoin { get; set; }
-
         public LineCap2 LineCap { get; set; }
 
         /// <summary>
-        /// A solid line has a dash style without dashes.
+        /// The join by the numbers PDF gives joins: Cut for miter, Round, Projecting for bevel.
         /// </summary>
-        public DashStyle DashStyle { get; set; } = new DashStyle(null);
+        public LineCap2 LineJoin { get; set; }
+
+        public DashStyle DashStyle { get; set; }
+
+        /// <summary>
+        /// The dash style, or a solid line ([] 0) without one.
+        /// </summary>
+        public DashStyle Dashes
+        {
+            get { return DashStyle ?? new DashStyle(new double[] { 0 }); }
+        }
 
         internal StrokeStyle Clone()
         {
