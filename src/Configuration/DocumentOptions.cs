@@ -11,9 +11,9 @@ namespace Dalronia.Configuration
         public bool LimitResolution { get; set; }
 
         /// <summary>
-        /// In dots per inch.
+        /// In dots per inch; raster output is rendered at it, by default one pixel per point.
         /// </summary>
-        public double MaxResolution { get; set; }
+        public double MaxResolution { get; set; } = 72;
 
         public string CreationDate { get; set; }
     }

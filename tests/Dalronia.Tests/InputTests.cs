@@ -157,7 +157,7 @@ namespace Dalronia.Tests
         /// A placeable WMF of 200 x 100 units at 72 per inch: a red rectangle and an ellipse with
         /// a 2-unit blue pen, a line with the pen alone, and green text in a 20-unit Arial.
         /// </summary>
-        private static byte[] Wmf()
+        internal static byte[] Wmf()
         {
             MemoryStream ms = new MemoryStream();
             BinaryWriter w = new BinaryWriter(ms);
