@@ -7,7 +7,7 @@ namespace Dalronia.Pdf.OptionalContent.Collections
   /// </summary>
   internal class ColorPalette
   {
-    private readonly Color2 black = new Color2(DeviceGray.Instance, new double[] { 0 });
+    private readonly Color2 black = new Color2(sRGB.Instance, new double[] { 0, 0, 0 });
 
     public Color2 Black
     {
