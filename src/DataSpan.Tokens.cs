@@ -15,12 +15,8 @@ namespace Dalronia
         /// </summary>
         public bool ReadInt(ref int position, out int value)
         {
-            int end = position;
-            if (end < this.text.Length && (this.text[end] == '-' || this.text[end] == '+'))
-                end++;
-            int digits = end;
-            while (end < this.text.Length && char.IsDigit(this.text[end]))
-                end++;
+            int digits;
+            int end = this.ScanInteger(position, out digits);
             if (end == digits)
             {
                 value = 0;

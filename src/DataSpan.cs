@@ -43,12 +43,8 @@ namespace Dalronia
         /// </summary>
         public bool ReadNumber(ref int position, out double value)
         {
-            int end = position;
-            if (end < this.text.Length && (this.text[end] == '-' || this.text[end] == '+'))
-                end++;
-            int digits = end;
-            while (end < this.text.Length && char.IsDigit(this.text[end]))
-                end++;
+            int digits;
+            int end = this.ScanInteger(position, out digits);
             if (end < this.text.Length && this.text[end] == '.')
             {
                 end++;
@@ -105,6 +101,20 @@ namespace Dalronia
             position = next + 1;
             this.SkipSpaces(ref position);
             return true;
+        }
+
+        /// <summary>
+        /// The end of an optional sign and the digits after it; digits is where they start.
+        /// </summary>
+        private int ScanInteger(int position, out int digits)
+        {
+            int end = position;
+            if (end < this.text.Length && (this.text[end] == '-' || this.text[end] == '+'))
+                end++;
+            digits = end;
+            while (end < this.text.Length && char.IsDigit(this.text[end]))
+                end++;
+            return end;
         }
     }
 }
