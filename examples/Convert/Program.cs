@@ -5,8 +5,8 @@ using Dalronia.MergeSplitPDF;
 namespace Convert
 {
 	/// <summary>
-	/// Converts a document (WMF, WMZ/EMZ, or a raster image) to PDF, TIFF, PNG, BMP, JPEG or SVG,
-	/// the format taken from the output's extension:
+	/// Converts a document (WMF, WMZ/EMZ, a page description, or a raster image) to PDF, TIFF,
+	/// PNG, BMP, JPEG or SVG, the format taken from the output's extension:
 	///   INPUT OUTPUT
 	/// </summary>
 	internal static class Program

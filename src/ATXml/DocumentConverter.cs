@@ -2,6 +2,7 @@ using System;
 using System.Drawing.Imaging;
 using System.IO;
 using Dalronia.Configuration;
+using Dalronia.Document.Import;
 using Dalronia.Drawing.Fonts;
 using Dalronia.Export;
 using Dalronia.Export.Svg;
@@ -14,10 +15,10 @@ using Dalronia.PDF;
 namespace Dalronia.ATXml
 {
 	/// <summary>
-	/// Converts documents: the readers the library holds (WMF, gzip-compressed WMZ/EMZ, and any
-	/// raster image GDI+ decodes) read each input into pages, which are saved as PDF, TIFF, PNG,
-	/// BMP, JPEG or SVG. This is the evaluation edition (no licence key exists): every saved page
-	/// carries the branding and the evaluation watermark.
+	/// Converts documents: the readers the library holds (WMF, gzip-compressed WMZ/EMZ, page
+	/// descriptions, and any raster image GDI+ decodes) read each input into pages, which are
+	/// saved as PDF, TIFF, PNG, BMP, JPEG or SVG. This is the evaluation edition (no licence key
+	/// exists): every saved page carries the branding and the evaluation watermark.
 	/// </summary>
 	public class DocumentConverter : IDisposable
 	{
@@ -28,6 +29,7 @@ namespace Dalronia.ATXml
 			FormatDispatcher dispatcher = new FormatDispatcher(false, null, new FontSource());
 			dispatcher.Register(new WmfConverter(new WmfFallbackConverter()));
 			dispatcher.Register(new ZImageConverter());
+			dispatcher.Register(new PageDescriptionReader(dispatcher));
 			DocumentConfiguration config = new DocumentConfiguration();
 			Configuration.DocumentOptions options = new Configuration.DocumentOptions();
 			config[ConfigurationKey.PdfOutput] = new PdfOutputSettings(new SecuritySettings(), options);

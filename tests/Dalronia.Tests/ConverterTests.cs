@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Dalronia.ATXml;
 using Dalronia.MergeSplitPDF;
 using Dalronia.PDF.Cos;
@@ -15,10 +16,15 @@ namespace Dalronia.Tests
     {
         private static byte[] Convert(string format)
         {
+            return Convert(InputTests.Wmf(), ".wmf", format);
+        }
+
+        private static byte[] Convert(byte[] input, string extension, string format)
+        {
             using (DocumentConverter converter = new DocumentConverter())
             {
                 PDFLog log = new PDFLog();
-                converter.Append(new MemoryStream(InputTests.Wmf()), null, ".wmf", log);
+                converter.Append(new MemoryStream(input), null, extension, log);
                 MemoryStream output = new MemoryStream();
                 converter.Save(output, format, log);
                 return output.ToArray();
@@ -50,6 +56,22 @@ namespace Dalronia.Tests
                 Assert.Equal(200, png.Width);
                 Assert.Equal(100, png.Height);
             }
+        }
+
+        [Fact]
+        public void ConvertsAPageDescriptionOfItsBounds()
+        {
+            string afm = System.Convert.ToBase64String(Encoding.ASCII.GetBytes("StartFontMetrics 4.1\nFontName Helvetica\nEndFontMetrics\n"));
+            string xml = "<page xmlns='urn:page' bounds='0 0 300 150'><resources><font name='f'>" + afm + "</font></resources>" +
+                "<layers><layer z-index='1'><group><path d='M 10 10 L 290 10' stroke='sRGB(1,0,0)'/>" +
+                "<text transform='16 0 0 16 20 30' fill='sRGB(0,0,0)' glyphs='Hello' fonts='{f}' advances='0.72;0.56;0.22:2;0.56'/>" +
+                "</group></layer></layers></page>";
+            PDFDocument pdf = new PDFDocument(new MemoryStream(Convert(Encoding.UTF8.GetBytes(xml), null, ".pdf")));
+            Assert.Equal(new double[] { 0, 0, 300, 150 }, ((PDFArray)pdf.Pages[0]["MediaBox"]).ToNumbers());
+            string content = PdfDocumentTests.Content(pdf, 0);
+            Assert.Contains("290 10 l", content);
+            // The glyphs stand one by one in a TJ array, kerned by their advances.
+            Assert.Contains(Hex("Hello"), "<" + string.Concat(Regex.Matches(content, "<(..)>").Select(m => m.Groups[1].Value)) + ">");
         }
 
         [Fact]

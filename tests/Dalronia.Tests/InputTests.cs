@@ -294,46 +294,12 @@ namespace Dalronia.Tests
             Assert.Contains("Unknown input format.", Messages(log.Root));
         }
 
-        /// <summary>
-        /// The page-description format: the importer loads the resources and applies the layers
-        /// of one page.
-        /// </summary>
-        private class PageFormat : XmlInputFormat
-        {
-            private readonly FormatDispatcher dispatcher;
-
-            public PageFormat(FormatDispatcher dispatcher)
-            {
-                this.dispatcher = dispatcher;
-                RootElements = new[] { new RootElement("urn:page", dispatcher.XmlContext.GetName("page")) };
-            }
-
-            public string Name { get { return "page"; } }
-            public IEnumerable<RootElement> RootElements { get; private set; }
-            public IEnumerable<KeyValuePair<Tag, Tag>> TagMap { get { return new KeyValuePair<Tag, Tag>[0]; } }
-            public IEnumerable<string> MimeTypes { get { return null; } }
-
-            public FormattedResult Read(XmlNode root, XmlReadOptions xmlOptions, ReadOptions options, Log log, BoundingBox bounds)
-            {
-                XmlElement page = (XmlElement)root;
-                DocumentImporter importer = new DocumentImporter(new ResourceNames(dispatcher.XmlContext));
-                FormattedResult result = new FormattedResult(null);
-                ImagePage imagePage = new ImagePage(result, bounds);
-                int state = options.BeginPage(bounds, imagePage);
-                importer.LoadResources((XmlElement)page.Children[0], options.Context, dispatcher.Storage);
-                importer.ApplyLayers(page, options.Dest);
-                result.Pages.Add(imagePage);
-                options.EndPage(state);
-                return result;
-            }
-        }
-
         [Fact]
         public void ImporterAppliesResourcesAndLayersOfAPageDescription()
         {
             RenderContext context = NewContext();
             FormatDispatcher dispatcher = context.Resources.loader;
-            dispatcher.Register(new PageFormat(dispatcher));
+            dispatcher.Register(new PageDescriptionReader(dispatcher));
             string afm = Convert.ToBase64String(Encoding.ASCII.GetBytes("StartFontMetrics 4.1\nFontName Helvetica\nEndFontMetrics\n"));
             string xml = "<page xmlns='urn:page'><resources>" +
                 "<calgray name='g' white-point='0.95 1 1.09' black-point='0 0 0' gamma='2'/>" +

@@ -16,7 +16,14 @@ namespace Dalronia.Export.Output.Graphics
         /// painted by the render mode.
         /// </summary>
         public TextElement(TextLayout text, DrawingDefaults parts, Canvas state, TextRenderMode renderMode, AffineTransform transform)
-            : this(text, state.Fill, state.Stroke, transform, parts & ModeParts[(int)renderMode & 3])
+            : this(text, state, transform, parts & ModeParts[(int)renderMode & 3])
+        {
+        }
+
+        // A part that is not painted has no style.
+        private TextElement(TextLayout text, Canvas state, AffineTransform transform, DrawingDefaults painted)
+            : this(text, (painted & DrawingDefaults.Fill) != 0 ? state.Fill : null,
+                (painted & DrawingDefaults.Stroke) != 0 ? state.Stroke : null, transform, painted)
         {
         }
     }
