@@ -1,6 +1,7 @@
 using System;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Xml;
 using Dalronia.Configuration;
 using Dalronia.Document.Import;
 using Dalronia.Drawing.Fonts;
@@ -40,6 +41,34 @@ namespace Dalronia.ATXml
 			config[ConfigurationKey.TiffOptions] = new TiffOptions();
 			config[ConfigurationKey.ResolverSettings] = new ResolverSettings();
 			context = new RenderContext(dispatcher, config);
+		}
+
+		/// <summary>
+		/// Reads the settings sections of a file, whose root holds "section" elements as
+		/// SettingsBase.WriteXml writes them, into the sections of the same name ("pdf-output",
+		/// "general-input"); other sections are skipped. Load them before appending.
+		/// </summary>
+		public void LoadSettings(string path)
+		{
+			using (XmlReader reader = XmlReader.Create(path))
+			{
+				reader.MoveToContent();
+				reader.Read();
+				while (!reader.EOF)
+				{
+					SettingsBase section = null;
+					if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "section")
+						foreach (ConfigurationKey key in Enum.GetValues(typeof(ConfigurationKey)))
+							if (context.Configuration[key] is SettingsBase && ((SettingsBase)context.Configuration[key]).SectionName == reader.GetAttribute("name"))
+								section = (SettingsBase)context.Configuration[key];
+					if (section != null && !reader.IsEmptyElement)
+						section.ReadXml(reader);
+					else if (reader.NodeType == XmlNodeType.Element)
+						reader.Skip();
+					else
+						reader.Read();
+				}
+			}
 		}
 
 		/// <summary>

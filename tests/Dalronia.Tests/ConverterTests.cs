@@ -19,11 +19,18 @@ namespace Dalronia.Tests
             return Convert(InputTests.Wmf(), ".wmf", format);
         }
 
-        private static byte[] Convert(byte[] input, string extension, string format)
+        private static byte[] Convert(byte[] input, string extension, string format, string settings = null)
         {
             using (DocumentConverter converter = new DocumentConverter())
             {
                 PDFLog log = new PDFLog();
+                if (settings != null)
+                {
+                    string path = Path.GetTempFileName();
+                    File.WriteAllText(path, settings);
+                    converter.LoadSettings(path);
+                    File.Delete(path);
+                }
                 converter.Append(new MemoryStream(input), null, extension, log);
                 MemoryStream output = new MemoryStream();
                 converter.Save(output, format, log);
@@ -72,6 +79,31 @@ namespace Dalronia.Tests
             Assert.Contains("290 10 l", content);
             // The glyphs stand one by one in a TJ array, kerned by their advances.
             Assert.Contains(Hex("Hello"), "<" + string.Concat(Regex.Matches(content, "<(..)>").Select(m => m.Groups[1].Value)) + ">");
+        }
+
+        // The section the converter does not hold is skipped.
+        private static string Settings(string conformance)
+        {
+            return "<settings><section name='pdf-output'><property name='conformance-level' value='" + conformance + "'/></section>" +
+                "<section name='page'><property name='conformance-level' value='PDF/X-4'/></section></settings>";
+        }
+
+        [Fact]
+        public void SettingsFileAsksForPdfAAndKeepsTheBranding()
+        {
+            byte[] output = Convert(InputTests.Wmf(), ".wmf", ".pdf", Settings("PDF/A-1b"));
+            PDFDict catalog = (PDFDict)new CosDocument(output).Trailer.Get("Root");
+            Assert.Equal("GTS_PDFA1", ((PDFDict)((PDFArray)catalog.Get("OutputIntents")).Get(0)).GetName("S"));
+            string xmp = Encoding.UTF8.GetString(((PDFStream)catalog.Get("Metadata")).Data);
+            Assert.Contains("<pdfaid:part>1</pdfaid:part>", xmp);
+            Assert.Contains("<pdfaid:conformance>B</pdfaid:conformance>", xmp);
+            Assert.Contains(Hex("Produced by "), PdfDocumentTests.Content(new PDFDocument(new MemoryStream(output)), 0));
+        }
+
+        [Fact]
+        public void SettingsFileWithAnUnknownConformanceFails()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => Convert(InputTests.Wmf(), ".wmf", ".pdf", Settings("PDF/A-9")));
         }
 
         [Fact]
