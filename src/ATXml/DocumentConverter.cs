@@ -86,7 +86,9 @@ namespace Dalronia.ATXml
 		/// </summary>
 		public void Append(Stream stream, string contentType, string extension, PDFLog log)
 		{
-			ImageSource source = new ImageSource(stream, null, contentType, null, null, false, false, null);
+			// A stream has no location of its own: it stands in the working directory, as a
+			// relative path does, so that the readers find a location as they do for a file.
+			ImageSource source = new ImageSource(stream, new Uri(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar), contentType, null, null, false, false, null);
 			source.Extension = extension == null ? "" : extension.ToLowerInvariant();
 			context.Append(source, log.InnerLog, null);
 		}

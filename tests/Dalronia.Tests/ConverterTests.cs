@@ -107,6 +107,32 @@ namespace Dalronia.Tests
         }
 
         [Fact]
+        public void ReadsCompressedPicturesFromStreams()
+        {
+            using (DocumentConverter converter = new DocumentConverter())
+            {
+                PDFLog log = new PDFLog();
+                converter.Append(new MemoryStream(InputTests.Wmz()), null, ".wmz", log);
+                converter.Append(new MemoryStream(InputTests.Wmz()), "image/wmz", null, log);
+                converter.Append(new MemoryStream(InputTests.Wmz()), null, ".emz", log);
+                MemoryStream output = new MemoryStream();
+                converter.Save(output, ".pdf", log);
+                PDFDocument pdf = new PDFDocument(output);
+                Assert.Equal(3, pdf.Count);
+                Assert.Contains(Hex("Hi"), PdfDocumentTests.Content(pdf, 2));
+            }
+        }
+
+        [Fact]
+        public void NarrowImageKeepsItsPageUnderTheBranding()
+        {
+            // 40 pixels at 96 dpi: the branding's underline reaches past a page 30 pt wide.
+            PDFDocument pdf = new PDFDocument(new MemoryStream(Convert(InputTests.Png(40, 40), ".png", ".pdf")));
+            Assert.Equal(new double[] { 0, 0, 30, 30 }, ((PDFArray)pdf.Pages[0]["MediaBox"]).ToNumbers());
+            Assert.Contains("30 0 0 30 0 0 cm", PdfDocumentTests.Content(pdf, 0));
+        }
+
+        [Fact]
         public void RefusesUnknownFormats()
         {
             Assert.Throws<ArgumentException>(() => Convert(".doc"));

@@ -236,18 +236,23 @@ namespace Dalronia.Tests
             Assert.Equal(200, result.Pages[0].Dest.BBox.Width, 6);
         }
 
-        [Fact]
-        public void WmzIsReadAsItsWmf()
+        internal static byte[] Wmz()
         {
             MemoryStream compressed = new MemoryStream();
             using (GZipStream gzip = new GZipStream(compressed, CompressionMode.Compress, true))
                 gzip.Write(Wmf(), 0, Wmf().Length);
+            return compressed.ToArray();
+        }
+
+        [Fact]
+        public void WmzIsReadAsItsWmf()
+        {
             RenderContext context = NewContext();
-            FormattedResult result = context.Append(Source(compressed.ToArray(), "file:///d/pic.wmz"), new Log(), null);
+            FormattedResult result = context.Append(Source(Wmz(), "file:///d/pic.wmz"), new Log(), null);
             Assert.Equal(4, Elements(result.Pages.Single().Dest).Count);
         }
 
-        private static byte[] Png(int width, int height)
+        internal static byte[] Png(int width, int height)
         {
             using (Bitmap bitmap = new Bitmap(width, height))
             {
@@ -285,6 +290,10 @@ namespace Dalronia.Tests
             BitmapElement bitmap = (BitmapElement)Elements(page).Single();
             // The page is the image's size at its resolution.
             Assert.Equal(page.BBox, bitmap.Position);
+            // Drawing past the page grows the page's bounds, not the image's.
+            page.MoveTo(-10, 0);
+            page.LineTo(0, 0);
+            page.StrokePath();
             Assert.Equal(2 * bitmap.Position.Height, bitmap.Position.Width, 6);
 
             Log log = new Log();

@@ -45,6 +45,19 @@ namespace Dalronia.Tests
         }
 
         [Fact]
+        public void EncryptedSourceOpensButIsNotCopied()
+        {
+            byte[] encrypted = Encoding.Latin1.GetBytes(Encoding.Latin1.GetString(Pdf("A")).Replace("/Root 1 0 R ", "/Root 1 0 R /Encrypt << /Filter /Standard /V 2 /R 3 >> "));
+            PDFSource source = engine.OpenSource(new MemoryStream(encrypted));
+            Assert.True(source.IsEncrypted);
+            PDFDestination destination = engine.CreateDestination();
+            Assert.Throws<InvalidOperationException>(() => destination.Merge(source, new PDFLog(), 1));
+            Assert.Throws<InvalidOperationException>(() => destination.AddBackground(source));
+            Assert.Throws<InvalidOperationException>(() => source.Split("1", new PDFLog(), 1));
+            Assert.Equal(0, destination.PageCount);
+        }
+
+        [Fact]
         public void OpensFromFileAndStream()
         {
             string path = Path.GetTempFileName();

@@ -93,6 +93,10 @@ public void DrawBranding()
 		return;
 	}
 	brandingDrawn = true;
+	// The logo and the underline reach past a narrow page; what they add to the bounds goes into
+	// a copy, and the page keeps its box.
+	BoundingBox pageBox = BBox;
+	BBox = new BoundingBox(pageBox.Left, pageBox.Bottom, pageBox.Right, pageBox.Top);
 	// The loop leaves the last state's zoom. With no states the zoom falls back to 0.0.
 	Zoom2 zoom = null;
 	foreach (FormObject state in States)
@@ -401,6 +405,7 @@ public void DrawBranding()
 	BoundingBox linkArea = new BoundingBox(linkX, linkY, linkX + underlineWidth, linkY + linkHeight);
 	Layers.Add(new Link(linkArea, null, Context.Names.ResolveUri("http://www.vendor.example/", null, true, null), null));
 	Restore(textState);
+	BBox = pageBox;
 }
 public void LoadAndFitPage()
 {

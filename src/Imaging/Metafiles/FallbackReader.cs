@@ -44,7 +44,8 @@ namespace Dalronia.Imaging.Metafiles
             BoundingBox box = bounds ?? new BoundingBox(0, 0, image.Width * 72.0 / image.HorizontalResolution, image.Height * 72.0 / image.VerticalResolution);
             ImagePage page = new ImagePage(result, box);
             int state = options.BeginPage(box, page);
-            options.Dest.DrawImage(new Dalronia.Drawing.Graphics.ImageSource(image), box);
+            // The image has a box of its own, which keeps its size when the page's grows.
+            options.Dest.DrawImage(new Dalronia.Drawing.Graphics.ImageSource(image), new BoundingBox(box.Left, box.Bottom, box.Right, box.Top));
             result.Pages.Add(page);
             options.EndPage(state);
             return result;

@@ -79,6 +79,16 @@ namespace Dalronia.PDF.Documents
 			get { return this.cos.Trailer["Encrypt"] != null; }
 		}
 
+		/// <summary>
+		/// No password is taken, so the streams of an encrypted document cannot be read, and its
+		/// pages are not copied.
+		/// </summary>
+		private void RefuseEncrypted()
+		{
+			if (this.IsEncrypted)
+				throw new InvalidOperationException("The document is encrypted; encrypted documents cannot be merged, split or used as a background.");
+		}
+
 		private void CollectPages(PDFDict node)
 		{
 			if (node == null)
@@ -98,6 +108,7 @@ namespace Dalronia.PDF.Documents
 		/// </summary>
 		public void Append(PDFDocument source, Log log, double weight)
 		{
+			source.RefuseEncrypted();
 			int stage = log.StartStage("Merging", weight);
 			try
 			{
@@ -117,6 +128,7 @@ namespace Dalronia.PDF.Documents
 		/// </summary>
 		public PDFDocument[] Split(List<int>[] pageLists, Log log, double weight)
 		{
+			this.RefuseEncrypted();
 			int stage = log.StartStage("Splitting", weight);
 			PDFDocument[] documents = new PDFDocument[pageLists.Length];
 			try
@@ -319,6 +331,7 @@ namespace Dalronia.PDF.Documents
 		/// </summary>
 		public void AddBackground(PDFDocument background)
 		{
+			background.RefuseEncrypted();
 			PDFDict source = background.Pages[0];
 			Dictionary<PDFObject, PDFObject> map = new Dictionary<PDFObject, PDFObject>();
 			PDFObject contents = source.Get("Contents");
