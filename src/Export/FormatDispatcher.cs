@@ -75,10 +75,7 @@ namespace Dalronia.Export
             if (resolvers == null)
             {
                 resolvers = new FontSource();
-                // This passes the constructor argument, not this.storage, so when storage was null
-                // the storage resolver receives null rather than the default location just
-                // created.
-                resolvers.Register(FontResolver.CreateStorageResolver(storage, resolvers));
+                resolvers.Register(FontResolver.CreateStorageResolver(this.storage, resolvers));
                 resolvers.Register(FontResolver.CreateSystemResolver(resolvers));
             }
             this.resolvers = resolvers;
@@ -334,7 +331,7 @@ namespace Dalronia.Export
             string charset;
             SplitMime(source.ContentType, out mime, out charset);
             // An ambiguous MIME type maps to null and is passed over like an unknown one.
-            if (!String.IsNullOrEmpty(mime) && this.formatsByMime.TryGetValue(mime, out format) && format != null)
+            if (!String.IsNullOrEmpty(mime) && this.formatsByMime.TryGetValue(mime.ToLowerInvariant(), out format) && format != null)
             {
                 var mimeInput = format.Read(source, options, log, bounds);
                 if (mimeInput != null)
@@ -405,9 +402,9 @@ namespace Dalronia.Export
         /// </summary>
         public XmlParser GetXmlParser()
         {
-            // When cacheParsers is true a new parser is built on every call and nothing is stored;
-            // only when it is false is a single parser created once and reused.
-            if (cacheParsers)
+            // When cacheParsers is false a new parser is built on every call and nothing is stored;
+            // only when it is true is a single parser created once and reused.
+            if (!cacheParsers)
             {
                 // All parsers share the dispatcher's root list, name table and tag map, so formats
                 // registered later are visible to parsers created earlier.

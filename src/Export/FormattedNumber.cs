@@ -280,7 +280,8 @@ namespace Dalronia.Export
                     this.numberFormat = new System.Globalization.NumberFormatInfo();
                     this.numberFormat.NumberGroupSizes = new int[] { groupSize };
                     this.numberFormat.NumberGroupSeparator = groupSeparator;
-                    this.numberFormat.NativeDigits = nativeDigits;
+                    if (nativeDigits != null)
+                        this.numberFormat.NativeDigits = nativeDigits;
                     this.pattern = CreateString(minDigits);
                     this.isPlain = false;
                 } else {
@@ -362,7 +363,7 @@ namespace Dalronia.Export
                 }
                 string str = (value + this.Start).ToString(this.pattern, this.numberFormat);
                 // A leading '0' means padding was applied, which this check rejects.
-                if (str[0] == '0') {
+                if (str.StartsWith('0')) {
                     return false;
                 }
                 if (numberFormat.NumberGroupSeparator != null) {
@@ -398,6 +399,10 @@ namespace Dalronia.Export
                         return false;
                     }
                     if (!EqualityHelper.Equals<string>(this.numberFormat.NativeDigits, df.numberFormat.NativeDigits))
+                    {
+                        return false;
+                    }
+                    if (this.pattern != df.pattern)
                     {
                         return false;
                     }
@@ -848,6 +853,25 @@ namespace Dalronia.Export
             /// </summary>
             internal override bool Accepts(int value) {
                 return false;
+            }
+
+            public override bool Equals(FormattedNumber.NumberFormat format, Int32 offset) {
+                LiteralFormat lf = format as LiteralFormat;
+                if (lf == null) {
+                    return false;
+                }
+                if (!base.Equals(lf, offset)) {
+                    return false;
+                }
+                if (lf.text != this.text) {
+                    return false;
+                }
+                return true;
+            }
+
+            public override int GetHashCode() {
+                int hc = base.GetHashCode();
+                return hc * 359 + EqualityHelper.GetHashCode((object)this.text);
             }
         }
     }

@@ -214,6 +214,27 @@ namespace Dalronia.Tests
             Assert.DoesNotContain(paths, p => a(p, "fill") == "#FF00FF");
         }
 
+        private class ArcExporter : SvgExporter
+        {
+            public ArcExporter(RenderContext context) : base(context)
+            {
+            }
+
+            public string Arc(double x, double y, double r, double startAngle, double endAngle)
+            {
+                pathBuilder = new System.Text.StringBuilder();
+                EllipticArc(x, y, r, r, startAngle, endAngle, false);
+                return pathBuilder.ToString();
+            }
+        }
+
+        [Fact]
+        public void SvgArcRunsOnItsEllipseAroundTheCentre()
+        {
+            // A quarter of the circle of radius 5 around (10, 10), from angle 0 to a right angle.
+            Assert.Equal("M 15,10 A 5 5 0 0 0 10 15 ", new ArcExporter(NewContext()).Arc(10, 10, 5, 0, Math.PI / 2));
+        }
+
         [Fact]
         public void SaveWritesTheFirstPageAsPngBmpAndJpeg()
         {

@@ -248,6 +248,20 @@ namespace Dalronia.Tests
             Assert.Equal(0, graphics.StackDepth);
         }
 
+        [Fact]
+        public void AppendStateNestsEachSourceStateUnderTheCallersKey()
+        {
+            RenderContext context = NewContext();
+            StatefulGraphics source = context.Forms.Add(Box(0, 0, 10, 10));
+            source.SelectState(2);
+            source.SelectState(3);
+            Page page = context.Pages.Add(Box(0, 0, 100, 100));
+            page.SelectState(1);
+            page.AppendState(source, Box(0, 0, 10, 10));
+            Assert.Equal(new[] { "", "1", "1.2", "1.3" }, page.States.Select(s => s.ZIndex.ToString()));
+            Assert.Equal("1", page.ActiveState.ZIndex.ToString());
+        }
+
         private class LinkVisitor : Page.ILinkVisitor
         {
             public readonly List<KeyValuePair<Link, AffineTransform>> Visits = new List<KeyValuePair<Link, AffineTransform>>();

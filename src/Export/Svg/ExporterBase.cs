@@ -515,12 +515,15 @@ namespace Dalronia.Export.Svg
 
 		public override void EllipticArc(double x, double y, double rx, double ry, double startAngle, double endAngle, bool clockwise)
 		{
+			double startX = x + rx * Math.Cos(startAngle);
+			double startY = y + ry * Math.Sin(startAngle);
+			double endX = x + rx * Math.Cos(endAngle);
+			double endY = y + ry * Math.Sin(endAngle);
 			rx *= transform.M11;
 			ry *= transform.M11;
-			transform.Transform(ref x, ref y);
-			AppendParts("M ", x, ',', y, ' ');
-			double endX = rx * Math.Cos(endAngle);
-			double endY = ry * Math.Sin(endAngle);
+			transform.Transform(ref startX, ref startY);
+			transform.Transform(ref endX, ref endY);
+			AppendParts("M ", startX, ',', startY, ' ');
 			double delta = endAngle - startAngle;
 			int sweep = 0;
 			// The sweep flag is 1 only when the arc runs backwards (endAngle < startAngle). The

@@ -354,7 +354,7 @@ public void DrawBranding()
 	{
 		// These are the outer extents of the logo path in path coordinates, used to build the link
 		// rectangle.
-		BoundingBox logoArea = new BoundingBox(213.04785, 417.52783, 453.6001, 324.50391);
+		BoundingBox logoArea = new BoundingBox(213.04785, 324.50391, 453.6001, 417.52783);
 		// The link is added to Layers, which VisitLinks reports with the identity transform. The
 		// link rectangle is therefore transformed into page space here.
 		Layers.Add(new Link(logoTransform.Transform(logoArea), null, Context.Names.ResolveUri("http://www.vendor.example/", null, true, null), null));

@@ -542,11 +542,9 @@ namespace Dalronia.Export.Svg
             var previousKey = activeState.ZIndex;
             foreach (var sourceState in source.states)
             {
-                // The key is built from activeState.ZIndex, which changes on every pass. Each source
-                // key therefore nests under the previous one rather than under previousKey.
                 SelectState(
                     Zoom2.Create(
-                        activeState.ZIndex,
+                        previousKey,
                         sourceState.ZIndex));
                 activeState.ApplyState(
                     sourceState,
