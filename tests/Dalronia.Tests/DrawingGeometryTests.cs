@@ -141,6 +141,7 @@ namespace Dalronia.Tests
             Assert.False(pair.Equals(new GotoPair(label, new FormattedResult(null))));
             Assert.False(pair.Equals((object)label));
             Assert.True(new GotoPair(label, null).Equals(new GotoPair(label, null)));
+            Assert.Single(new HashSet<GotoPair> { new GotoPair(null, source), new GotoPair(null, source) });
             Assert.Equal("goto:" + label, pair.ToString());
         }
     }

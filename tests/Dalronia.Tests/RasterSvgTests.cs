@@ -113,6 +113,8 @@ namespace Dalronia.Tests
             // brush usable for the line.
             page.SetFillColor((Color2)null);
             page.DrawText(Layout("H", 20), 40, 70, TextFormat.Normal);
+            // Text painted in no part (invisible text) leaves the page as it is.
+            page.DrawText(Layout("HH", 20), new AffineTransform(1, 0, 0, 1, 65, 60), TextFormat.Normal, 0);
             page.SetStrokeColor((Color2)null);
             page.MoveTo(10, 90);
             page.LineTo(30, 90);
@@ -129,6 +131,46 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.Black.ToArgb(), bitmap.GetPixel(20, 10).ToArgb());
                 Assert.Contains(Enumerable.Range(40, 20).SelectMany(x => Enumerable.Range(0, 50).Select(y => bitmap.GetPixel(x, y))),
                     c => c.A == 255 && c.R + c.G + c.B < 100);
+                Assert.DoesNotContain(Enumerable.Range(62, 38).SelectMany(x => Enumerable.Range(20, 25).Select(y => bitmap.GetPixel(x, y))),
+                    c => c.A != 0);
+            }
+        }
+
+        private class ProgramFont : Dalronia.Mapping.Font
+        {
+            public ProgramFont(byte[] program, string familyName) : base(program)
+            {
+                family = FontFamilyNames.Type1;
+                boldBase = familyName;
+            }
+
+            public override void Close() { }
+            internal override void WriteSubset(System.Collections.Generic.List<int> glyphs, FontSaveOptions options) { }
+            public override Dalronia.Mapping.Instances.Encoding Encoding => null;
+            public override GlyphMap Glyphs => null;
+            public override IFontDescriptor Descriptor => null;
+            public override int Ascent => 0;
+            public override int Descent => 0;
+            public override int CapHeight => 0;
+            public override int XHeight => 0;
+            public override int Width(int glyph) => 0;
+            public override Rectangle BBox(int glyph) => Rectangle.Empty;
+            public override Dalronia.Mapping.Font Clone() => this;
+        }
+
+        [Fact]
+        public void FontCacheKeepsTheStyleAndTakesTheFamilyAProgramAdds()
+        {
+            using (GlyphFontCache cache = new GlyphFontCache())
+            {
+                // A standard font has no program and falls back to Arial, bold italic still.
+                Dalronia.Drawing.Text.TextRenderer.TextRun run = new Dalronia.Drawing.Text.TextRenderer.TextRun { Font = new StandardFont(StandardFontKind.HelveticaBoldOblique), FontSize = new[] { 12.0 } };
+                Assert.Equal(System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic, cache.GetFont(run).Style);
+                // A program whose family GDI+ names otherwise (with a space) is used at every size.
+                run.Font = new ProgramFont(File.ReadAllBytes("/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf"), "DejaVuSerif");
+                Assert.Equal("DejaVu Serif", cache.GetFont(run).FontFamily.Name);
+                run.FontSize = new[] { 20.0 };
+                Assert.Equal("DejaVu Serif", cache.GetFont(run).FontFamily.Name);
             }
         }
 

@@ -8,7 +8,8 @@ namespace Dalronia.Drawing.Fonts
 {
   /// <summary>
   /// Turns mapped fonts into GDI+ fonts and caches them by font and size. Disposing this object
-  /// disposes every Font and FontFamily it handed out.
+  /// disposes every Font and FontFamily it handed out, and frees the font memory the collection
+  /// reads from.
   /// </summary>
   internal class GlyphFontCache : IDisposable
   {
@@ -46,6 +47,9 @@ namespace Dalronia.Drawing.Fonts
         Font> fonts =
       new Dictionary<GlyphFontCache.FontKey, Font>();
 
+    // Memory handed to the collection by AddMemoryFont, which it reads until it is disposed.
+    private readonly List<IntPtr> fontMemory = new List<IntPtr>();
+
     private FontFamily this[Dalronia.Mapping.Font font]
     {
       get
@@ -58,6 +62,7 @@ namespace Dalronia.Drawing.Fonts
         }
         if (!families.ContainsKey(font))
         {
+          FontFamily[] known = fontCollection.Families;
           switch (font.FontFamilyNames)
           {
             case Dalronia.Mapping.FontFamilyNames.TrueType:
@@ -79,11 +84,12 @@ namespace Dalronia.Drawing.Fonts
                 readCount = (int)memoryStream.Length;
                 // AddMemoryFont is given unmanaged memory, so the font bytes are copied out of the
                 // managed buffer; GetBuffer can be longer than the data, so only Length bytes are
-                // copied.
+                // copied. The collection reads this memory as long as it is used, so it is freed in
+                // Dispose.
                 IntPtr pFont = System.Runtime.InteropServices.Marshal.AllocHGlobal(readCount);
                 System.Runtime.InteropServices.Marshal.Copy(memoryStream.GetBuffer(), 0, pFont, readCount);
                 fontCollection.AddMemoryFont(pFont, readCount);
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(pFont);
+                fontMemory.Add(pFont);
                 // The stream is closed only if the font source owns it.
                 if (font.Source.OwnsStream)
                 {
@@ -103,7 +109,7 @@ namespace Dalronia.Drawing.Fonts
               IntPtr pFont = System.Runtime.InteropServices.Marshal.AllocHGlobal(readCount);
               System.Runtime.InteropServices.Marshal.Copy(ms.GetBuffer(), 0, pFont, readCount);
               fontCollection.AddMemoryFont(pFont, readCount);
-              System.Runtime.InteropServices.Marshal.FreeHGlobal(pFont);
+              fontMemory.Add(pFont);
             }
               break;
           }
@@ -111,6 +117,14 @@ namespace Dalronia.Drawing.Fonts
           foreach (FontFamily family in fontCollection.Families)
           {
             if (family.Name.ToUpper().Equals(font.FontFamily.ToUpper()))
+            {
+              return families[font] = family;
+            }
+          }
+          // A font whose program names its family otherwise takes the family it added.
+          foreach (FontFamily family in fontCollection.Families)
+          {
+            if (Array.TrueForAll(known, k => k.Name != family.Name))
             {
               return families[font] = family;
             }
@@ -135,7 +149,8 @@ namespace Dalronia.Drawing.Fonts
           style |= FontStyle.Bold;
         try
         {
-          // A font that cannot be loaded, or whose family GDI+ names otherwise, falls back to Arial.
+          // A font that cannot be loaded, or whose family is not found, falls back to Arial in the
+          // same style.
           FontFamily family = this[run.Font];
           font = new Font(family, (float)run.FontSize[0],
             style, GraphicsUnit.Point);
@@ -145,7 +160,7 @@ namespace Dalronia.Drawing.Fonts
           font = new Font(
             new FontFamily("Arial"),
             (float)run.FontSize[0],
-            GraphicsUnit.Point);
+            style, GraphicsUnit.Point);
         }
         fonts.Add(new GlyphFontCache.FontKey(run.Font, run.FontSize[0]), font);
       }
@@ -168,6 +183,10 @@ namespace Dalronia.Drawing.Fonts
         family.Dispose();
       }
       fontCollection.Dispose();
+      foreach (IntPtr pFont in fontMemory)
+      {
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(pFont);
+      }
     }
   }
 }

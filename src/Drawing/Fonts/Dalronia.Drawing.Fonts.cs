@@ -50,8 +50,7 @@ namespace Dalronia.Drawing.Fonts {
 			int fontSize=250;
 			Point2 nn=transform.Transform(0,0);
 			if(textElement.Fill!=null) {
-				// A null fill leaves fillBrush null, so the non-stroked DrawString call receives
-				// no brush.
+				// A null fill leaves fillBrush null, so text that is not stroked is not drawn.
 				fillBrush=CreateBrush(textElement.Fill.color, new BoundingBox(nn.X, nn.Y, textElement.Text.Width, 0));
 			} else
 				fillBrush=null;
@@ -90,7 +89,7 @@ namespace Dalronia.Drawing.Fonts {
 				if(fillBrush!=null)
 					graphics.FillPath(fillBrush, path);
 				graphics.DrawPath(strokePen, path);
-			} else {
+			} else if(fillBrush!=null) {
 				graphics.DrawString(
 					run.Text.ToString(),
 					f,
@@ -137,6 +136,7 @@ namespace Dalronia.Drawing.Fonts {
 				DrawFormObject(ctp.Cell.ActiveState);
 				// Restores the caller's graphics and transform; this must happen before the brush
 				// is used on the outer surface.
+				graphics.Dispose();
 				graphics=g;
 				transform=m;
 				System.Drawing.Drawing2D.WrapMode wm=System.Drawing.Drawing2D.WrapMode.Tile;
@@ -146,7 +146,9 @@ namespace Dalronia.Drawing.Fonts {
 					case Colors.FormPattern.PatternMatrix.TileY: wm=System.Drawing.Drawing2D.WrapMode.TileFlipY; break;
 					case Colors.FormPattern.PatternMatrix.TileXY: wm=System.Drawing.Drawing2D.WrapMode.TileFlipXY; break;
 				}
+				// The brush keeps its own copy of the tile.
 				TextureBrush brush=new TextureBrush(bmp, wm);
+				bmp.Dispose();
 				brush.Transform=(GdiMatrix)new AffineTransform(1/resolutionScale, 0, 0, 1/resolutionScale, 0, 0);
 				if(currentPath!=null)
 					currentPath.Dispose();
@@ -158,7 +160,11 @@ namespace Dalronia.Drawing.Fonts {
 		System.Drawing.Pen CreatePen(StrokeStyle stroke, BoundingBox bounds) {
 			if(stroke==null)
 				return null;
-			System.Drawing.Pen pen=new System.Drawing.Pen(CreateBrush(stroke.color, bounds),(float)stroke.Width);
+			Brush brush=CreateBrush(stroke.color, bounds);
+			System.Drawing.Pen pen=new System.Drawing.Pen(brush,(float)stroke.Width);
+			// The pen keeps its own copy of the brush; the shared black brush is not ours to dispose.
+			if(brush!=Brushes.Black)
+				brush.Dispose();
 			pen.MiterLimit=(float)stroke.MiterLimit;
 			ApplyDashStyle(stroke, pen);
 			switch(stroke.LineJoin) {

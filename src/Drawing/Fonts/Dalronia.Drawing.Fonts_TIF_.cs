@@ -68,17 +68,19 @@ namespace Dalronia.Drawing.Fonts {
 				// first, since that compression needs bitonal input.
 				multiPageImage=RenderBitmap(page, System.Drawing.Imaging.ImageFormat.Tiff);
 				if(compression==EncoderValue.CompressionCCITT4)
-					multiPageImage=ToBitonal(multiPageImage);
+					using(Bitmap rendered=multiPageImage)
+						multiPageImage=ToBitonal(rendered);
 				multiPageImage.Save(stream, tiffCodec, encoderParameters);
 			} else {
 				saveFlagParameter.Dispose();
 				saveFlagParameter=new System.Drawing.Imaging.EncoderParameter(saveFlagEncoder, (long)EncoderValue.FrameDimensionPage);
 				encoderParameters.Param[1]=saveFlagParameter;
-				// Each later page is rendered, appended as a new frame, and disposed; only the
-				// first bitmap stays alive until the flush.
+				// Each later page is rendered, appended as a new frame, and disposed (and so is its
+				// bitonal copy); only the first bitmap stays alive until the flush.
 				using(Bitmap BS=RenderBitmap(page, System.Drawing.Imaging.ImageFormat.Tiff)) {
 					if(compression==EncoderValue.CompressionCCITT4)
-						multiPageImage.SaveAdd(ToBitonal(BS), encoderParameters);
+						using(Bitmap bitonal=ToBitonal(BS))
+							multiPageImage.SaveAdd(bitonal, encoderParameters);
 					else
 						multiPageImage.SaveAdd(BS, encoderParameters);
 				}

@@ -79,7 +79,7 @@ namespace Dalronia.Drawing.Jumps
         {
             // Equal pairs have equal sources and labels, so their hashes match. If Equals gains or
             // drops a part, change this line to match.
-            return EqualityHelper.GetHashCode(source) ^ label.GetHashCode();
+            return EqualityHelper.GetHashCode(source) ^ EqualityHelper.GetHashCode(label);
         }
 
         /// <summary>

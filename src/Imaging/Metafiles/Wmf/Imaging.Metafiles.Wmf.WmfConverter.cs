@@ -50,8 +50,16 @@ namespace Dalronia.Imaging.Metafiles.Wmf
             if (readOptions.Dest != null)
             {
                 // Parsing is skipped when there is no destination, and the page is still added
-                // empty.
-                new Dalronia.Drawing.n02A9.n02AC.WmfParser().Parse(source.GetStream(), readOptions.Dest);
+                // empty. A metafile the parser fails on still ends its page.
+                try
+                {
+                    new Dalronia.Drawing.n02A9.n02AC.WmfParser().Parse(source.GetStream(), readOptions.Dest);
+                }
+                catch
+                {
+                    readOptions.EndPage(state);
+                    throw;
+                }
             }
             if (readOptions.Dest != null)
                 page.BBox = readOptions.Dest.BBox;
