@@ -776,8 +776,8 @@ namespace Dalronia
                         FalseFalse = FalseTrue = TrueFalse = TrueTrue = Data.Merge(other.FalseFalse, FalseFalse);
                         return;
                     }
-                    FalseFalse = FalseTrue = Data.Merge(other.FalseFalse, FalseFalse);
                     TrueFalse = TrueTrue = Data.Merge(other.TrueFalse, FalseFalse);
+                    FalseFalse = FalseTrue = Data.Merge(other.FalseFalse, FalseFalse);
                     return;
                 }
 
@@ -858,8 +858,8 @@ namespace Dalronia
                         FalseFalse = FalseTrue = TrueFalse = TrueTrue = Data.Merge(FalseFalse, other.FalseFalse);
                         return;
                     }
-                    FalseFalse = TrueFalse = Data.Merge(FalseFalse, other.FalseFalse);
                     FalseTrue = TrueTrue = Data.Merge(FalseFalse, other.FalseTrue);
+                    FalseFalse = TrueFalse = Data.Merge(FalseFalse, other.FalseFalse);
                     return;
                 }
 

@@ -128,8 +128,7 @@ namespace Dalronia
             writer.WriteString(this.message);
             writer.WriteEndElement();
 
-            // Left out when null or empty, because ReadElementText rejects an element with no
-            // text.
+            // Left out when null or empty; a read then keeps the empty default.
             if (!string.IsNullOrEmpty(this.source))
             {
                 writer.WriteStartElement("source");
@@ -191,12 +190,17 @@ namespace Dalronia
         #region Private Methods
 
 		/// <summary>
-		/// Keeps only the last text node and throws when the element holds no text. The reader ends
-		/// on the closing tag.
+		/// Keeps only the last text node; an element with no text gives an empty string. The reader
+		/// ends on the closing tag, or stays on an empty element (null).
 		/// </summary>
 		private string ReadElementText(XmlReader reader)
 		{
 			string message = string.Empty;
+
+			// An empty element (<message />), which a null text writes, has no closing tag and
+			// reads back as null.
+			if (reader.IsEmptyElement)
+				return null;
 
 			while (reader.Read())
 			{
@@ -206,14 +210,7 @@ namespace Dalronia
 						message = reader.Value;
 						break;
 					case XmlNodeType.EndElement:
-						if (string.IsNullOrEmpty(message))
-						{
-							throw new SerializationException("Corrupted file.");
-						}
-						else
-						{
-							return message;
-						}
+						return message;
 					case XmlNodeType.Comment:
 					case XmlNodeType.Whitespace:
 					case XmlNodeType.SignificantWhitespace:

@@ -135,8 +135,7 @@ namespace Dalronia
 			writer.WriteString(this.message);
 			writer.WriteEndElement();
 
-			// Left out when null or empty, because ReadElementText rejects an element with no
-			// text.
+			// Left out when null or empty; a read then keeps the empty default.
 			if (!string.IsNullOrEmpty(this.source))
 			{
 				writer.WriteStartElement("source");
@@ -200,11 +199,17 @@ namespace Dalronia
 
 		/// <summary>
 		/// Returns the last text node, so text split by a comment keeps only the part after it.
-		/// Empty or absent text throws. The reader ends on the closing tag.
+		/// An element with no text gives an empty string. The reader ends on the closing tag, or
+		/// stays on an empty element (null).
 		/// </summary>
 		private string ReadElementText(XmlReader reader)
 		{
 			string message = string.Empty;
+
+			// An empty element (<message />), which a null text writes, has no closing tag and
+			// reads back as null.
+			if (reader.IsEmptyElement)
+				return null;
 
 			while (reader.Read())
 			{
@@ -214,14 +219,7 @@ namespace Dalronia
 						message = reader.Value;
 						break;
 					case XmlNodeType.EndElement:
-						if (string.IsNullOrEmpty(message))
-						{
-							throw new SerializationException("Corrupted file.");
-						}
-						else
-						{
-							return message;
-						}
+						return message;
 					case XmlNodeType.Comment:
 					case XmlNodeType.Whitespace:
 					case XmlNodeType.SignificantWhitespace:

@@ -103,7 +103,8 @@ namespace Dalronia.Configuration
           // is skipped.
           if (!reader.IsEmptyElement)
             reader.Skip();
-          reading = reader.Read();
+          else
+            reading = reader.Read();
         }
         else if (nodeType == XmlNodeType.EndElement)
         {

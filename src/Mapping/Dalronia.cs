@@ -195,6 +195,7 @@ namespace Dalronia.Mapping {
 							start++;
 						}
 						retVal.Write(block, start, read - start);
+						ignoreCRLF = ignoreCRLF && start == read;
 					}
 					else {
 						for (i = 0; i < read; i++) {

@@ -500,13 +500,11 @@ namespace Dalronia.PDF
 			// level forbids optional content.
 			if ((group.OptionalContent != null && this.conformance.AllowsOptionalContent) || group.OptionalContent == null)
 			{
-				// Custom objects are drawn as one XObject and return early, skipping the closing
-				// Q/EMC and the state-stack pop below.
+				// Custom objects are drawn as one XObject under the group's transform written above;
+				// they have no children, and the closing Q/EMC and the state-stack pop follow.
 				if (group is PDFGrCustomObj)
 				{
-					this.writer.Content.Concat(group.Transform);
 					this.writer.Content.DrawXObject(this.resources.GetName(group as PDFGrCustomObj));
-					return;
 				}
 				foreach (DisposableGraphics current in group.Children)
 				{
@@ -621,16 +619,21 @@ namespace Dalronia.PDF
 
 		private void WriteText(TextElement text)
 		{
-			// If either the fill or the stroke is invisible, the whole text element is skipped.
-			if ((text.Fill != null && IsInvisible(text.Fill.color)) || 
-				(text.Stroke != null && IsInvisible(text.Stroke.color)))
+			// An invisible fill or stroke is left out of the rendering mode; the whole text element
+			// is skipped only when that leaves no part to paint.
+			DrawingDefaults mode = text.RenderingMode;
+			if (text.Fill != null && IsInvisible(text.Fill.color))
+				mode &= ~DrawingDefaults.Fill;
+			if (text.Stroke != null && IsInvisible(text.Stroke.color))
+				mode &= ~DrawingDefaults.Stroke;
+			if (mode == 0 && text.RenderingMode != 0)
 				return;
 			this.ApplyStyle(text.Fill);
 			this.ApplyStyle(text.Stroke);
-			if (text.RenderingMode != this.states.Peek().TextState.RenderingMode)
+			if (mode != this.states.Peek().TextState.RenderingMode)
 			{
-				this.writer.Content.SetTextRenderingMode(text.RenderingMode);
-				this.states.Peek().TextState.RenderingMode = text.RenderingMode;
+				this.writer.Content.SetTextRenderingMode(mode);
+				this.states.Peek().TextState.RenderingMode = mode;
 			}
 			if (text.Text.End.Index <= text.Text.Start.Index)
 				return;
@@ -1320,7 +1323,7 @@ namespace Dalronia.PDF
 					{
 						this.WriteExplicitDestination(goTo.Label as PageDestination);
 					}
-					else
+					else if (item.Marker != null)
 					{
 						this.writer.Dictionary.BeginDictionary("/A");
 						this.writer.Dictionary.AddName("/S", "/URI");
@@ -1770,7 +1773,7 @@ namespace Dalronia.PDF
 						xmpStream.Read(xmpData, 0, xmpData.Length);
 						var xmp = Encoding.Default.GetString(xmpData);
 						if (conformance.Level == PdfConformance.PdfX4)
-							xmp = string.Format(xmp, PdfObjectWriter.FormatDate(DateTime.Now), PdfObjectWriter.FormatDate(DateTime.Now), PdfObjectWriter.FormatDate(DateTime.Now), "name");
+							xmp = string.Format(xmp, PdfObjectWriter.FormatXmpDate(DateTime.Now), PdfObjectWriter.FormatXmpDate(DateTime.Now), PdfObjectWriter.FormatXmpDate(DateTime.Now), "name");
 						memoryStream = new MemoryStream(Encoding.Default.GetBytes(xmp));
 					}
 				}

@@ -92,6 +92,13 @@ namespace Dalronia.Tests
             Assert.Equal(0, encoder.Encode(data, 10, 3));
             encoder.Flush();
             Assert.Equal("F*2L~>", Encoding.ASCII.GetString(output.ToArray()));
+
+            // Input that ends on a whole group leaves only the end marker.
+            MemoryStream whole = new MemoryStream();
+            Ascii85Probe exact = new Ascii85Probe(whole);
+            Assert.Equal("9jqo^", exact.Encoded(exact.Encode(data, 2, 4)));
+            exact.Flush();
+            Assert.Equal("~>", Encoding.ASCII.GetString(whole.ToArray()));
         }
 
         [Fact]

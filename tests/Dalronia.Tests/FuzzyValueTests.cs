@@ -55,6 +55,16 @@ namespace Dalronia.Tests
             FuzzyValue union = FuzzyValue.Union(FuzzyValue.Create(6, 1, true), FuzzyValue.Create(8, 1, false));
             Assert.Equal(8, union.GetLength(true, true, 0));
             Assert.Same(FuzzyValue.Empty, FuzzyValue.Merge(null, FuzzyValue.Empty));
+
+            // A group with shared slots joined with one whose slots differ: each slot merges the
+            // group's own value with the other's.
+            FuzzyValue.Data a = new FuzzyValue.Data(5, 5, 5, 1), b = new FuzzyValue.Data(10, 10, 10, 3), c = new FuzzyValue.Data(7, 7, 7, 2);
+            FuzzyValue.Group united = new FuzzyValue.Group(a);
+            united.UnionWith(new FuzzyValue.Group(b) { FalseTrue = c, TrueTrue = c });
+            Assert.Equal(7, united.GetLength(false, true, 0));
+            FuzzyValue.Group crossed = new FuzzyValue.Group(a);
+            crossed.IntersectWith(new FuzzyValue.Group(b) { TrueFalse = c, TrueTrue = c });
+            Assert.Equal(7, crossed.GetLength(true, false, 0));
         }
     }
 }

@@ -22,11 +22,11 @@ namespace Dalronia.Tests
 {
     public class InputTests
     {
-        private static RenderContext NewContext(bool rasterWmf = false)
+        private static RenderContext NewContext(bool rasterWmf = false, BaseLocation storage = null)
         {
             DocumentConfiguration config = new DocumentConfiguration();
             config[ConfigurationKey.GeneralInput] = new GeneralInputOptions { RasterWmf = rasterWmf };
-            FormatDispatcher dispatcher = new FormatDispatcher(false, null, new FontSource());
+            FormatDispatcher dispatcher = new FormatDispatcher(false, storage, new FontSource());
             dispatcher.Register(new WmfConverter(new WmfFallbackConverter()));
             dispatcher.Register(new ZImageConverter());
             return new RenderContext(dispatcher, config);
@@ -306,20 +306,25 @@ namespace Dalronia.Tests
         [Fact]
         public void ImporterAppliesResourcesAndLayersOfAPageDescription()
         {
-            RenderContext context = NewContext();
+            // A font and an image given by paths relative to the document's folder.
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(dir, "g.afm"), "StartFontMetrics 4.1\nFontName Courier\nEndFontMetrics\n");
+            File.WriteAllBytes(Path.Combine(dir, "j.png"), Png(2, 2));
+            RenderContext context = NewContext(false, new BaseLocation(dir));
             FormatDispatcher dispatcher = context.Resources.loader;
             dispatcher.Register(new PageDescriptionReader(dispatcher));
             string afm = Convert.ToBase64String(Encoding.ASCII.GetBytes("StartFontMetrics 4.1\nFontName Helvetica\nEndFontMetrics\n"));
             string xml = "<page xmlns='urn:page'><resources>" +
                 "<calgray name='g' white-point='0.95 1 1.09' black-point='0 0 0' gamma='2'/>" +
                 "<image name='i'>" + Convert.ToBase64String(Png(4, 2)) + "</image>" +
-                "<font name='f'>" + afm + "</font>" +
+                "<font name='f'>" + afm + "</font><font name='g' uri='g.afm'/><image name='j' uri='j.png'/>" +
                 "<form name='fm' bounds='0 0 10 10'><layer z-index='1'><group><path d='M 0 0 L 10 10' stroke='sRGB(0,0,1)'/></group></layer></form>" +
+                "<form name='fm2' bounds='20 0 10 10'><layer z-index='1'><group/></layer></form>" +
                 "<gradient name='gr' transform='1 0 0 1 0 0' shading-type='0' extend='1' start='0 0 0' end='10 0 0' " +
                 "stops='0 sRGB(1,0,0) sRGB(1,0,0);1 sRGB(0,0,1) sRGB(0,0,1)'/>" +
                 "</resources><layers><layer z-index='1'><group transform='1 0 0 1 5 5'>" +
                 "<path d='M 0 0 L 100 0 L 100 50 Z' fill='{g}(0.5)' stroke='sRGB(1,0,0)' stroke-width='2' stroke-dasharray='3 1' stroke-dashoffset='1'/>" +
-                "<group clip='M 0 0 L 9 0 L 9 9 Z'><path d='M 0 0 Q 5 10 10 0 R 50 50 10' fill='{gr}'/></group>" +
+                "<group clip='M 0 0 L 9 0 L 9 9 Z' mask='{fm;fm2}'><path d='M 0 0 Q 5 10 10 0 R 50 50 10' fill='{gr}'/></group>" +
                 "<text transform='1 0 0 1 30 40' fill='sRGB(0,0,0)' glyphs='Hi' fonts='{f}' advances='10;5'/>" +
                 "<bitmap id='i' bounds='0 0 20 10'/>" +
                 "<form form='{fm}' bounds='0 0 10 10'/>" +
@@ -341,6 +346,9 @@ namespace Dalronia.Tests
 
             GroupElement clipped = (GroupElement)items[1];
             Assert.Single(clipped.Clip.Items);
+            // A mask of two forms draws both, over both boxes.
+            Assert.Equal(2, clipped.Mask.ActiveState.Content.Children.Count);
+            Assert.Equal(30, clipped.Mask.BBox.Right);
             PathElement curves = (PathElement)clipped.Children.Single();
             Assert.Equal(2, ((GradientBrush)curves.Fill.color.ColorSpace).Stops.Count);
             // The circle starts on its right.
@@ -358,6 +366,7 @@ namespace Dalronia.Tests
             Assert.Equal(20, bitmap.Position.Width);
             FormGraphics form = (FormGraphics)items[4];
             Assert.Equal(GraphicsKind.Path, ((GroupElement)form.Form.Content).Children.Single().Kind);
+            Directory.Delete(dir, true);
         }
 
         private static StatefulGraphics Single(FormattedResult result)

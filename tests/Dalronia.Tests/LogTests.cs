@@ -29,6 +29,9 @@ namespace Dalronia.Tests
             log.ReportError(new InvalidOperationException("disk full"), write);
             Assert.Equal(1.0, log.Completed, 6);
             log.Write(Log.PriorityEnum.Error, "late", "");
+            // Entries with an empty or no message are read back too.
+            log.Write(Log.PriorityEnum.Warning, "", null);
+            log.Write(Log.PriorityEnum.Message, null, null);
 
             LogStage readStage = (LogStage)log.Root.Children[0];
             LogStage innerStage = (LogStage)readStage.Children[0];
@@ -46,7 +49,8 @@ namespace Dalronia.Tests
                 copy.ReadXml(reader);
             }
             Assert.Equal(xml, Write(copy));
-            Assert.Equal(3, copy.Children.Count);
+            Assert.Equal(5, copy.Children.Count);
+            Assert.Equal("", ((LogWarning)copy.Children[3]).Message);
             Assert.Equal("Arial", ((LogWarning)((LogStage)((LogStage)copy.Children[0]).Children[0]).Children[1]).Source);
         }
 

@@ -64,13 +64,13 @@ namespace Dalronia.Tests
             return new Color2(alpha, DeviceRGB.Instance, new double[] { r, g, b });
         }
 
-        private static void Text(Page page, string text, double x, double y)
+        private static void Text(Page page, string text, double x, double y, DrawingDefaults mode = DrawingDefaults.Fill)
         {
             TextStyle style = new TextStyle(new FontDescriptor(new FontFamily2("Helvetica"), 400, FontStyle.Regular, 100, FontWeight.Normal, FontSlant.Normal, false), 20);
             TextBuilder builder = new TextBuilder();
             TextRun start = builder.Mark;
             builder.Append(text, style);
-            page.DrawText(new TextLayout(start, builder.Mark), x, y, TextFormat.Normal);
+            page.DrawText(new TextLayout(start, builder.Mark), new AffineTransform(1, 0, 0, 1, x, y), TextFormat.Normal, mode);
             builder.Finish(0, false, new FontSource());
         }
 
@@ -198,6 +198,17 @@ namespace Dalronia.Tests
             page.LineTo(100, 155);
             page.StrokePath();
             Text(page, "Hello", 10, 170);
+            // A visible fill under a fully transparent stroke still shows.
+            page.SetStrokeColor(Rgb(0, 0, 0, 0));
+            Text(page, "Ghost", 110, 170, DrawingDefaults.FillStroke);
+            // A form copied from another file, under a group's transform.
+            PDFStream copied = new PDFStream(new CosDocument(), new byte[0]);
+            copied["Subtype"] = new PDFName("Form");
+            PDFArray box = new PDFArray();
+            foreach (int corner in new[] { 0, 0, 10, 10 })
+                box.Add(new PDFNumber(corner));
+            copied["BBox"] = box;
+            page.ActiveState.Content.Children.Add(new Dalronia.PDF.Cos.PDFProcessor.PDFGrCustomObj(new AffineTransform(1, 0, 0, 1, 3, 4), copied));
             // A group under a soft mask of 50% gray, holding a square and a group without a mask.
             StatefulGraphics mask = context.Forms.Add(new BoundingBox(0, 0, 200, 200));
             Fill(mask, new Color2(DeviceGray.Instance, new double[] { 0.5 }), 0, 0, 200, 200);
@@ -214,8 +225,9 @@ namespace Dalronia.Tests
             // A default save finds the bundled sRGB profile and logs nothing.
             Assert.Empty(((LogStage)log.Root.Children[0]).Children);
             string content = Content(Page(new CosDocument(pdf), 0));
-            foreach (string op in new[] { "0.5 g", "1 0 0 rg", "1 0 0 0 k", "/CS0 cs", "/Pattern cs", "W n", "f*", "[10 5 ] 0 d", "1 J", "1 j", "/X0 Do", "<48656C6C6F> Tj" })
+            foreach (string op in new[] { "0.5 g", "1 0 0 rg", "1 0 0 0 k", "/CS0 cs", "/Pattern cs", "W n", "f*", "[10 5 ] 0 d", "1 J", "1 j", "/X0 Do", "<48656C6C6F> Tj", "<47686F7374> Tj" })
                 Assert.Contains(op, content);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(content, "1 0 0 1 3 4 cm"));
             Assert.Equal(content.Split('\n').Count(l => l == "q"), content.Split('\n').Count(l => l == "Q"));
 
             Func<double, double, int[]> pixel = Render(pdf);
@@ -232,6 +244,7 @@ namespace Dalronia.Tests
             Assert.True(Near(pixel(180, 100), 255, 128, 128));
             Assert.True(Near(pixel(50, 145), 0, 0, 0) || Near(pixel(55, 145), 0, 0, 0));
             Assert.Contains(Enumerable.Range(10, 50), x => pixel(x, 175)[0] < 100);
+            Assert.Contains(Enumerable.Range(110, 50), x => pixel(x, 175)[0] < 100);
         }
 
         [Fact]
@@ -274,6 +287,7 @@ namespace Dalronia.Tests
             action["URI"] = new PDFString(Encoding.ASCII.GetBytes("http://example.org/"));
             imported["A"] = source.AddIndirect(action);
             context.ObjectList.Items.Add(new Dalronia.PDF.Cos.CosLevel.CosBookmark(imported, context));
+            context.ObjectList.Items.Add(new LegendEntry("Plain", (BookmarkStyle)0, null, null, null, true, context));
             PDFArray fitFirst = new PDFArray();
             fitFirst.Add(new PDFNumber(0));
             fitFirst.Add(new PDFName("Fit"));
@@ -297,6 +311,9 @@ namespace Dalronia.Tests
             PDFDict copied = (PDFDict)Get(first, "Next", "Next");
             Assert.Equal("http://example.org/", String(Get(copied, "A", "URI")));
             Assert.Same(first.Get("Next"), copied.Get("Prev"));
+            // A bookmark with no action has none.
+            Assert.Equal("Plain", String(Get(copied, "Next", "Title")));
+            Assert.Null(Get(copied, "Next", "A"));
             PDFArray dests = (PDFArray)Get(catalog, "Names", "Dests", "Names");
             Assert.Equal(new[] { "intro", "copied" }, new[] { String(dests.Get(0)), String(dests.Get(2)) });
             Assert.Equal("Fit", ((PDFName)Get(dests, 3, 1)).Value);
@@ -413,7 +430,9 @@ namespace Dalronia.Tests
 
             catalog = Catalog(Save(PdfConformance.PdfX4, "custom", ""));
             Assert.Equal("GTS_PDFX", ((PDFDict)Get(catalog, "OutputIntents", 0)).GetName("S"));
-            Assert.Contains("<pdfxid:GTS_PDFXVersion>PDF/X-4</pdfxid:GTS_PDFXVersion>", Encoding.UTF8.GetString(((PDFStream)catalog.Get("Metadata")).Data));
+            xmp = Encoding.UTF8.GetString(((PDFStream)catalog.Get("Metadata")).Data);
+            Assert.Contains("<pdfxid:GTS_PDFXVersion>PDF/X-4</pdfxid:GTS_PDFXVersion>", xmp);
+            Assert.Matches("<xmp:CreateDate>\\d{4}-\\d\\d-\\d\\dT\\d\\d:\\d\\d:\\d\\d", xmp);
 
             // A registered printing condition is named, not embedded; PDF/X-1a paints in CMYK.
             cos = Save(PdfConformance.PdfX1a2003, "FOGRA39", "");

@@ -40,11 +40,12 @@ namespace Dalronia.Document.Import
 		private void ApplyForms(DataSpan references, StatefulGraphics target)
 		{
 			String[] keys = references.Substring(1, references.Length - 2).ToString().Split(';');
-			BoundingBox r = null;
+			BoundingBox r = BoundingBox.Empty();
 			foreach (String ls in keys)
 			{
-				target.ActiveState.Content = forms[ls].ActiveState.Content;
-				r = forms[ls].BBox;
+				target.ActiveState.Content.Children.Add(forms[ls].ActiveState.Content);
+				r.IncludePoint(new Point2(forms[ls].BBox.Left, forms[ls].BBox.Bottom));
+				r.IncludePoint(new Point2(forms[ls].BBox.Right, forms[ls].BBox.Top));
 			}
 			target.BBox = r;
 		}
@@ -243,6 +244,7 @@ namespace Dalronia.Document.Import
 			int i = 0;
 			PathGeometry<double> p = new PathGeometry<double>();
 			PathPoint lastPoint = new PathPoint();
+			PathPoint subpathStart = new PathPoint();
 			while (data.SkipSpaces(ref i))
 			{
 				double rx, ry, angle, x1, y1, x2, y2, x, y;
@@ -314,6 +316,7 @@ namespace Dalronia.Document.Import
 					case 'M'://Moveto
 						p.MoveTo(lastPoint.X = ReadDouble(data, ref i),
 						lastPoint.Y = ReadDouble(data, ref i));
+						subpathStart = lastPoint;
 						break;
 					case 'Q'://Quadratic Bézier curveto
 						x1 = ReadDouble(data, ref i);
@@ -333,7 +336,7 @@ namespace Dalronia.Document.Import
 						break;
 					case 'Z'://close path
 						p.ClosePath();
-						lastPoint = new PathPoint();
+						lastPoint = subpathStart;
 						break;
 				}
 			}
@@ -651,7 +654,7 @@ namespace Dalronia.Document.Import
 						floatBytes = new byte[FontHeaderSize];
 						using (System.IO.Stream input = u.OpenRead())
 							input.Read(floatBytes, 0, FontHeaderSize);
-						floatBytesLength = new System.IO.FileInfo(uri).Length;
+						floatBytesLength = u.Length;
 					}
 					foreach (Font known in fontSources.Keys)
 					{
@@ -741,7 +744,7 @@ namespace Dalronia.Document.Import
 							throw new Exception("Incorrect image");
 						if (content == null)
 						{
-							image = new Dalronia.Drawing.Graphics.ImageSource(uri, null);
+							image = new Dalronia.Drawing.Graphics.ImageSource(uri, baseLocation);
 							images[name] = image;
 						}
 						else

@@ -30,19 +30,20 @@ namespace Dalronia.Security.Compression
 		/// </summary>
 		public override void Flush()
 		{
-			// A partial group of n bytes gives n + 1 digits, followed by the two-character end
-			// marker.
-			encodedData = new byte[tupleLength + 3];
+			// A partial group of n bytes gives n + 1 digits (none when no bytes are left),
+			// followed by the two-character end marker.
+			int digits = tupleLength == 0 ? 0 : tupleLength + 1;
+			encodedData = new byte[digits + 2];
 
-			for (int i = 0; i < tupleLength + 1; i++)
+			for (int i = 0; i < digits; i++)
 			{
 				byte digit = (byte)(tuple / Powers85[i]);
 				tuple -= (long)digit * Powers85[i];
 				encodedData[i] = (byte)(digit + 33);
 			}
 
-			encodedData[tupleLength + 1] = (byte)'~';
-			encodedData[tupleLength + 2] = (byte)'>';
+			encodedData[digits] = (byte)'~';
+			encodedData[digits + 1] = (byte)'>';
 
 			baseStream.Write(encodedData, 0, encodedData.Length);
 			baseStream.Flush();
