@@ -67,7 +67,7 @@ namespace Dalronia
         /// <summary>
         /// Guards an argument that must be set: null throws, anything else comes back unchanged.
         /// </summary>
-        public static T n1BA9<T>(T value) where T : class
+        public static T NotNull<T>(T value) where T : class
         {
             if (value == null)
             {
@@ -197,7 +197,7 @@ namespace Dalronia
         /// <summary>
         /// Whether the byte is an ASCII hex digit.
         /// </summary>
-        public static bool n289E(byte value)
+        public static bool IsHexDigit(byte value)
         {
             return HexDigit(value) >= 0;
         }
@@ -206,7 +206,7 @@ namespace Dalronia
         /// The byte that a high and a low hex digit make; a character that is no hex digit (such as
         /// the 0 passed for a missing low digit) counts as 0.
         /// </summary>
-        public static int n289F(int high, int low)
+        public static int HexByte(int high, int low)
         {
             return Math.Max(HexDigit(high), 0) * 16 + Math.Max(HexDigit(low), 0);
         }
@@ -224,7 +224,7 @@ namespace Dalronia
         /// <summary>
         /// The text as Latin-1 bytes: each character's low byte.
         /// </summary>
-        public static byte[] n04CB(string text)
+        public static byte[] ToLatin1Bytes(string text)
         {
             byte[] bytes = new byte[text.Length];
             for (int i = 0; i < text.Length; i++)

@@ -1,6 +1,5 @@
 namespace Dalronia
 {
-    using Dalronia.Export.n002A;
     using System;
     using System.Runtime.Serialization;
     using System.Xml;

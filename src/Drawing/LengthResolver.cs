@@ -36,7 +36,7 @@ namespace Dalronia.Drawing
             // pt, 1 in = 72 pt, 1 pc = 12 pt.
             unitFactors.Add(LengthUnit.Millimeter, 2.834645669291339);
             unitFactors.Add(LengthUnit.Centimeter, 28.346456692913385);
-            unitFactors.Add(LengthUnit.Point2, 1);
+            unitFactors.Add(LengthUnit.Point, 1);
             // Unitless numbers are treated as pixels, so 100 becomes 74.43 pt.
             unitFactors.Add(LengthUnit.None, 0.7443);
             unitFactors.Add(LengthUnit.Pixel, 0.7443);
@@ -57,7 +57,7 @@ namespace Dalronia.Drawing
         {
             // A length whose unit has no known factor resolves to NaN, and NaN passes Clamp
             // unchanged, so it is rejected here rather than drawn.
-            double result = Clamp(converter.GetX(attribute.GetLength(LengthUnit.Point2, this, Coordinate.X)));
+            double result = Clamp(converter.GetX(attribute.GetLength(LengthUnit.Point, this, Coordinate.X)));
             if (double.IsNaN(result))
                 throw new System.ArgumentException();
 
@@ -66,7 +66,7 @@ namespace Dalronia.Drawing
 
         public double GetY(LengthAttribute attribute)
         {
-            double result = Clamp(converter.GetY(attribute.GetLength(LengthUnit.Point2, this, Coordinate.Y)));
+            double result = Clamp(converter.GetY(attribute.GetLength(LengthUnit.Point, this, Coordinate.Y)));
 
             if (double.IsNaN(result))
                 throw new System.ArgumentException();
@@ -76,7 +76,7 @@ namespace Dalronia.Drawing
 
         public double GetWidth(LengthAttribute attribute)
         {
-            double result = Clamp(converter.GetWidth(attribute.GetLength(LengthUnit.Point2, this, Coordinate.Width)));
+            double result = Clamp(converter.GetWidth(attribute.GetLength(LengthUnit.Point, this, Coordinate.Width)));
 
             if (double.IsNaN(result))
                 throw new System.ArgumentException();
@@ -86,7 +86,7 @@ namespace Dalronia.Drawing
 
         public double GetHeight(LengthAttribute attribute)
         {
-            double result = Clamp(converter.GetHeight(attribute.GetLength(LengthUnit.Point2, this, Coordinate.Height)));
+            double result = Clamp(converter.GetHeight(attribute.GetLength(LengthUnit.Point, this, Coordinate.Height)));
 
             if (double.IsNaN(result))
                 throw new System.ArgumentException();
@@ -99,7 +99,7 @@ namespace Dalronia.Drawing
         /// </summary>
         public double GetRadius(LengthAttribute attribute)
         {
-            return Clamp(converter.GetRadius(attribute.GetLength(LengthUnit.Point2, this, Coordinate.R)));
+            return Clamp(converter.GetRadius(attribute.GetLength(LengthUnit.Point, this, Coordinate.R)));
         }
 
         public virtual double GetCustomLength(LengthAttribute attribute)

@@ -11,7 +11,7 @@ namespace Dalronia.Export
     using Dalronia.Export.Svg;
     using Dalronia.Text;
     using Dalronia.Xml;
-    using Dalronia.Mapping.n0532;
+    using Dalronia.Mapping;
 
     /// <summary>
     /// Picks a reader for an incoming document by MIME type, then extension, then XML root element,

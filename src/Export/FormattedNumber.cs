@@ -4,7 +4,6 @@ namespace Dalronia.Export
     using System.Text;
     using System.Collections.Generic;
     using System.Globalization;
-    using Dalronia.n1A18;
 
     /// <summary>
     ///  Represents number formatted from some specified index.

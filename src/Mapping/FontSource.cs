@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Dalronia.Mapping;
 using Dalronia.Mapping.Instances;
-using Dalronia.Mapping.n0532;
+using Dalronia.Mapping;
 
 namespace Dalronia
 {

@@ -19,7 +19,7 @@ namespace Dalronia.Xml
         /// </summary>
         internal static readonly AttributeValue InheritValue = new TypedString(0, "inherit");
 
-        private static readonly LengthUnit[] LengthUnits = { LengthUnit.Point2, LengthUnit.Pixel, LengthUnit.Millimeter, LengthUnit.Centimeter, LengthUnit.Inch };
+        private static readonly LengthUnit[] LengthUnits = { LengthUnit.Point, LengthUnit.Pixel, LengthUnit.Millimeter, LengthUnit.Centimeter, LengthUnit.Inch };
 
         private readonly Tag name;
 
@@ -107,7 +107,7 @@ namespace Dalronia.Xml
         protected bool TryParseUnitValue(DataSpan tokens, ParseState state)
         {
             int position = 0;
-            LengthAttribute value = n3491(tokens, ref position, state);
+            LengthAttribute value = ReadLength(tokens, ref position, state);
             if (value == null || tokens.SkipSpaces(ref position))
                 return false;
             state.Attributes[this] = value;
@@ -125,7 +125,7 @@ namespace Dalronia.Xml
         /// <summary>
         /// Reads a number and the unit after it; null when no number stands at the position.
         /// </summary>
-        protected LengthAttribute n3491(DataSpan tokens, ref int position, ParseState state)
+        protected LengthAttribute ReadLength(DataSpan tokens, ref int position, ParseState state)
         {
             int next = position;
             double number;
@@ -139,7 +139,7 @@ namespace Dalronia.Xml
         /// <summary>
         /// Reads a colour in hex notation, # with three or six hex digits; null when there is none.
         /// </summary>
-        protected AttributeValue n1881(DataSpan tokens, ref int position, ParseState state)
+        protected AttributeValue ReadHexColor(DataSpan tokens, ref int position, ParseState state)
         {
             int start = position;
             if (!tokens.SkipSpaces(ref start) || tokens[start] != '#')
@@ -157,7 +157,7 @@ namespace Dalronia.Xml
         /// Reads the identifiers that follow one another from the position; the list is empty
         /// when there are none.
         /// </summary>
-        protected ListAttribute n356F(DataSpan tokens, ref int position, ParseState state)
+        protected ListAttribute ReadIdentifierList(DataSpan tokens, ref int position, ParseState state)
         {
             ListAttribute list = new ListAttribute();
             string keyword;
@@ -184,7 +184,7 @@ namespace Dalronia.Xml
         /// <summary>
         /// Reads one keyword of the table that ends before end; null when there is none.
         /// </summary>
-        protected static AttributeValue n2566(DataSpan tokens, ref int position, ref int end, ParseState state, KeywordTable<AttributeValue> keywords)
+        protected static AttributeValue ReadKeyword(DataSpan tokens, ref int position, ref int end, ParseState state, KeywordTable<AttributeValue> keywords)
         {
             int next = position;
             string keyword = ReadIdentifier(tokens, ref next);

@@ -13,7 +13,7 @@ namespace Dalronia.Tests
         {
             public double ResolveFactor(LengthUnit from, LengthUnit to, object context)
             {
-                return from == LengthUnit.n258F ? 5 : UnitResolver.GetConversionFactor(from, to);
+                return from == LengthUnit.Ex ? 5 : UnitResolver.GetConversionFactor(from, to);
             }
         }
 
@@ -27,10 +27,10 @@ namespace Dalronia.Tests
             Assert.True(double.IsNaN(inch.GetLength(LengthUnit.Degree, null, null)));
             Assert.True(double.IsNaN(inch.GetValueInUnit(LengthUnit.Inch)));
             LengthUnit unit;
-            Assert.Equal(10, new LengthValue(2, LengthUnit.n258F).Resolve(out unit, new FontSelector(), null));
-            Assert.Equal(LengthUnit.Point2, unit);
+            Assert.Equal(10, new LengthValue(2, LengthUnit.Ex).Resolve(out unit, new FontSelector(), null));
+            Assert.Equal(LengthUnit.Point, unit);
             Assert.Equal("2.54cm", inch.ToString());
-            Assert.NotEqual(new LengthValue(1, LengthUnit.Inch), new LengthValue(72, LengthUnit.Point2));
+            Assert.NotEqual(new LengthValue(1, LengthUnit.Inch), new LengthValue(72, LengthUnit.Point));
 
             Assert.Equal(-3, new IntegerValue(-7).Type);
             Assert.Equal("-7", new IntegerValue(-7).ToString());
@@ -91,7 +91,7 @@ namespace Dalronia.Tests
             Assert.Null(Parse(new ShadowAttribute(name, null), "2px 3px #f00"));
             ListAttribute emphasis = (ListAttribute)Parse(new ColorListAttribute(name, null), "#abc filled dot");
             Assert.Equal("filled dot #abc", Text(emphasis));
-            Assert.Equal("#abc filled dot", emphasis.n3460);
+            Assert.Equal("#abc filled dot", emphasis.SourceText);
             Assert.Null(Parse(new ColorListAttribute(name, null), "dot #ab"));
 
             ParseState state = new ParseState();
@@ -114,7 +114,7 @@ namespace Dalronia.Tests
             int cut = 16;
             Assert.False(new DimensionAttribute(name, null).Read(text, ref position, ref cut, false, state, out value));
             Assert.True(new DimensionAttribute(name, null).Read(text, ref position, ref end, true, state, out value));
-            Assert.Equal(new LengthValue(12, LengthUnit.Point2), value);
+            Assert.Equal(new LengthValue(12, LengthUnit.Point), value);
             position = 0;
             Assert.False(new ForceAttribute(name, null).Read((DataSpan)"weak", ref position, ref end, false, state, out value));
             Assert.Equal(new TypedString(4, "circle"), new TextEmphasisStyleAttribute(name, null).Read((DataSpan)" circle", ref position, ref end, state));

@@ -113,14 +113,14 @@ namespace Dalronia.Tests
             Assert.Equal(25, resolver.GetHeight(new LengthValue(25, LengthUnit.Percent)));
             Assert.Equal(24, resolver.GetWidth(new LengthValue(2, LengthUnit.Relative)));
             Assert.Equal(0.5, resolver.GetCustomLength(new LengthValue(50, LengthUnit.Percent)));
-            Assert.Equal(72, resolver.ResolveFactor(LengthUnit.Inch, LengthUnit.Point2, null));
+            Assert.Equal(72, resolver.ResolveFactor(LengthUnit.Inch, LengthUnit.Point, null));
 
             // Results are clamped to 1e8; a length with no factor is rejected, except as a radius.
-            Assert.Equal(1e8, resolver.GetX(new LengthValue(1e9, LengthUnit.Point2)));
-            Assert.Equal(-1e8, resolver.GetY(new LengthValue(-1e9, LengthUnit.Point2)));
+            Assert.Equal(1e8, resolver.GetX(new LengthValue(1e9, LengthUnit.Point)));
+            Assert.Equal(-1e8, resolver.GetY(new LengthValue(-1e9, LengthUnit.Point)));
             Assert.True(double.IsNaN(resolver.GetRadius(new LengthValue(50, LengthUnit.Percent))));
             Assert.Throws<ArgumentException>(() => resolver.GetX(new LengthValue(2, LengthUnit.Ratio)));
-            Assert.Throws<ArgumentException>(() => resolver.AddUnitFactor(LengthUnit.Point2, 2));
+            Assert.Throws<ArgumentException>(() => resolver.AddUnitFactor(LengthUnit.Point, 2));
             resolver.AddUnitFactor(LengthUnit.Ratio, 3);
             Assert.Equal(6, resolver.GetX(new LengthValue(2, LengthUnit.Ratio)));
         }

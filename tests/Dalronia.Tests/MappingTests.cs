@@ -5,7 +5,7 @@ using Dalronia.Drawing.Graphics;
 using Dalronia.IO;
 using Dalronia.Mapping;
 using Dalronia.Mapping.Instances;
-using Dalronia.Mapping.n0532;
+using Dalronia.Mapping;
 using Xunit;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;

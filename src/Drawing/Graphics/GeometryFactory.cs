@@ -17,7 +17,7 @@ namespace Dalronia.Drawing.Graphics
         /// <summary>
         /// The starting clip of a graphics state: no paths, so nothing is clipped away.
         /// </summary>
-        public static GeometryFactory n2984()
+        public static GeometryFactory CreateEmpty()
         {
             return new GeometryFactory();
         }

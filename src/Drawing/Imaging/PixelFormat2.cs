@@ -23,7 +23,7 @@ namespace Dalronia.Drawing.Imaging
 		/// <summary>
 		/// The value converters write into Packed (the alpha slot) of each pixel they produce.
 		/// </summary>
-		internal uint n0166;
+		internal uint alphaValue;
 		internal PixelConverterBase Converter;
 
 		public abstract void ReadPixel(uint[] data, ref int bitOffset, PixelData pixel);

@@ -1,10 +1,10 @@
 namespace Dalronia.Drawing.Imaging
 {
 	/// <summary>
-	/// Pixel format ids; n0158 is the gray format.
+	/// Pixel format ids.
 	/// </summary>
 	internal enum PixelFormats
 	{
-		n0158
+		Gray
 	}
 }

@@ -11,7 +11,7 @@ namespace Dalronia.Drawing.PixelConversion
 		private Format32bppArgb()
 		{
 			maxRed = maxBlue = pixelMask = 255u;
-			n0166 = 255u;
+			alphaValue = 255u;
 			bitsPerPixel = 32;
 		}
 

@@ -4,7 +4,7 @@ namespace Dalronia.Drawing.PixelConversion
 {
     internal class GrayscaleConverter : PixelConverterBase
     {
-        private GrayscaleConverter() : base(PixelFormats.n0158)
+        private GrayscaleConverter() : base(PixelFormats.Gray)
         {
         }
         /// <summary>
@@ -20,7 +20,7 @@ namespace Dalronia.Drawing.PixelConversion
 
             // Every written pixel gets this target-format value in Packed, whatever the source
             // held.
-            uint oldAlpha = targetFormat.n0166;
+            uint oldAlpha = targetFormat.alphaValue;
             int end = count + sourceIndex;
 
             if (sameRange)
@@ -115,7 +115,7 @@ namespace Dalronia.Drawing.PixelConversion
         public override void CopyPixels(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count)
         {
             int end = count + targetIndex;
-            uint newAlpha = targetFormat.n0166;
+            uint newAlpha = targetFormat.alphaValue;
 
             if (sourceFormat.GetPixelMask() == targetFormat.GetPixelMask())
             {

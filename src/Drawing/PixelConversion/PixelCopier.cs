@@ -5,11 +5,11 @@ namespace Dalronia.Drawing.PixelConversion
 {
 	/// <summary>
 	/// Per-pixel work within one format: plain copy, and the two percent operations behind
-	/// PercentOffsetFilter (n01D3) and PercentScaleFilter (n01CF). Packed is copied unchanged.
+	/// PercentOffsetFilter (OffsetByPercent) and PercentScaleFilter (ScaleByPercent). Packed is copied unchanged.
 	/// </summary>
 	internal class PixelCopier
 	{
-		internal static readonly PixelCopier Instance2 = new PixelCopier();
+		internal static readonly PixelCopier Instance = new PixelCopier();
 
 		public void Copy(PixelData[] source, int sourceIndex, PixelFormat2 format, PixelData[] target, int targetIndex, int count)
 		{
@@ -28,7 +28,7 @@ namespace Dalronia.Drawing.PixelConversion
 		/// <summary>
 		/// Moves each channel by percent of its maximum, clipped to 0..maximum: +20 on 255 adds 51.
 		/// </summary>
-		public void n01D3(PixelData[] source, int sourceIndex, PixelFormat2 format, PixelData[] target, int targetIndex, int count, int percent)
+		public void OffsetByPercent(PixelData[] source, int sourceIndex, PixelFormat2 format, PixelData[] target, int targetIndex, int count, int percent)
 		{
 			Copy(source, sourceIndex, format, target, targetIndex, count);
 			for (int i = 0; i < count; i++)
@@ -43,7 +43,7 @@ namespace Dalronia.Drawing.PixelConversion
 		/// <summary>
 		/// Scales each channel to percent of its value, truncating: 50 turns 255 into 127.
 		/// </summary>
-		public void n01CF(PixelData[] source, int sourceIndex, PixelFormat2 format, PixelData[] target, int targetIndex, int count, int percent)
+		public void ScaleByPercent(PixelData[] source, int sourceIndex, PixelFormat2 format, PixelData[] target, int targetIndex, int count, int percent)
 		{
 			Copy(source, sourceIndex, format, target, targetIndex, count);
 			for (int i = 0; i < count; i++)

@@ -24,12 +24,12 @@ namespace Dalronia.Drawing.PixelEffects
 			{
 				if (ReferenceEquals(targetFormat, argb))
 				{
-					PixelCopier.Instance2.Copy(source, sourceIndex, argb, target, targetIndex, count);
+					PixelCopier.Instance.Copy(source, sourceIndex, argb, target, targetIndex, count);
 					return;
 				}
 
 				EnsureBuffers(1, count, ref buffers);
-				PixelCopier.Instance2.Copy(source, sourceIndex, argb, buffers[0], 0, count);
+				PixelCopier.Instance.Copy(source, sourceIndex, argb, buffers[0], 0, count);
 				targetFormat.Converter.FromArgb(buffers[0], 0, argb, target, targetIndex, targetFormat, count);
 				return;
 			}
@@ -38,7 +38,7 @@ namespace Dalronia.Drawing.PixelEffects
 			{
 				EnsureBuffers(1, count, ref buffers);
 				sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, argb, count);
-				PixelCopier.Instance2.Copy(buffers[0], 0, argb, target, targetIndex, count);
+				PixelCopier.Instance.Copy(buffers[0], 0, argb, target, targetIndex, count);
 				return;
 			}
 
@@ -46,7 +46,7 @@ namespace Dalronia.Drawing.PixelEffects
 			// to the target converter.
 			EnsureBuffers(2, count, ref buffers);
 			sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, argb, count);
-			PixelCopier.Instance2.Copy(buffers[0], 0, argb, buffers[1], 0, count);
+			PixelCopier.Instance.Copy(buffers[0], 0, argb, buffers[1], 0, count);
 			targetFormat.Converter.FromArgb(buffers[1], 0, argb, target, targetIndex, targetFormat, count);
 		}
 	}

@@ -8,12 +8,12 @@ namespace Dalronia.Xml.Attributes
     internal enum LengthUnit
     {
         None,
-        Point2,
+        Point,
         Pixel,
         Millimeter,
         Centimeter,
         Inch,
-        n258F,
+        Ex,
         Degree,
         Grad,
         Radian,

@@ -57,9 +57,9 @@ namespace Dalronia.Xml.Attributes
         /// </summary>
         public double BaseValue
         {
-            // Scaled by the factor from UnitResolver.GetConversionFactor from this unit to Point2;
+            // Scaled by the factor from UnitResolver.GetConversionFactor from this unit to Point;
             // no selector or context is passed, unlike GetLength.
-            get { return number * UnitResolver.GetConversionFactor(unit, LengthUnit.Point2); }
+            get { return number * UnitResolver.GetConversionFactor(unit, LengthUnit.Point); }
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Dalronia.Xml.Attributes
         {
             // The factor lookup gets the selector and context; this method only multiplies the
             // stored number by the result.
-            return number * UnitResolver.n2531(unit, targetUnit, selector, context);
+            return number * UnitResolver.GetConversionFactor(unit, targetUnit, selector, context);
         }
 
         /// <summary>
@@ -85,12 +85,12 @@ namespace Dalronia.Xml.Attributes
         /// <returns></returns>
         public override double Resolve(out LengthUnit resolvedUnit, IAttributeSelector selector, object context)
         {
-            // Only n258F is converted, to Point2. Every other unit comes back as stored, so
+            // Only Ex is converted, to Point. Every other unit comes back as stored, so
             // callers must act on resolvedUnit.
-            if (unit == LengthUnit.n258F)
+            if (unit == LengthUnit.Ex)
             {
-                resolvedUnit = LengthUnit.Point2;
-                return number * UnitResolver.n2531(unit, resolvedUnit, selector, context);
+                resolvedUnit = LengthUnit.Point;
+                return number * UnitResolver.GetConversionFactor(unit, resolvedUnit, selector, context);
             }
             else
             {

@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Attributes
         /// <summary>
         /// The attribute text the list was read from, when the parser keeps it.
         /// </summary>
-        public string n3460;
+        public string SourceText;
 
         public ListAttribute()
         {

@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Attributes
         /// Asks the selector when there is one, since it knows the units that depend on the
         /// context; otherwise only the fixed factors apply.
         /// </summary>
-        public static double n2531(LengthUnit from, LengthUnit to, IAttributeSelector selector, object context)
+        public static double GetConversionFactor(LengthUnit from, LengthUnit to, IAttributeSelector selector, object context)
         {
             if (selector == null)
                 return GetConversionFactor(from, to);
@@ -35,12 +35,12 @@ namespace Dalronia.Xml.Attributes
         }
 
         /// <summary>
-        /// Converts as far as it can, as n2531 does. When there is no factor the value stays in its
+        /// Converts as far as it can, as GetConversionFactor does. When there is no factor the value stays in its
         /// own unit (factor 1 and resolved = from), for the caller to act on.
         /// </summary>
         public static double ResolveFactor(LengthUnit from, LengthUnit to, FontInfo font, out LengthUnit resolved, IAttributeSelector selector, object context)
         {
-            double factor = n2531(from, to, selector, context);
+            double factor = GetConversionFactor(from, to, selector, context);
             if (double.IsNaN(factor))
             {
                 resolved = from;
@@ -54,7 +54,7 @@ namespace Dalronia.Xml.Attributes
         {
             switch (unit)
             {
-                case LengthUnit.Point2:
+                case LengthUnit.Point:
                     return "pt";
                 case LengthUnit.Pixel:
                     return "px";
@@ -66,7 +66,7 @@ namespace Dalronia.Xml.Attributes
                     return "in";
                 case LengthUnit.PC:
                     return "pc";
-                case LengthUnit.n258F:
+                case LengthUnit.Ex:
                     return "ex";
                 case LengthUnit.Degree:
                     return "deg";
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.Attributes
             kind = 1;
             switch (unit)
             {
-                case LengthUnit.Point2:
+                case LengthUnit.Point:
                     return 1;
                 case LengthUnit.Pixel:
                     return 0.75;

@@ -12,7 +12,7 @@ namespace Dalronia.Export.Output.Graphics
         internal FormGraphics(FormObject form, BoundingBox position)
         {
             this.form = form;
-            EqualityHelper.n1BA9<StatefulGraphics>(form.Parent);
+            EqualityHelper.NotNull<StatefulGraphics>(form.Parent);
             this.position = position;
         }
 

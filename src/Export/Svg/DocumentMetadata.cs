@@ -1,4 +1,4 @@
-namespace Dalronia.Export.Svg.n239C
+namespace Dalronia.Export.Svg
 {
     /// <summary>
     /// The document information a writer records with the output.

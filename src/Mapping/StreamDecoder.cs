@@ -50,7 +50,7 @@ namespace Dalronia.Mapping {
 			for (
 			; (i < 4); 
 			i++) {
-				if (!EqualityHelper.n289E(savedbytes[i])) {
+				if (!EqualityHelper.IsHexDigit(savedbytes[i])) {
 					hasPfbHeader = false;
 				}
 			}
@@ -81,10 +81,10 @@ namespace Dalronia.Mapping {
 						i++) {
 						}
 						if ((i < length)) {
-							cipher = ((byte)(EqualityHelper.n289F(((int)(highDigit)), ((int)(savedbytes[i])))));
+							cipher = ((byte)(EqualityHelper.HexByte(((int)(highDigit)), ((int)(savedbytes[i])))));
 						}
 						else {
-							cipher = ((byte)(EqualityHelper.n289F(((int)(highDigit)), 0)));
+							cipher = ((byte)(EqualityHelper.HexByte(((int)(highDigit)), 0)));
 						}
 						// A run of zero bytes counts two per pair so both modes stop at 512 zero
 						// characters, the trailer that ends the encrypted section.
@@ -130,7 +130,7 @@ namespace Dalronia.Mapping {
 		/// </summary>
 		public static byte[] DecodeString(string text, int skip) {
 			if ((skip < 0)) {
-				return EqualityHelper.n04CB(text);
+				return EqualityHelper.ToLatin1Bytes(text);
 			}
 			ushort key = 0x10EA;
 			ushort multiplier = 0xCE6D;

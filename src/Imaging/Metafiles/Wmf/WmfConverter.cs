@@ -35,7 +35,7 @@ namespace Dalronia.Imaging.Metafiles.Wmf
         public FormattedResult Read(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions)
         {
             // Other data is not this format's, also when it is tried on every source.
-            if (!Dalronia.Drawing.n02A9.n02AC.WmfParser.IsWmf(source.GetStream()))
+            if (!Dalronia.Drawing.WmfParser.IsWmf(source.GetStream()))
                 return null;
             // When the settings ask for raster WMF handling, the whole job goes to the fallback
             // converter and nothing else in this method runs.
@@ -53,7 +53,7 @@ namespace Dalronia.Imaging.Metafiles.Wmf
                 // empty. A metafile the parser fails on still ends its page.
                 try
                 {
-                    new Dalronia.Drawing.n02A9.n02AC.WmfParser().Parse(source.GetStream(), readOptions.Dest);
+                    new Dalronia.Drawing.WmfParser().Parse(source.GetStream(), readOptions.Dest);
                 }
                 catch
                 {

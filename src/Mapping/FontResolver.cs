@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using Dalronia.IO;
 using Dalronia.Mapping.Instances;
 
-namespace Dalronia.Mapping.n0532
+namespace Dalronia.Mapping
 {
 	/// <summary>
 	/// Hands out the fonts found in a set of folders, by family and style. The fonts the library

@@ -1,4 +1,4 @@
-namespace Dalronia.n1A18
+namespace Dalronia
 {
     using System;
 

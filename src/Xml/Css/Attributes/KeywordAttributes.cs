@@ -47,7 +47,7 @@ namespace Dalronia.Xml.Css.Attributes
         }
         /// <summary>
         /// Accepts a keyword, or a comma-separated list of entries. Each entry is a value from
-        /// n1881, or two or three lengths from n3491.
+        /// ReadHexColor, or two or three lengths from ReadLength.
         /// </summary>
         public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
         {
@@ -60,14 +60,14 @@ namespace Dalronia.Xml.Css.Attributes
             var list = new ListAttribute();
             while (p.SkipSpaces(ref position))
             {
-                LengthAttribute length = n3491(p, ref position, node);
+                LengthAttribute length = ReadLength(p, ref position, node);
                 AttributeValue value = length;
 
-                // When there is no leading length, the token must be an n1881 value followed by a
+                // When there is no leading length, the token must be a ReadHexColor value followed by a
                 // comma or the end of input.
                 if (length == null)
                 {
-                    value = n1881(p, ref position, node);
+                    value = ReadHexColor(p, ref position, node);
                     if (value != null)
                     {
                         if (p.SkipChar(',', ref position) || !p.SkipSpaces(ref position))
@@ -84,7 +84,7 @@ namespace Dalronia.Xml.Css.Attributes
                 list.Items.Add(value);
 
                 // A second length is required once a first is found. The third one is optional.
-                length = n3491(p, ref position, node);
+                length = ReadLength(p, ref position, node);
                 value = length;
                 if (length == null)
                 {
@@ -94,7 +94,7 @@ namespace Dalronia.Xml.Css.Attributes
 
                 list.Items.Add(value);
 
-                length = n3491(p, ref position, node);
+                length = ReadLength(p, ref position, node);
                 value = length;
                 if (length != null)
                 {
@@ -142,13 +142,13 @@ namespace Dalronia.Xml.Css.Attributes
 
             int position = 0;
 
-            // A value from n1881 may come before or after the n356F list. Trailing tokens make the
+            // A value from ReadHexColor may come before or after the ReadIdentifierList list. Trailing tokens make the
             // input invalid.
-            AttributeValue value = n1881(p, ref position, node);
-            var list = n356F(p, ref position, node);
+            AttributeValue value = ReadHexColor(p, ref position, node);
+            var list = ReadIdentifierList(p, ref position, node);
             if (value == null)
             {
-                value = n1881(p, ref position, node);
+                value = ReadHexColor(p, ref position, node);
             }
 
             if (value == null || p.SkipSpaces(ref position))
@@ -159,7 +159,7 @@ namespace Dalronia.Xml.Css.Attributes
             {
                 list.Items.Add(value);
                 // Keeps the raw token text alongside the parsed list.
-                list.n3460 = p.ToString();
+                list.SourceText = p.ToString();
                 node.Attributes[this] = list;
             }
         }
@@ -243,7 +243,7 @@ namespace Dalronia.Xml.Css.Attributes
 
     #region Table
 
-    internal class TextEmphasisStyleAttribute : KeywordAttributeBase, n34A3
+    internal class TextEmphasisStyleAttribute : KeywordAttributeBase, IShorthandComponent
     {
         public const int Inherit = 0;
         public const int None = 1;
@@ -272,7 +272,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public AttributeValue Read(DataSpan p, ref int position, ref int end, ParseState node)
         {
-            return KeywordAttributeBase.n2566(p, ref position, ref end, node, keywords);
+            return KeywordAttributeBase.ReadKeyword(p, ref position, ref end, node, keywords);
         }
     }
     #endregion

@@ -27,7 +27,7 @@ namespace Dalronia.Imaging.Metafiles
 
         private static System.IO.Stream Decompress(Stream compressed) {
             var output = new MemoryStream();
-            var reader = new n191E.n191F.n1920.ZImageReadStream(compressed);
+            var reader = new ZImageReadStream(compressed);
             // The caller still owns the compressed stream, so disposing the reader must leave it
             // open.
             reader.OwnsBaseStream = false;

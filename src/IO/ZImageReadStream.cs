@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 
-namespace Dalronia.n191E.n191F.n1920
+namespace Dalronia.IO
 {
     /// <summary>
     /// Reads the gzip-compressed content of a WMZ or EMZ file as the metafile it holds.

@@ -43,7 +43,7 @@ namespace Dalronia.Export.Svg {
 		
 		internal Dalronia.Configuration.DocumentConfiguration Config;
 		
-		private Dalronia.Export.Svg.n239C.DocumentMetadata metadata;
+		private DocumentMetadata metadata;
 		
 		private DocumentOptions options;
 		
@@ -79,12 +79,12 @@ namespace Dalronia.Export.Svg {
 			temp.Stroke.MiterLimit = 10;
 			temp.Matrix = Dalronia.Drawing.AffineTransform.Identity;
 			temp.BoundsMatrix = Dalronia.Drawing.AffineTransform.Identity;
-			temp.Clip = Dalronia.Drawing.Graphics.GeometryFactory.n2984();
-			temp.BoundsClip = Dalronia.Drawing.Graphics.GeometryFactory.n2984();
+			temp.Clip = Dalronia.Drawing.Graphics.GeometryFactory.CreateEmpty();
+			temp.BoundsClip = Dalronia.Drawing.Graphics.GeometryFactory.CreateEmpty();
 			return temp;
 		}
 		
-		public Dalronia.Export.Svg.n239C.DocumentMetadata Metadata {
+		public DocumentMetadata Metadata {
 			
 			set {
 				this.metadata = value;

@@ -788,7 +788,7 @@ namespace Dalronia.Configuration
       public void SetLength(SettingsBase settings, double value)
       {
         // Always stores the length in Point2, whatever unit the stored value had before.
-        this.SetValue(settings, new LengthValue(value, LengthUnit.Point2));
+        this.SetValue(settings, new LengthValue(value, LengthUnit.Point));
       }
 
       /// <summary>
@@ -811,7 +811,7 @@ namespace Dalronia.Configuration
               switch (char.ToLower(scanner[position + 1]))
               {
                 case 't':
-                  unit = LengthUnit.Point2;
+                  unit = LengthUnit.Point;
                   position += 2;
                   break;
                 case 'x':
@@ -865,9 +865,9 @@ namespace Dalronia.Configuration
         // Bounds are compared against BaseValue, and the message shows the bound in Point2. Both
         // bounds are infinite by default, so no limit applies until Minimum or Maximum is set.
         if (this.minimum > value.BaseValue)
-          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non less than {0}", (object) new LengthValue(this.minimum, LengthUnit.Point2)));
+          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non less than {0}", (object) new LengthValue(this.minimum, LengthUnit.Point)));
         if (this.maximum < value.BaseValue)
-          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non greater than {0}", (object) new LengthValue(this.maximum, LengthUnit.Point2)));
+          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non greater than {0}", (object) new LengthValue(this.maximum, LengthUnit.Point)));
         return base.ValidateValue(settings, value);
       }
     }

@@ -7,7 +7,7 @@ using Dalronia.Export.Svg;
 using Dalronia.Mapping;
 using Dalronia.Text;
 
-namespace Dalronia.Drawing.n02A9.n02AC
+namespace Dalronia.Drawing
 {
     /// <summary>
     /// Plays the records of a Windows metafile into a graphics: the window (logical space) is

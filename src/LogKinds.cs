@@ -1,4 +1,4 @@
-namespace Dalronia.Export.n002A
+namespace Dalronia
 {
     /// <summary>
     /// Kinds of informational log messages; each has an XML name in LogMessage.

@@ -49,7 +49,7 @@ namespace Dalronia.Configuration
 
     internal string PresetName;
     private static readonly LengthProperty cropLeftProperty =
-      new LengthProperty("crop-left", 0, new LengthValue(0D, LengthUnit.Point2))
+      new LengthProperty("crop-left", 0, new LengthValue(0D, LengthUnit.Point))
       {
         DisplayName = "Crop Left",
         Description = "Default crop-left of page.",
@@ -69,7 +69,7 @@ namespace Dalronia.Configuration
     }
 
     private static readonly LengthProperty cropBottomProperty =
-  new LengthProperty("crop-bottom", 1, new LengthValue(0D, LengthUnit.Point2))
+  new LengthProperty("crop-bottom", 1, new LengthValue(0D, LengthUnit.Point))
   {
     DisplayName = "Crop Bottom",
     Description = "Default crop-bottom of page.",
@@ -89,7 +89,7 @@ namespace Dalronia.Configuration
     }
 
     private static readonly LengthProperty cropRightProperty =
-  new LengthProperty("crop-right", 2, new LengthValue(0D, LengthUnit.Point2))
+  new LengthProperty("crop-right", 2, new LengthValue(0D, LengthUnit.Point))
   {
     DisplayName = "Crop Right",
     Description = "Default crop-right of page.",
@@ -109,7 +109,7 @@ namespace Dalronia.Configuration
     }
 
     private static readonly LengthProperty cropTopProperty =
-  new LengthProperty("crop-top", 3, new LengthValue(0D, LengthUnit.Point2))
+  new LengthProperty("crop-top", 3, new LengthValue(0D, LengthUnit.Point))
   {
     DisplayName = "Crop Top",
     Description = "Default crop-top of page.",

@@ -4,7 +4,7 @@ using System;
 namespace Dalronia.Drawing.PixelEffects
 {
     /// <summary>
-    /// Runs n01D3 with the stored percent. When neither format is the shared 32bpp ARGB instance,
+    /// Runs OffsetByPercent with the stored percent. When neither format is the shared 32bpp ARGB instance,
     /// the pixels are routed through scratch buffers.
     /// </summary>
     internal class PercentOffsetFilter : FilterBase
@@ -31,13 +31,13 @@ namespace Dalronia.Drawing.PixelEffects
             {
                 if (ReferenceEquals(targetFormat, format32bppArgb))
                 {
-                    Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
+                    Dalronia.Drawing.PixelConversion.PixelCopier.Instance.OffsetByPercent(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
                     return;
                 }
                 // One scratch buffer is enough because only the target side needs a conversion
-                // after n01D3.
+                // after OffsetByPercent.
                 FilterBase.EnsureBuffers(1, count, ref buffers);
-                Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
+                Dalronia.Drawing.PixelConversion.PixelCopier.Instance.OffsetByPercent(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
                 targetFormat.Converter.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
                 return;
             }
@@ -45,20 +45,20 @@ namespace Dalronia.Drawing.PixelEffects
             {
                 FilterBase.EnsureBuffers(1, count, ref buffers);
                 sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
-                Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
+                Dalronia.Drawing.PixelConversion.PixelCopier.Instance.OffsetByPercent(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
                 return;
             }
             // Neither side is ARGB, so there are two buffers: one for the converted input and one
-            // for the n01D3 output before FromArgb.
+            // for the OffsetByPercent output before FromArgb.
             FilterBase.EnsureBuffers(2, count, ref buffers);
             sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
-            Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01D3(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
+            Dalronia.Drawing.PixelConversion.PixelCopier.Instance.OffsetByPercent(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
             targetFormat.Converter.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
         }
     }
 
     /// <summary>
-    /// Same routing as PercentOffsetFilter, but calls n01CF with a percent from 0 to 100.
+    /// Same routing as PercentOffsetFilter, but calls ScaleByPercent with a percent from 0 to 100.
     /// </summary>
     internal class PercentScaleFilter : FilterBase
     {
@@ -85,11 +85,11 @@ namespace Dalronia.Drawing.PixelEffects
             {
                 if (ReferenceEquals(targetFormat, format32bppArgb))
                 {
-                    Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
+                    Dalronia.Drawing.PixelConversion.PixelCopier.Instance.ScaleByPercent(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
                     return;
                 }
                 FilterBase.EnsureBuffers(1, count, ref buffers);
-                Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
+                Dalronia.Drawing.PixelConversion.PixelCopier.Instance.ScaleByPercent(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
                 targetFormat.Converter.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
                 return;
             }
@@ -97,12 +97,12 @@ namespace Dalronia.Drawing.PixelEffects
             {
                 FilterBase.EnsureBuffers(1, count, ref buffers);
                 sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
-                Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
+                Dalronia.Drawing.PixelConversion.PixelCopier.Instance.ScaleByPercent(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
                 return;
             }
             FilterBase.EnsureBuffers(2, count, ref buffers);
             sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
-            Dalronia.Drawing.PixelConversion.PixelCopier.Instance2.n01CF(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
+            Dalronia.Drawing.PixelConversion.PixelCopier.Instance.ScaleByPercent(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
             targetFormat.Converter.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
         }
     }

@@ -4,7 +4,7 @@ namespace Dalronia.Xml
     /// An attribute whose value can also be read at a position inside another attribute's value,
     /// for shorthand attributes that combine several.
     /// </summary>
-    internal interface n34A3
+    internal interface IShorthandComponent
     {
         AttributeValue Read(DataSpan tokens, ref int position, ref int end, ParseState state);
     }
