@@ -25,7 +25,7 @@ namespace Dalronia.Imaging.Metafiles
             }
         }
 
-        private static System.IO.Stream Decompress(Stream compressed) {
+        private static Stream Decompress(Stream compressed) {
             var output = new MemoryStream();
             var reader = new n191E.n191F.n1920.ZImageReadStream(compressed);
             // The caller still owns the compressed stream, so disposing the reader must leave it
@@ -34,7 +34,7 @@ namespace Dalronia.Imaging.Metafiles
             try {
                 EqualityHelper.WriteTo(reader, output);
             } finally {
-                if (reader != null) ((IDisposable)reader).Dispose();
+                if (reader != null) reader.Dispose();
             }
             // The copy leaves the position at the end; rewinding lets the next reader start from
             // the first byte.
@@ -57,8 +57,8 @@ namespace Dalronia.Imaging.Metafiles
         /// <summary>
         /// Creates an object model of the image in the specified stream object.
         /// </summary>
-        public FormattedResult Read(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions) {
-            ImageSource image = null;
+        public FormattedResult Read(ImageSource source, ReadOptions readOptions, Log log, BoundingBox bounds) {
+            ImageSource decompressed = null;
             Stream uncompressed = null;
             try
             {
@@ -86,15 +86,15 @@ namespace Dalronia.Imaging.Metafiles
 
                 // The "+z" suffix gives the decompressed image a key distinct from its compressed
                 // source.
-                image = new ImageSource(uncompressed, new Uri(source.Uri), ct, source.Parent, source.Key + "+z", true, false, source.Settings);
-                if (!string.IsNullOrEmpty(ext)) image.Extension = ext;
-                return readOptions.Context.Resources.Append(image, readOptions, log, formatOptions);
+                decompressed = new ImageSource(uncompressed, new Uri(source.Uri), ct, source.Parent, source.Key + "+z", true, false, source.Settings);
+                if (!string.IsNullOrEmpty(ext)) decompressed.Extension = ext;
+                return readOptions.Context.Resources.Append(decompressed, readOptions, log, bounds);
             }
             catch {
             	if(uncompressed != null) uncompressed.Dispose();
             	// If the image was already built, disposing it may also dispose the uncompressed
             	// stream it wraps.
-            	if(image != null) image.Dispose();
+            	if(decompressed != null) decompressed.Dispose();
             }
 
             return null;

@@ -32,7 +32,7 @@ namespace Dalronia.Imaging.Metafiles.Wmf
             get { return ContentTypes; }
         }
 
-        public FormattedResult Read(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions)
+        public FormattedResult Read(ImageSource source, ReadOptions readOptions, Log log, BoundingBox bounds)
         {
             // Other data is not this format's, also when it is tried on every source.
             if (!Dalronia.Drawing.n02A9.n02AC.WmfParser.IsWmf(source.GetStream()))
@@ -40,13 +40,13 @@ namespace Dalronia.Imaging.Metafiles.Wmf
             // When the settings ask for raster WMF handling, the whole job goes to the fallback
             // converter and nothing else in this method runs.
             if (((Configuration.GeneralInputOptions)readOptions.Context.Configuration[Configuration.ConfigurationKey.GeneralInput]).RasterWmf)
-                return fallback.Convert(source, readOptions, log, formatOptions);
+                return fallback.Convert(source, readOptions, log, bounds);
 
-            FormattedResult image = new FormattedResult(source);
-            ImagePage page = new ImagePage(image, new BoundingBox(0, 0, 0, 0));
+            FormattedResult result = new FormattedResult(source);
+            ImagePage page = new ImagePage(result, new BoundingBox(0, 0, 0, 0));
             // The state returned here has to be passed to EndPage so the page bracket stays
             // balanced.
-            int state = readOptions.BeginPage(formatOptions, page);
+            int state = readOptions.BeginPage(bounds, page);
             if (readOptions.Dest != null)
             {
                 // Parsing is skipped when there is no destination, and the page is still added
@@ -63,9 +63,9 @@ namespace Dalronia.Imaging.Metafiles.Wmf
             }
             if (readOptions.Dest != null)
                 page.BBox = readOptions.Dest.BBox;
-            image.Pages.Add(page);
+            result.Pages.Add(page);
             readOptions.EndPage(state);
-            return image;
+            return result;
         }
 
         /// <summary>

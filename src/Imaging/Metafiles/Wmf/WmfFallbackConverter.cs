@@ -11,7 +11,7 @@ namespace Dalronia.Imaging.Metafiles.Wmf
     /// </summary>
     internal class WmfFallbackConverter
     {
-        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, BoundingBox formatOptions)
+        public FormattedResult Convert(ImageSource source, ReadOptions readOptions, Log log, BoundingBox bounds)
         {
             Image picture;
             try
@@ -23,7 +23,7 @@ namespace Dalronia.Imaging.Metafiles.Wmf
             {
                 return null;
             }
-            BoundingBox box = formatOptions ?? new BoundingBox(0, 0, picture.Width * 72.0 / picture.HorizontalResolution, picture.Height * 72.0 / picture.VerticalResolution);
+            BoundingBox box = bounds ?? new BoundingBox(0, 0, picture.Width * 72.0 / picture.HorizontalResolution, picture.Height * 72.0 / picture.VerticalResolution);
             Bitmap bitmap = new Bitmap(Math.Max(1, (int)Math.Round(picture.Width * 96 / picture.HorizontalResolution)),
                 Math.Max(1, (int)Math.Round(picture.Height * 96 / picture.VerticalResolution)));
             bitmap.SetResolution(96, 96);
