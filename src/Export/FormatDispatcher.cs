@@ -49,21 +49,21 @@ namespace Dalronia.Export
 
             // The locale table is embedded in the assembly; without it construction fails, so a
             // missing resource stops the dispatcher from being created at all.
-            Stream src = Assembly.GetExecutingAssembly().GetManifestResourceStream("locales.xml");
+            Stream resource = Assembly.GetExecutingAssembly().GetManifestResourceStream("locales.xml");
             try
             {
-                if (src == null)
+                if (resource == null)
                 {
                     throw new InvalidOperationException("Resources don't contain locales.xml");
                 }
-                System.Xml.XmlReader xr = System.Xml.XmlReader.Create(src);
-                this.locales = LocaleData.Create(xr);
+                System.Xml.XmlReader reader = System.Xml.XmlReader.Create(resource);
+                this.locales = LocaleData.Create(reader);
             }
             finally
             {
                 // The resource stream is disposed whether or not locale parsing succeeds.
-                if (src != null)
-                    src.Dispose();
+                if (resource != null)
+                    resource.Dispose();
             }
 
             // The caller's storage is kept when given; otherwise a fresh location is created with
@@ -274,7 +274,7 @@ namespace Dalronia.Export
                 // rewinding keeps its Read from starting mid-stream.
                 if (format is XmlInputFormat && source.GetStream().CanSeek)
                 {
-                    source.GetStream().Position = 0L; //нужно убрать риск потерять позицию при повторном открывании.
+                    source.GetStream().Position = 0L;
                 }
 
                 FormattedResult input = ((InputFormat)format).Read(source, options, log, bounds);
@@ -293,20 +293,20 @@ namespace Dalronia.Export
                     source.Rewind(); //перемещаем позицию в начало.
                 }
                 var xmlParser = this.GetXmlParser();
-                ParseResult args;
+                ParseResult parsed;
                 try
                 {
-                    args = xmlParser.Parse(source, log);
+                    parsed = xmlParser.Parse(source, log);
                 }
                 catch
                 {
-                    args = null;
+                    parsed = null;
                 }
                 // The parsed root must belong to the requested format; a document whose root maps
                 // to another format goes to the fallback reader instead.
-                if (args != null && Object.ReferenceEquals(this.xmlFormatsByRoot[args.Root.Name], format))
+                if (parsed != null && Object.ReferenceEquals(this.xmlFormatsByRoot[parsed.Root.Name], format))
                 {
-                    return this.Append(args.Root, args.Options, options, log, bounds);
+                    return this.Append(parsed.Root, parsed.Options, options, log, bounds);
                 }
             }
 
@@ -346,9 +346,9 @@ namespace Dalronia.Export
 
             if (source.HasExtension && this.formatsByExtension.TryGetValue(source.Extension, out format) && format != null)
             {
-                var filtered = format.Read(source, options, log, bounds);
-                if (filtered != null)
-                    return filtered;
+                var extensionInput = format.Read(source, options, log, bounds);
+                if (extensionInput != null)
+                    return extensionInput;
                 if (!source.IsFullyRead) //если файл полностью прочитан, то продолжаем поиск в других форматах иначе падаем на формат по умолчанию.
                     return this.fallbackReader.Read(source, options, log, bounds);
             }
@@ -362,10 +362,10 @@ namespace Dalronia.Export
                 return this.fallbackReader.Read(source, options, log, bounds);
             }
             var xmlParser = this.GetXmlParser();
-            var args = xmlParser.Parse(source, log);
-            if (args != null)
+            var parsed = xmlParser.Parse(source, log);
+            if (parsed != null)
             {
-                return this.Append(args.Root, args.Options, options, log, bounds);
+                return this.Append(parsed.Root, parsed.Options, options, log, bounds);
             }
 
             //fallback using parsers
@@ -408,12 +408,12 @@ namespace Dalronia.Export
             {
                 // All parsers share the dispatcher's root list, name table and tag map, so formats
                 // registered later are visible to parsers created earlier.
-                return new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, NameIndex>)this.xmlContext.NameIndexes);
+                return new XmlParser(rootElements, nameTable, this, tagMap, this.xmlContext.NameIndexes);
             }
             else
             {
                 if (this.xmlParser == null)
-                    this.xmlParser = new XmlParser(rootElements, nameTable, this, tagMap, (CountedMap<int, NameIndex>)this.xmlContext.NameIndexes);
+                    this.xmlParser = new XmlParser(rootElements, nameTable, this, tagMap, this.xmlContext.NameIndexes);
                 return this.xmlParser;
             }
         }
