@@ -14,11 +14,11 @@ namespace Dalronia.Export
         /// <summary>
         /// An immutable pairing of a value with the text its format produced for it.
         /// </summary>
-        private readonly FormattedNumber.NumberFormat format;
+        private readonly NumberFormat format;
         private readonly string text;
         private readonly int value;
 
-        private FormattedNumber(FormattedNumber.NumberFormat format, int value, String text)
+        private FormattedNumber(NumberFormat format, int value, String text)
         {
             this.format = format;
             this.value = value;
@@ -28,7 +28,7 @@ namespace Dalronia.Export
         /// <summary>
         /// Gets a format formatting the number.
         /// </summary>
-        public FormattedNumber.NumberFormat Format
+        public NumberFormat Format
         {
             get { return format; }
         }
@@ -60,12 +60,12 @@ namespace Dalronia.Export
 		/// <summary>
 		/// Represents format.
 		/// </summary>
-        public static readonly FormattedNumber.DecimalFormat Default = new FormattedNumber.DecimalFormat(1, null, null);
+        public static readonly DecimalFormat Default = new DecimalFormat(1, null, null);
 
         /// <summary>
         /// Defines the basic methods to format numbers.
         /// </summary>
-        public abstract class NumberFormat : IEquatable<FormattedNumber.NumberFormat>
+        public abstract class NumberFormat : IEquatable<NumberFormat>
         {
             private readonly String prefix;
             private readonly String suffix;
@@ -147,7 +147,7 @@ namespace Dalronia.Export
             /// </summary>
             /// <param name="other">An object to compare with this object.</param>
             /// <returns><see langword="true"/> if the current object is equal to the other parameter; otherwise, <see langword="false"/>.</returns>
-            public bool Equals(FormattedNumber.NumberFormat other) {
+            public bool Equals(NumberFormat other) {
                 // Equality is the offset form with offset 0, so Start values must match exactly.
                 return other != null && this.Equals(other, 0);
             }
@@ -169,7 +169,7 @@ namespace Dalronia.Export
             /// <param name="format"> The format to compare.</param>
             /// <param name="offset">The index to compare.</param>
             /// <returns><see langword="true"/> if instances are the same; otherwise, <see langword="false"/>.</returns>
-            public virtual bool Equals([NonNull] FormattedNumber.NumberFormat format, Int32 offset) {
+            public virtual bool Equals([NonNull] NumberFormat format, Int32 offset) {
                 // Offset lets two formats count as equal when one continues the other's sequence;
                 // e.g. Start 1 with offset 4 matches a format with Start 5.
                 if (this.Start + offset != format.Start)
@@ -195,7 +195,7 @@ namespace Dalronia.Export
             /// <returns><see langword="true"/> if the specified object is equal to the current object; otherwise, <see langword="false"/>.</returns>
             /// <param name="obj">The object to compare with the current object. </param>
             public override bool Equals(object obj) {
-                return this.Equals(obj as FormattedNumber.NumberFormat);
+                return this.Equals(obj as NumberFormat);
             }
 
             /// <summary>Serves as a hash function for a particular type.</summary>
@@ -204,8 +204,8 @@ namespace Dalronia.Export
                 // isPlain is left out of the hash; formats differing only there still compare
                 // unequal, which keeps the hash consistent with Equals.
                 int hc = this.Start;
-                hc = hc * 359 + EqualityHelper.GetHashCode((object)this.Prefix);
-                hc = hc * 359 + EqualityHelper.GetHashCode((object)this.Suffix);
+                hc = hc * 359 + EqualityHelper.GetHashCode(this.Prefix);
+                hc = hc * 359 + EqualityHelper.GetHashCode(this.Suffix);
                 return hc;
             }
         }
@@ -213,14 +213,14 @@ namespace Dalronia.Export
         /// <summary>
         /// Represents format to format individual numbers.
         /// </summary>
-        public class DecimalFormat : FormattedNumber.NumberFormat
+        public class DecimalFormat : NumberFormat
         {
             /// <summary>
             /// Shared by all formats without grouping or padding; Equals and GetHashCode detect it
             /// by reference.
             /// </summary>
-            private static readonly System.Globalization.NumberFormatInfo defaultNumberFormat = new System.Globalization.NumberFormatInfo();
-            private readonly System.Globalization.NumberFormatInfo numberFormat;
+            private static readonly NumberFormatInfo defaultNumberFormat = new NumberFormatInfo();
+            private readonly NumberFormatInfo numberFormat;
             private readonly String pattern;
 
             /// <summary>
@@ -249,7 +249,7 @@ namespace Dalronia.Export
                 // Grouping or padding needs a private NumberFormatInfo; otherwise the shared
                 // default is used and the pattern stays "#".
                 if (groupSize > 0 || minDigits > 0) {
-                    this.numberFormat = new System.Globalization.NumberFormatInfo();
+                    this.numberFormat = new NumberFormatInfo();
                     this.numberFormat.NumberGroupSizes = new int[] { groupSize };
                     this.numberFormat.NumberGroupSeparator = groupSeparator;
                     // NumberGroupSizes must be set before CreateString, which reads them to place
@@ -277,7 +277,7 @@ namespace Dalronia.Export
                 // Native digits alone also force a private NumberFormatInfo, as the other two
                 // options do.
                 if (groupSize > 0 || minDigits > 0 || nativeDigits != null) {
-                    this.numberFormat = new System.Globalization.NumberFormatInfo();
+                    this.numberFormat = new NumberFormatInfo();
                     this.numberFormat.NumberGroupSizes = new int[] { groupSize };
                     this.numberFormat.NumberGroupSeparator = groupSeparator;
                     if (nativeDigits != null)
@@ -361,9 +361,9 @@ namespace Dalronia.Export
                         return false;
                     }
                 }
-                string str = (value + this.Start).ToString(this.pattern, this.numberFormat);
+                string rendered = (value + this.Start).ToString(this.pattern, this.numberFormat);
                 // A leading '0' means padding was applied, which this check rejects.
-                if (str.StartsWith('0')) {
+                if (rendered.StartsWith('0')) {
                     return false;
                 }
                 if (numberFormat.NumberGroupSeparator != null) {
@@ -375,7 +375,7 @@ namespace Dalronia.Export
                 return true;
             }
 
-            public override bool Equals([NonNull] FormattedNumber.NumberFormat other, Int32 offset)
+            public override bool Equals([NonNull] NumberFormat other, Int32 offset)
             {
                 DecimalFormat df = other as DecimalFormat;
                 if (df == null)
@@ -416,7 +416,7 @@ namespace Dalronia.Export
                 // which compares those fields only when instances differ.
                 if (!ReferenceEquals(this.numberFormat, defaultNumberFormat)) {
                     hc = hc * 359 + EqualityHelper.GetHashCode<int>(this.numberFormat.NumberGroupSizes);
-                    hc = hc * 359 + EqualityHelper.GetHashCode((object)this.numberFormat.NumberGroupSeparator);
+                    hc = hc * 359 + EqualityHelper.GetHashCode(this.numberFormat.NumberGroupSeparator);
                     hc = hc * 359 + EqualityHelper.GetHashCode<string>(this.numberFormat.NativeDigits);
                 }
                 return hc;
@@ -426,7 +426,7 @@ namespace Dalronia.Export
         /// <summary>
         /// Represents format to format strings denoting decimal numbers with Roman numbers.
         /// </summary>
-        public class RomanFormat : FormattedNumber.NumberFormat
+        public class RomanFormat : NumberFormat
         {
             /// <summary>
             /// Values in descending order, with subtractive pairs, so a greedy pass gives canonical
@@ -485,7 +485,7 @@ namespace Dalronia.Export
                 return res.ToString();
             }
 
-            public override bool Equals(FormattedNumber.NumberFormat format, int offset) {
+            public override bool Equals(NumberFormat format, int offset) {
                 RomanFormat rf = format as RomanFormat;
                 if (rf == null) {
                     return false;
@@ -512,7 +512,7 @@ namespace Dalronia.Export
         /// <summary>
         /// Represents format to format strings denoting characters. Strings are derived from letters.
         /// </summary>
-        public class RepeatedLetterFormat : FormattedNumber.NumberFormat
+        public class RepeatedLetterFormat : NumberFormat
         {
             private readonly String symbolSet;
             private readonly Boolean isStandard;
@@ -572,12 +572,12 @@ namespace Dalronia.Export
                 if (number == 0) {
                     throw new InvalidOperationException();
                 }
-                int sl = symbolSet.Length;
-                int first = (number - 1) % sl;
-                char maxch = symbolSet[first];
-                int count = (number - first - 1) / sl;
+                int symbolCount = symbolSet.Length;
+                int first = (number - 1) % symbolCount;
+                char letter = symbolSet[first];
+                int count = (number - first - 1) / symbolCount;
                 for (int j = 0; j < count + 1; j++) {
-                    sb.Append(maxch);
+                    sb.Append(letter);
                 }
                 return sb.ToString();
             }
@@ -586,18 +586,18 @@ namespace Dalronia.Export
                 return true;
             }
 
-            public override bool Equals(FormattedNumber.NumberFormat format, Int32 offset) {
-                RepeatedLetterFormat lf = format as RepeatedLetterFormat;
-                if (lf == null) {
+            public override bool Equals(NumberFormat format, Int32 offset) {
+                RepeatedLetterFormat rlf = format as RepeatedLetterFormat;
+                if (rlf == null) {
                     return false;
                 }
-                if (!base.Equals(lf, offset)) {
+                if (!base.Equals(rlf, offset)) {
                     return false;
                 }
-                if (lf.IsStandard != this.IsStandard) {
+                if (rlf.IsStandard != this.IsStandard) {
                     return false;
                 }
-                if (lf.symbolSet != this.symbolSet) {
+                if (rlf.symbolSet != this.symbolSet) {
                     return false;
                 }
                 return true;
@@ -613,7 +613,7 @@ namespace Dalronia.Export
         /// <summary>
         /// Represents format to format strings denoting characters based on encoding : "A", "B", "C"... "AA", "BB", "CC" ....
         /// </summary>
-        public class BijectiveLetterFormat : FormattedNumber.NumberFormat 
+        public class BijectiveLetterFormat : NumberFormat 
         {
             private readonly String symbolSet;
             private readonly Boolean isStandard;
@@ -671,14 +671,14 @@ namespace Dalronia.Export
                 if (number == 0) {
                     throw new InvalidOperationException();
                 }
-                int sl = symbolSet.Length;
-                int first = (number - 1) % sl;
+                int symbolCount = symbolSet.Length;
+                int first = (number - 1) % symbolCount;
                 // Assumes the symbol set holds consecutive character codes starting at its first
                 // character; other characters in the set are never used.
-                char maxch = Convert.ToChar(symbolSet[0] + first);
-                int count = (number - first - 1) / sl;
+                char letter = Convert.ToChar(symbolSet[0] + first);
+                int count = (number - first - 1) / symbolCount;
                 for (int j = 0; j < count + 1; j++) {
-                    sb.Append(maxch);
+                    sb.Append(letter);
                 }
                 return sb.ToString();
             }
@@ -687,7 +687,7 @@ namespace Dalronia.Export
                 return true;
             }
 
-            public override bool Equals(FormattedNumber.NumberFormat format, Int32 offset) {
+            public override bool Equals(NumberFormat format, Int32 offset) {
                 BijectiveLetterFormat blf = format as BijectiveLetterFormat;
                 if (blf == null) {
                     return false;
@@ -714,7 +714,7 @@ namespace Dalronia.Export
         /// <summary>
         /// Represents format to format strings denoting characters based on encoding: "A", "B", "C"... "AA", "AB", "AC" ....
         /// </summary>
-        public class PositionalFormat : FormattedNumber.NumberFormat
+        public class PositionalFormat : NumberFormat
         {
             private readonly string symbolSet;
             private readonly bool isStandard;
@@ -772,7 +772,7 @@ namespace Dalronia.Export
                     throw new InvalidOperationException();
                 }
 
-                int cnt = symbols.Length;
+                int radix = symbols.Length;
 
                 // The digit buffer is reused per instance, so concurrent calls on one instance
                 // would interfere.
@@ -782,8 +782,8 @@ namespace Dalronia.Export
                     digits.Add(0);
                 } else {
                     while (number > 0) {
-                        digits.Add(number % cnt);
-                        number = number / cnt;
+                        digits.Add(number % radix);
+                        number = number / radix;
                     }
                 }
 
@@ -798,7 +798,7 @@ namespace Dalronia.Export
                 return true;
             }
 
-            public override bool Equals(FormattedNumber.NumberFormat format, Int32 offset) {
+            public override bool Equals(NumberFormat format, Int32 offset) {
                 PositionalFormat pf = format as PositionalFormat;
                 if (pf == null) {
                     return false;
@@ -825,7 +825,7 @@ namespace Dalronia.Export
         /// <summary>
         /// Represents format to format strings with custom representation.
         /// </summary>
-        public class LiteralFormat : FormattedNumber.NumberFormat
+        public class LiteralFormat : NumberFormat
         {
             private readonly string text;
 
@@ -855,7 +855,7 @@ namespace Dalronia.Export
                 return false;
             }
 
-            public override bool Equals(FormattedNumber.NumberFormat format, Int32 offset) {
+            public override bool Equals(NumberFormat format, Int32 offset) {
                 LiteralFormat lf = format as LiteralFormat;
                 if (lf == null) {
                     return false;
@@ -871,7 +871,7 @@ namespace Dalronia.Export
 
             public override int GetHashCode() {
                 int hc = base.GetHashCode();
-                return hc * 359 + EqualityHelper.GetHashCode((object)this.text);
+                return hc * 359 + EqualityHelper.GetHashCode(this.text);
             }
         }
     }
