@@ -22,18 +22,18 @@ namespace Dalronia.Export.Svg
 		protected Drawing.Text.TextRenderer textRenderer;
 
 
-		protected Drawing.AffineTransform transform = new Drawing.AffineTransform(1, 0, 0, 1, 0, 0);
+		protected AffineTransform transform = new AffineTransform(1, 0, 0, 1, 0, 0);
 		protected int precision = 4;
 
 		readonly Dictionary<AttributeName, string> attributeNames = new Dictionary<AttributeName, string>();
 
-		readonly Dalronia.Drawing.OptionalContent.OptionalContentContext optionalContent;
+		readonly Drawing.OptionalContent.OptionalContentContext optionalContent;
 		protected Dalronia.Collections.CountedMap<Dalronia.Mapping.Font, string> fontKeys = new Dalronia.Collections.CountedMap<Dalronia.Mapping.Font, string>();
 		protected Dalronia.Collections.CountedMap<Dalronia.Mapping.Font, string> fontNames = new Dalronia.Collections.CountedMap<Dalronia.Mapping.Font, string>();
 		protected Dalronia.Collections.CountedMap<FormObject, string> formKeys = new Dalronia.Collections.CountedMap<FormObject, string>();
 		protected Dalronia.Collections.CountedMap<FormObject, string> formNames = new Dalronia.Collections.CountedMap<FormObject, string>();
-		protected Dalronia.Collections.CountedMap<Dalronia.Drawing.Image2, string> imageKeys = new Dalronia.Collections.CountedMap<Dalronia.Drawing.Image2, string>();
-		protected Dalronia.Collections.CountedMap<Dalronia.Drawing.Image2, string> imageNames = new Dalronia.Collections.CountedMap<Dalronia.Drawing.Image2, string>();
+		protected Dalronia.Collections.CountedMap<Image2, string> imageKeys = new Dalronia.Collections.CountedMap<Image2, string>();
+		protected Dalronia.Collections.CountedMap<Image2, string> imageNames = new Dalronia.Collections.CountedMap<Image2, string>();
 		protected Dalronia.Collections.CountedMap<Drawing.Colors.ColorSpace, string> colorSpaceKeys = new Dalronia.Collections.CountedMap<Drawing.Colors.ColorSpace, string>();
 		protected Dalronia.Collections.CountedMap<Drawing.Colors.ColorSpace, string> colorSpaceNames = new Dalronia.Collections.CountedMap<Drawing.Colors.ColorSpace, string>();
 		protected Dalronia.Collections.CountedMap<Drawing.Graphics.GeometryFactory, string> clipKeys = new Dalronia.Collections.CountedMap<Drawing.Graphics.GeometryFactory, string>();
@@ -49,7 +49,7 @@ namespace Dalronia.Export.Svg
 		{
 			this.document = document;
 			this.attributeNames = attributeNames;
-			optionalContent = new Dalronia.Drawing.OptionalContent.OptionalContentContext(document.OC.Default);
+			optionalContent = new Drawing.OptionalContent.OptionalContentContext(document.OC.Default);
 			Dalronia.Configuration.DocumentOptions options = (Dalronia.Configuration.DocumentOptions)document.Configuration[Dalronia.Configuration.ConfigurationKey.DocumentOptions];
 			limitResolution = options.LimitResolution;
 			maxResolution = options.MaxResolution;
@@ -110,7 +110,7 @@ namespace Dalronia.Export.Svg
 			return "Form" + (formNames.Count + 1);
 		}
 
-		protected virtual string GenerateImageName(Dalronia.Drawing.Image2 image)
+		protected virtual string GenerateImageName(Image2 image)
 		{
 			return "Image" + (imageNames.Count + 1);
 		}
@@ -176,7 +176,7 @@ namespace Dalronia.Export.Svg
 			}
 		}
 
-		protected string this[Dalronia.Drawing.Image2 image]
+		protected string this[Image2 image]
 		{
 			get
 			{
@@ -255,12 +255,12 @@ namespace Dalronia.Export.Svg
 		protected abstract string FormatMatrix(double[] matrix);
 		protected abstract void WriteFill(XmlWriter writer, Output.Graphics.FillStyle fill);
 		protected abstract int GetFontIndex(Dalronia.Text.TextObject textObject);
-		protected abstract void OnTextFragment(Drawing.AffineTransform matrix, Drawing.Text.TextRenderer.TextRun run);
+		protected abstract void OnTextFragment(AffineTransform matrix, Drawing.Text.TextRenderer.TextRun run);
 		protected abstract string GetFormName(FormObject form);
 		protected abstract string GetFormMatrix(FormObject form, BoundingBox bounds);
 		protected abstract void WriteImage(XmlWriter writer, Output.Graphics.BitmapElement image);
 		protected abstract void WritePageHeader(XmlWriter writer, Page page);
-		protected abstract Drawing.AffineTransform GetPageMatrix(Page page);
+		protected abstract AffineTransform GetPageMatrix(Page page);
 
 		#region Out used fonts
 
@@ -332,12 +332,12 @@ namespace Dalronia.Export.Svg
 			// registered only when it differs from the previous glyph run's font, so consecutive
 			// runs do not repeat the lookup.
 			int count = 0xFFFF;
-			Dalronia.Mapping.Font oldFont = null;
+			Dalronia.Mapping.Font lastFont = null;
 			while (enumerator.MoveNext(text.Text.Start, count))
-				if (enumerator.Current.IsGlyphRun && enumerator.Style.Font != oldFont)
+				if (enumerator.Current.IsGlyphRun && enumerator.Style.Font != lastFont)
 				{
-					oldFont = enumerator.Style.Font;
-					string nameFont = this[oldFont];
+					lastFont = enumerator.Style.Font;
+					string nameFont = this[lastFont];
 				}
 
 
@@ -345,13 +345,13 @@ namespace Dalronia.Export.Svg
 			CollectResources(text.Stroke);
 		}
 
-		private void CollectResources(Dalronia.Export.Output.Graphics.FormGraphics form)
+		private void CollectResources(Output.Graphics.FormGraphics form)
 		{
 			string name = this[form.Form];
 			CollectResources(form.Form.Content);
 		}
 
-		private void CollectResources(Dalronia.Export.Output.Graphics.BitmapElement image)
+		private void CollectResources(Output.Graphics.BitmapElement image)
 		{
 			string name = this[image.Bitmap];
 		}
@@ -361,7 +361,7 @@ namespace Dalronia.Export.Svg
 			CollectResources(group.Mask);
 			CollectResources(group.Clip);
 
-			foreach (Dalronia.Export.Output.Graphics.DisposableGraphics item in group.Children)
+			foreach (Output.Graphics.DisposableGraphics item in group.Children)
 				if (item is Output.Graphics.GroupElement)
 					CollectResources(item as Output.Graphics.GroupElement);
 				else if (item is Output.Graphics.PathElement)
@@ -591,7 +591,7 @@ namespace Dalronia.Export.Svg
 			}
 		}
 
-		protected virtual void WritePath(XmlWriter writer, Dalronia.Export.Output.Graphics.PathElement path)
+		protected virtual void WritePath(XmlWriter writer, Output.Graphics.PathElement path)
 		{
 			if (path == null || path.Path == null) return;
 
@@ -607,7 +607,7 @@ namespace Dalronia.Export.Svg
 			WriteEndElement(writer, AttributeName.Path);
 		}
 
-		protected void WriteStrokeAttributes(XmlWriter writer, Dalronia.Export.Output.Graphics.StrokeStyle stroke)
+		protected void WriteStrokeAttributes(XmlWriter writer, Output.Graphics.StrokeStyle stroke)
 		{
 			if (stroke == null || stroke.color == null) return;
 
@@ -617,13 +617,13 @@ namespace Dalronia.Export.Svg
 			if (stroke.color.Alpha < 1)
 				WriteAttribute(writer, AttributeName.StrokeOpacity, EqualityHelper.FormatNumber(stroke.color.Alpha, precision));
 
-			bool mode = UseCompactNumbers;
-			string value = EqualityHelper.FormatLineJoin(stroke.LineJoin, mode);
+			bool compact = UseCompactNumbers;
+			string value = EqualityHelper.FormatLineJoin(stroke.LineJoin, compact);
 
 			if (value != null)
 				WriteAttribute(writer, AttributeName.StrokeLineJoin, value);
 
-			value = EqualityHelper.FormatLineCap(stroke.LineCap, mode);
+			value = EqualityHelper.FormatLineCap(stroke.LineCap, compact);
 			if (value != null)
 				WriteAttribute(writer, AttributeName.StrokeLineCap, value);
 
@@ -641,19 +641,19 @@ namespace Dalronia.Export.Svg
 					WriteAttribute(writer, AttributeName.StrokeWidth, EqualityHelper.FormatNumber(stroke.Width, 4));
 			}
 
-			double[] arr = stroke.Dashes.Dashes;
-			if (arr != null && arr.Length > 1 && stroke.Width > 0)
+			double[] dashes = stroke.Dashes.Dashes;
+			if (dashes != null && dashes.Length > 1 && stroke.Width > 0)
 			{
-				double svgShift = 1;
+				double scale = 1;
 				if (ScaleDashes)
-					svgShift = stroke.Width;
-				double v = SplitDashPattern(stroke.Dashes.Dashes, svgShift, out arr);
-				string c = " ";
-				if (mode) c = ",";
-				WriteAttribute(writer, AttributeName.StrokeDashArray, EqualityHelper.FormatArray(arr, c, precision));
+					scale = stroke.Width;
+				double dashOffset = SplitDashPattern(stroke.Dashes.Dashes, scale, out dashes);
+				string separator = " ";
+				if (compact) separator = ",";
+				WriteAttribute(writer, AttributeName.StrokeDashArray, EqualityHelper.FormatArray(dashes, separator, precision));
 
-				if (v != 0)
-					WriteAttribute(writer, AttributeName.StrokeDashOffset, EqualityHelper.FormatNumber(v, precision));
+				if (dashOffset != 0)
+					WriteAttribute(writer, AttributeName.StrokeDashOffset, EqualityHelper.FormatNumber(dashOffset, precision));
 			}
 		}
 
@@ -661,14 +661,14 @@ namespace Dalronia.Export.Svg
 		{
 		}
 
-		protected string BuildPathData(Dalronia.Drawing.PathBase<double> path)
+		protected string BuildPathData(PathBase<double> path)
 		{
 			this.useEvenOdd = false;
 
 			pathBuilder = new StringBuilder();
 			OnPathStart(pathBuilder);
 
-			foreach (Dalronia.Drawing.PathSegment<double> item in path.Segments)
+			foreach (PathSegment<double> item in path.Segments)
 				item.Replay(this);
 
 			// Drops the last character, which is the trailing space every path command appends. An
@@ -681,7 +681,7 @@ namespace Dalronia.Export.Svg
 
 		#region Out using Writer
 
-		protected virtual void WriteText(XmlWriter writer, Dalronia.Export.Output.Graphics.TextElement text)
+		protected virtual void WriteText(XmlWriter writer, Output.Graphics.TextElement text)
 		{
 			if (text.Text.IsEmpty) return;
 
@@ -690,7 +690,7 @@ namespace Dalronia.Export.Svg
 				// The renderer is created lazily once and reused. The handler is attached only at
 				// creation, so it is never subscribed twice.
 				textRenderer = new Drawing.Text.TextRenderer(TextAsShapes);
-				textRenderer.RunReady += new Dalronia.Drawing.Text.TextRenderer.TextRunHandler(OnTextFragment);
+				textRenderer.RunReady += new Drawing.Text.TextRenderer.TextRunHandler(OnTextFragment);
 			}
 
 			string name;
@@ -698,13 +698,13 @@ namespace Dalronia.Export.Svg
 			if (exist)
 			{
 				WriteStartElement(writer, AttributeName.Text);
-				if (!Drawing.AffineTransform.IsIdentity(text.Transform))
+				if (!AffineTransform.IsIdentity(text.Transform))
 				{
 					// The element matrix is conjugated by the current transform (T·M·T⁻¹). This
 					// expresses it in the coordinate space that path data is already transformed
 					// into.
-					Dalronia.Drawing.AffineTransform newMatrix = this.transform.Multiply(text.Transform).Multiply(this.transform.Invert());
-					double[] transfom = new double[]
+					AffineTransform newMatrix = this.transform.Multiply(text.Transform).Multiply(this.transform.Invert());
+					double[] matrix = new double[]
 						{ 
 							newMatrix.M11, 
 							newMatrix.M12,
@@ -714,7 +714,7 @@ namespace Dalronia.Export.Svg
 							newMatrix.OffsetY
 						};
 
-					WriteAttribute(writer, AttributeName.Transform, FormatMatrix(transfom));
+					WriteAttribute(writer, AttributeName.Transform, FormatMatrix(matrix));
 				}
 				WriteFill(writer, text.Fill);
 				WriteStrokeAttributes(writer, text.Stroke);
@@ -742,22 +742,22 @@ namespace Dalronia.Export.Svg
 			WriteEndElement(writer, AttributeName.Form);
 		}
 
-		void LimitImageResolution(Dalronia.Export.Output.Graphics.BitmapElement image)
+		void LimitImageResolution(Output.Graphics.BitmapElement image)
 		{
 			if (!limitResolution)
 				return;
 			// Effective resolution is pixels per inch across the placed size in points. For
 			// example, 3000 px over 720 pt gives 300 ppi. Only axes above maxResolution are
 			// reduced. A zero width or height makes the ratio infinite and triggers a resize.
-			double bitmapListiPerInchWidth = (image.Bitmap.PixelWidth * 72) / image.Position.Width;
-			double bitmapListiPerInchHeight = (image.Bitmap.PixelHeight * 72) / image.Position.Height;
-			if (bitmapListiPerInchWidth <= maxResolution && bitmapListiPerInchHeight <= maxResolution)
+			double pixelsPerInchWidth = (image.Bitmap.PixelWidth * 72) / image.Position.Width;
+			double pixelsPerInchHeight = (image.Bitmap.PixelHeight * 72) / image.Position.Height;
+			if (pixelsPerInchWidth <= maxResolution && pixelsPerInchHeight <= maxResolution)
 				return;
-			bitmapListiPerInchWidth = Math.Min(maxResolution, bitmapListiPerInchWidth);
-			bitmapListiPerInchHeight = Math.Min(maxResolution, bitmapListiPerInchHeight);
+			pixelsPerInchWidth = Math.Min(maxResolution, pixelsPerInchWidth);
+			pixelsPerInchHeight = Math.Min(maxResolution, pixelsPerInchHeight);
 			// This resizes the shared bitmap in place, so any later use of the same Image2 sees
 			// the reduced pixels.
-			image.Bitmap.Resize((int)((bitmapListiPerInchWidth * image.Position.Width) / 72), (int)((bitmapListiPerInchHeight * image.Position.Height) / 72));
+			image.Bitmap.Resize((int)((pixelsPerInchWidth * image.Position.Width) / 72), (int)((pixelsPerInchHeight * image.Position.Height) / 72));
 		}
 
 		protected virtual string GetMaskReference(StatefulGraphics mask)
@@ -765,11 +765,11 @@ namespace Dalronia.Export.Svg
 			return string.Empty;
 		}
 
-		protected virtual string GetClipPathData(Dalronia.Drawing.Graphics.GeometryFactory clip)
+		protected virtual string GetClipPathData(Drawing.Graphics.GeometryFactory clip)
 		{
 			string path = string.Empty;
 			bool first = true;
-			foreach (Dalronia.Drawing.Graphics.PathGeometry<double> item in clip.Items)
+			foreach (Drawing.Graphics.PathGeometry<double> item in clip.Items)
 			{
 				// Multiple clip paths are joined with ";".
 				if (!first) path += ";";
@@ -780,18 +780,18 @@ namespace Dalronia.Export.Svg
 			return path;
 		}
 
-		void WriteGroup(XmlWriter writer, Dalronia.Export.Output.Graphics.GroupElement group)
+		void WriteGroup(XmlWriter writer, Output.Graphics.GroupElement group)
 		{
 			// Groups hidden by optional content are skipped entirely, together with all of their
 			// children.
 			if (group.OptionalContent != null && !group.OptionalContent.IsVisible(this.optionalContent))
 				return;
 
-			// This flag is true when the group has a non-identity transform, despite its name.
+			// This flag is true when the group has a non-identity transform.
 			// That case opens an OpenGroup element, and the end element must use the same key.
-			bool isIdentity = !AffineTransform.IsIdentity(group.Transform);
+			bool isTransformed = !AffineTransform.IsIdentity(group.Transform);
 
-			if (isIdentity)
+			if (isTransformed)
 			{
 
 
@@ -804,8 +804,8 @@ namespace Dalronia.Export.Svg
 
 			if (!AffineTransform.IsIdentity(group.Transform))
 			{
-				Dalronia.Drawing.AffineTransform newMatrix = this.transform.Multiply(group.Transform).Multiply(this.transform.Invert());
-				double[] transfom = new double[] 
+				AffineTransform newMatrix = this.transform.Multiply(group.Transform).Multiply(this.transform.Invert());
+				double[] matrix = new double[] 
 					{ 
 						newMatrix.M11, 
 						newMatrix.M12,
@@ -814,7 +814,7 @@ namespace Dalronia.Export.Svg
 						newMatrix.OffsetX,
 						newMatrix.OffsetY
 					};
-				WriteAttribute(writer, AttributeName.Transform, FormatMatrix(transfom));
+				WriteAttribute(writer, AttributeName.Transform, FormatMatrix(matrix));
 			}
 
 			if (group.Mask != null)
@@ -841,7 +841,7 @@ namespace Dalronia.Export.Svg
 				else
 					throw new NotImplementedException();
 
-			if (isIdentity)
+			if (isTransformed)
 				WriteEndElement(writer, AttributeName.OpenGroup);
 			else
 				WriteEndElement(writer, AttributeName.GroupElement);
