@@ -124,12 +124,12 @@ namespace Dalronia.Export.Svg
         public void AddToBounds(
             Point2 point, double weight)
         {
-            var x = state.BoundsMatrix.Transform(
+            var transformed = state.BoundsMatrix.Transform(
                 point);
-            var y = state.Matrix.TransformDistance(
+            var radius = state.Matrix.TransformDistance(
                 weight);
             bbox.ExpandAlongSegment(
-                x, x, y);
+                transformed, transformed, radius);
         }
 
         public void AddToBounds(
@@ -291,7 +291,7 @@ namespace Dalronia.Export.Svg
         }
 
         public void AddPath(
-            Dalronia.Drawing.PathSegment<double> path)
+            PathSegment<double> path)
         {
             activeState.AddPath(path);
         }
@@ -652,15 +652,15 @@ namespace Dalronia.Export.Svg
                 // there. Otherwise a new level is pushed and the flags restart as Matrix alone, so
                 // a later pop undoes this matrix without undoing the pending path or clip as well.
                 if ((pendingFlags &
-                    (StatefulGraphics.PendingFlags.Path |
-                    StatefulGraphics.PendingFlags.Clip)) != 0)
+                    (PendingFlags.Path |
+                    PendingFlags.Clip)) != 0)
                 {
                     PushState();
-                    pendingFlags = StatefulGraphics.PendingFlags.Matrix;
+                    pendingFlags = PendingFlags.Matrix;
                 }
                 else
                 {
-                    pendingFlags |= StatefulGraphics.PendingFlags.Matrix;
+                    pendingFlags |= PendingFlags.Matrix;
                 }
                 // Matrix and BoundsMatrix are multiplied by the same transform so they stay in
                 // step.
@@ -705,7 +705,7 @@ namespace Dalronia.Export.Svg
             PushState();
             // The flags restart as None, so the first transform or clip after a Save stays in this
             // level instead of pushing again.
-            pendingFlags = StatefulGraphics.PendingFlags.None;
+            pendingFlags = PendingFlags.None;
             return stateStack.Count - 1;
         }
 
@@ -749,15 +749,15 @@ namespace Dalronia.Export.Svg
                 // The rule here matches Concatenate. A second clip, or a clip after a path, opens
                 // its own level so that a pop can undo it separately.
                 if ((pendingFlags &
-                    (StatefulGraphics.PendingFlags.Path |
-                    StatefulGraphics.PendingFlags.Clip)) != 0)
+                    (PendingFlags.Path |
+                    PendingFlags.Clip)) != 0)
                 {
                     PushState();
-                    pendingFlags = StatefulGraphics.PendingFlags.Clip;
+                    pendingFlags = PendingFlags.Clip;
                 }
                 else
                 {
-                    pendingFlags |= StatefulGraphics.PendingFlags.Clip;
+                    pendingFlags |= PendingFlags.Clip;
                 }
                 // The drawing clip and the bounds clip are narrowed together, so bounds tracking
                 // stays limited to the visible area.
@@ -776,7 +776,7 @@ namespace Dalronia.Export.Svg
             if (expression != null)
             {
                 PushState();
-                pendingFlags = StatefulGraphics.PendingFlags.None;
+                pendingFlags = PendingFlags.None;
                 // Visibility is combined with the enclosing expression rather than replaced, so
                 // nested optional content is visible only when every level is visible.
                 state.Visibility = context.OC.And(new OptionalContentExpression[] { state.Visibility, expression });
