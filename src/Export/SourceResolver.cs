@@ -17,7 +17,7 @@ namespace Dalronia.Export
         private readonly RenderContext context;
         internal readonly FormatDispatcher loader;
         private readonly ResolverOptions options;
-        private readonly Dalronia.Collections.KeywordTable<FormattedResult> cache = new KeywordTable<FormattedResult>(false, new KeywordEntry<FormattedResult>[0]);
+        private readonly KeywordTable<FormattedResult> cache = new KeywordTable<FormattedResult>(false, new KeywordEntry<FormattedResult>[0]);
         private bool disposed;
 
         public SourceResolver(RenderContext context, FormatDispatcher loader)
@@ -53,7 +53,7 @@ namespace Dalronia.Export
             return xdoc;
         }
 
-        public FormattedResult Load(Dalronia.Xml.XmlNode node, XmlReadOptions xmlOptions, Log log, BoundingBox bounds, FormattedResult parent)
+        public FormattedResult Load(XmlNode node, XmlReadOptions xmlOptions, Log log, BoundingBox bounds, FormattedResult parent)
         {
             if (disposed)
                 throw new System.InvalidOperationException("Object have been already disposed");

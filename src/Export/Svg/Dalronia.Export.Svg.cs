@@ -146,7 +146,7 @@ namespace Dalronia.Export.Svg {
 			int stage = log.StartStage("Formatting", 1);
 			try {
 				Dalronia.Imaging.Metafiles.FormatSink sink = new Dalronia.Imaging.Metafiles.FormatSink(bounds, this, log);
-				result = this.Writer.Append(source, (ReadOptions)sink, log, bounds);
+				result = this.Writer.Append(source, sink, log, bounds);
 			}
 			catch (System.Exception ex) {
 				log.ReportError(ex, stage);

@@ -37,7 +37,7 @@ public void VisitLinks(ILinkVisitor visitor)
 	{
 		if (state.Content != null)
 		{
-			VisitObjectLinks((DisposableGraphics)state.Content, AffineTransform.Identity, visitor);
+			VisitObjectLinks(state.Content, AffineTransform.Identity, visitor);
 		}
 	}
 	// Links added straight to the page are already in page space and use the identity transform.
@@ -65,7 +65,7 @@ public void VisitObjectLinks(DisposableGraphics graphics, AffineTransform transf
 		// The form's content is visited with its own transform (applied once, by the Group case)
 		// rather than the accumulated one. The accumulated transform applies only to the form's
 		// direct links above.
-		VisitObjectLinks((DisposableGraphics)formGraphics.Form.Content, AffineTransform.Identity, visitor);
+		VisitObjectLinks(formGraphics.Form.Content, AffineTransform.Identity, visitor);
 		break;
 	}
 	case GraphicsKind.Group:
