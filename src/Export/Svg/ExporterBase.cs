@@ -465,16 +465,16 @@ namespace Dalronia.Export.Svg
 
 		protected void AppendParts(params object[] parts)
 		{
-			foreach (object obj in parts)
+			foreach (object part in parts)
 			{
-				if (obj is double)
-					EqualityHelper.FormatNumber((double)obj, pathBuilder, precision);
-				else if (obj is int)
-					EqualityHelper.FormatNumber((int)obj, pathBuilder, precision);
-				else if (obj is char)
-					pathBuilder.Append((char)obj);
-				else if (obj is string)
-					pathBuilder.Append((string)obj);
+				if (part is double)
+					EqualityHelper.FormatNumber((double)part, pathBuilder, precision);
+				else if (part is int)
+					EqualityHelper.FormatNumber((int)part, pathBuilder, precision);
+				else if (part is char)
+					pathBuilder.Append((char)part);
+				else if (part is string)
+					pathBuilder.Append((string)part);
 			}
 		}
 
