@@ -72,16 +72,16 @@ namespace Dalronia.Export.Svg {
 		/// start at identity, so drawing with no state change behaves predictably.
 		/// </summary>
 		internal Dalronia.Export.Output.Graphics.Canvas CreateDefaultGraphicsState() {
-			Dalronia.Export.Output.Graphics.Canvas temp = new Dalronia.Export.Output.Graphics.Canvas();
-			temp.Fill.color = this.colors.Black;
-			temp.Stroke.color = this.colors.Black;
-			temp.Stroke.Width = 1;
-			temp.Stroke.MiterLimit = 10;
-			temp.Matrix = Dalronia.Drawing.AffineTransform.Identity;
-			temp.BoundsMatrix = Dalronia.Drawing.AffineTransform.Identity;
-			temp.Clip = Dalronia.Drawing.Graphics.GeometryFactory.CreateEmpty();
-			temp.BoundsClip = Dalronia.Drawing.Graphics.GeometryFactory.CreateEmpty();
-			return temp;
+			Dalronia.Export.Output.Graphics.Canvas state = new Dalronia.Export.Output.Graphics.Canvas();
+			state.Fill.color = this.colors.Black;
+			state.Stroke.color = this.colors.Black;
+			state.Stroke.Width = 1;
+			state.Stroke.MiterLimit = 10;
+			state.Matrix = Dalronia.Drawing.AffineTransform.Identity;
+			state.BoundsMatrix = Dalronia.Drawing.AffineTransform.Identity;
+			state.Clip = Dalronia.Drawing.Graphics.GeometryFactory.CreateEmpty();
+			state.BoundsClip = Dalronia.Drawing.Graphics.GeometryFactory.CreateEmpty();
+			return state;
 		}
 		
 		public DocumentMetadata Metadata {
