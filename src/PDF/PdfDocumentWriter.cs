@@ -132,11 +132,11 @@ namespace Dalronia.PDF
 				else
 				{
 					string iccName = "sRGB_IEC61966-2-1_no_black_scaling.icc";
-					foreach (string str in System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceNames())
+					foreach (string resourceName in System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceNames())
 					{
-						if (str.EndsWith(iccName))
+						if (resourceName.EndsWith(iccName))
 						{
-							iccProfile = new IccProfile(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(str));
+							iccProfile = new IccProfile(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName));
 						}
 					}
 					if (iccProfile == null)
@@ -412,10 +412,10 @@ namespace Dalronia.PDF
 			var length = new object();
 			this.writer.Dictionary.AddReference("/Length", length);
 			this.writer.Dictionary.Close();
-			long length2 = this.WriteContent(contents);
+			long contentLength = this.WriteContent(contents);
 			this.writer.EndObject();
 			this.writer.BeginObject(length);
-			this.writer.WriteNumber(length2);
+			this.writer.WriteNumber(contentLength);
 			this.writer.Buffer.Append('\r');
 			this.writer.EndObject();
 			if (!this.resources.IsEmpty())
@@ -426,7 +426,7 @@ namespace Dalronia.PDF
 		{
 			this.writer.BeginStream();
 			// Measured after BeginStream, so the stream keyword is not counted in the length.
-			long length = this.outputStream.Position + this.writer.Buffer.Length;
+			long start = this.outputStream.Position + this.writer.Buffer.Length;
 			this.writer.BeginData(false);
 			foreach (FormObject current in objects)
 				this.WriteFormObject(current);
@@ -434,10 +434,10 @@ namespace Dalronia.PDF
 			// The content length is the number of bytes between BeginData and EndData, measured as
 			// the flushed stream position plus whatever is still buffered. The trailing CR added
 			// after this is excluded.
-			int length2 = (int)(this.outputStream.Position + this.writer.Buffer.Length - length);
+			int contentLength = (int)(this.outputStream.Position + this.writer.Buffer.Length - start);
 			this.writer.Buffer.Append('\r');
 			this.writer.EndStream();
-			return length2;
+			return contentLength;
 		}
 
 		private void WriteFormObject(FormObject formObject)
@@ -470,10 +470,10 @@ namespace Dalronia.PDF
 					this.writer.Content.SaveState();
 				foreach (PathGeometry<double> clipPath in group.Clip.Items)
 				{
-					// A clip path marked as shading during emission is clipped with the even-odd
-					// rule (W*); all others use nonzero (W).
-					bool flag = this.EmitPath(clipPath);
-					if (flag)
+					// A clip path that sets even-odd mode during emission is clipped with the
+					// even-odd rule (W*); all others use nonzero (W).
+					bool evenOdd = this.EmitPath(clipPath);
+					if (evenOdd)
 						this.writer.Content.ClipEvenOdd();
 					else
 						this.writer.Content.W();
@@ -581,11 +581,11 @@ namespace Dalronia.PDF
 		{
 			this.ApplyStyle(path.Fill);
 			this.ApplyStyle(path.Stroke);
-			bool n = this.EmitPath(path.Path);
-			var path2 = path.Path as PathGeometry<double>;
-			if (path2 != null && !string.IsNullOrEmpty(path2.Description))
+			bool evenOdd = this.EmitPath(path.Path);
+			var geometry = path.Path as PathGeometry<double>;
+			if (geometry != null && !string.IsNullOrEmpty(geometry.Description))
 			{
-				this.writer.Content.Comment(path2.Description);
+				this.writer.Content.Comment(geometry.Description);
 			}
 			// Colours with alpha below MinVisibleAlpha count as absent, so the path is either not
 			// painted at all or painted with just the visible part.
@@ -603,14 +603,14 @@ namespace Dalronia.PDF
 			}
 			if (fill && !stroke)
 			{
-				if (n)
+				if (evenOdd)
 					this.writer.Content.FillEvenOdd();
 				else
 					this.writer.Content.Fill();
 			}
 			if (fill && stroke)
 			{
-				if (n)
+				if (evenOdd)
 					this.writer.Content.FillStrokeEvenOdd();
 				else
 					this.writer.Content.B();
@@ -637,13 +637,12 @@ namespace Dalronia.PDF
 			}
 			if (text.Text.End.Index <= text.Text.Start.Index)
 				return;
-			int num = 234;
-			this.textRenderer.Render(text, num);
+			int maxGlyphs = 234;
+			this.textRenderer.Render(text, maxGlyphs);
 		}
 
-		private void WriteForm(FormGraphics formGraphics)
+		private void WriteForm(FormGraphics form)
 		{
-			var form = formGraphics;
 			this.writer.Content.Concat(AffineTransform.CreateMapping(form.Form.Parent.BBox, form.Position));
 			this.writer.Content.DrawXObject(this.resources.GetName(form));
 		}
@@ -838,16 +837,16 @@ namespace Dalronia.PDF
 			// A gradient counts as invisible only when every stop colour is below MinVisibleAlpha.
 			if (color.ColorSpace is GradientBrush)
 			{
-				var separation = color.ColorSpace as GradientBrush;
-				bool opaque = true;
-				foreach (var fun in separation.Stops)
+				var gradient = color.ColorSpace as GradientBrush;
+				bool invisible = true;
+				foreach (var stop in gradient.Stops)
 				{
-					if (fun.InColor != null && fun.InColor.Alpha >= MinVisibleAlpha)
-						opaque = false;
-					if (fun.Out != null && fun.Out.Alpha >= MinVisibleAlpha)
-						opaque = false;
+					if (stop.InColor != null && stop.InColor.Alpha >= MinVisibleAlpha)
+						invisible = false;
+					if (stop.Out != null && stop.Out.Alpha >= MinVisibleAlpha)
+						invisible = false;
 				}
-				return opaque;
+				return invisible;
 			}
 			else if (color.Alpha < MinVisibleAlpha)
 			{
@@ -868,43 +867,42 @@ namespace Dalronia.PDF
 			}
 			if (fill.color.ColorSpace is GradientBrush)
 			{
-				var separation = fill.color.ColorSpace as GradientBrush;
+				var gradient = fill.color.ColorSpace as GradientBrush;
 				// Finds whether all gradient stops share one alpha; -1 marks mixed alphas.
-				double a = (separation.Stops[0].InColor ?? separation.Stops[0].Out).Alpha;
-				foreach (var fun in separation.Stops)
+				double alpha = (gradient.Stops[0].InColor ?? gradient.Stops[0].Out).Alpha;
+				foreach (var stop in gradient.Stops)
 				{
-					if (fun.InColor != null && fun.InColor.Alpha != a)
-						a = -1;
-					if (fun.Out != null && fun.Out.Alpha != a)
-						a = -1;
+					if (stop.InColor != null && stop.InColor.Alpha != alpha)
+						alpha = -1;
+					if (stop.Out != null && stop.Out.Alpha != alpha)
+						alpha = -1;
 				}
 				// With mixed alphas, a soft mask is built: a page-sized rectangle painted with the
 				// same gradient in DeviceGray, where each stop's gray level equals its alpha.
-				if (a == -1)
+				if (alpha == -1)
 				{
-					//complex case, use shader
-					var form = new ExtendedGraphicsState(states.Peek().ExtState.FillAlpha, states.Peek().ExtState.StrokeAlpha, null);
-					var funs = new List<GradientStop>();
-					for (int i = 0; i < separation.Stops.Count; i++)
-						funs.Add(new GradientStop(separation.Stops[i].Offset, separation.Stops[i].InColor, separation.Stops[i].Out));
-					var separationClone = new GradientBrush(separation.Start, separation.End, separation.Interpolation, funs, separation.Transform);
-					var colorClone = new ShadingParams(separationClone, fill.color.Alpha);
-					var objClone = new FillStyle(colorClone);
-					foreach (var fun in ((GradientBrush)objClone.color.ColorSpace).Stops)
+					var state = new ExtendedGraphicsState(states.Peek().ExtState.FillAlpha, states.Peek().ExtState.StrokeAlpha, null);
+					var stops = new List<GradientStop>();
+					for (int i = 0; i < gradient.Stops.Count; i++)
+						stops.Add(new GradientStop(gradient.Stops[i].Offset, gradient.Stops[i].InColor, gradient.Stops[i].Out));
+					var gradientClone = new GradientBrush(gradient.Start, gradient.End, gradient.Interpolation, stops, gradient.Transform);
+					var colorClone = new ShadingParams(gradientClone, fill.color.Alpha);
+					var fillClone = new FillStyle(colorClone);
+					foreach (var stop in ((GradientBrush)fillClone.color.ColorSpace).Stops)
 					{
-						if (fun.Out != null)
-							fun.Out = new Color2(DeviceGray.Instance, new double[] { fun.Out.Alpha });
-						if (fun.InColor != null)
-							fun.InColor = new Color2(DeviceGray.Instance, new double[] { fun.InColor.Alpha });
+						if (stop.Out != null)
+							stop.Out = new Color2(DeviceGray.Instance, new double[] { stop.Out.Alpha });
+						if (stop.InColor != null)
+							stop.InColor = new Color2(DeviceGray.Instance, new double[] { stop.InColor.Alpha });
 					}
 					
 					// The mask always uses the first page's box, whatever page is being written.
-					form.Mask = new StatefulGraphics(context, context.Pages[0].BBox, new Canvas(objClone, (StrokeStyle)null));
-					form.Mask.SetFillColor(objClone.color);
-					form.Mask.Rect(context.Pages[0].BBox);
-					form.Mask.FillPath();
-					states.Peek().ExtState.Mask = form.Mask;
-					return form;
+					state.Mask = new StatefulGraphics(context, context.Pages[0].BBox, new Canvas(fillClone, (StrokeStyle)null));
+					state.Mask.SetFillColor(fillClone.color);
+					state.Mask.Rect(context.Pages[0].BBox);
+					state.Mask.FillPath();
+					states.Peek().ExtState.Mask = state.Mask;
+					return state;
 				}
 			}
 			// With uniform alpha, a plain constant-alpha state is emitted only when the alpha
@@ -955,15 +953,15 @@ namespace Dalronia.PDF
 
 		private void WritePageTree()
 		{
-			object[] array = new object[this.context.Pages.Count];
+			object[] kids = new object[this.context.Pages.Count];
 			for (int i = 0; i < this.context.Pages.Count; i++)
-				array[i] = this.context.Pages[i];
+				kids[i] = this.context.Pages[i];
 			// Ten pages or fewer are hung directly under the root /Pages node; the array object
 			// itself becomes the root node's identity.
-			if(array.Length > 10)
-				array = SplitPages(array);
-			this.catalog.Add("/Pages", array);
-			this.WritePagesNode(array, null);
+			if(kids.Length > 10)
+				kids = SplitPages(kids);
+			this.catalog.Add("/Pages", kids);
+			this.WritePagesNode(kids, null);
 		}
 
 		private static object[] SplitPages(object[] pages)
@@ -977,12 +975,12 @@ namespace Dalronia.PDF
 			var groups = new object[count][];
 			for (int p = 0, k = 0; p < count; p++)
 			{
-				var lenght = pages.Length / count;
+				var size = pages.Length / count;
 				if (p < mod)
-					lenght++;
-				groups[p] = new object[lenght];
+					size++;
+				groups[p] = new object[size];
 
-				for (int j = 0; j < lenght; j++)
+				for (int j = 0; j < size; j++)
 				{
 					groups[p][j] = pages[k];
 					k++;
@@ -999,16 +997,16 @@ namespace Dalronia.PDF
 		{
 			// /Count is the number of leaf pages below this node, not the number of direct kids,
 			// so nested nodes add up their children's totals.
-			int num = 0;
+			int pageCount = 0;
 			for (int i = 0; i < kids.Length; i++)
 			{
 				if (kids[i] is Page)
 				{
-					num++;
+					pageCount++;
 					this.WritePageObject(kids[i] as Page, kids);
 				}
 				else
-					num += this.WritePagesNode((object[])kids[i], kids);
+					pageCount += this.WritePagesNode((object[])kids[i], kids);
 			}
 			// Kids are written before their parent node, so each kid's /Parent reference points to
 			// an object that is only emitted afterwards. The array instance serves as the object
@@ -1024,10 +1022,10 @@ namespace Dalronia.PDF
 			for (int j = 0; j < kids.Length; j++)
 				this.writer.Array.AddReference(kids[j]);
 			this.writer.Array.Close();
-			this.writer.Dictionary.AddNumber("/Count", num);
+			this.writer.Dictionary.AddNumber("/Count", pageCount);
 			this.writer.Dictionary.Close();
 			this.writer.EndObject();
-			return num;
+			return pageCount;
 		}
 
 		private void WritePageObject(Page page, object parent)
@@ -1187,33 +1185,31 @@ namespace Dalronia.PDF
 			this.writer.EndObject();
 		}
 
-		private void WriteOrder(OrderEntry Order)
+		private void WriteOrder(OrderEntry order)
 		{
-			if (Order.Group != null)
-				this.writer.Array.AddReference(Order.Group);
+			if (order.Group != null)
+				this.writer.Array.AddReference(order.Group);
 			// The first level writes /Order in the dictionary; nested levels become subarrays.
 			// Entries with a label and no items are still wrapped as an array.
-			if (!string.IsNullOrEmpty(Order.Label) || (Order.Items != null && Order.Items.Count != 0))
+			if (!string.IsNullOrEmpty(order.Label) || (order.Items != null && order.Items.Count != 0))
 			{
 				if (this.writer.Array != null)
 					this.writer.Array.BeginArray();
 				else
 					this.writer.Dictionary.BeginArray("/Order");
-				if (!string.IsNullOrEmpty(Order.Label))
-					this.writer.Array.AddString(Order.Label);
-				foreach (var o in Order.Items)
-					WriteOrder(o);
+				if (!string.IsNullOrEmpty(order.Label))
+					this.writer.Array.AddString(order.Label);
+				foreach (var child in order.Items)
+					WriteOrder(child);
 				this.writer.Array.Close();
 			}
 		}
 
 		private void WriteDestinations()
 		{
-			bool flag = this.context.Outlines.Destinations.Count == 0;
-			if (!flag)
+			if (this.context.Outlines.Destinations.Count != 0)
 			{
-				bool flag2 = !this.catalog.ContainsKey("/Names");
-				if (flag2)
+				if (!this.catalog.ContainsKey("/Names"))
 				{
 					this.catalog.Add("/Names", null);
 				}
@@ -1402,8 +1398,8 @@ namespace Dalronia.PDF
 					this.writer.Content.SetTextMatrix(transform);
 				else
 				{
-					AffineTransform n = this.textMatrix.Invert().Multiply(transform);
-					this.writer.Content.MoveText(n.OffsetX, n.OffsetY);
+					AffineTransform move = this.textMatrix.Invert().Multiply(transform);
+					this.writer.Content.MoveText(move.OffsetX, move.OffsetY);
 				}
 				this.textMatrix = transform;
 			}
@@ -1553,58 +1549,58 @@ namespace Dalronia.PDF
 			this.writer.BeginObject("/EmbeddedFiles");
 			this.writer.BeginDictionary();
 			this.writer.Dictionary.BeginArray("/Names");
-			string text = null;
-			string text2 = "";
-			foreach (EmbeddedFile current in this.context.States.Items)
+			string smallest = null;
+			string largest = "";
+			foreach (EmbeddedFile file in this.context.States.Items)
 			{
-				Stream data = current.Data;
+				Stream data = file.Data;
 				if (data != null)
 				{
-					this.writer.Array.AddString(current.EmbeddedFiles);
-					if (text == null)
-						text = current.EmbeddedFiles;
+					this.writer.Array.AddString(file.EmbeddedFiles);
+					if (smallest == null)
+						smallest = file.EmbeddedFiles;
 					// Tracks the smallest and largest file names in ordinal comparison. The values
 					// are collected but not written.
-					if (current.EmbeddedFiles.CompareTo(text) < 0)
-						text = current.EmbeddedFiles;
-					if (current.EmbeddedFiles.CompareTo(text2) > 0)
-						text2 = current.EmbeddedFiles;
-					this.writer.Array.AddReference(current);
+					if (file.EmbeddedFiles.CompareTo(smallest) < 0)
+						smallest = file.EmbeddedFiles;
+					if (file.EmbeddedFiles.CompareTo(largest) > 0)
+						largest = file.EmbeddedFiles;
+					this.writer.Array.AddReference(file);
 				}
 			}
 			this.writer.Array.Close();
 			this.writer.Dictionary.Close();
 			this.writer.EndObject();
-			foreach (EmbeddedFile current2 in this.context.States.Items)
+			foreach (EmbeddedFile file in this.context.States.Items)
 			{
-				Stream data2 = current2.Data;
-				if (data2 != null)
+				Stream data = file.Data;
+				if (data != null)
 				{
-					this.writer.BeginObject(current2);
+					this.writer.BeginObject(file);
 					this.writer.BeginDictionary();
 					this.writer.Dictionary.AddName("/Type", "/Filespec");
-					this.writer.Dictionary.AddString("/F", current2.EmbeddedFiles);
-					this.writer.Dictionary.AddString("/Desc", current2.Description);
+					this.writer.Dictionary.AddString("/F", file.EmbeddedFiles);
+					this.writer.Dictionary.AddString("/Desc", file.Description);
 					this.writer.Dictionary.BeginDictionary("/EF");
-					this.writer.Dictionary.AddReference("/F", current2.Data);
+					this.writer.Dictionary.AddReference("/F", file.Data);
 					this.writer.Dictionary.Close();
 					this.writer.Dictionary.Close();
 					this.writer.EndObject();
-					this.writer.BeginObject(current2.Data);
+					this.writer.BeginObject(file.Data);
 					this.writer.BeginDictionary();
 					this.writer.Dictionary.BeginDictionary("/Params");
 					// /Size is written only for seekable streams, since Length may throw
 					// otherwise.
-					if (data2.CanSeek)
-						this.writer.Dictionary.AddNumber("/Size", data2.Length);
+					if (data.CanSeek)
+						this.writer.Dictionary.AddNumber("/Size", data.Length);
 					this.writer.Dictionary.Close();
 					var length = new object();
 					this.writer.Dictionary.AddReference("/Length", length);
 					this.writer.Dictionary.Close();
-					long length2 = this.writer.WriteStream(data2, false, true);
+					long written = this.writer.WriteStream(data, false, true);
 					this.writer.EndObject();
 					this.writer.BeginObject(length);
-					this.writer.WriteNumber(length2);
+					this.writer.WriteNumber(written);
 					this.writer.EndObject();
 				}
 			}
@@ -1696,15 +1692,15 @@ namespace Dalronia.PDF
 			this.writer.Dictionary.BeginDictionary("/PageLabels");
 			this.writer.Dictionary.BeginArray("/Nums");
 			FormattedNumber.NumberFormat previous = null;
-			bool flag = false;
+			bool previousAccepted = false;
 			foreach (Page current in this.context.Pages)
 			{
-				bool flag2 = current.Numbering.Accepts(current.PageIndex);
-				if (current.Numbering.IsPlain || flag2)
+				bool accepted = current.Numbering.Accepts(current.PageIndex);
+				if (current.Numbering.IsPlain || accepted)
 				{
 					// A new label range starts only when the numbering format or the Accepts
 					// result changes; pages in between continue the previous range.
-					if (previous == null || !previous.Equals(current.Numbering, 0) || flag2 != flag)
+					if (previous == null || !previous.Equals(current.Numbering, 0) || accepted != previousAccepted)
 					{
 						this.writer.Array.AddNumber(current.PageIndex);
 						this.writer.Array.BeginDictionary();
@@ -1722,14 +1718,14 @@ namespace Dalronia.PDF
 							this.writer.Dictionary.AddNumber("/St", current.Numbering.Start + current.PageIndex);
 						this.writer.Dictionary.Close();
 						previous = current.Numbering;
-						flag = flag2;
+						previousAccepted = accepted;
 					}
 				}
 				else
 				{
 					// Pages whose numbering neither is plain nor accepts the index get a one-page
 					// range whose label is a fixed prefix string.
-					flag = false;
+					previousAccepted = false;
 					this.writer.Array.AddNumber(current.PageIndex);
 					this.writer.Array.BeginDictionary();
 					this.writer.Dictionary.AddString("/P", current.Numbering.GetString(current.PageIndex));
@@ -1787,10 +1783,10 @@ namespace Dalronia.PDF
 				var length = new object();
 				this.writer.Dictionary.AddReference("/Length", length);
 				this.writer.Dictionary.Close();
-				long length2 = this.writer.WriteStream(memoryStream, false, true);
+				long written = this.writer.WriteStream(memoryStream, false, true);
 				this.writer.EndObject();
 				this.writer.BeginObject(length);
-				this.writer.WriteNumber(length2);
+				this.writer.WriteNumber(written);
 				this.writer.EndObject();
 			}
 		}
@@ -1934,27 +1930,27 @@ namespace Dalronia.PDF
 		{
 			if (!this.conformance.AllowsAnnotations())
 				return;
-			foreach (var link in this.links)
+			foreach (var pair in this.links)
 			{
-				var gp = link.Key;
-				this.writer.BeginObject(gp);
+				var link = pair.Key;
+				this.writer.BeginObject(link);
 				this.writer.BeginDictionary();
 				this.writer.Dictionary.AddName("/Type", "/Annot");
 				this.writer.Dictionary.AddName("/Subtype", "/Link");
-				var position = gp.Position;
+				var position = link.Position;
 				// Link quads are mapped through the transform collected for that link; an identity
 				// transform is left as it is.
-				if (!AffineTransform.IsIdentity(link.Value))
+				if (!AffineTransform.IsIdentity(pair.Value))
 				{
-					position = link.Value.Transform(position);
+					position = pair.Value.Transform(position);
 				}
 				this.writer.Dictionary.AddRectangle("/Rect", position.BBox);
 				// /F 4 is the Print flag. /Border 0 0 0 below hides the border.
 				this.writer.Dictionary.AddNumber("/F", 4);
 				this.writer.Dictionary.AddNumbers("/QuadPoints", new double[]{position.X0, position.Y0, position.X1, position.Y1, position.X2, position.Y2, position.X3, position.Y3});
-				if (gp.Action != null)
+				if (link.Action != null)
 				{
-					var goTo = gp.Action as GotoPair;
+					var goTo = link.Action as GotoPair;
 					if (goTo != null)
 					{
 						if (goTo.Label is TagLayout)
@@ -1970,14 +1966,14 @@ namespace Dalronia.PDF
 					{
 						this.writer.Dictionary.BeginDictionary("/A");
 						this.writer.Dictionary.AddName("/S", "/URI");
-						this.writer.Dictionary.AddString("/URI", ((UriAction)gp.Action).Uri);
+						this.writer.Dictionary.AddString("/URI", ((UriAction)link.Action).Uri);
 						this.writer.Dictionary.Close();
 					}
 				}
-				if (gp.OptionalContent != null)
+				if (link.OptionalContent != null)
 				{
-					this.writer.Dictionary.AddReference("/OC", gp.OptionalContent);
-					this.resources.AddOptionalContent(gp.OptionalContent);
+					this.writer.Dictionary.AddReference("/OC", link.OptionalContent);
+					this.resources.AddOptionalContent(link.OptionalContent);
 				}
 				this.writer.Dictionary.AddNumbers("/Border", new double[]{0, 0, 0});
 				this.writer.Dictionary.Close();
@@ -2047,15 +2043,15 @@ namespace Dalronia.PDF
 			// Mirrors WriteContent for a single form object and returns the byte length of its
 			// data.
 			this.writer.BeginStream();
-			long length = this.outputStream.Position + this.writer.Buffer.Length;
+			long start = this.outputStream.Position + this.writer.Buffer.Length;
 			this.writer.BeginData(false);
 			this.WriteFormObject(formObject);
 			this.writer.EndData();
-			int length2 = (int)(this.outputStream.Position + this.writer.Buffer.Length - length);
+			int contentLength = (int)(this.outputStream.Position + this.writer.Buffer.Length - start);
 			this.writer.Buffer.Append('\r');
 			this.writer.EndStream();
 			this.resources = previous;
-			return length2;
+			return contentLength;
 		}
 
 		internal long MeasureCollectionLength(FormObjectCollection objects, PageResources pageResources)
@@ -2099,18 +2095,18 @@ namespace Dalronia.PDF
 		/// </summary>
 		string FontSaveOptions.GetSubsetPrefix()
 		{
-			long num = this.documentDate.Ticks;
+			long seed = this.documentDate.Ticks;
 			if (this.documentFont != null)
 			{
 				string fontName = this.documentFont.FontName;
 				for (int i = 0; i < fontName.Length; i++)
 				{
 					char c = fontName[i];
-					num += (long)c;
+					seed += c;
 				}
 			}
 			// The cast to int keeps only the low 32 bits of the seed sum.
-			Random random = new Random((int)num);
+			Random random = new Random((int)seed);
 			string text = "";
 			for (int j = 0; j < 6; j++)
 				text += ((char)(65 + random.Next(26))).ToString();
