@@ -3,19 +3,19 @@ using System.IO;
 namespace Dalronia.PDF
 {
 	/// <summary>
-	/// A file carried inside the PDF: its data, its name (EmbeddedFiles, the key in the
-	/// document's /EmbeddedFiles name tree) and a description.
+	/// A file carried inside the PDF: its data, its name (the key in the document's
+	/// /EmbeddedFiles name tree) and a description.
 	/// </summary>
 	internal class EmbeddedFile
 	{
 		public EmbeddedFile(string name, string description, Stream data)
 		{
-			this.EmbeddedFiles = name;
+			this.Name = name;
 			this.Description = description;
 			this.Data = data;
 		}
 
-		public string EmbeddedFiles { get; private set; }
+		public string Name { get; private set; }
 
 		public string Description { get; private set; }
 

@@ -1556,15 +1556,15 @@ namespace Dalronia.PDF
 				Stream data = file.Data;
 				if (data != null)
 				{
-					this.writer.Array.AddString(file.EmbeddedFiles);
+					this.writer.Array.AddString(file.Name);
 					if (smallest == null)
-						smallest = file.EmbeddedFiles;
+						smallest = file.Name;
 					// Tracks the smallest and largest file names in ordinal comparison. The values
 					// are collected but not written.
-					if (file.EmbeddedFiles.CompareTo(smallest) < 0)
-						smallest = file.EmbeddedFiles;
-					if (file.EmbeddedFiles.CompareTo(largest) > 0)
-						largest = file.EmbeddedFiles;
+					if (file.Name.CompareTo(smallest) < 0)
+						smallest = file.Name;
+					if (file.Name.CompareTo(largest) > 0)
+						largest = file.Name;
 					this.writer.Array.AddReference(file);
 				}
 			}
@@ -1579,7 +1579,7 @@ namespace Dalronia.PDF
 					this.writer.BeginObject(file);
 					this.writer.BeginDictionary();
 					this.writer.Dictionary.AddName("/Type", "/Filespec");
-					this.writer.Dictionary.AddString("/F", file.EmbeddedFiles);
+					this.writer.Dictionary.AddString("/F", file.Name);
 					this.writer.Dictionary.AddString("/Desc", file.Description);
 					this.writer.Dictionary.BeginDictionary("/EF");
 					this.writer.Dictionary.AddReference("/F", file.Data);
