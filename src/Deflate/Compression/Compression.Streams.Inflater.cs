@@ -49,7 +49,7 @@ namespace Dalronia.Deflate.Compression
             {
                 switch (state)
                 {
-                    case 0:
+                    case StateLiteralCount:
                         // PeekBits returns a negative value when too few bits are buffered. Bits
                         // are dropped only after a successful peek, so a retry rereads the same
                         // field.
@@ -60,10 +60,10 @@ namespace Dalronia.Deflate.Compression
                         // The 5-bit HLIT field gives 257 to 288 literal and length codes.
                         literalCount += 257;
                         input.DropBits(5);
-                        state = 1;
-                        goto case 1;
+                        state = StateDistanceCount;
+                        goto case StateDistanceCount;
 
-                    case 1:
+                    case StateDistanceCount:
                         distanceCount = input.PeekBits(5);
                         if (distanceCount < 0)
                             return false;
@@ -74,10 +74,10 @@ namespace Dalronia.Deflate.Compression
                         totalCount = literalCount + distanceCount;
                         lengths = new byte[totalCount];
 
-                        state = 2;
-                        goto case 2;
+                        state = StateCodeLengthCount;
+                        goto case StateCodeLengthCount;
 
-                    case 2:
+                    case StateCodeLengthCount:
                         codeLengthCount = input.PeekBits(4);
                         if (codeLengthCount < 0)
                             return false;
@@ -89,15 +89,14 @@ namespace Dalronia.Deflate.Compression
                         codeLengthLengths = new byte[19];
                         index = 0;
 
-                        state = 3;
-                        goto case 3;
+                        state = StateCodeLengths;
+                        goto case StateCodeLengths;
 
-                    case 3:
+                    case StateCodeLengths:
                         {
                             while (index < codeLengthCount)
                             {
-                                int len;
-                                len = input.PeekBits(3);
+                                int len = input.PeekBits(3);
                                 if (len < 0)
                                     return false;
 
@@ -110,10 +109,10 @@ namespace Dalronia.Deflate.Compression
                             codeLengthLengths = null;
                             index = 0;
 
-                            state = 4;
+                            state = StateLengths;
                             break;
                         }
-                    case 4:
+                    case StateLengths:
                         {
                             int symbol;
                             // Symbols 0 to 15 are literal code lengths. The mask also rejects
@@ -134,11 +133,11 @@ namespace Dalronia.Deflate.Compression
 
                             repeatIndex = symbol - 16;
 
-                            state = 5;
-                            goto case 5;
+                            state = StateRepeat;
+                            goto case StateRepeat;
                         }
 
-                    case 5:
+                    case StateRepeat:
                         {
                             int bits = repeatBits[repeatIndex];
                             int count = input.PeekBits(bits);
@@ -159,7 +158,7 @@ namespace Dalronia.Deflate.Compression
                             if (index == totalCount)
                                 return true;
 
-                            state = 4;
+                            state = StateLengths;
                             break;
                         }
                 }
