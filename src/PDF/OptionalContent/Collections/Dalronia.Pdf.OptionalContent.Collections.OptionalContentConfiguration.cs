@@ -57,17 +57,17 @@ namespace Dalronia.Pdf.OptionalContent.Collections
     /// </summary>
     private OptionalContentExpression FindSingle(OptionalContentExpression[] items)
     {
-      int num = 0;
-      int num2 = -1;
+      int count = 0;
+      int last = -1;
       for (int i = 0; i < items.Length; i++)
       {
         if (items[i] != null)
         {
-          num++;
-          num2 = i;
+          count++;
+          last = i;
         }
       }
-      if (num == 1) return items[num2];
+      if (count == 1) return items[last];
       else return null;
     }
 
@@ -108,16 +108,16 @@ namespace Dalronia.Pdf.OptionalContent.Collections
     {
       OptionalContentExpression single = FindSingle(items);
       if (single != null) return single;
-      bool flag = true;
+      bool allNull = true;
       foreach (OptionalContentExpression item in items)
       {
         if (item != null)
         {
-          flag = false;
+          allNull = false;
           break;
         }
       }
-      if (flag) return null;
+      if (allNull) return null;
       else
       {
         OptionalContentPolicy policy = new OptionalContentPolicy(OptionalContentPolicy.PolicyKind.And, items);
