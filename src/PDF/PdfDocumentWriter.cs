@@ -1279,7 +1279,7 @@ namespace Dalronia.PDF
 					};
 					// The parent, previous and next links point at writer keys; the targets are
 					// resolved when the dictionary is saved.
-					cosNode.Dictionary["Parent"] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
+					cosNode.Dictionary["Parent"] = cosNode.Dictionary.Document.AddIndirect(param);
 
 					//check Prev
 					if (i != 0)
@@ -1288,7 +1288,7 @@ namespace Dalronia.PDF
 						{
 							Target = bookmarks.Items[i - 1]
 						};
-						cosNode.Dictionary["Prev"] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
+						cosNode.Dictionary["Prev"] = cosNode.Dictionary.Document.AddIndirect(param);
 					}
 
 					//check Next
@@ -1298,7 +1298,7 @@ namespace Dalronia.PDF
 						{
 							Target = bookmarks.Items[i + 1]
 						};
-						cosNode.Dictionary["Next"] = (PDFObject) cosNode.Dictionary.Document.AddIndirect(param);
+						cosNode.Dictionary["Next"] = cosNode.Dictionary.Document.AddIndirect(param);
 					}
 					//save Node
 					this.writer.BeginObject(cosNode);
