@@ -11,7 +11,7 @@ namespace Dalronia.Mapping {
 			this.Data = data;
 		}
 		
-		public void Save(System.IO.Stream stream) {
+		public void Save(Stream stream) {
 			stream.Write(this.Data, 0, this.Data.Length);
 		}
 	}
@@ -32,9 +32,7 @@ namespace Dalronia.Mapping {
 			ushort addend = 0x58BF;
 			int firstByte;
 			do {
-				int value;
-				value = input.ReadByte();
-				firstByte = value;
+				firstByte = input.ReadByte();
 			}
 			 while ((firstByte == 32) || ((firstByte == 13) || (firstByte == 10)));
 			int i;
@@ -159,13 +157,13 @@ namespace Dalronia.Mapping {
 				input.Seek(-6, SeekOrigin.Current);
 				return input;
 			}
-			MemoryStream retVal = new MemoryStream();
+			MemoryStream output = new MemoryStream();
 			bool hitEOF = false;
 			byte[] block = new byte[2048];
 			byte[] hexPage = new byte[4097];
-			byte[] tmpByte = new byte[2];
+			byte[] nibbles = new byte[2];
 			int lenData;
-			int num;
+			int count;
 			int read;
 			int start;
 			int i;
@@ -183,10 +181,10 @@ namespace Dalronia.Mapping {
 				for (
 				; (lenData > 0); 
 				) {
-					num = (lenData > 2048) ? 2048 : lenData;
-					lenData -= num;
-					read = input.Read(block, 0, num);
-					if (read != num) {
+					count = (lenData > 2048) ? 2048 : lenData;
+					lenData -= count;
+					read = input.Read(block, 0, count);
+					if (read != count) {
 						hitEOF = true;
 					}
 					start = 0;
@@ -194,26 +192,26 @@ namespace Dalronia.Mapping {
 						while (ignoreCRLF && start < read && (block[start] == 13 || block[start] == 10)) {
 							start++;
 						}
-						retVal.Write(block, start, read - start);
+						output.Write(block, start, read - start);
 						ignoreCRLF = ignoreCRLF && start == read;
 					}
 					else {
 						for (i = 0; i < read; i++) {
-							tmpByte[0] = (byte)(block[i] / 16);
-							tmpByte[1] = (byte)(block[i] % 16);
+							nibbles[0] = (byte)(block[i] / 16);
+							nibbles[1] = (byte)(block[i] % 16);
 							for (byte j = 0; j < 2; j++) {
-								if (tmpByte[j] < 10) {
-									hexPage[2 * i + j] = (byte)(tmpByte[j] + 48);
+								if (nibbles[j] < 10) {
+									hexPage[2 * i + j] = (byte)(nibbles[j] + 48);
 								}
 								else {
-									hexPage[2 * i + j] = (byte)(tmpByte[j] + 65 - 10);
+									hexPage[2 * i + j] = (byte)(nibbles[j] + 65 - 10);
 								}
 							}
 						}
 						// Each block of up to 2048 bytes yields up to 4096 hex digits plus one CR,
 						// which is why the buffer holds 4097.
-						hexPage[2 * read] = (byte)13;
-						retVal.Write(hexPage, 0, 2 * read + 1);
+						hexPage[2 * read] = 13;
+						output.Write(hexPage, 0, 2 * read + 1);
 					}
 				}
 				previousIgnoreCRLF = header[1] == 2;
@@ -221,9 +219,9 @@ namespace Dalronia.Mapping {
 					hitEOF = true;
 				}
 			}
-			retVal.Flush();
-			retVal.Seek(0, SeekOrigin.Begin);
-			return retVal;
+			output.Flush();
+			output.Seek(0, SeekOrigin.Begin);
+			return output;
 		}
 	}
 }
