@@ -57,23 +57,23 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// Parses the attribute value.
         /// </summary>
-        public override void Parse(DataSpan data, ParseState context, IXmlLineInfo info, ParseReporter element)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
 			// Inherit is tried before the keyword table; any match sets the flag, and anything
 			// else is reported as invalid.
-			if (TryParseInherit(data, context) || MatchKeyword(data, context, keywords))
+			if (TryParseInherit(tokens, state) || MatchKeyword(tokens, state, keywords))
             {
-				ApplyFlags(context);
+				ApplyFlags(state);
                 return;
             }
 
-            ReportInvalidValue(data, context, info, element);
+            ReportInvalidValue(tokens, state, lineInfo, reporter);
         }
 
-		public override void ApplyFlags(ParseState context)
+		public override void ApplyFlags(ParseState state)
 		{
-			// Adds bit 4096 to the context flags and leaves the other bits unchanged.
-			context.Flags |= 4096;
+			// Adds bit 4096 to the state flags and leaves the other bits unchanged.
+			state.Flags |= 4096;
 		}
 
         #endregion Public members

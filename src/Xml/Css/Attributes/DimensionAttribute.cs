@@ -26,9 +26,9 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// No keyword matching here; the whole value is read as a dimension through ReadValue.
 		/// </summary>
-		protected internal override bool Read(DataSpan data, ref int index, ref int end, bool draft, ParseState context, out AttributeValue value)
+		protected internal override bool Read(DataSpan tokens, ref int position, ref int end, bool strict, ParseState state, out AttributeValue value)
 		{
-			return ReadValue(data, ref index, ref end, draft, out value);
+			return ReadValue(tokens, ref position, ref end, strict, out value);
 		}
 
 		#endregion Protected members

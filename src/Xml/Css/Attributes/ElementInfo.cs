@@ -9,13 +9,13 @@ namespace Dalronia.Xml.Css.Attributes
         {
         }
 
-        public override void Parse(DataSpan lexer, ParseState parser, IXmlLineInfo lineInfo, ParseReporter node)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
             // Inherit is tried before a keyword, and short-circuiting skips the keyword check once it
             // succeeds; the value is reported invalid only when both return false.
-            if (!TryParseInherit(lexer, parser) && !TryParseKeyword(lexer, parser))
+            if (!TryParseInherit(tokens, state) && !TryParseKeyword(tokens, state))
             {
-                ReportInvalidValue(lexer, parser, lineInfo, node);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
     }
@@ -42,12 +42,12 @@ namespace Dalronia.Xml.Css.Attributes
                 return true;
             }
         }
-        public override void Parse(DataSpan lexer, ParseState parser, IXmlLineInfo lineInfo, ParseReporter node)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
             // Same order as the default handler, but a number replaces the keyword check.
-            if (!TryParseInherit(lexer, parser) && !TryParseUnitValue(lexer, parser))
+            if (!TryParseInherit(tokens, state) && !TryParseUnitValue(tokens, state))
             {
-                ReportInvalidValue(lexer, parser, lineInfo, node);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
     }

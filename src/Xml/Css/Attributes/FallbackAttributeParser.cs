@@ -6,10 +6,10 @@ namespace Dalronia.Xml.Css.Attributes {
             : base(tag, fallbackTag) {
         }
 
-        public override void Parse(DataSpan stream, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) {
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) {
             // Inherit is tried before a keyword; the value is reported invalid only if both fail.
-            if(!TryParseInherit(stream, state) && !TryParseKeyword(stream, state)) {
-                ReportInvalidValue(stream, state, lineInfo, reporter);
+            if(!TryParseInherit(tokens, state) && !TryParseKeyword(tokens, state)) {
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
     }

@@ -17,12 +17,12 @@ namespace Dalronia.Xml.Css.Attributes {
       }
 
       // Reads Attribute value and set it to the Result
-      public override void Parse(DataSpan stream, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) {
-         if (TryParseKeyword(stream, state) ||
-             TryParseUnitValue(stream, state))
+      public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) {
+         if (TryParseKeyword(tokens, state) ||
+             TryParseUnitValue(tokens, state))
             return;
 
-         ReportInvalidValue(stream, state, lineInfo, reporter);
+         ReportInvalidValue(tokens, state, lineInfo, reporter);
       }
    }
 }

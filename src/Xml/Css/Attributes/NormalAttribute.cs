@@ -51,23 +51,23 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// Parses the attribute value.
         /// </summary>
-        public override void Parse(DataSpan data, ParseState context, System.Xml.IXmlLineInfo info, ParseReporter element)
+        public override void Parse(DataSpan tokens, ParseState state, System.Xml.IXmlLineInfo lineInfo, ParseReporter reporter)
         {
             // Same order as AutoNoneAttribute: inherit first, then the table, with a match setting
             // the flag.
-            if (TryParseInherit(data, context) || MatchKeyword(data, context, keywords))
+            if (TryParseInherit(tokens, state) || MatchKeyword(tokens, state, keywords))
             {
-				ApplyFlags(context);
+				ApplyFlags(state);
                 return;
             }
 
-            ReportInvalidValue(data, context, info, element);
+            ReportInvalidValue(tokens, state, lineInfo, reporter);
         }
 
-		public override void ApplyFlags(ParseState context)
+		public override void ApplyFlags(ParseState state)
 		{
-			// Adds bit 4 to the context flags.
-			context.Flags |= 4;
+			// Adds bit 4 to the state flags.
+			state.Flags |= 4;
 		}
 
         #endregion Public members

@@ -93,16 +93,16 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Parses the attribute value.
 		/// </summary>
-		public override void Parse(DataSpan data, ParseState context, IXmlLineInfo info, ParseReporter element)
+		public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
 		{
-			// Unlike the other keyword attributes here, a match sets no context flags, and inherit
+			// Unlike the other keyword attributes here, a match sets no state flags, and inherit
 			// is matched only through the table.
-			if (MatchKeyword(data, context, keywords))
+			if (MatchKeyword(tokens, state, keywords))
 			{
 				return;
 			}
 
-			ReportInvalidValue(data, context, info, element);
+			ReportInvalidValue(tokens, state, lineInfo, reporter);
 		}
 
 		#endregion Public members

@@ -18,21 +18,21 @@ namespace Dalronia.Xml.Css.Attributes
         public PageBreakInsideAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (MatchKeyword(p, node, keywords))
+            if (MatchKeyword(tokens, state, keywords))
             {
-                ApplyFlags(node);
+                ApplyFlags(state);
             }
             else
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
 
-        public override void ApplyFlags(ParseState node)
+        public override void ApplyFlags(ParseState state)
         {
-            node.Flags |= 0x20;
+            state.Flags |= 0x20;
         }
     }
 
@@ -182,13 +182,13 @@ namespace Dalronia.Xml.Css.Attributes
         public RenderingIntentAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (MatchKeyword(p, node, keywords))
+            if (MatchKeyword(tokens, state, keywords))
             {
                 return;
             }
-            ReportInvalidValue(p, node, lineInfo, result);
+            ReportInvalidValue(tokens, state, lineInfo, reporter);
         }
     }
 
@@ -222,20 +222,20 @@ namespace Dalronia.Xml.Css.Attributes
             }
         }
 
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
             // Accepts inherit or one of the keywords. Either way flag 0x100 is set.
-            if (!TryParseInherit(p, node) && !MatchKeyword(p, node, keywords))
+            if (!TryParseInherit(tokens, state) && !MatchKeyword(tokens, state, keywords))
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
                 return;
             }
-            ApplyFlags(node);
+            ApplyFlags(state);
         }
 
-        public override void ApplyFlags(ParseState node)
+        public override void ApplyFlags(ParseState state)
         {
-            node.Flags |= 0x100;
+            state.Flags |= 0x100;
         }
     }
 
@@ -258,11 +258,11 @@ namespace Dalronia.Xml.Css.Attributes
         {
         }
 
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (!MatchKeyword(p, node, keywords))
+            if (!MatchKeyword(tokens, state, keywords))
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
 

@@ -26,11 +26,11 @@ namespace Dalronia.Xml.XLink.Attributes
         public XLinkTypeAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (!MatchKeyword(p, node, keywords))
+            if (!MatchKeyword(tokens, state, keywords))
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
     }
