@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Keyword numbers match the public constants above.
         /// </summary>
         private readonly KeywordTable<AttributeValue> keywords =
-            KeywordTableFactory.Create(0, "inherit", 1, "auto", 2, "none");
+            KeywordTableFactory.Create(Inherit, "inherit", Auto, "auto", None, "none");
 
         #endregion Fields
 

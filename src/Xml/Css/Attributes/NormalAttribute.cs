@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Numbers match the Inherit and Normal constants.
         /// </summary>
         private readonly KeywordTable<AttributeValue> keywords =
-            KeywordTableFactory.Create(0, "inherit", 1, "normal");
+            KeywordTableFactory.Create(Inherit, "inherit", Normal, "normal");
 
         #endregion Fields
 

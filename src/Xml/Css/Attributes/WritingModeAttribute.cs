@@ -69,8 +69,8 @@ namespace Dalronia.Xml.Css.Attributes
 		/// modes.
 		/// </summary>
 		private readonly KeywordTable<AttributeValue> keywords =
-			KeywordTableFactory.Create(0, "inherit", 1, "lr-tb", 2, "rl-tb", 3, "tb-rl", 4, "tb-lr",
-								  5, "bt-lr", 6, "bt-rl", 7, "lr", 8, "rl", 9, "tb");
+			KeywordTableFactory.Create(Inherit, "inherit", LrTb, "lr-tb", RlTb, "rl-tb", TbRl, "tb-rl", TbLr, "tb-lr",
+								  BtLr, "bt-lr", BtRl, "bt-rl", Lr, "lr", Rl, "rl", Tb, "tb");
 
 		#endregion Fields
 

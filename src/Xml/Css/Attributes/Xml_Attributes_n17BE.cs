@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int Avoid = 2;
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Auto, "auto", Avoid, "avoid");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", Auto, "auto", Avoid, "avoid");
 
         public PageBreakInsideAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
     {
         public const int Inherit = 0;
         public const int None = 1;
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", None, "none");
 
         public ShadowAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -127,7 +127,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int None = 1;
 
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", None, "none");
 
         internal ColorListAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -177,7 +177,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Saturation = 4;
         public const int AbsoluteColorimetric = 5;
 
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Auto, "auto", Perceptual, "perceptual", RelativeColorimetric, "relative-colorimetric", Saturation, "saturation", AbsoluteColorimetric, "absolute-colorimetric");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", Auto, "auto", Perceptual, "perceptual", RelativeColorimetric, "relative-colorimetric", Saturation, "saturation", AbsoluteColorimetric, "absolute-colorimetric");
 
         public RenderingIntentAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -197,7 +197,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Normal = 1;
 
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Normal, "normal");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", Normal, "normal");
 
         public NormalKeywordAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -252,7 +252,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Circle = 4;
         public const int Disc = 5;
 
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none", Accent, "accent", Dot, "dot", Circle, "circle", Disc, "disc");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", None, "none", Accent, "accent", Dot, "dot", Circle, "circle", Disc, "disc");
 
         internal TextEmphasisStyleAttribute(Tag name, Tag alias) : base(name, alias)
         {
