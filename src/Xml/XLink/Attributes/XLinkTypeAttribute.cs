@@ -17,7 +17,7 @@ namespace Dalronia.Xml.XLink.Attributes
         public const int Title = 6;
         public const int None = 7;
 
-        private readonly KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Simple, ("simple"), Extended, ("extended"), Locator, ("locator"), Arc, ("arc"), Resource, ("resource"), Title, ("title"), None, ("none"));
+        private readonly KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Simple, "simple", Extended, "extended", Locator, "locator", Arc, "arc", Resource, "resource", Title, "title", None, "none");
 
         public XLinkTypeAttribute()
         {
