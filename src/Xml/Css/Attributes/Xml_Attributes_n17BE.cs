@@ -85,20 +85,18 @@ namespace Dalronia.Xml.Css.Attributes
 
                 // A second length is required once a first is found. The third one is optional.
                 length = n3491(p, ref position, node);
-                value = length;
                 if (length == null)
                 {
                     ReportInvalidValue(p, node, lineInfo, result);
                     return;
                 }
 
-                list.Items.Add(value);
+                list.Items.Add(length);
 
                 length = n3491(p, ref position, node);
-                value = length;
                 if (length != null)
                 {
-                    list.Items.Add(value);
+                    list.Items.Add(length);
                 }
 
                 // After an entry, the next token must be a comma or the end of input. Anything
