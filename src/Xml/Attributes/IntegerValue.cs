@@ -92,7 +92,7 @@ namespace Dalronia.Xml.Attributes
         public override int GetHashCode()
         {
             // The value is its own hash, so equal values always hash alike.
-            return (int)value;
+            return value;
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace Dalronia.Xml.Attributes
         {
             if (object.ReferenceEquals(other, null)) return false;
 
-            return value.Equals((other).value);
+            return value.Equals(other.value);
         }
 
         public override bool Equals(object obj)

@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Css.Attributes
         }
 
         protected internal override bool Read(DataSpan tokens, ref int position, 
-            ref int end, bool strict, ParseState state, out Dalronia.Xml.AttributeValue value)
+            ref int end, bool strict, ParseState state, out AttributeValue value)
         {
             return ReadKeyword(tokens, ref position, ref end, strict, out value, keywords);
         }

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter) 
 		{
 			// A number is read only if inherit fails; the value is reported invalid only if both fail.
-			if ((!(TryParseInherit(tokens, state) || TryParseUnitValue(tokens, state)))) {
+			if (!(TryParseInherit(tokens, state) || TryParseUnitValue(tokens, state))) {
 				ReportInvalidValue(tokens, state, lineInfo, reporter);
 			}
 		}

@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
         }
 
         protected internal override bool Read(DataSpan tokens, ref int position, ref int end, bool strict,
-            ParseState state, out Dalronia.Xml.AttributeValue value)
+            ParseState state, out AttributeValue value)
         {
             // Only the keyword force or the inherit keyword is accepted; any other token fails the
             // read.
