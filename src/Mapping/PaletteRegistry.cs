@@ -60,10 +60,10 @@ namespace Dalronia.Mapping
             if (map == null)
             {
                 map = new GlyphMap();
-                for (int a = 0; a < table.GetLength(0); ++a)
+                for (int row = 0; row < table.GetLength(0); ++row)
                 {
                     // Each table row supplies three values; the fourth argument is always 1.
-                    map.Add(table[a, 0], table[a, 1], table[a, 2], 1);
+                    map.Add(table[row, 0], table[row, 1], table[row, 2], 1);
                 }
             }
             return map;
