@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Keyword numbers match the public constants above.
         /// </summary>
         private readonly KeywordTable<AttributeValue> keywords =
-            KeywordTableFactory.Create(0, "inherit", 1, "auto", 2, "none");
+            KeywordTableFactory.Create(Inherit, "inherit", Auto, "auto", None, "none");
 
         #endregion Fields
 
@@ -57,23 +57,23 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// Parses the attribute value.
         /// </summary>
-        public override void Parse(DataSpan data, ParseState context, IXmlLineInfo info, ParseReporter element)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
 			// Inherit is tried before the keyword table; any match sets the flag, and anything
 			// else is reported as invalid.
-			if (TryParseInherit(data, context) || MatchKeyword(data, context, keywords))
+			if (TryParseInherit(tokens, state) || MatchKeyword(tokens, state, keywords))
             {
-				ApplyFlags(context);
+				ApplyFlags(state);
                 return;
             }
 
-            ReportInvalidValue(data, context, info, element);
+            ReportInvalidValue(tokens, state, lineInfo, reporter);
         }
 
-		public override void ApplyFlags(ParseState context)
+		public override void ApplyFlags(ParseState state)
 		{
-			// Adds bit 4096 to the context flags and leaves the other bits unchanged.
-			context.Flags |= 4096;
+			// Adds bit 4096 to the state flags and leaves the other bits unchanged.
+			state.Flags |= 4096;
 		}
 
         #endregion Public members

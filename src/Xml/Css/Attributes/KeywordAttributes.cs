@@ -13,26 +13,26 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int Avoid = 2;
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Auto, "auto", Avoid, "avoid");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", Auto, "auto", Avoid, "avoid");
 
         public PageBreakInsideAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (MatchKeyword(p, node, keywords))
+            if (MatchKeyword(tokens, state, keywords))
             {
-                ApplyFlags(node);
+                ApplyFlags(state);
             }
             else
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
 
-        public override void ApplyFlags(ParseState node)
+        public override void ApplyFlags(ParseState state)
         {
-            node.Flags |= 0x20;
+            state.Flags |= 0x20;
         }
     }
 
@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
     {
         public const int Inherit = 0;
         public const int None = 1;
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", None, "none");
 
         public ShadowAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -49,63 +49,61 @@ namespace Dalronia.Xml.Css.Attributes
         /// Accepts a keyword, or a comma-separated list of entries. Each entry is a value from
         /// ReadHexColor, or two or three lengths from ReadLength.
         /// </summary>
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (MatchKeyword(p, node, keywords))
+            if (MatchKeyword(tokens, state, keywords))
             {
                 return;
             }
 
             int position = 0;
             var list = new ListAttribute();
-            while (p.SkipSpaces(ref position))
+            while (tokens.SkipSpaces(ref position))
             {
-                LengthAttribute length = ReadLength(p, ref position, node);
+                LengthAttribute length = ReadLength(tokens, ref position, state);
                 AttributeValue value = length;
 
                 // When there is no leading length, the token must be a ReadHexColor value followed by a
                 // comma or the end of input.
                 if (length == null)
                 {
-                    value = ReadHexColor(p, ref position, node);
+                    value = ReadHexColor(tokens, ref position, state);
                     if (value != null)
                     {
-                        if (p.SkipChar(',', ref position) || !p.SkipSpaces(ref position))
+                        if (tokens.SkipChar(',', ref position) || !tokens.SkipSpaces(ref position))
                         {
                             list.Items.Add(value);
                             continue;
                         }
                     }
 
-                    ReportInvalidValue(p, node, lineInfo, result);
+                    ReportInvalidValue(tokens, state, lineInfo, reporter);
                     return;
                 }
 
                 list.Items.Add(value);
 
                 // A second length is required once a first is found. The third one is optional.
-                length = ReadLength(p, ref position, node);
-                value = length;
+                length = ReadLength(tokens, ref position, state);
                 if (length == null)
                 {
-                    ReportInvalidValue(p, node, lineInfo, result);
+                    ReportInvalidValue(tokens, state, lineInfo, reporter);
                     return;
                 }
 
-                list.Items.Add(value);
+                list.Items.Add(length);
 
-                length = ReadLength(p, ref position, node);
-                value = length;
+                length = ReadLength(tokens, ref position, state);
                 if (length != null)
                 {
-                    list.Items.Add(value);
+                    list.Items.Add(length);
                 }
 
                 // After an entry, the next token must be a comma or the end of input. Anything
                 // else rejects the whole attribute.
-                if (!p.SkipChar(',', ref position) && p.SkipSpaces(ref position))
+                if (!tokens.SkipChar(',', ref position) && tokens.SkipSpaces(ref position))
                 {
-                    ReportInvalidValue(p, node, lineInfo, result);
+                    ReportInvalidValue(tokens, state, lineInfo, reporter);
                     return;
                 }
             }
@@ -113,12 +111,12 @@ namespace Dalronia.Xml.Css.Attributes
             // An empty list counts as invalid, and nothing is stored.
             if (list.Items.Count == 0)
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
                 return;
             }
 
             // The attribute is stored only after every entry has parsed.
-            node.Attributes[this] = list;
+            state.Attributes[this] = list;
         }
     }
 
@@ -127,15 +125,15 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int None = 1;
 
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", None, "none");
 
         internal ColorListAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
 
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (MatchKeyword(p, node, keywords))
+            if (MatchKeyword(tokens, state, keywords))
             {
                 return;
             }
@@ -144,23 +142,23 @@ namespace Dalronia.Xml.Css.Attributes
 
             // A value from ReadHexColor may come before or after the ReadIdentifierList list. Trailing tokens make the
             // input invalid.
-            AttributeValue value = ReadHexColor(p, ref position, node);
-            var list = ReadIdentifierList(p, ref position, node);
+            AttributeValue value = ReadHexColor(tokens, ref position, state);
+            var list = ReadIdentifierList(tokens, ref position, state);
             if (value == null)
             {
-                value = ReadHexColor(p, ref position, node);
+                value = ReadHexColor(tokens, ref position, state);
             }
 
-            if (value == null || p.SkipSpaces(ref position))
+            if (value == null || tokens.SkipSpaces(ref position))
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
             else
             {
                 list.Items.Add(value);
                 // Keeps the raw token text alongside the parsed list.
-                list.SourceText = p.ToString();
-                node.Attributes[this] = list;
+                list.SourceText = tokens.ToString();
+                state.Attributes[this] = list;
             }
         }
     }
@@ -177,18 +175,18 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Saturation = 4;
         public const int AbsoluteColorimetric = 5;
 
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Auto, "auto", Perceptual, "perceptual", RelativeColorimetric, "relative-colorimetric", Saturation, "saturation", AbsoluteColorimetric, "absolute-colorimetric");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", Auto, "auto", Perceptual, "perceptual", RelativeColorimetric, "relative-colorimetric", Saturation, "saturation", AbsoluteColorimetric, "absolute-colorimetric");
 
         public RenderingIntentAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (MatchKeyword(p, node, keywords))
+            if (MatchKeyword(tokens, state, keywords))
             {
                 return;
             }
-            ReportInvalidValue(p, node, lineInfo, result);
+            ReportInvalidValue(tokens, state, lineInfo, reporter);
         }
     }
 
@@ -197,7 +195,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Normal = 1;
 
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", Normal, "normal");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", Normal, "normal");
 
         public NormalKeywordAttribute(Tag name, Tag alias) : base(name, alias)
         {
@@ -222,20 +220,20 @@ namespace Dalronia.Xml.Css.Attributes
             }
         }
 
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
             // Accepts inherit or one of the keywords. Either way flag 0x100 is set.
-            if (!TryParseInherit(p, node) && !MatchKeyword(p, node, keywords))
+            if (!TryParseInherit(tokens, state) && !MatchKeyword(tokens, state, keywords))
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
                 return;
             }
-            ApplyFlags(node);
+            ApplyFlags(state);
         }
 
-        public override void ApplyFlags(ParseState node)
+        public override void ApplyFlags(ParseState state)
         {
-            node.Flags |= 0x100;
+            state.Flags |= 0x100;
         }
     }
 
@@ -252,17 +250,17 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Circle = 4;
         public const int Disc = 5;
 
-        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(0, "inherit", None, "none", Accent, "accent", Dot, "dot", Circle, "circle", Disc, "disc");
+        private readonly Dalronia.Collections.KeywordTable<AttributeValue> keywords = KeywordTableFactory.Create(Inherit, "inherit", None, "none", Accent, "accent", Dot, "dot", Circle, "circle", Disc, "disc");
 
         internal TextEmphasisStyleAttribute(Tag name, Tag alias) : base(name, alias)
         {
         }
 
-        public override void Parse(DataSpan p, ParseState node, IXmlLineInfo lineInfo, ParseReporter result)
+        public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
         {
-            if (!MatchKeyword(p, node, keywords))
+            if (!MatchKeyword(tokens, state, keywords))
             {
-                ReportInvalidValue(p, node, lineInfo, result);
+                ReportInvalidValue(tokens, state, lineInfo, reporter);
             }
         }
 
@@ -270,9 +268,9 @@ namespace Dalronia.Xml.Css.Attributes
         /// Lets other parsers read an emphasis keyword at a given position, using the same keyword
         /// table.
         /// </summary>
-        public AttributeValue Read(DataSpan p, ref int position, ref int end, ParseState node)
+        public AttributeValue Read(DataSpan tokens, ref int position, ref int end, ParseState state)
         {
-            return KeywordAttributeBase.ReadKeyword(p, ref position, ref end, node, keywords);
+            return KeywordAttributeBase.ReadKeyword(tokens, ref position, ref end, state, keywords);
         }
     }
     #endregion

@@ -69,8 +69,8 @@ namespace Dalronia.Xml.Css.Attributes
 		/// modes.
 		/// </summary>
 		private readonly KeywordTable<AttributeValue> keywords =
-			KeywordTableFactory.Create(0, "inherit", 1, "lr-tb", 2, "rl-tb", 3, "tb-rl", 4, "tb-lr",
-								  5, "bt-lr", 6, "bt-rl", 7, "lr", 8, "rl", 9, "tb");
+			KeywordTableFactory.Create(Inherit, "inherit", LrTb, "lr-tb", RlTb, "rl-tb", TbRl, "tb-rl", TbLr, "tb-lr",
+								  BtLr, "bt-lr", BtRl, "bt-rl", Lr, "lr", Rl, "rl", Tb, "tb");
 
 		#endregion Fields
 
@@ -93,16 +93,16 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Parses the attribute value.
 		/// </summary>
-		public override void Parse(DataSpan data, ParseState context, IXmlLineInfo info, ParseReporter element)
+		public override void Parse(DataSpan tokens, ParseState state, IXmlLineInfo lineInfo, ParseReporter reporter)
 		{
-			// Unlike the other keyword attributes here, a match sets no context flags, and inherit
+			// Unlike the other keyword attributes here, a match sets no state flags, and inherit
 			// is matched only through the table.
-			if (MatchKeyword(data, context, keywords))
+			if (MatchKeyword(tokens, state, keywords))
 			{
 				return;
 			}
 
-			ReportInvalidValue(data, context, info, element);
+			ReportInvalidValue(tokens, state, lineInfo, reporter);
 		}
 
 		#endregion Public members
