@@ -25,7 +25,7 @@ namespace Dalronia.Drawing.Fonts {
 		private GlyphFontCache fontMapper = new GlyphFontCache();
 		protected System.Drawing.Graphics graphics;
 		private Brush fillBrush = Brushes.Black;
-		private System.Drawing.Pen strokePen;
+		private Pen strokePen;
 		private bool strokeText = false;
 		protected Stream stream;
 		protected readonly RenderContext document;
@@ -45,20 +45,19 @@ namespace Dalronia.Drawing.Fonts {
 			TextEnumerator te=new TextEnumerator(textElement.Text.Start.Owner);
 			if(!te.MoveNext(textElement.Text.Start, 65535))
 				return;
-			// This size is passed to the text renderer as-is; the glyph size used for stroked text
-			// comes from run.Scale.
-			int fontSize=250;
-			Point2 nn=transform.Transform(0,0);
+			// At most this many glyphs go into one run.
+			int maxGlyphs=250;
+			Point2 origin=transform.Transform(0,0);
 			if(textElement.Fill!=null) {
 				// A null fill leaves fillBrush null, so text that is not stroked is not drawn.
-				fillBrush=CreateBrush(textElement.Fill.color, new BoundingBox(nn.X, nn.Y, textElement.Text.Width, 0));
+				fillBrush=CreateBrush(textElement.Fill.color, new BoundingBox(origin.X, origin.Y, textElement.Text.Width, 0));
 			} else
 				fillBrush=null;
 			if(textElement.Stroke!=null) {
-				strokePen=CreatePen(textElement.Stroke, new BoundingBox(nn.X, nn.Y, textElement.Text.Width, 0));
+				strokePen=CreatePen(textElement.Stroke, new BoundingBox(origin.X, origin.Y, textElement.Text.Width, 0));
 				strokeText=true;
 			}
-			textRenderer.Render(textElement, fontSize);
+			textRenderer.Render(textElement, maxGlyphs);
 			// The pen and the fill brush are created per element and disposed here, after every
 			// run has been drawn through the RunReady handler; the shared black brush of a fill
 			// without a colour is not ours to dispose.
@@ -72,7 +71,7 @@ namespace Dalronia.Drawing.Fonts {
 		void DrawGlyph(AffineTransform runTransform, Text.TextRenderer.TextRun run) {
 			Font f=fontMapper.GetFont(run);
 			GdiMatrix m=ApplyTransform(runTransform, transform, transform);
-			Point2 n=transform.Transform(0d, 0d);
+			Point2 origin=transform.Transform(0d, 0d);
 			// Offset from the line top to the baseline: line height times ascent over line
 			// spacing, because DrawString and AddString place text by its top edge, not its
 			// baseline.
@@ -84,7 +83,7 @@ namespace Dalronia.Drawing.Fonts {
 				  f.FontFamily,
 				  (int)f.Style,
 				  (float)run.FontSize[0],
-				  new PointF((float)n.X, (float)n.Y-vDelta),
+				  new PointF((float)origin.X, (float)origin.Y-vDelta),
 				   StringFormat.GenericTypographic);
 				if(fillBrush!=null)
 					graphics.FillPath(fillBrush, path);
@@ -94,8 +93,8 @@ namespace Dalronia.Drawing.Fonts {
 					run.Text.ToString(),
 					f,
 					fillBrush,
-					(float)n.X,
-					(float)n.Y-vDelta,
+					(float)origin.X,
+					(float)origin.Y-vDelta,
 					StringFormat.GenericTypographic);
 			}
 			// ApplyTransform returned the matrix that was in place before the run's transform was
@@ -103,12 +102,12 @@ namespace Dalronia.Drawing.Fonts {
 			if(m!=null)
 				graphics.Transform=m;
 		}
-		Brush CreateBrush(Dalronia.Drawing.Colors.Color2 color, BoundingBox bounds) {
+		Brush CreateBrush(Colors.Color2 color, BoundingBox bounds) {
 			if(color==null)
 				return Brushes.Black;
 			if(color.ColorSpace is Colors.GradientBrush) {
-				ShadingBrush ICP=new ShadingBrush((Dalronia.Drawing.Colors.ShadingParams)color, AffineTransform.Identity, bounds);
-				return ICP.CreateBrush(graphics,
+				ShadingBrush shading=new ShadingBrush((Colors.ShadingParams)color, AffineTransform.Identity, bounds);
+				return shading.CreateBrush(graphics,
 						new AffineTransform(graphics.Transform.Elements[0],
 							graphics.Transform.Elements[1],
 							graphics.Transform.Elements[2],
@@ -116,7 +115,7 @@ namespace Dalronia.Drawing.Fonts {
 							graphics.Transform.Elements[4],
 							graphics.Transform.Elements[5]));
 			} else if(color.ColorSpace is Colors.FormPattern) {
-				Colors.FormPattern ctp=(Colors.FormPattern)color.ColorSpace;
+				Colors.FormPattern pattern=(Colors.FormPattern)color.ColorSpace;
 				// Drawing the pattern cell replays paths into currentPath, so the caller's path is
 				// saved here and restored once the tile is built.
 				System.Drawing.Drawing2D.GraphicsPath gp=currentPath;
@@ -124,30 +123,30 @@ namespace Dalronia.Drawing.Fonts {
 				// The tile bitmap is enlarged by resolutionScale, and the brush transform below
 				// shrinks it back by 1/resolutionScale, so the cell keeps its page size but gains
 				// detail.
-				Bitmap bmp=new Bitmap((int)(ctp.Bounds.Width*resolutionScale), (int)(ctp.Bounds.Height*resolutionScale));
+				Bitmap bmp=new Bitmap((int)(pattern.Bounds.Width*resolutionScale), (int)(pattern.Bounds.Height*resolutionScale));
 				System.Drawing.Graphics g=graphics;
 				graphics=System.Drawing.Graphics.FromImage(bmp);
 				AffineTransform m=this.transform;
 				// Flips Y inside the cell so the cell's content, which points up, draws upright in
 				// the bitmap.
-				transform=new AffineTransform(1, 0, 0, -1, 0, ctp.Bounds.Height);
+				transform=new AffineTransform(1, 0, 0, -1, 0, pattern.Bounds.Height);
 				graphics.MultiplyTransform((GdiMatrix)new AffineTransform(resolutionScale, 0, 0, resolutionScale, 0, 0));
-				graphics.TranslateTransform((float)ctp.Cell.BBox.Left, (float)ctp.Cell.BBox.Bottom);
-				DrawFormObject(ctp.Cell.ActiveState);
+				graphics.TranslateTransform((float)pattern.Cell.BBox.Left, (float)pattern.Cell.BBox.Bottom);
+				DrawFormObject(pattern.Cell.ActiveState);
 				// Restores the caller's graphics and transform; this must happen before the brush
 				// is used on the outer surface.
 				graphics.Dispose();
 				graphics=g;
 				transform=m;
-				System.Drawing.Drawing2D.WrapMode wm=System.Drawing.Drawing2D.WrapMode.Tile;
-				switch(ctp.TilingType) {
-					case Colors.FormPattern.PatternMatrix.Tile: wm=System.Drawing.Drawing2D.WrapMode.Tile; break;
-					case Colors.FormPattern.PatternMatrix.TileX: wm=System.Drawing.Drawing2D.WrapMode.TileFlipX; break;
-					case Colors.FormPattern.PatternMatrix.TileY: wm=System.Drawing.Drawing2D.WrapMode.TileFlipY; break;
-					case Colors.FormPattern.PatternMatrix.TileXY: wm=System.Drawing.Drawing2D.WrapMode.TileFlipXY; break;
+				System.Drawing.Drawing2D.WrapMode wrapMode=System.Drawing.Drawing2D.WrapMode.Tile;
+				switch(pattern.TilingType) {
+					case Colors.FormPattern.PatternMatrix.Tile: wrapMode=System.Drawing.Drawing2D.WrapMode.Tile; break;
+					case Colors.FormPattern.PatternMatrix.TileX: wrapMode=System.Drawing.Drawing2D.WrapMode.TileFlipX; break;
+					case Colors.FormPattern.PatternMatrix.TileY: wrapMode=System.Drawing.Drawing2D.WrapMode.TileFlipY; break;
+					case Colors.FormPattern.PatternMatrix.TileXY: wrapMode=System.Drawing.Drawing2D.WrapMode.TileFlipXY; break;
 				}
 				// The brush keeps its own copy of the tile.
-				TextureBrush brush=new TextureBrush(bmp, wm);
+				TextureBrush brush=new TextureBrush(bmp, wrapMode);
 				bmp.Dispose();
 				brush.Transform=(GdiMatrix)new AffineTransform(1/resolutionScale, 0, 0, 1/resolutionScale, 0, 0);
 				if(currentPath!=null)
@@ -155,13 +154,13 @@ namespace Dalronia.Drawing.Fonts {
 				currentPath=gp;
 				return brush;
 			} else
-				return new System.Drawing.SolidBrush(colorTransform.ToColor(color));
+				return new SolidBrush(colorTransform.ToColor(color));
 		}
-		System.Drawing.Pen CreatePen(StrokeStyle stroke, BoundingBox bounds) {
+		Pen CreatePen(StrokeStyle stroke, BoundingBox bounds) {
 			if(stroke==null)
 				return null;
 			Brush brush=CreateBrush(stroke.color, bounds);
-			System.Drawing.Pen pen=new System.Drawing.Pen(brush,(float)stroke.Width);
+			Pen pen=new Pen(brush,(float)stroke.Width);
 			// The pen keeps its own copy of the brush; the shared black brush is not ours to dispose.
 			if(brush!=Brushes.Black)
 				brush.Dispose();
@@ -187,30 +186,30 @@ namespace Dalronia.Drawing.Fonts {
 			}
 			return pen;
 		}
-		static void ApplyDashStyle(StrokeStyle stroke, System.Drawing.Pen pen) {
+		static void ApplyDashStyle(StrokeStyle stroke, Pen pen) {
 			pen.DashStyle=System.Drawing.Drawing2D.DashStyle.Solid;
 			switch(stroke.LineCap) {
 				case LineCap2.Cut: pen.DashCap=System.Drawing.Drawing2D.DashCap.Flat; break;
 				case LineCap2.Round: pen.DashCap=System.Drawing.Drawing2D.DashCap.Round; break;
 				case LineCap2.Projecting: pen.DashCap=System.Drawing.Drawing2D.DashCap.Flat; break;
 			}
-			double[] dashStyle=stroke.Dashes.Dashes;
-			if(dashStyle==null)
+			double[] dashes=stroke.Dashes.Dashes;
+			if(dashes==null)
 				return;
-			if(dashStyle.Length<=1)
+			if(dashes.Length<=1)
 				return;
 			// A zero in any dash or gap entry leaves the pen solid, which avoids handing GDI+ a
 			// zero-length dash or gap.
-			for(int i=0;i<dashStyle.Length-1;i++)
-				if(dashStyle[i]==0)
+			for(int i=0;i<dashes.Length-1;i++)
+				if(dashes[i]==0)
 					return;
-			float[] array=new float[dashStyle.Length-1];
+			float[] pattern=new float[dashes.Length-1];
 			// GDI+ measures dashes in multiples of the pen width, so each length is divided by the
 			// width. For example, width 2 with pattern {6,2,1} gives dashes {3,1} and offset 0.5.
-			pen.DashOffset=(float)dashStyle[dashStyle.Length-1]/pen.Width;
-			for(int i=0;i<dashStyle.Length-1;i++)
-				array[i]=(float)dashStyle[i]/pen.Width;
-			pen.DashPattern=array;
+			pen.DashOffset=(float)dashes[dashes.Length-1]/pen.Width;
+			for(int i=0;i<dashes.Length-1;i++)
+				pattern[i]=(float)dashes[i]/pen.Width;
+			pen.DashPattern=pattern;
 		}
 		void DrawPath(PathElement path) {
 			StrokeStyle pen=path.Stroke;
@@ -231,35 +230,35 @@ namespace Dalronia.Drawing.Fonts {
 						foreach(PointF pp in currentPath.PathPoints)
 							box.IncludePoint(new Point2(pp.X, pp.Y));
 					if(brush!=null) {
-						using(Brush brsh=CreateBrush(brush.color, box))
-							graphics.FillPath(brsh, currentPath);
+						using(Brush gdiBrush=CreateBrush(brush.color, box))
+							graphics.FillPath(gdiBrush, currentPath);
 					}
 					if(pen!=null) {
-						using(System.Drawing.Pen pen2=CreatePen(pen, box))
-							graphics.DrawPath(pen2, currentPath);
+						using(Pen gdiPen=CreatePen(pen, box))
+							graphics.DrawPath(gdiPen, currentPath);
 					}
 				}
 			}
 		}                
 		void DrawForm(FormGraphics formGraphics) {
-			BoundingBox nBox=transform.Transform(formGraphics.Form.Parent.BBox).BBox;
+			BoundingBox deviceBox=transform.Transform(formGraphics.Form.Parent.BBox).BBox;
 			// Flips Y around the form's box in device space; it is used as the inner transform and
 			// becomes the active transform while the form draws.
-			AffineTransform m2=new AffineTransform(1, 0, 0, -1, 0, nBox.Bottom+nBox.Height);
-			AffineTransform im=this.transform;
-			GdiMatrix m=ApplyTransform(AffineTransform.CreateMapping(formGraphics.Form.Parent.BBox, formGraphics.Position), transform, m2);
-			this.transform=m2;
+			AffineTransform flip=new AffineTransform(1, 0, 0, -1, 0, deviceBox.Bottom+deviceBox.Height);
+			AffineTransform outerTransform=this.transform;
+			GdiMatrix m=ApplyTransform(AffineTransform.CreateMapping(formGraphics.Form.Parent.BBox, formGraphics.Position), transform, flip);
+			this.transform=flip;
 			this.DrawFormObject(formGraphics.Form);
 			if(m!=null)
 			  graphics.Transform=m;
 			// Restores the outer transform so sibling elements after the form map the same way as
 			// before it.
-			this.transform=im;
+			this.transform=outerTransform;
 		}
 		void DrawBitmap(BitmapElement bitmapElement) {
 			BoundingBox box=transform.Transform(bitmapElement.Position).BBox;
-			if(bitmapElement.Bitmap is Dalronia.Drawing.Graphics.ImageSource) {
-				System.Drawing.Image image=((Dalronia.Drawing.Graphics.ImageSource)bitmapElement.Bitmap).Image;
+			if(bitmapElement.Bitmap is Graphics.ImageSource) {
+				Image image=((Graphics.ImageSource)bitmapElement.Bitmap).Image;
 				double resolutionX=0;
 				double resolutionY=0;
 				bool resample=false;
@@ -295,12 +294,12 @@ namespace Dalronia.Drawing.Fonts {
 				// The current clip is saved before clip paths are intersected in, so the group's
 				// clip applies only to its own children.
 				region=graphics.Clip;
-				foreach(Dalronia.Drawing.Graphics.PathGeometry<double> path in groupElement.Clip.Items) {
+				foreach(Graphics.PathGeometry<double> path in groupElement.Clip.Items) {
 					using(currentPath=new System.Drawing.Drawing2D.GraphicsPath()) {
 						currentPath.StartFigure();
 						currentPath.FillMode=System.Drawing.Drawing2D.FillMode.Winding;
-						foreach(PathSegment<double> prim in path.Segments)
-							prim.Replay(this);
+						foreach(PathSegment<double> segment in path.Segments)
+							segment.Replay(this);
 						// Each clip item intersects the clip further, so several items narrow the
 						// visible area rather than add to it.
 						using(Region clip=new Region(currentPath))
@@ -308,17 +307,17 @@ namespace Dalronia.Drawing.Fonts {
 					}
 				}
 			}
-			foreach(DisposableGraphics prim in groupElement.Children) {
-				if(prim is GroupElement)
-					DrawGroup(prim as GroupElement);
-				else if(prim is PathElement)
-					DrawPath(prim as PathElement);
-				else if(prim is TextElement)
-					DrawText(prim as TextElement);
-				else if(prim is FormGraphics)
-					DrawForm(prim as FormGraphics);
-				else if(prim is BitmapElement)
-					DrawBitmap(prim as BitmapElement);
+			foreach(DisposableGraphics child in groupElement.Children) {
+				if(child is GroupElement)
+					DrawGroup(child as GroupElement);
+				else if(child is PathElement)
+					DrawPath(child as PathElement);
+				else if(child is TextElement)
+					DrawText(child as TextElement);
+				else if(child is FormGraphics)
+					DrawForm(child as FormGraphics);
+				else if(child is BitmapElement)
+					DrawBitmap(child as BitmapElement);
 				else
 					throw new NotImplementedException();
 			}
@@ -352,8 +351,8 @@ namespace Dalronia.Drawing.Fonts {
 				DrawFormObject(obj);
 			}
 		}
-		protected System.Drawing.Bitmap RenderBitmap(Page page, ImageFormat format) {
-			System.Drawing.Bitmap r=null;
+		protected Bitmap RenderBitmap(Page page, ImageFormat format) {
+			Bitmap r=null;
 			try {
 				Double res=settings.MaxResolution;
 				// GIF output always renders at 72 dpi, whatever resolution the settings ask for.
@@ -386,27 +385,26 @@ namespace Dalronia.Drawing.Fonts {
 			// Only the first page is written.
 			if(format==ImageFormat.Wmf || format==ImageFormat.Emf) {
 				System.Drawing.Printing.PrinterSettings printerSettings=new System.Drawing.Printing.PrinterSettings();
-				System.Drawing.Printing.PageSettings psettings=new System.Drawing.Printing.PageSettings();
-				psettings.PrinterResolution=new System.Drawing.Printing.PrinterResolution() 
+				System.Drawing.Printing.PageSettings pageSettings=new System.Drawing.Printing.PageSettings();
+				pageSettings.PrinterResolution=new System.Drawing.Printing.PrinterResolution() 
 				{ Kind=System.Drawing.Printing.PrinterResolutionKind.Custom,
 					X=(int)settings.MaxResolution, Y=(int)settings.MaxResolution};
-				using(System.Drawing.Graphics grb=printerSettings.CreateMeasurementGraphics(psettings)) {
-					Metafile mb=new Metafile(stream, grb.GetHdc());
-					using(graphics=System.Drawing.Graphics.FromImage(mb)) {
-						GraphicsUnit unit=GraphicsUnit.Point;
-						graphics.PageUnit=unit;
+				using(System.Drawing.Graphics measureGraphics=printerSettings.CreateMeasurementGraphics(pageSettings)) {
+					Metafile metafile=new Metafile(stream, measureGraphics.GetHdc());
+					using(graphics=System.Drawing.Graphics.FromImage(metafile)) {
+						graphics.PageUnit=GraphicsUnit.Point;
 						transform=new AffineTransform(1, 0, 0, -1, document.Pages[0].BBox.Left, document.Pages[0].BBox.Top);
 						graphics.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
 						RenderPageContent((StatefulGraphics)document.Pages[0]);
 					}
-					mb.Dispose();
+					metafile.Dispose();
 				}
 			} else {
-				using(System.Drawing.Bitmap bitmap=RenderBitmap(document.Pages[0], format))
+				using(Bitmap bitmap=RenderBitmap(document.Pages[0], format))
 					bitmap.Save(stream, format);
 			}
 		}
-		public void Save(System.IO.Stream stream, ImageFormat format, Log log, double weight) {
+		public void Save(Stream stream, ImageFormat format, Log log, double weight) {
 			this.stream=stream;
 			int ls=log.StartStage("Saving GDI", weight);
 			try {
@@ -417,17 +415,16 @@ namespace Dalronia.Drawing.Fonts {
 			}
 			log.EndStage(ls);
 		}
-		public void RenderPage(System.Drawing.Graphics target, System.Drawing.RectangleF rect, int pageIndex) {
+		public void RenderPage(System.Drawing.Graphics target, RectangleF rect, int pageIndex) {
 			Page page=document.Pages[pageIndex];
 			graphics=target;
-			GraphicsUnit unit=GraphicsUnit.Point;
 			
-			graphics.PageUnit=unit;
+			graphics.PageUnit=GraphicsUnit.Point;
 			transform=new AffineTransform(1, 0, 0, -1, 0, page.BBox.Bottom+page.BBox.Top);
 			// Scale factor that converts the target rectangle's units before the page box is
 			// mapped onto it.
-			double dotsPerMM=0.75;
-			graphics.Transform=(GdiMatrix)AffineTransform.CreateMapping(page.BBox, new BoundingBox(rect.Left*dotsPerMM, rect.Bottom*dotsPerMM, rect.Right*dotsPerMM, rect.Top*dotsPerMM));
+			double pointsPerPixel=0.75;
+			graphics.Transform=(GdiMatrix)AffineTransform.CreateMapping(page.BBox, new BoundingBox(rect.Left*pointsPerPixel, rect.Bottom*pointsPerPixel, rect.Right*pointsPerPixel, rect.Top*pointsPerPixel));
 			graphics.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
 			RenderPageContent((StatefulGraphics)page);
 		}
