@@ -24,34 +24,34 @@ namespace Dalronia.Drawing.Fonts {
 
 		private ImageCodecInfo[] encoders;
 		private ImageCodecInfo tiffCodec;
-		private System.Drawing.Imaging.EncoderParameter saveFlagParameter;
-		private System.Drawing.Imaging.EncoderParameter compressionParameter;
+		private EncoderParameter saveFlagParameter;
+		private EncoderParameter compressionParameter;
 		private Bitmap multiPageImage;
 		EncoderValue compression;
 		#endregion
 
 		public TiffWriter(RenderContext document)
 			: base(document) {
-			Dalronia.Configuration.TiffOptions cfg=document.Config[ConfigurationKey.TiffOptions]
-				as Dalronia.Configuration.TiffOptions;
+			TiffOptions cfg=document.Config[ConfigurationKey.TiffOptions]
+				as TiffOptions;
 			if(cfg!=null) {
 				compression=cfg.Compression;
 			} else
 				compression=EncoderValue.CompressionNone;
 		}
 
-		public void BeginDocument(System.IO.Stream output, Log log, double weight) {
+		public void BeginDocument(Stream output, Log log, double weight) {
 			stream=output;
 			encoders=ImageCodecInfo.GetImageEncoders();
 			tiffCodec=null;
-			foreach(ImageCodecInfo ici in encoders)
-				if(ici.MimeType=="image/tiff") {
-					tiffCodec=ici;
+			foreach(ImageCodecInfo codec in encoders)
+				if(codec.MimeType=="image/tiff") {
+					tiffCodec=codec;
 					break;
 				}
-			saveFlagParameter=new System.Drawing.Imaging.EncoderParameter(saveFlagEncoder,
+			saveFlagParameter=new EncoderParameter(saveFlagEncoder,
 				(long)EncoderValue.MultiFrame);
-			compressionParameter=new System.Drawing.Imaging.EncoderParameter(compressionEncoder,
+			compressionParameter=new EncoderParameter(compressionEncoder,
 				(long)compression);
 			// Slot 1 holds the save flag. It is swapped from MultiFrame to FrameDimensionPage and
 			// then Flush as pages are written; slot 0 keeps the compression setting.
@@ -66,30 +66,30 @@ namespace Dalronia.Drawing.Fonts {
 			if(multiPageImage==null) {
 				// The first page starts the file. With CCITT4 it is converted to 1 bit per pixel
 				// first, since that compression needs bitonal input.
-				multiPageImage=RenderBitmap(page, System.Drawing.Imaging.ImageFormat.Tiff);
+				multiPageImage=RenderBitmap(page, ImageFormat.Tiff);
 				if(compression==EncoderValue.CompressionCCITT4)
 					using(Bitmap rendered=multiPageImage)
 						multiPageImage=ToBitonal(rendered);
 				multiPageImage.Save(stream, tiffCodec, encoderParameters);
 			} else {
 				saveFlagParameter.Dispose();
-				saveFlagParameter=new System.Drawing.Imaging.EncoderParameter(saveFlagEncoder, (long)EncoderValue.FrameDimensionPage);
+				saveFlagParameter=new EncoderParameter(saveFlagEncoder, (long)EncoderValue.FrameDimensionPage);
 				encoderParameters.Param[1]=saveFlagParameter;
 				// Each later page is rendered, appended as a new frame, and disposed (and so is its
 				// bitonal copy); only the first bitmap stays alive until the flush.
-				using(Bitmap BS=RenderBitmap(page, System.Drawing.Imaging.ImageFormat.Tiff)) {
+				using(Bitmap pageImage=RenderBitmap(page, ImageFormat.Tiff)) {
 					if(compression==EncoderValue.CompressionCCITT4)
-						using(Bitmap bitonal=ToBitonal(BS))
+						using(Bitmap bitonal=ToBitonal(pageImage))
 							multiPageImage.SaveAdd(bitonal, encoderParameters);
 					else
-						multiPageImage.SaveAdd(BS, encoderParameters);
+						multiPageImage.SaveAdd(pageImage, encoderParameters);
 				}
 			}
 		}
 
 		public void EndDocument() {
 			saveFlagParameter.Dispose();
-			saveFlagParameter=new System.Drawing.Imaging.EncoderParameter(saveFlagEncoder, (long)EncoderValue.Flush);
+			saveFlagParameter=new EncoderParameter(saveFlagEncoder, (long)EncoderValue.Flush);
 			encoderParameters.Param[1]=saveFlagParameter;
 			// Flush completes the file. Before it, the save flag and compression parameters must
 			// still be valid; the encoder objects and first image are released only after it.
@@ -102,17 +102,17 @@ namespace Dalronia.Drawing.Fonts {
 		}
 
 		#region Save
-		public void Save(System.IO.Stream output, Log log, double weight) {
+		public void Save(Stream output, Log log, double weight) {
 			stream=output;
 			int ls=log.StartStage("Saving", weight);
 			try {
 				BeginDocument(output, log, weight);
 				// Each page reports an equal share of progress. For example, 4 pages report 0.25
 				// each.
-				double ww=1/(double)document.Pages.Count;
+				double share=1/(double)document.Pages.Count;
 				foreach(Page page in document.Pages) {
 					WritePage(page);
-					log.Progress(ww);
+					log.Progress(share);
 				}
 				EndDocument();
 			} catch(OutOfMemoryException) { throw; } catch(Exception ex) {
@@ -132,18 +132,18 @@ namespace Dalronia.Drawing.Fonts {
 		/// <returns></returns>
 		public Bitmap ToBitonal(Bitmap image) {
 			Bitmap source32=null;
-			if(image.PixelFormat!=System.Drawing.Imaging.PixelFormat.Format32bppArgb) {
-				source32=new Bitmap(image.Width, image.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			if(image.PixelFormat!=PixelFormat.Format32bppArgb) {
+				source32=new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
 				source32.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 				using(System.Drawing.Graphics gr=System.Drawing.Graphics.FromImage(source32)) {
 					gr.DrawImageUnscaled(image, 0, 0);
 				}
 			} else
 				source32=image;
-			System.Drawing.Imaging.BitmapData bd1=source32.LockBits(new System.Drawing.Rectangle(0, 0, source32.Width, source32.Height),
-				System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-			int data=bd1.Stride*bd1.Height;
-			byte[] source=new byte[data];
+			BitmapData sourceData=source32.LockBits(new Rectangle(0, 0, source32.Width, source32.Height),
+				ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+			int byteCount=sourceData.Stride*sourceData.Height;
+			byte[] source=new byte[byteCount];
 			int row=0;
 			int index=0;
 
@@ -153,22 +153,22 @@ namespace Dalronia.Drawing.Fonts {
 			int width;		// image width
 			byte bt=0;	// byte value for 1-bit pixels
 			byte pixel=128;	// current pixel
-			Marshal.Copy(bd1.Scan0, source, 0, data);
-			source32.UnlockBits(bd1);
+			Marshal.Copy(sourceData.Scan0, source, 0, byteCount);
+			source32.UnlockBits(sourceData);
 
-			Bitmap tiff=new Bitmap(source32.Width, source32.Height, System.Drawing.Imaging.PixelFormat.Format1bppIndexed);
+			Bitmap tiff=new Bitmap(source32.Width, source32.Height, PixelFormat.Format1bppIndexed);
 			tiff.SetResolution(source32.HorizontalResolution, source32.VerticalResolution);
-			System.Drawing.Imaging.BitmapData bd2=tiff.LockBits(new System.Drawing.Rectangle(0, 0, tiff.Width, tiff.Height),
-								System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format1bppIndexed);
-			data=bd2.Stride*bd2.Height;
-			byte[] bytes=new byte[data];
+			BitmapData targetData=tiff.LockBits(new Rectangle(0, 0, tiff.Width, tiff.Height),
+								ImageLockMode.WriteOnly, PixelFormat.Format1bppIndexed);
+			byteCount=targetData.Stride*targetData.Height;
+			byte[] bytes=new byte[byteCount];
 			height=source32.Height;
 
 			width=source32.Width;
 
 			for(int y=0; y<height; y++) {
-				row=y*bd1.Stride;
-				index=y*bd2.Stride;
+				row=y*sourceData.Stride;
+				index=y*targetData.Stride;
 
 				bt=0;
 				pixel=128;
@@ -199,8 +199,8 @@ namespace Dalronia.Drawing.Fonts {
 					bytes[index]=bt;
 				}
 			}
-			Marshal.Copy(bytes, 0, bd2.Scan0, data);
-			tiff.UnlockBits(bd2);
+			Marshal.Copy(bytes, 0, targetData.Scan0, byteCount);
+			tiff.UnlockBits(targetData);
 			return tiff;
 		}
 		#endregion
