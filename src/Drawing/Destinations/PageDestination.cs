@@ -7,7 +7,7 @@ namespace Dalronia.Drawing.Destinations
     /// </summary>
     internal class PageDestination : JumpLabel, IEquatable<PageDestination>
     {
-        private readonly Dalronia.Export.Svg.Page _XmlPDFResource;
+        private readonly Dalronia.Export.Svg.Page _Page;
 
         private readonly double _Left;
 
@@ -19,16 +19,16 @@ namespace Dalronia.Drawing.Destinations
 
         private readonly double _Zoom;
 
-        private readonly PageDestination.DestinationMode _PageMode;
+        private readonly DestinationMode _PageMode;
 
         /// <summary>
         /// Coordinates are taken in left, bottom, right, top order, the same order ToString writes
         /// them.
         /// </summary>
-        internal PageDestination(PageDestination.DestinationMode pageMode, Dalronia.Export.Svg.Page xmlPDFResource, double left, double bottom, double right, double top, double zoom)
+        internal PageDestination(DestinationMode pageMode, Dalronia.Export.Svg.Page page, double left, double bottom, double right, double top, double zoom)
         {
             this._PageMode = pageMode;
-            this._XmlPDFResource = xmlPDFResource;
+            this._Page = page;
             this._Left = left;
             this._Bottom = bottom;
             this._Right = right;
@@ -40,7 +40,7 @@ namespace Dalronia.Drawing.Destinations
         {
             get
             {
-                return this._XmlPDFResource;
+                return this._Page;
             }
         }
 
@@ -84,7 +84,7 @@ namespace Dalronia.Drawing.Destinations
             }
         }
 
-        public PageDestination.DestinationMode PageMode
+        public DestinationMode PageMode
         {
             get
             {
@@ -102,21 +102,17 @@ namespace Dalronia.Drawing.Destinations
             {
                 return true;
             }
-            if (object.Equals(this._XmlPDFResource, other._XmlPDFResource))
+            if (object.Equals(this._Page, other._Page))
             {
-                double left = this._Left;
                 // double.Equals treats NaN as equal to NaN, unlike ==, so two destinations with
                 // the same NaN coordinates still compare equal.
-                if (left.Equals(other._Left))
+                if (this._Left.Equals(other._Left))
                 {
-                    double right = this._Right;
-                    if (right.Equals(other._Right))
+                    if (this._Right.Equals(other._Right))
                     {
-                        double top = this._Top;
-                        if (top.Equals(other._Top))
+                        if (this._Top.Equals(other._Top))
                         {
-                            double bottom = this._Bottom;
-                            if (bottom.Equals(other._Bottom))
+                            if (this._Bottom.Equals(other._Bottom))
                             {
                                 if (this._Zoom.Equals(other._Zoom))
                                 {
@@ -146,7 +142,7 @@ namespace Dalronia.Drawing.Destinations
         {
             // Zoom is left out, so destinations that differ only in zoom share a hash. This stays
             // consistent with Equals, because equal objects still get equal hashes.
-            return this._XmlPDFResource.GetHashCode() ^ this._Left.GetHashCode() ^ this._Right.GetHashCode() ^ this._Top.GetHashCode() ^ this._Bottom.GetHashCode() ^ this._PageMode.GetHashCode();
+            return this._Page.GetHashCode() ^ this._Left.GetHashCode() ^ this._Right.GetHashCode() ^ this._Top.GetHashCode() ^ this._Bottom.GetHashCode() ^ this._PageMode.GetHashCode();
         }
 
         public override string ToString()
@@ -154,7 +150,7 @@ namespace Dalronia.Drawing.Destinations
             // Output example: each number carries its own leading space from " {0}", so a value of
             // 1 shows as a double space before "1". A NaN adds nothing, leaving only the
             // separator.
-            return string.Format("{0} {1} {2} {3} {4} {5} {6}", new object[] { this._XmlPDFResource, this._PageMode, PageDestination.ToString(this._Left), PageDestination.ToString(this._Bottom), PageDestination.ToString(this._Right), PageDestination.ToString(this._Top), PageDestination.ToString(this._Zoom) });
+            return string.Format("{0} {1} {2} {3} {4} {5} {6}", new object[] { this._Page, this._PageMode, ToString(this._Left), ToString(this._Bottom), ToString(this._Right), ToString(this._Top), ToString(this._Zoom) });
         }
 
         private static string ToString(double value)
