@@ -13,10 +13,10 @@ namespace Dalronia.Drawing.PixelConversion
         /// </summary>
         public override void Convert(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count)
         {
-            var dstOffset = targetFormat.GetPixelMask();
+            var targetRange = targetFormat.GetPixelMask();
             // When both formats share the same GetPixelMask value, no rescaling is needed. Otherwise
             // each channel is scaled into the target range.
-            bool sameRange = dstOffset == sourceFormat.GetPixelMask();
+            bool sameRange = targetRange == sourceFormat.GetPixelMask();
 
             // Every written pixel gets this target-format value in Packed, whatever the source
             // held.
@@ -36,19 +36,19 @@ namespace Dalronia.Drawing.PixelConversion
             }
             else
             {
-                // When all three source channel values are equal, the rescale can be folded into
-                // one multiply and one divide per pixel.
+                // When all three source channels have the same maximum, the rescale can be folded
+                // into one multiply and one divide per pixel.
                 if (sourceFormat.maxRed == sourceFormat.pixelMask && sourceFormat.pixelMask == sourceFormat.maxBlue)
                 {
                     // The 100 from the weights is folded into the divisor, so rounding happens
                     // only once.
-                    var f100 = sourceFormat.maxRed * 100;
+                    var divisor = sourceFormat.maxRed * 100;
                     for (int i = sourceIndex, j = targetIndex; i < end; ++i, ++j)
                     {
                         PixelData src = source[i];
                         PixelData dst = target[j];
 
-                        dst.Red = (30 * src.Red + 59 * src.Green + 11 * src.Blue) * dstOffset / f100;
+                        dst.Red = (30 * src.Red + 59 * src.Green + 11 * src.Blue) * targetRange / divisor;
                         dst.Packed = oldAlpha;
                     }
                 }
@@ -59,9 +59,9 @@ namespace Dalronia.Drawing.PixelConversion
                         PixelData src = source[i];
                         PixelData dst = target[j];
 
-                        // Channel values differ here, so each channel is rescaled on its own
+                        // Channel maxima differ here, so each channel is rescaled on its own
                         // before weighting. Each step truncates.
-                        dst.Red = (30 * (src.Red * dstOffset / sourceFormat.maxRed) + 59 * (src.Green * dstOffset / sourceFormat.pixelMask) + 11 * (src.Blue * dstOffset / sourceFormat.maxBlue)) / 100;
+                        dst.Red = (30 * (src.Red * targetRange / sourceFormat.maxRed) + 59 * (src.Green * targetRange / sourceFormat.pixelMask) + 11 * (src.Blue * targetRange / sourceFormat.maxBlue)) / 100;
                         dst.Packed = oldAlpha;
                     }
                 }
@@ -73,8 +73,8 @@ namespace Dalronia.Drawing.PixelConversion
         /// </summary>
         public override void ConvertBack(PixelData[] gray, int grayIndex, PixelFormat2 grayFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count)
         {
-            var dstOffset = grayFormat.GetPixelMask();
-            bool sameRange = dstOffset == targetFormat.GetPixelMask();
+            var grayRange = grayFormat.GetPixelMask();
+            bool sameRange = grayRange == targetFormat.GetPixelMask();
             int end = count + grayIndex;
 
             if (sameRange)
@@ -93,7 +93,7 @@ namespace Dalronia.Drawing.PixelConversion
                     for (int i = targetIndex, j = grayIndex; j < end; ++i, ++j)
                     {
                         PixelData dst = target[i];
-                        dst.Red = dst.Green = dst.Blue = (gray[j].Red * maxValue / dstOffset);
+                        dst.Red = dst.Green = dst.Blue = (gray[j].Red * maxValue / grayRange);
                     }
                 }
                 else
@@ -101,9 +101,9 @@ namespace Dalronia.Drawing.PixelConversion
                     for (int i = targetIndex, j = grayIndex; j < end; ++i, ++j)
                     {
                         PixelData dst = target[i];
-                        dst.Red = gray[j].Red * targetFormat.maxRed / dstOffset;
-                        dst.Green = gray[j].Red * targetFormat.pixelMask / dstOffset;
-                        dst.Blue = gray[j].Red * targetFormat.maxBlue / dstOffset;
+                        dst.Red = gray[j].Red * targetFormat.maxRed / grayRange;
+                        dst.Green = gray[j].Red * targetFormat.pixelMask / grayRange;
+                        dst.Blue = gray[j].Red * targetFormat.maxBlue / grayRange;
                     }
                 }
             }
