@@ -13,7 +13,7 @@ namespace Dalronia.Drawing.Colors
           return color;
         case ColorSpaceKind.CalGray:
           // Gray is spread evenly to all three channels, e.g. 0.4 becomes (0.4, 0.4, 0.4).
-          return new Color2(color.Alpha, (ColorSpace)sRGB.Instance,
+          return new Color2(color.Alpha, sRGB.Instance,
               new double[] {
                 color.Components[0],
                 color.Components[0],
@@ -24,7 +24,7 @@ namespace Dalronia.Drawing.Colors
           // Four-ink colour: each channel is 1 minus (ink + k), capped at 1, e.g. C=0.2 with K=0.5
           // gives R=0.3.
           double k = color.Components[3];
-          return new Color2(color.Alpha, (ColorSpace)sRGB.Instance,
+          return new Color2(color.Alpha, sRGB.Instance,
               new double[] {
                 1 - Math.Min(1, color.Components[0] + k),
                 1 - Math.Min(1, color.Components[1] + k),

@@ -13,12 +13,12 @@ namespace Dalronia.Drawing.Colors
         private GradientOrigin start;
         private AffineTransform transform;
 
-        public GradientBrush(GradientOrigin a, Color2 startColor, GradientOrigin b, Color2 endColor,
+        public GradientBrush(GradientOrigin start, Color2 startColor, GradientOrigin end, Color2 endColor,
             ShadingParams.ShadingType type, AffineTransform transform)
             : base(new double[0])
         {
-            this.start = a;
-            this.end = b;
+            this.start = start;
+            this.end = end;
             // This constructor replaces a null transform with identity; the stop-list constructor
             // keeps null.
             this.transform = transform ?? new AffineTransform();
@@ -30,12 +30,12 @@ namespace Dalronia.Drawing.Colors
             this.AddStop(1.0, endColor, null);
         }
 
-        public GradientBrush(GradientOrigin a, GradientOrigin b,  ShadingParams.ShadingType type, 
+        public GradientBrush(GradientOrigin start, GradientOrigin end,  ShadingParams.ShadingType type, 
             IEnumerable<GradientStop> stops, AffineTransform transform)
             : base(new double[0])
         {
-            this.start = a;
-            this.end = b;
+            this.start = start;
+            this.end = end;
             this.interpolation = type;
 
             this.stops = new SortedList<double, GradientStop>();
@@ -122,7 +122,7 @@ namespace Dalronia.Drawing.Colors
                 }
 
                 // Stops at 0.5 and 0.50005 merge into a single stop at 0.5.
-                if (System.Math.Abs(current.Offset - stop.Offset) < 1e-4)
+                if (Math.Abs(current.Offset - stop.Offset) < 1e-4)
                 {
                     current.Out = stop.Out;
                 }
@@ -154,7 +154,7 @@ namespace Dalronia.Drawing.Colors
 
         public override bool Equals(ColorSpace other)
         {
-            return System.Object.ReferenceEquals(this, other);
+            return ReferenceEquals(this, other);
         }
         #endregion
     }
