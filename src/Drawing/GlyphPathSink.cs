@@ -131,8 +131,8 @@ namespace Dalronia.Drawing
                 rx *= Math.Sqrt(scale);
                 ry *= Math.Sqrt(scale);
             }
-            double num = rx * rx * ry * ry - rx * rx * py * py - ry * ry * px * px;
-            double root = Math.Sqrt(Math.Max(0, num / (rx * rx * py * py + ry * ry * px * px)));
+            double numerator = rx * rx * ry * ry - rx * rx * py * py - ry * ry * px * px;
+            double root = Math.Sqrt(Math.Max(0, numerator / (rx * rx * py * py + ry * ry * px * px)));
             if (largeArc == sweep)
                 root = -root;
             double cx = root * rx * py / ry, cy = -root * ry * px / rx;

@@ -159,7 +159,7 @@ namespace Dalronia.Drawing
                     {
                         // A percentage becomes a fraction of the reference length: 50% of a 200 pt
                         // width gives a factor of 1.
-                        factor = GetPercentOf((Coordinate)context) / 100;
+                        factor = GetPercentOf(part) / 100;
                     }
                     else if (from == LengthUnit.Relative)
                     {

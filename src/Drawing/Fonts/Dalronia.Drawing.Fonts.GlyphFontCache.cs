@@ -43,9 +43,9 @@ namespace Dalronia.Drawing.Fonts
       new Dictionary<Dalronia.Mapping.Font, FontFamily>();
 
     private readonly Dictionary<
-        GlyphFontCache.FontKey,
+        FontKey,
         Font> fonts =
-      new Dictionary<GlyphFontCache.FontKey, Font>();
+      new Dictionary<FontKey, Font>();
 
     // Memory handed to the collection by AddMemoryFont, which it reads until it is disposed.
     private readonly List<IntPtr> fontMemory = new List<IntPtr>();
@@ -139,7 +139,7 @@ namespace Dalronia.Drawing.Fonts
     {
       Font font;
       if (!fonts.TryGetValue(
-          new GlyphFontCache.FontKey(run.Font, run.FontSize[0]), out font))
+          new FontKey(run.Font, run.FontSize[0]), out font))
       {
         FontStyle style = FontStyle.Regular;
         if ((run.Font.Style & Dalronia.Mapping.FontStyle.Italic) != 0)
@@ -162,7 +162,7 @@ namespace Dalronia.Drawing.Fonts
             (float)run.FontSize[0],
             style, GraphicsUnit.Point);
         }
-        fonts.Add(new GlyphFontCache.FontKey(run.Font, run.FontSize[0]), font);
+        fonts.Add(new FontKey(run.Font, run.FontSize[0]), font);
       }
       return font;
     }
