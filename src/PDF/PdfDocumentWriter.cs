@@ -1207,7 +1207,7 @@ namespace Dalronia.PDF
 
 		private void WriteDestinations()
 		{
-			if (this.context.Outlines.Destinations.Count != 0)
+			if (this.context.NamedDestinations.Destinations.Count != 0)
 			{
 				if (!this.catalog.ContainsKey("/Names"))
 				{
@@ -1216,7 +1216,7 @@ namespace Dalronia.PDF
 				this.writer.BeginObject("/Dests");
 				this.writer.BeginDictionary();
 				this.writer.Dictionary.BeginArray("/Names");
-				foreach (var dst in this.context.Outlines.Destinations)
+				foreach (var dst in this.context.NamedDestinations.Destinations)
 				{
 					if (dst is CosDestination)
 					{
@@ -1248,17 +1248,17 @@ namespace Dalronia.PDF
 		{
 			if (!this.settings.UseBookmarks)
 				return;
-			if (this.context.ObjectList.Items.Count == 0)
+			if (this.context.Bookmarks.Items.Count == 0)
 				return;
 			this.writer.BeginObject("/Outlines");
 			this.writer.BeginDictionary();
 			this.writer.Dictionary.AddName("/Type", "/Outlines");
-			this.writer.Dictionary.AddReference("/First", this.context.ObjectList.Items[0]);
-			this.writer.Dictionary.AddReference("/Last", this.context.ObjectList.Items[this.context.ObjectList.Items.Count-1]);
+			this.writer.Dictionary.AddReference("/First", this.context.Bookmarks.Items[0]);
+			this.writer.Dictionary.AddReference("/Last", this.context.Bookmarks.Items[this.context.Bookmarks.Items.Count-1]);
 			this.writer.Dictionary.Close();
 			this.writer.EndObject();
 			this.catalog.Add("/Outlines", "/Outlines");
-			this.WriteOutlineItems(this.context.ObjectList, "/Outlines");
+			this.WriteOutlineItems(this.context.Bookmarks, "/Outlines");
 		}
 
 		private void WriteOutlineItems(ObjectCollection bookmarks, object parent)
@@ -1542,7 +1542,7 @@ namespace Dalronia.PDF
 
 		private void WriteEmbeddedFiles()
 		{
-			if (this.context.States == null || this.context.States.Items.Count == 0)
+			if (this.context.EmbeddedFiles == null || this.context.EmbeddedFiles.Items.Count == 0)
 				return;
 			if (!this.catalog.ContainsKey("/Names"))
 				this.catalog.Add("/Names", null);
@@ -1551,7 +1551,7 @@ namespace Dalronia.PDF
 			this.writer.Dictionary.BeginArray("/Names");
 			string smallest = null;
 			string largest = "";
-			foreach (EmbeddedFile file in this.context.States.Items)
+			foreach (EmbeddedFile file in this.context.EmbeddedFiles.Items)
 			{
 				Stream data = file.Data;
 				if (data != null)
@@ -1571,7 +1571,7 @@ namespace Dalronia.PDF
 			this.writer.Array.Close();
 			this.writer.Dictionary.Close();
 			this.writer.EndObject();
-			foreach (EmbeddedFile file in this.context.States.Items)
+			foreach (EmbeddedFile file in this.context.EmbeddedFiles.Items)
 			{
 				Stream data = file.Data;
 				if (data != null)
@@ -1648,11 +1648,11 @@ namespace Dalronia.PDF
 			if (this.catalog.ContainsKey("/Names"))
 			{
 				this.writer.Dictionary.BeginDictionary("/Names");
-				if (this.context.Outlines != null && this.context.Outlines.Destinations.Count != 0)
+				if (this.context.NamedDestinations != null && this.context.NamedDestinations.Destinations.Count != 0)
 				{
 					this.writer.Dictionary.AddReference("/Dests", "/Dests");
 				}
-				if (this.context.States != null && this.context.States.Items.Count != 0)
+				if (this.context.EmbeddedFiles != null && this.context.EmbeddedFiles.Items.Count != 0)
 				{
 					this.writer.Dictionary.AddReference("/EmbeddedFiles", "/EmbeddedFiles");
 				}

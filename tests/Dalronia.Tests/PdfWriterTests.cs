@@ -261,8 +261,8 @@ namespace Dalronia.Tests
             GotoPair fit = new GotoPair(new PageDestination(PageDestination.DestinationMode.FitH, pages[2], 0, 0, 0, 120, 0), null);
             LegendEntry chapter = new LegendEntry("Chapter", BookmarkStyle.Bold, Rgb(1, 0, 0), null, intro, true, context);
             chapter.Entries.Items.Add(new LegendEntry("Section", BookmarkStyle.Italic, null, null, fit, true, context));
-            context.ObjectList.Items.Add(chapter);
-            context.ObjectList.Items.Add(new LegendEntry("Web", (BookmarkStyle)0, null, null, new UriAction("http://example.com/"), true, context));
+            context.Bookmarks.Items.Add(chapter);
+            context.Bookmarks.Items.Add(new LegendEntry("Web", (BookmarkStyle)0, null, null, new UriAction("http://example.com/"), true, context));
             pages[0].Layers.Add(new Link(new BoundingBox(10, 10, 60, 30), null, intro, null));
             pages[0].Layers.Add(new Link(new BoundingBox(10, 40, 60, 60), null, fit, null));
             pages[0].Layers.Add(new Link(new BoundingBox(10, 70, 60, 90), null, new UriAction("http://example.com/"), null));
@@ -286,13 +286,13 @@ namespace Dalronia.Tests
             action["S"] = new PDFName("URI");
             action["URI"] = new PDFString(Encoding.ASCII.GetBytes("http://example.org/"));
             imported["A"] = source.AddIndirect(action);
-            context.ObjectList.Items.Add(new Dalronia.PDF.Cos.CosLevel.CosBookmark(imported, context));
-            context.ObjectList.Items.Add(new LegendEntry("Plain", (BookmarkStyle)0, null, null, null, true, context));
+            context.Bookmarks.Items.Add(new Dalronia.PDF.Cos.CosLevel.CosBookmark(imported, context));
+            context.Bookmarks.Items.Add(new LegendEntry("Plain", (BookmarkStyle)0, null, null, null, true, context));
             PDFArray fitFirst = new PDFArray();
             fitFirst.Add(new PDFNumber(0));
             fitFirst.Add(new PDFName("Fit"));
-            context.Outlines.Destinations.Add(new Dalronia.PDF.Cos.CosLevel.CosDestination(new Tag(0, "copied"), fitFirst));
-            context.States.Items.Add(new EmbeddedFile("notes.txt", "Notes", new MemoryStream(Encoding.ASCII.GetBytes("embedded text"))));
+            context.NamedDestinations.Destinations.Add(new Dalronia.PDF.Cos.CosLevel.CosDestination(new Tag(0, "copied"), fitFirst));
+            context.EmbeddedFiles.Items.Add(new EmbeddedFile("notes.txt", "Notes", new MemoryStream(Encoding.ASCII.GetBytes("embedded text"))));
             context.Config[ConfigurationKey.Metadata] = new MetadataOptions { Enabled = true, Title = "Report", Author = "Ann" };
 
             byte[] pdf = Save(new PdfDocumentWriter(context));

@@ -197,14 +197,14 @@ namespace Dalronia.Tests
             StatefulGraphics form = context.Forms.Add(Box(0, 0, 5, 5));
             Assert.Same(form, context.Forms.Single());
             LegendEntry outline = new LegendEntry("Intro", BookmarkStyle.Bold, null, null, null, true, context);
-            context.ObjectList.Items.Add(outline);
-            Assert.Same(outline, context.ObjectList.Items[0]);
+            context.Bookmarks.Items.Add(outline);
+            Assert.Same(outline, context.Bookmarks.Items[0]);
 
             // A "#name" reference inside a document leads to its named destination, made once.
             FormattedResult host = new FormattedResult(null);
             GotoPair jump = (GotoPair)context.Names.ResolveUri("#intro", host, false, null);
             Assert.Same(jump.Label, ((GotoPair)context.Names.ResolveUri("#intro", host, false, null)).Label);
-            Assert.Equal("intro", Assert.Single(context.Outlines.Destinations).ToString());
+            Assert.Equal("intro", Assert.Single(context.NamedDestinations.Destinations).ToString());
             Assert.Equal("http://example.com/a/b", ((UriAction)context.Names.ResolveUri("b", host, true, "http://example.com/a/")).Uri);
 
             Canvas state = context.CreateDefaultGraphicsState();

@@ -202,7 +202,7 @@ namespace Dalronia.Export.Svg {
 			}
 		}
 		
-		public Dalronia.Pdf.OptionalContent.Collections.ObjectCollection ObjectList {
+		public Dalronia.Pdf.OptionalContent.Collections.ObjectCollection Bookmarks {
 			get {
 				return this.objects;
 			}
@@ -214,7 +214,7 @@ namespace Dalronia.Export.Svg {
 			}
 		}
 		
-		public Dalronia.Pdf.OptionalContent.Collections.OutlineCollection Outlines {
+		public Dalronia.Pdf.OptionalContent.Collections.OutlineCollection NamedDestinations {
 			get {
 				return this.outlines;
 			}
@@ -226,7 +226,7 @@ namespace Dalronia.Export.Svg {
 			}
 		}
 		
-		public Dalronia.Pdf.OptionalContent.Collections.StateStack States {
+		public Dalronia.Pdf.OptionalContent.Collections.StateStack EmbeddedFiles {
 			get {
 				return this.states;
 			}

@@ -29,11 +29,11 @@ namespace Dalronia.Pdf.OptionalContent.Collections
       if (!external && uri.StartsWith("#", StringComparison.Ordinal))
       {
         TagLayout target = new TagLayout(host, new Tag(0, uri.Substring(1)));
-        int index = context.Outlines.Destinations.IndexOf(target);
+        int index = context.NamedDestinations.Destinations.IndexOf(target);
         if (index == -1)
-          context.Outlines.Destinations.Add(target);
+          context.NamedDestinations.Destinations.Add(target);
         else
-          target = context.Outlines.Destinations[index];
+          target = context.NamedDestinations.Destinations[index];
         return new GotoPair(target, host);
       }
       return new UriAction(baseUri == null ? uri : new Uri(new Uri(baseUri), uri).ToString());
