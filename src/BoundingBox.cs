@@ -18,10 +18,10 @@ namespace Dalronia {
             this.yRightTop = yRightTop;
         }
 
-        public static bool TryParse(DataSpan array, out BoundingBox result) {
+        public static bool TryParse(DataSpan text, out BoundingBox result) {
             result = null;
 
-            if (array == null)
+            if (text == null)
                 return false;
 
             int i = 0;
@@ -31,15 +31,15 @@ namespace Dalronia {
             double yHeight;
             // Takes exactly four numbers, the last two as width and height, and fails on any fifth
             // entry. Example: [10 20 30 40] gives right 40 and top 60.
-            if (array.SkipSpaces(ref i) &&
-                array.ReadNumber(ref i, out xLeftBottom) &&
-                array.SkipSpaces(ref i) &&
-                array.ReadNumber(ref i, out yLeftBottom) &&
-                array.SkipSpaces(ref i) &&
-                array.ReadNumber(ref i, out xWidth) &&
-                array.SkipSpaces(ref i) &&
-                array.ReadNumber(ref i, out yHeight) &&
-                !array.SkipSpaces(ref i))
+            if (text.SkipSpaces(ref i) &&
+                text.ReadNumber(ref i, out xLeftBottom) &&
+                text.SkipSpaces(ref i) &&
+                text.ReadNumber(ref i, out yLeftBottom) &&
+                text.SkipSpaces(ref i) &&
+                text.ReadNumber(ref i, out xWidth) &&
+                text.SkipSpaces(ref i) &&
+                text.ReadNumber(ref i, out yHeight) &&
+                !text.SkipSpaces(ref i))
             {
                 result = new BoundingBox(xLeftBottom, yLeftBottom, xLeftBottom + xWidth, yLeftBottom + yHeight);
                 return true;
@@ -160,18 +160,18 @@ namespace Dalronia {
 
         #region Overrides
 
-        public bool Equals(BoundingBox table2) {
-            if (ReferenceEquals(table2, null))
+        public bool Equals(BoundingBox other) {
+            if (ReferenceEquals(other, null))
                 return false;
-            if (ReferenceEquals(table2, this))
+            if (ReferenceEquals(other, this))
                 return true;
 
             // double.Equals counts NaN as equal to NaN, so two Invalid boxes compare equal.
             return
-                (xLeftBottom.Equals(table2.xLeftBottom)) &&
-                (yLeftBottom.Equals(table2.yLeftBottom)) &&
-                (xRightTop.Equals(table2.xRightTop)) &&
-                (yRightTop.Equals(table2.yRightTop));
+                (xLeftBottom.Equals(other.xLeftBottom)) &&
+                (yLeftBottom.Equals(other.yLeftBottom)) &&
+                (xRightTop.Equals(other.xRightTop)) &&
+                (yRightTop.Equals(other.yRightTop));
         }
 
         public override bool Equals(object obj) {
