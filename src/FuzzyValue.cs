@@ -24,12 +24,12 @@ namespace Dalronia
             {
             }
 
-            private Data(FuzzyNumberBuilder obj)
+            private Data(FuzzyNumberBuilder builder)
             {
-                this.min = obj.min;
-                this.Mid = obj.Mid;
-                this.max = obj.max;
-                this.priority = obj.priority;
+                this.min = builder.min;
+                this.Mid = builder.Mid;
+                this.max = builder.max;
+                this.priority = builder.priority;
             }
 
             public Data(double min, double mid, double max, int priority)
@@ -407,9 +407,9 @@ namespace Dalronia
                             // the builder cannot leak into stored values.
                             return set.entries[idx].key;
                         }
-                        Data func = new Data(this);
-                        set.Insert(hash, func, 1);
-                        return func;
+                        Data pooled = new Data(this);
+                        set.Insert(hash, pooled, 1);
+                        return pooled;
                     }
                     Data result = new Data(this);
                     Reset();

@@ -50,13 +50,13 @@ namespace Dalronia.Collections
             }
         }
 
-        public int GetRangeLength(int index, bool defaultvalue) {
+        public int GetRangeLength(int index, bool useLast) {
             int position = EqualityHelper.BinarySearch<Range, int>(Ranges, index);
 			
             if (position != -1){
                 return Ranges[position].Length;
             } else {
-                if (!defaultvalue)
+                if (!useLast)
                     return 0;
                 // Same fallback as the indexer: the last range's length, which needs at least one
                 // range to exist.
