@@ -159,9 +159,9 @@ namespace Dalronia
         {
             switch(mode)
             {
-                case Dalronia.LogStageMode.Invisible: return "invisible";
-                case Dalronia.LogStageMode.Normal: return "normal";
-                case Dalronia.LogStageMode.Transparent: return "transparent";
+                case LogStageMode.Invisible: return "invisible";
+                case LogStageMode.Normal: return "normal";
+                case LogStageMode.Transparent: return "transparent";
                 default: throw new NotImplementedException("LogStage.");
             }
         }
@@ -170,13 +170,13 @@ namespace Dalronia
         {
             // A missing mode attribute defaults to Normal, while an unknown value throws.
             if (string.IsNullOrEmpty(value))
-                return Dalronia.LogStageMode.Normal;
+                return LogStageMode.Normal;
 
             switch (value)
             {
-                case "invisible": return Dalronia.LogStageMode.Invisible;
-                case "normal": return Dalronia.LogStageMode.Normal;
-                case "transparent": return Dalronia.LogStageMode.Transparent;
+                case "invisible": return LogStageMode.Invisible;
+                case "normal": return LogStageMode.Normal;
+                case "transparent": return LogStageMode.Transparent;
                 default: throw new NotImplementedException("LogStage.");
             }
         }
