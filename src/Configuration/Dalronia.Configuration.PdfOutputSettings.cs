@@ -48,12 +48,12 @@ namespace Dalronia.Configuration
     /// Grid list of top-level properties. The ICC profile and registry name are reached only as
     /// children of the conformance level.
     /// </summary>
-    private static readonly SettingsBase.SettingsProperty[] properties = new SettingsBase.SettingsProperty[10]{ (SettingsBase.SettingsProperty) useStdType1Property, (SettingsBase.SettingsProperty) useStdType1OnlyProperty, (SettingsBase.SettingsProperty) ignoreOpacityProperty, (SettingsBase.SettingsProperty) conformanceLevelProperty, (SettingsBase.SettingsProperty) useEncodingProperty, (SettingsBase.SettingsProperty) useBookmarksProperty, (SettingsBase.SettingsProperty) embedCmapProperty, (SettingsBase.SettingsProperty) embedFontsProperty, (SettingsBase.SettingsProperty) useAnsiEncodingProperty, (SettingsBase.SettingsProperty) subsetFontsProperty };
+    private static readonly SettingsBase.SettingsProperty[] properties = new SettingsBase.SettingsProperty[10]{ useStdType1Property, useStdType1OnlyProperty, ignoreOpacityProperty, conformanceLevelProperty, useEncodingProperty, useBookmarksProperty, embedCmapProperty, embedFontsProperty, useAnsiEncodingProperty, subsetFontsProperty };
     /// <summary>
     /// Includes the two conformance children, because XML reading and writing look only at this
     /// flat list.
     /// </summary>
-    private static readonly SettingsBase.SettingsProperty[] serializedProperties = new SettingsBase.SettingsProperty[12]{ (SettingsBase.SettingsProperty) useStdType1Property, (SettingsBase.SettingsProperty) useStdType1OnlyProperty, (SettingsBase.SettingsProperty) ignoreOpacityProperty, (SettingsBase.SettingsProperty) conformanceLevelProperty, (SettingsBase.SettingsProperty) useEncodingProperty, (SettingsBase.SettingsProperty) useBookmarksProperty, (SettingsBase.SettingsProperty) embedCmapProperty, (SettingsBase.SettingsProperty) embedFontsProperty, (SettingsBase.SettingsProperty) useAnsiEncodingProperty, (SettingsBase.SettingsProperty) subsetFontsProperty, (SettingsBase.SettingsProperty) iccProfileProperty, (SettingsBase.SettingsProperty) registryNameProperty };
+    private static readonly SettingsBase.SettingsProperty[] serializedProperties = new SettingsBase.SettingsProperty[12]{ useStdType1Property, useStdType1OnlyProperty, ignoreOpacityProperty, conformanceLevelProperty, useEncodingProperty, useBookmarksProperty, embedCmapProperty, embedFontsProperty, useAnsiEncodingProperty, subsetFontsProperty, iccProfileProperty, registryNameProperty };
 
     public bool UseStandardType1Fonts
     {
@@ -261,10 +261,10 @@ namespace Dalronia.Configuration
     /// </summary>
     private static string[] GetRegistryNames()
     {
-      string[] strArray = new string[Dalronia.PDF.IccRegistry.Instance.Items.Count + 1];
-      strArray.SetValue("custom", 0);
-      Dalronia.PDF.IccRegistry.Instance.Items.Keys.CopyTo(strArray, 1);
-      return strArray;
+      string[] names = new string[Dalronia.PDF.IccRegistry.Instance.Items.Count + 1];
+      names.SetValue("custom", 0);
+      Dalronia.PDF.IccRegistry.Instance.Items.Keys.CopyTo(names, 1);
+      return names;
     }
 
     protected override SettingsBase.SettingsProperty[] Properties
@@ -323,26 +323,26 @@ namespace Dalronia.Configuration
     {
       if (image.Width * image.HorizontalResolution / 72f * (image.Height * image.VerticalResolution / 72f) > 1e+08f)
       {
-        double val1_1 = xResolution;
-        double val1_2 = yResolution;
+        double xLimited = xResolution;
+        double yLimited = yResolution;
         if (this.documentOptions.LimitResolution)
         {
-          val1_1 = Math.Min(this.documentOptions.MaxResolution, val1_1);
-          val1_2 = Math.Min(this.documentOptions.MaxResolution, val1_2);
+          xLimited = Math.Min(this.documentOptions.MaxResolution, xLimited);
+          yLimited = Math.Min(this.documentOptions.MaxResolution, yLimited);
         }
-        bool flag = val1_1 != xResolution || val1_2 != yResolution;
-        xResolution = val1_1;
-        yResolution = val1_2;
-        return flag;
+        bool lowered = xLimited != xResolution || yLimited != yResolution;
+        xResolution = xLimited;
+        yResolution = yLimited;
+        return lowered;
       }
       if (this.documentOptions.LimitResolution)
       {
-        double num1 = Math.Min(this.documentOptions.MaxResolution, xResolution);
-        double num2 = Math.Min(this.documentOptions.MaxResolution, yResolution);
-        bool flag = num1 != xResolution || num2 != yResolution;
-        xResolution = num1;
-        yResolution = num2;
-        return flag;
+        double xLimited = Math.Min(this.documentOptions.MaxResolution, xResolution);
+        double yLimited = Math.Min(this.documentOptions.MaxResolution, yResolution);
+        bool lowered = xLimited != xResolution || yLimited != yResolution;
+        xResolution = xLimited;
+        yResolution = yLimited;
+        return lowered;
       }
       return false;
     }
