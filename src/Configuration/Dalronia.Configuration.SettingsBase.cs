@@ -134,7 +134,7 @@ namespace Dalronia.Configuration
         List<SettingsProperty> changed = new List<SettingsProperty>();
         foreach (SettingsProperty property in this.SerializedProperties)
         {
-          if (property.ShouldSerializeValue((object) this))
+          if (property.ShouldSerializeValue(this))
           {
             changed.Add(property);
             hasValues = true;
@@ -166,7 +166,7 @@ namespace Dalronia.Configuration
     {
       public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
       {
-        return (ICustomTypeDescriptor) new SettingsTypeDescriptor((SettingsBase) instance);
+        return new SettingsTypeDescriptor((SettingsBase) instance);
       }
     }
 
@@ -183,7 +183,7 @@ namespace Dalronia.Configuration
       {
         // Array covariance lets the SettingsProperty[] be passed as PropertyDescriptor[] without
         // copying.
-        return new PropertyDescriptorCollection((PropertyDescriptor[]) settings.Properties);
+        return new PropertyDescriptorCollection(settings.Properties);
       }
     }
 
@@ -197,7 +197,7 @@ namespace Dalronia.Configuration
       /// <summary>
       /// Set by the owning property's ChildProperties setter; stays null for top-level properties.
       /// </summary>
-      internal SettingsBase.SettingsProperty parentProperty;
+      internal SettingsProperty parentProperty;
 
       public sealed override Type ComponentType
       {
@@ -247,7 +247,7 @@ namespace Dalronia.Configuration
       {
         set
         {
-          this.attributeList.AddRange((IEnumerable<Attribute>) value);
+          this.attributeList.AddRange(value);
         }
       }
 
@@ -255,7 +255,7 @@ namespace Dalronia.Configuration
       {
         set
         {
-          this.attributeList.Add((Attribute) new RefreshPropertiesAttribute(value));
+          this.attributeList.Add(new RefreshPropertiesAttribute(value));
         }
       }
 
@@ -267,12 +267,12 @@ namespace Dalronia.Configuration
         }
         set
         {
-          this.attributeList = new List<Attribute>((IEnumerable<Attribute>) value);
+          this.attributeList = new List<Attribute>(value);
         }
       }
 
       protected SettingsProperty(string name, int key)
-        : base(name, (Attribute[]) null)
+        : base(name, null)
       {
         this.key = key;
       }
@@ -308,10 +308,10 @@ namespace Dalronia.Configuration
     /// </summary>
     protected abstract class SettingsProperty<T> : SettingsProperty where T : IEquatable<T>
     {
-      private readonly SettingsProperty<T>.ValueConverter converter;
+      private readonly ValueConverter converter;
       private readonly T defaultValue;
       private PropertyDescriptorCollection childProperties;
-      private System.ComponentModel.TypeConverter.StandardValuesCollection standardValues;
+      private TypeConverter.StandardValuesCollection standardValues;
       private bool standardValuesExclusive;
 
       /// <summary>
@@ -359,7 +359,7 @@ namespace Dalronia.Configuration
       {
         set
         {
-          this.standardValues = new System.ComponentModel.TypeConverter.StandardValuesCollection((ICollection) value);
+          this.standardValues = new TypeConverter.StandardValuesCollection(value);
         }
       }
 
@@ -371,13 +371,13 @@ namespace Dalronia.Configuration
         }
       }
 
-      public SettingsBase.SettingsProperty[] ChildProperties
+      public SettingsProperty[] ChildProperties
       {
         set
         {
           // Each child is marked Repaint, so editing a child in the grid redraws the parent's
           // text.
-          this.childProperties = new PropertyDescriptorCollection((PropertyDescriptor[]) value);
+          this.childProperties = new PropertyDescriptorCollection(value);
           foreach (SettingsProperty property in value)
           {
             property.parentProperty = this;
@@ -394,11 +394,11 @@ namespace Dalronia.Configuration
         }
       }
 
-      public sealed override System.ComponentModel.TypeConverter Converter
+      public sealed override TypeConverter Converter
       {
         get
         {
-          return (System.ComponentModel.TypeConverter) this.converter;
+          return this.converter;
         }
       }
 
@@ -406,7 +406,7 @@ namespace Dalronia.Configuration
         : base(name, key)
       {
         this.defaultValue = defaultValue;
-        this.converter = new SettingsProperty<T>.ValueConverter(this);
+        this.converter = new ValueConverter(this);
       }
 
       /// <summary>
@@ -431,7 +431,7 @@ namespace Dalronia.Configuration
       protected virtual Exception ParseCore(string text, out T value)
       {
         value = default (T);
-        return (Exception) new NotImplementedException();
+        return new NotImplementedException();
       }
 
       protected virtual string FormatCore(T value)
@@ -441,7 +441,7 @@ namespace Dalronia.Configuration
 
       public sealed override object Get(SettingsBase settings)
       {
-        return (object) this.GetValue(settings);
+        return this.GetValue(settings);
       }
 
       public override string ToSerializedValue(SettingsBase settings)
@@ -451,11 +451,11 @@ namespace Dalronia.Configuration
 
       public override void SetFromSerializedValue(SettingsBase settings, string text)
       {
-        T obj;
-        Exception exception = this.ParseText(text, out obj);
+        T parsed;
+        Exception exception = this.ParseText(text, out parsed);
         if (exception != null)
           throw exception;
-        this.SetValue(settings, obj);
+        this.SetValue(settings, parsed);
       }
 
       public virtual T GetValue(SettingsBase settings)
@@ -470,7 +470,7 @@ namespace Dalronia.Configuration
 
       private SettingsBase GetSettings(object component)
       {
-        SettingsBase.ComponentValue componentValue = component as SettingsBase.ComponentValue;
+        ComponentValue componentValue = component as ComponentValue;
         if (componentValue == null)
           return component as SettingsBase;
         return componentValue.settings;
@@ -480,7 +480,7 @@ namespace Dalronia.Configuration
       {
         if (this.childProperties == null)
           return value;
-        return (object) new SettingsBase.ComponentValue()
+        return new ComponentValue()
         {
           settings = settings,
           value = value
@@ -491,7 +491,7 @@ namespace Dalronia.Configuration
       {
         if (this.childProperties == null)
           return (T) value;
-        SettingsBase.ComponentValue componentValue = value as SettingsBase.ComponentValue;
+        ComponentValue componentValue = value as ComponentValue;
         if (componentValue != null)
           return (T) componentValue.value;
         return (T) value;
@@ -505,13 +505,13 @@ namespace Dalronia.Configuration
       {
         SettingsBase settings = this.GetSettings(component);
         if (settings != null)
-          return this.WrapValue(settings, (object) this.GetValue(settings));
+          return this.WrapValue(settings, this.GetValue(settings));
         throw new ArgumentException("Invalid component");
       }
 
       public sealed override void Set(SettingsBase settings, object value)
       {
-        this.SetValue((object) settings, value);
+        this.SetValue(settings, value);
       }
 
       /// <summary>
@@ -525,7 +525,7 @@ namespace Dalronia.Configuration
         Exception exception = this.ValidateValue(settings, value);
         if (exception != null)
           throw exception;
-        settings.values[this.key] = (object) value;
+        settings.values[this.key] = value;
       }
 
       public sealed override void SetValue(object component, object value)
@@ -539,7 +539,7 @@ namespace Dalronia.Configuration
 
       protected virtual Exception ValidateValue(SettingsBase settings, T value)
       {
-        return (Exception) null;
+        return null;
       }
 
       /// <summary>
@@ -570,7 +570,7 @@ namespace Dalronia.Configuration
         {
           foreach (SettingsProperty property in this.childProperties)
           {
-            if (property.ShouldSerializeValue((object) new SettingsBase.ComponentValue()
+            if (property.ShouldSerializeValue(new ComponentValue()
             {
               settings = settings
             }))
@@ -595,7 +595,7 @@ namespace Dalronia.Configuration
         {
           // Stores the inherited value locally instead of removing the key. After a reset, later
           // changes to the parent no longer show through until the key is removed.
-          this.SetValue((object) settings, this.WrapValue(settings, (object) this.GetInheritedValue(settings)));
+          this.SetValue(settings, this.WrapValue(settings, this.GetInheritedValue(settings)));
           return;
         }
         throw new ArgumentException("Invalid component");
@@ -606,7 +606,7 @@ namespace Dalronia.Configuration
         return true;
       }
 
-      private class ValueConverter : System.ComponentModel.TypeConverter
+      private class ValueConverter : TypeConverter
       {
         private readonly SettingsProperty<T> property;
 
@@ -630,7 +630,7 @@ namespace Dalronia.Configuration
           return this.property.standardValues != null;
         }
 
-        public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+        public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
           return this.property.standardValues;
         }
@@ -649,7 +649,7 @@ namespace Dalronia.Configuration
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
           if (destinationType == typeof (string))
-            return (object) this.property.FormatCore(value is SettingsBase.ComponentValue ? (T) ((SettingsBase.ComponentValue) value).value : (T) value);
+            return this.property.FormatCore(value is ComponentValue ? (T) ((ComponentValue) value).value : (T) value);
           return base.ConvertTo(context, culture, value, destinationType);
         }
 
@@ -657,11 +657,11 @@ namespace Dalronia.Configuration
         {
           if (value is string)
           {
-            T obj;
-            Exception exception = this.property.ParseCore((string) value, out obj);
+            T parsed;
+            Exception exception = this.property.ParseCore((string) value, out parsed);
             if (exception != null)
               throw exception;
-            return (object) obj;
+            return parsed;
           }
           return base.ConvertFrom(context, culture, value);
         }
@@ -684,7 +684,7 @@ namespace Dalronia.Configuration
       }
     }
 
-    protected class BoolProperty : SettingsBase.SettingsProperty<bool>
+    protected class BoolProperty : SettingsProperty<bool>
     {
       public BoolProperty(string name, int key, bool defaultValue)
         : base(name, key, defaultValue)
@@ -703,13 +703,13 @@ namespace Dalronia.Configuration
         {
           case "Yes":
             value = true;
-            return (Exception) null;
+            return null;
           case "No":
             value = false;
-            return (Exception) null;
+            return null;
           default:
             value = false;
-            return (Exception) new ArgumentException();
+            return new ArgumentException();
         }
       }
 
@@ -726,13 +726,13 @@ namespace Dalronia.Configuration
         {
           case "true":
             value = true;
-            return (Exception) null;
+            return null;
           case "false":
             value = false;
-            return (Exception) null;
+            return null;
           default:
             value = false;
-            return (Exception) new ArgumentException();
+            return new ArgumentException();
         }
       }
 
@@ -848,11 +848,11 @@ namespace Dalronia.Configuration
           if (!scanner.SkipSpaces(ref position) && unit != LengthUnit.None)
           {
             value = new LengthValue(number, unit);
-            return (Exception) null;
+            return null;
           }
         }
-        value = (LengthValue) null;
-        return (Exception) new FormatException();
+        value = null;
+        return new FormatException();
       }
 
       protected override string FormatCore(LengthValue value)
@@ -865,9 +865,9 @@ namespace Dalronia.Configuration
         // Bounds are compared against BaseValue, and the message shows the bound in Point2. Both
         // bounds are infinite by default, so no limit applies until Minimum or Maximum is set.
         if (this.minimum > value.BaseValue)
-          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non less than {0}", (object) new LengthValue(this.minimum, LengthUnit.Point2)));
+          return new ArgumentOutOfRangeException("value", value, string.Format("Value must be non less than {0}", new LengthValue(this.minimum, LengthUnit.Point2)));
         if (this.maximum < value.BaseValue)
-          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non greater than {0}", (object) new LengthValue(this.maximum, LengthUnit.Point2)));
+          return new ArgumentOutOfRangeException("value", value, string.Format("Value must be non greater than {0}", new LengthValue(this.maximum, LengthUnit.Point2)));
         return base.ValidateValue(settings, value);
       }
     }
@@ -913,9 +913,9 @@ namespace Dalronia.Configuration
         // Bounds default to the infinities, so every non-NaN value passes until Min or Max is set.
         // Bounds in the message are formatted with FormatNumber and 2 decimals.
         if (this.min > value)
-          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non less than {0}", (object) EqualityHelper.FormatNumber(this.min, 2)));
+          return new ArgumentOutOfRangeException("value", value, string.Format("Value must be non less than {0}", EqualityHelper.FormatNumber(this.min, 2)));
         if (this.max < value)
-          return (Exception) new System.ArgumentOutOfRangeException("value", (object) value, string.Format("Value must be non greater than {0}", (object) EqualityHelper.FormatNumber(this.max, 2)));
+          return new ArgumentOutOfRangeException("value", value, string.Format("Value must be non greater than {0}", EqualityHelper.FormatNumber(this.max, 2)));
         return base.ValidateValue(settings, value);
       }
 
@@ -931,9 +931,9 @@ namespace Dalronia.Configuration
         // Fails unless the scanner reads a number and the SkipSpaces checks around it succeed. A
         // failed parse sets the out value to NaN.
         if (scanner.SkipSpaces(ref position) && scanner.ReadNumber(ref position, out value) && !scanner.SkipSpaces(ref position))
-          return (Exception) null;
+          return null;
         value = double.NaN;
-        return (Exception) new FormatException("data");
+        return new FormatException("data");
       }
     }
 
@@ -947,7 +947,7 @@ namespace Dalronia.Configuration
       protected override Exception ParseCore(string text, out string value)
       {
         value = text;
-        return (Exception) null;
+        return null;
       }
 
       protected override string FormatCore(string value)
@@ -956,7 +956,7 @@ namespace Dalronia.Configuration
       }
     }
 
-    protected class IccProfileProperty : SettingsBase.StringProperty
+    protected class IccProfileProperty : StringProperty
     {
       public IccProfileProperty(string name, int key, string defaultValue)
         : base(name, key, defaultValue)
@@ -1002,7 +1002,7 @@ namespace Dalronia.Configuration
       protected override Exception ParseCore(string text, out string value)
       {
         value = text;
-        return (Exception) null;
+        return null;
       }
 
       /// <summary>
@@ -1016,7 +1016,7 @@ namespace Dalronia.Configuration
 
       protected override string FormatText(string value)
       {
-        return (string) null;
+        return null;
       }
 
       public override bool CanConvertFromString()
