@@ -30,7 +30,7 @@ namespace Dalronia.Document.Import
 		{
 			names = resourceNames;
 		}
-		private string GetAttribute(XmlElement element, Dalronia.Xml.NameIndex name)
+		private string GetAttribute(XmlElement element, NameIndex name)
 		{
 			XmlAttribute attribute = element.Attributes[name];
 			if (attribute == null)
@@ -40,14 +40,14 @@ namespace Dalronia.Document.Import
 		private void ApplyForms(DataSpan references, StatefulGraphics target)
 		{
 			String[] keys = references.Substring(1, references.Length - 2).ToString().Split(';');
-			BoundingBox r = BoundingBox.Empty();
-			foreach (String ls in keys)
+			BoundingBox bounds = BoundingBox.Empty();
+			foreach (String key in keys)
 			{
-				target.ActiveState.Content.Children.Add(forms[ls].ActiveState.Content);
-				r.IncludePoint(new Point2(forms[ls].BBox.Left, forms[ls].BBox.Bottom));
-				r.IncludePoint(new Point2(forms[ls].BBox.Right, forms[ls].BBox.Top));
+				target.ActiveState.Content.Children.Add(forms[key].ActiveState.Content);
+				bounds.IncludePoint(new Point2(forms[key].BBox.Left, forms[key].BBox.Bottom));
+				bounds.IncludePoint(new Point2(forms[key].BBox.Right, forms[key].BBox.Top));
 			}
-			target.BBox = r;
+			target.BBox = bounds;
 		}
 		private GradientOrigin ReadGradientOrigin(DataSpan text)
 		{
@@ -84,7 +84,7 @@ namespace Dalronia.Document.Import
 				switch (kind)
 				{
 					case ColorSpaceKind.sRGB:
-						space = Dalronia.Drawing.Colors.sRGB.Instance;
+						space = sRGB.Instance;
 						break;
 				}
 			}
@@ -106,13 +106,13 @@ namespace Dalronia.Document.Import
 		private StrokeStyle ReadStroke(XmlElement element)
 		{
 			StrokeStyle r = new StrokeStyle();
-			double fillOpacity = 1;
+			double strokeOpacity = 1;
 			string value = GetAttribute(element, names.StrokeOpacity);
 			if (value != null)
-				fillOpacity = NumberParser.ReadDouble(value);
+				strokeOpacity = NumberParser.ReadDouble(value);
 			value = GetAttribute(element, names.Stroke);
 			if (value != null)
-				r.color = ReadColor((DataSpan)value, fillOpacity);
+				r.color = ReadColor((DataSpan)value, strokeOpacity);
 			else
 				return null;
 			value = GetAttribute(element, names.StrokeLineCap);
@@ -127,13 +127,13 @@ namespace Dalronia.Document.Import
 			value = GetAttribute(element, names.StrokeWidth);
 			if (value != null)
 				r.Width = NumberParser.ReadDouble(value);
-			double singleFloat = 0;
+			double dashOffset = 0;
 			value = GetAttribute(element, names.StrokeDashOffset);
 			if (value != null)
-				singleFloat = NumberParser.ReadDouble(value);
+				dashOffset = NumberParser.ReadDouble(value);
 			value = GetAttribute(element, names.StrokeDashArray);
 			if (value != null)
-				r.DashStyle = new DashStyle(NumberParser.ParseDoubles(value), singleFloat);
+				r.DashStyle = new DashStyle(NumberParser.ParseDoubles(value), dashOffset);
 			return r;
 		}
 		private int ReadRunInt(DataSpan value, ref int position, out int count)
@@ -203,10 +203,10 @@ namespace Dalronia.Document.Import
 			TextCode r;
 			int i = value.IndexOf('{', position) + 1;
 			int j = value.IndexOf('}', i);
-			int r_first, r_second;
+			int charCode, renderMode;
 			int comma = value.IndexOf(',', i);
-			if (Int32.TryParse(value.Substring(i, comma - i).ToString(), out r_first) && Int32.TryParse(value.Substring(comma + 1, j - comma - 1).ToString(), out r_second))
-				r = TextCode.Create(r_first, (TextRenderMode)r_second);
+			if (Int32.TryParse(value.Substring(i, comma - i).ToString(), out charCode) && Int32.TryParse(value.Substring(comma + 1, j - comma - 1).ToString(), out renderMode))
+				r = TextCode.Create(charCode, (TextRenderMode)renderMode);
 			else
 				throw new Exception("Incorrect data format");
 			position = j + 1;
@@ -574,8 +574,8 @@ namespace Dalronia.Document.Import
 			{
 				r.Clip = new GeometryFactory();
 				string[] paths = value.Split(';');
-				foreach (string ls in paths)
-					r.Clip.Items.Add(ParsePath((DataSpan)ls));
+				foreach (string path in paths)
+					r.Clip.Items.Add(ParsePath((DataSpan)path));
 			}
 			value = GetAttribute(group, names.Mask);
 			if (value != null)
@@ -608,13 +608,13 @@ namespace Dalronia.Document.Import
 		{
 			Zoom2 key;
 			if (!Zoom2.TryParse((DataSpan)layer.Attributes[names.ZIndex].ToString(), out key))
-				throw new System.Exception("Incorrect z-index");
+				throw new Exception("Incorrect z-index");
 			if (isForm)
 				graphics.ActiveState = graphics.States[key];
 			else
 				graphics.SelectState(key);
 			if (layer.Children.Count != 1)
-				throw new System.Exception("Incorrect root group");
+				throw new Exception("Incorrect root group");
 			graphics.ActiveState.Content = ReadGroup(layer.Children[0] as XmlElement);
 		}
 		private void LoadFont(string data, string uri, string name)
@@ -637,37 +637,37 @@ namespace Dalronia.Document.Import
 				return;
 			}
 			System.IO.Stream s;
-			byte[] tmpBytes;
-			bool identity;
+			byte[] knownHeader;
+			bool same;
 			int i;
 			{
 				{
-					long floatBytesLength;
-					byte[] floatBytes;
+					long fontLength;
+					byte[] fontBytes;
 					if (data != null)
 					{
-						floatBytes = Convert.FromBase64String(data);
-						floatBytesLength = floatBytes.Length;
+						fontBytes = Convert.FromBase64String(data);
+						fontLength = fontBytes.Length;
 					}
 					else
 					{
-						floatBytes = new byte[FontHeaderSize];
+						fontBytes = new byte[FontHeaderSize];
 						using (System.IO.Stream input = u.OpenRead())
-							input.Read(floatBytes, 0, FontHeaderSize);
-						floatBytesLength = u.Length;
+							input.Read(fontBytes, 0, FontHeaderSize);
+						fontLength = u.Length;
 					}
 					foreach (Font known in fontSources.Keys)
 					{
-						if (known.Source.Length == floatBytesLength)
+						if (known.Source.Length == fontLength)
 						{
-							tmpBytes = new byte[FontHeaderSize];
+							knownHeader = new byte[FontHeaderSize];
 							using (s = known.Source.OpenRead())
-								s.Read(tmpBytes, 0, FontHeaderSize);
-							identity = true;
-							for (i = 0; identity && i < FontHeaderSize; i++)
-								if (floatBytes[i] != tmpBytes[i])
-									identity = false;
-							if (identity)
+								s.Read(knownHeader, 0, FontHeaderSize);
+							same = true;
+							for (i = 0; same && i < FontHeaderSize; i++)
+								if (fontBytes[i] != knownHeader[i])
+									same = false;
+							if (same)
 							{
 								f = known;
 								break;
@@ -689,7 +689,7 @@ namespace Dalronia.Document.Import
 						else
 						{
 							ms = new System.IO.MemoryStream();
-							ms.Write(floatBytes, 0, floatBytes.Length);
+							ms.Write(fontBytes, 0, fontBytes.Length);
 							ms.Seek(0, System.IO.SeekOrigin.Begin);
 							f = Font.Create(new URI(baseLocation, uri, true, ms));
 							fontSources.Add(f, null);
@@ -713,16 +713,16 @@ namespace Dalronia.Document.Import
 			ColorSpace calGray, calRgb;
 			Lab lab;
 
-			Dalronia.Drawing.AffineTransform patternTransform;
+			AffineTransform patternTransform;
 			FormPattern.PatternMatrix patternMatrix;
 			StatefulGraphics patternGraphics;
 			FormPattern pattern;
 
-			Dalronia.Drawing.AffineTransform gradientTransform;
+			AffineTransform gradientTransform;
 			ShadingParams.ShadingType shadingType;
 			GradientOrigin start, end;
 			string[] stopTexts;
-			System.Collections.Generic.List<GradientStop> stops;
+			List<GradientStop> stops;
 			DataSpan stopText;
 			int position;
 			double offset;
@@ -739,7 +739,7 @@ namespace Dalronia.Document.Import
 					case 2647:
 						uri = GetAttribute(resource, names.uri);
 						if (resource.Children.Count > 0)
-							content = (resource.Children[0] as Dalronia.Xml.XmlText).Text;
+							content = (resource.Children[0] as XmlText).Text;
 						if (content == null && uri == null)
 							throw new Exception("Incorrect image");
 						if (content == null)
@@ -768,7 +768,7 @@ namespace Dalronia.Document.Import
 						colorSpaces[name] = calGray;
 						break;
 					case 3980:
-						Dalronia.Drawing.AffineTransform.TryParse((DataSpan)GetAttribute(resource, names.Transform), out patternTransform);
+						AffineTransform.TryParse((DataSpan)GetAttribute(resource, names.Transform), out patternTransform);
 						patternMatrix = NumberParser.ParsePatternMatrix(GetAttribute(resource, names.PatternMatrix));
 						BoundingBox.TryParse((DataSpan)GetAttribute(resource, names.Bounds), out bbox);
 						patternGraphics = new StatefulGraphics(context);
@@ -808,16 +808,16 @@ namespace Dalronia.Document.Import
 						graphics = saved;
 						break;
 					case 2352:
-						Dalronia.Drawing.AffineTransform.TryParse((DataSpan)GetAttribute(resource, names.Transform), out gradientTransform);
+						AffineTransform.TryParse((DataSpan)GetAttribute(resource, names.Transform), out gradientTransform);
 						shadingType = NumberParser.ParseShadingType(GetAttribute(resource, names.ShadingType));
 						NumberParser.ReadBool(GetAttribute(resource, names.Extend));
 						start = ReadGradientOrigin((DataSpan)GetAttribute(resource, names.StartPoint));
 						end = ReadGradientOrigin((DataSpan)GetAttribute(resource, names.EndPoint));
 						stopTexts = GetAttribute(resource, names.Stops).Split(';');
 						stops = new List<GradientStop>();
-						foreach (string ls in stopTexts)
+						foreach (string entry in stopTexts)
 						{
-							stopText = (DataSpan)ls;
+							stopText = (DataSpan)entry;
 							position = 0;
 							stopText.ReadNumber(ref position, out offset);
 							stopText.SkipSpaces(ref position);
@@ -830,9 +830,9 @@ namespace Dalronia.Document.Import
 					case 2164:
 						uri = GetAttribute(resource, names.uri);
 						if (resource.Children.Count > 0)
-							content = (resource.Children[0] as Dalronia.Xml.XmlText).Text;
+							content = (resource.Children[0] as XmlText).Text;
 						if (content == null && uri == null)
-							throw new System.Exception("Incorrect font");
+							throw new Exception("Incorrect font");
 						LoadFont(content, uri, name);
 						break;
 				}
