@@ -152,30 +152,30 @@ namespace Dalronia.Configuration
     /// </summary>
     private static string GetCrops(SettingsBase settings)
     {
-      PageSettings st = (PageSettings)settings;
-      if (st.CropLeftValue.Equals(st.CropRightValue) &&
-        st.CropTopValue.Equals(st.CropBottomValue))
+      PageSettings page = (PageSettings)settings;
+      if (page.CropLeftValue.Equals(page.CropRightValue) &&
+        page.CropTopValue.Equals(page.CropBottomValue))
       {
         // When this is reached, left equals right and top equals bottom, so this test is enough to
         // show all four are equal.
-        if (st.CropLeftValue.Equals(st.CropTopValue))
+        if (page.CropLeftValue.Equals(page.CropTopValue))
         {
-          return st.CropLeftValue.ToString();
+          return page.CropLeftValue.ToString();
         }
         TextBuilder builder = new TextBuilder();
-        st.CropTopValue.ToString(builder);
+        page.CropTopValue.ToString(builder);
         builder.Append(' ');
-        st.CropRightValue.ToString(builder);
+        page.CropRightValue.ToString(builder);
         return builder.ToString();
       }
       TextBuilder fullBuilder = new TextBuilder();
-      st.CropTopValue.ToString(fullBuilder);
+      page.CropTopValue.ToString(fullBuilder);
       fullBuilder.Append(' ');
-      st.CropRightValue.ToString(fullBuilder);
+      page.CropRightValue.ToString(fullBuilder);
       fullBuilder.Append(' ');
-      st.CropBottomValue.ToString(fullBuilder);
+      page.CropBottomValue.ToString(fullBuilder);
       fullBuilder.Append(' ');
-      st.CropLeftValue.ToString(fullBuilder);
+      page.CropLeftValue.ToString(fullBuilder);
       return fullBuilder.ToString();
     }
 
@@ -274,13 +274,13 @@ namespace Dalronia.Configuration
     /// </summary>
     private static string GetSizeName(SettingsBase settings)
     {
-      PageSettings st = (PageSettings)settings;
-      foreach (PageSettings stt in presets)
+      PageSettings page = (PageSettings)settings;
+      foreach (PageSettings preset in presets)
       {
-        if (st.WidthValue.Equals(stt.WidthValue) &&
-          st.HeightValue.Equals(stt.HeightValue))
+        if (page.WidthValue.Equals(preset.WidthValue) &&
+          page.HeightValue.Equals(preset.HeightValue))
         {
-          return stt.PresetName;
+          return preset.PresetName;
         }
       }
       return "(custom)";
@@ -291,13 +291,13 @@ namespace Dalronia.Configuration
     /// </summary>
     private static void SetSizeName(SettingsBase settings, string value)
     {
-      PageSettings st = (PageSettings)settings;
-      foreach (PageSettings stt in presets)
+      PageSettings page = (PageSettings)settings;
+      foreach (PageSettings preset in presets)
       {
-        if (stt.PresetName.Equals(value))
+        if (preset.PresetName.Equals(value))
         {
-          st.WidthValue = stt.WidthValue;
-          st.HeightValue = stt.HeightValue;
+          page.WidthValue = preset.WidthValue;
+          page.HeightValue = preset.HeightValue;
           break;
         }
       }
