@@ -17,7 +17,7 @@ namespace Dalronia
         /// </summary>
         public class Data : IEquatable<Data>
         {
-            internal double min, Mid, max;
+            internal double min, mid, max;
             int priority;
 
             private Data()
@@ -27,7 +27,7 @@ namespace Dalronia
             private Data(FuzzyNumberBuilder builder)
             {
                 this.min = builder.min;
-                this.Mid = builder.Mid;
+                this.mid = builder.mid;
                 this.max = builder.max;
                 this.priority = builder.priority;
             }
@@ -36,13 +36,13 @@ namespace Dalronia
             {
                 this.max = max;
                 this.min = min;
-                this.Mid = mid;
+                this.mid = mid;
                 this.priority = priority;
             }
 
             public Data(double value, int priority)
             {
-                this.min = this.Mid = this.max = value;
+                this.min = this.mid = this.max = value;
                 this.priority = priority;
             }
 
@@ -54,11 +54,11 @@ namespace Dalronia
                 }
             }
 
-            public double Mid2
+            public double Mid
             {
                 get
                 {
-                    return this.Mid;
+                    return this.mid;
                 }
             }
 
@@ -88,9 +88,9 @@ namespace Dalronia
                 if (position <= -1.0d)
                     return this.min;
                 if (position <= 0.0d)
-                    return this.min + (1.0d + position) * (this.Mid - this.min);
+                    return this.min + (1.0d + position) * (this.mid - this.min);
                 if (position <= 1.0d)
-                    return this.Mid + position * (this.max - this.Mid);
+                    return this.mid + position * (this.max - this.mid);
                 return this.max;
             }
 
@@ -98,7 +98,7 @@ namespace Dalronia
             {
                 return
                     this.min == 0.0d &&
-                    this.Mid == 0.0d &&
+                    this.mid == 0.0d &&
                     this.max == 0.0d;
             }
 
@@ -108,9 +108,9 @@ namespace Dalronia
                 // value prints as numbers.
                 if (object.ReferenceEquals(this, ZeroNumber))
                     return "#empty";
-                if (this.min == this.Mid && this.Mid == this.max)
+                if (this.min == this.mid && this.mid == this.max)
                     return string.Format("{0:f2}[{1}]", this.min, this.priority == ForcePriority ? "force" : this.priority.ToString());
-                return string.Format("{0:f2};{1:f2};{2:f2}[{3}]", this.min, this.Mid, this.max, this.priority == ForcePriority ? "force" : this.priority.ToString());
+                return string.Format("{0:f2};{1:f2};{2:f2}[{3}]", this.min, this.mid, this.max, this.priority == ForcePriority ? "force" : this.priority.ToString());
             }
 
             /// <summary>
@@ -126,7 +126,7 @@ namespace Dalronia
                 return
                     priority == other.priority &&
                     this.min.Equals(other.min) &&
-                    this.Mid.Equals(other.Mid) &&
+                    this.mid.Equals(other.mid) &&
                     this.max.Equals(other.max);
             }
 
@@ -144,7 +144,7 @@ namespace Dalronia
                 // Uses the same fields as Equals, so equal values hash alike, as the pooling Set
                 // requires.
                 int hash = this.min.GetHashCode();
-                hash = hash * 397 ^ this.Mid.GetHashCode();
+                hash = hash * 397 ^ this.mid.GetHashCode();
                 hash = hash * 397 ^ this.max.GetHashCode();
                 hash = hash * 397 ^ priority;
                 return hash;
@@ -176,13 +176,13 @@ namespace Dalronia
                 if (first.priority != ForcePriority)
                 {
                     // With equal priority the larger preferred size wins and is moved into second.
-                    if (first.Mid > second.Mid)
+                    if (first.mid > second.mid)
                     {
                         second = first;
                         first = ZeroNumber;
                         return;
                     }
-                    if (first.Mid < second.Mid)
+                    if (first.mid < second.mid)
                     {
                         first = ZeroNumber;
                         return;
@@ -192,7 +192,7 @@ namespace Dalronia
                     // low can exceed high.
                     double low = Math.Max(first.min, second.min);
                     double high = Math.Min(first.max, second.max);
-                    second = new Data(low, first.Mid, high, first.priority);
+                    second = new Data(low, first.mid, high, first.priority);
                     first = ZeroNumber;
                 }
             }
@@ -220,11 +220,11 @@ namespace Dalronia
                         return second;
                     if (second.IsZero())
                         return first;
-                    return new Data(first.min + second.min, first.Mid + second.Mid, first.max + second.max, ForcePriority);
+                    return new Data(first.min + second.min, first.mid + second.mid, first.max + second.max, ForcePriority);
                 }
-                if (first.Mid > second.Mid)
+                if (first.mid > second.mid)
                     return first;
-                if (first.Mid < second.Mid)
+                if (first.mid < second.mid)
                     return second;
                 double low = Math.Max(first.min, second.min);
                 double high = Math.Min(first.max, second.max);
@@ -234,7 +234,7 @@ namespace Dalronia
                     return first;
                 if (second.min == low && second.max == high)
                     return second;
-                return new Data(low, first.Mid, high, first.priority);
+                return new Data(low, first.mid, high, first.priority);
             }
 
             /// <summary>
@@ -243,7 +243,7 @@ namespace Dalronia
             /// </summary>
             public void Collapse(double position)
             {
-                this.min = this.Mid = this.max = GetLength(position);
+                this.min = this.mid = this.max = GetLength(position);
             }
 
             /// <summary>
@@ -284,7 +284,7 @@ namespace Dalronia
                 {
                     if (level >= midLevel)
                     {
-                        this.Mid = mid;
+                        this.mid = mid;
                         midLevel = level;
                     }
                 }
@@ -320,7 +320,7 @@ namespace Dalronia
                 public void Set(Data source, int level)
                 {
                     min = source.min;
-                    Mid = source.Mid;
+                    mid = source.mid;
                     max = source.max;
                     this.priority = source.priority;
 
@@ -355,9 +355,9 @@ namespace Dalronia
                     // Fields still at the seed level follow an explicitly set Mid. Setting only
                     // Mid=12 on a seed of 0 therefore gives 12;12;12 instead of 0;12;0.
                     if (minLevel == 0 && midLevel > 0)
-                        min = Mid;
+                        min = mid;
                     if (maxLevel == 0 && midLevel > 0)
-                        max = Mid;
+                        max = mid;
 
                     if (min > max)
                     {
@@ -367,20 +367,20 @@ namespace Dalronia
                             max = min;
                     }
 
-                    if (min > Mid)
+                    if (min > mid)
                     {
                         if (minLevel > midLevel)
-                            Mid = min;
+                            mid = min;
                         else
-                            min = Mid;
+                            min = mid;
                     }
 
-                    if (max < Mid)
+                    if (max < mid)
                     {
                         if (maxLevel > midLevel)
-                            Mid = max;
+                            mid = max;
                         else
-                            max = Mid;
+                            max = mid;
                     }
                 }
 
@@ -544,7 +544,7 @@ namespace Dalronia
                 {
                     ApplyInverted(source.inverted, level);
                     Data.ApplyMin(source.data.min * scale + add, level);
-                    Data.ApplyMid(source.data.Mid * scale + add, level);
+                    Data.ApplyMid(source.data.mid * scale + add, level);
                     Data.ApplyMax(source.data.max * scale + add, level);
                     Data.ApplyPriority(source.data.Priority, level);
                 }
