@@ -737,7 +737,7 @@ namespace Dalronia.Document.Import
 				switch (resource.Name.LocalName.Id)
 				{
 					case 2647:
-						uri = GetAttribute(resource, names.uri);
+						uri = GetAttribute(resource, names.Uri);
 						if (resource.Children.Count > 0)
 							content = (resource.Children[0] as XmlText).Text;
 						if (content == null && uri == null)
@@ -795,7 +795,7 @@ namespace Dalronia.Document.Import
 							NumberParser.ParseDoubles(
 							resource.Attributes[names.BlackPoint].ToString()),
 							NumberParser.ParseDoubles(
-							resource.Attributes[names.range].ToString()));
+							resource.Attributes[names.Range].ToString()));
 						colorSpaces[name] = lab;
 						break;
 					case 2252:
@@ -828,7 +828,7 @@ namespace Dalronia.Document.Import
 						colorSpaces[name] = brush;
 						break;
 					case 2164:
-						uri = GetAttribute(resource, names.uri);
+						uri = GetAttribute(resource, names.Uri);
 						if (resource.Children.Count > 0)
 							content = (resource.Children[0] as XmlText).Text;
 						if (content == null && uri == null)

@@ -11,7 +11,7 @@ namespace Dalronia.Document.Import
 			Fill, FillOpacity, Fonts, FormReference, Gamma, Glyphs, Id, Levels, Mask, Matrix, Name, OffsetsX, OffsetsY,
 			PatternContent, PatternMatrix, RenderMode, Scales, ShadingType, StartPoint, Stops, Stroke, StrokeDashArray,
 			StrokeDashOffset, StrokeLineCap, StrokeLineJoin, StrokeMiterLimit, StrokeOpacity, StrokeWidth, Transform,
-			WhitePoint, WordSpacings, ZIndex, range, uri;
+			WhitePoint, WordSpacings, ZIndex, Range, Uri;
 
 		public ResourceNames(XmlContext context)
 		{
@@ -57,8 +57,8 @@ namespace Dalronia.Document.Import
 			WhitePoint = context.GetName("white-point");
 			WordSpacings = context.GetName("word-spacings");
 			ZIndex = context.GetName("z-index");
-			range = context.GetName("range");
-			uri = context.GetName("uri");
+			Range = context.GetName("range");
+			Uri = context.GetName("uri");
 		}
 	}
 }
