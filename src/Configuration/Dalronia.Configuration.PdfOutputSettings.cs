@@ -12,18 +12,18 @@ namespace Dalronia.Configuration
     /// map; reusing a key would make two properties share storage. The names are the XML property
     /// names, so changing one stops older files from loading that value.
     /// </summary>
-    private static readonly SettingsBase.BoolProperty useStdType1Property = new SettingsBase.BoolProperty("use-std-type1", 0, false){ DisplayName = "Use Standard Type1 Fonts", Description = "Allows to use standard PDF Type1 fonts", Category = "Fonts Options" };
-    private static readonly SettingsBase.BoolProperty useStdType1OnlyProperty = new SettingsBase.BoolProperty("use-std-type1-only", 1, false){ DisplayName = "Use Only Standard Type1 Fonts", Description = "Allows to use only standard PDF Type1 fonts", Category = "Fonts Options" };
-    private static readonly SettingsBase.BoolProperty ignoreOpacityProperty = new SettingsBase.BoolProperty("ignore-opacity", 2, false){ DisplayName = "Ignore Image Opacity", Description = "Ignores opacity in images.", Category = "Image Options" };
+    private static readonly BoolProperty useStdType1Property = new BoolProperty("use-std-type1", 0, false){ DisplayName = "Use Standard Type1 Fonts", Description = "Allows to use standard PDF Type1 fonts", Category = "Fonts Options" };
+    private static readonly BoolProperty useStdType1OnlyProperty = new BoolProperty("use-std-type1-only", 1, false){ DisplayName = "Use Only Standard Type1 Fonts", Description = "Allows to use only standard PDF Type1 fonts", Category = "Fonts Options" };
+    private static readonly BoolProperty ignoreOpacityProperty = new BoolProperty("ignore-opacity", 2, false){ DisplayName = "Ignore Image Opacity", Description = "Ignores opacity in images.", Category = "Image Options" };
     private readonly SecuritySettings security;
     private readonly DocumentOptions documentOptions;
-    private static readonly SettingsBase.IccProfileProperty iccProfileProperty = new SettingsBase.IccProfileProperty("icc-profile", 3, ""){ DisplayName = "ICC Profile", Description = "ICC Profile", Category = "Conformance" };
-    private static readonly SettingsBase.StringProperty registryNameProperty = new SettingsBase.StringProperty("registry-name", 4, "custom"){ DisplayName = "Registry name", Description = "Registry name", Category = "Conformance", StandardValues = GetRegistryNames() };
+    private static readonly IccProfileProperty iccProfileProperty = new IccProfileProperty("icc-profile", 3, ""){ DisplayName = "ICC Profile", Description = "ICC Profile", Category = "Conformance" };
+    private static readonly StringProperty registryNameProperty = new StringProperty("registry-name", 4, "custom"){ DisplayName = "Registry name", Description = "Registry name", Category = "Conformance", StandardValues = GetRegistryNames() };
     /// <summary>
     /// The conformance level is stored as its display name, not as the enum. Its children are ICC
     /// profile and registry name, which appear in the grid only nested under it.
     /// </summary>
-    private static readonly SettingsBase.StringProperty conformanceLevelProperty = new SettingsBase.StringProperty("conformance-level", 5, ConformanceToName(PdfConformance.Default)){ DisplayName = "Conformance level", Description = "Conformance level", Category = "Conformance", StandardValues = new string[8]
+    private static readonly StringProperty conformanceLevelProperty = new StringProperty("conformance-level", 5, ConformanceToName(PdfConformance.Default)){ DisplayName = "Conformance level", Description = "Conformance level", Category = "Conformance", StandardValues = new string[8]
     {
       ConformanceToName(PdfConformance.Default),
       ConformanceToName(PdfConformance.PdfA1a),
@@ -33,27 +33,27 @@ namespace Dalronia.Configuration
       ConformanceToName(PdfConformance.PdfX32002),
       ConformanceToName(PdfConformance.PdfX32003),
       ConformanceToName(PdfConformance.PdfX4)
-    }, ChildProperties = new SettingsBase.StringProperty[2]
+    }, ChildProperties = new StringProperty[2]
     {
       iccProfileProperty,
       registryNameProperty
     } };
-    private static readonly SettingsBase.BoolProperty useEncodingProperty = new SettingsBase.BoolProperty("use-encoding", 6, true){ DisplayName = "Use Encoding", Description = "Use Encoding", Category = "General" };
-    private static SettingsBase.BoolProperty useBookmarksProperty = new SettingsBase.BoolProperty("use-bookmarks", 7, true){ DisplayName = "Use Bookmarks", Description = "Enable Bookmarks in output PDF document", Category = "General" };
-    private static readonly SettingsBase.BoolProperty embedCmapProperty = new SettingsBase.BoolProperty("embed-cmap", 8, false){ DisplayName = "Embed CMAP", Description = "Embed CMAP, only works with embeded fonts", Category = "General" };
-    private static readonly SettingsBase.BoolProperty embedFontsProperty = new SettingsBase.BoolProperty("embed-fonts", 9, true){ DisplayName = "Embed Fonts", Description = "Embed Fonts to PDF", Category = "General" };
-    private static readonly SettingsBase.BoolProperty useAnsiEncodingProperty = new SettingsBase.BoolProperty("use-ansi-encoding", 10, false){ DisplayName = "Use Ansi Encoding", Description = "Use Ansi Encoding for TrueType fonts", Category = "General" };
-    private static readonly SettingsBase.BoolProperty subsetFontsProperty = new SettingsBase.BoolProperty("subset-fonts", 11, true){ DisplayName = "Subset Fonts", Description = "Subset Fonts when embeding to PDF", Category = "General" };
+    private static readonly BoolProperty useEncodingProperty = new BoolProperty("use-encoding", 6, true){ DisplayName = "Use Encoding", Description = "Use Encoding", Category = "General" };
+    private static BoolProperty useBookmarksProperty = new BoolProperty("use-bookmarks", 7, true){ DisplayName = "Use Bookmarks", Description = "Enable Bookmarks in output PDF document", Category = "General" };
+    private static readonly BoolProperty embedCmapProperty = new BoolProperty("embed-cmap", 8, false){ DisplayName = "Embed CMAP", Description = "Embed CMAP, only works with embeded fonts", Category = "General" };
+    private static readonly BoolProperty embedFontsProperty = new BoolProperty("embed-fonts", 9, true){ DisplayName = "Embed Fonts", Description = "Embed Fonts to PDF", Category = "General" };
+    private static readonly BoolProperty useAnsiEncodingProperty = new BoolProperty("use-ansi-encoding", 10, false){ DisplayName = "Use Ansi Encoding", Description = "Use Ansi Encoding for TrueType fonts", Category = "General" };
+    private static readonly BoolProperty subsetFontsProperty = new BoolProperty("subset-fonts", 11, true){ DisplayName = "Subset Fonts", Description = "Subset Fonts when embeding to PDF", Category = "General" };
     /// <summary>
     /// Grid list of top-level properties. The ICC profile and registry name are reached only as
     /// children of the conformance level.
     /// </summary>
-    private static readonly SettingsBase.SettingsProperty[] properties = new SettingsBase.SettingsProperty[10]{ useStdType1Property, useStdType1OnlyProperty, ignoreOpacityProperty, conformanceLevelProperty, useEncodingProperty, useBookmarksProperty, embedCmapProperty, embedFontsProperty, useAnsiEncodingProperty, subsetFontsProperty };
+    private static readonly SettingsProperty[] properties = new SettingsProperty[10]{ useStdType1Property, useStdType1OnlyProperty, ignoreOpacityProperty, conformanceLevelProperty, useEncodingProperty, useBookmarksProperty, embedCmapProperty, embedFontsProperty, useAnsiEncodingProperty, subsetFontsProperty };
     /// <summary>
     /// Includes the two conformance children, because XML reading and writing look only at this
     /// flat list.
     /// </summary>
-    private static readonly SettingsBase.SettingsProperty[] serializedProperties = new SettingsBase.SettingsProperty[12]{ useStdType1Property, useStdType1OnlyProperty, ignoreOpacityProperty, conformanceLevelProperty, useEncodingProperty, useBookmarksProperty, embedCmapProperty, embedFontsProperty, useAnsiEncodingProperty, subsetFontsProperty, iccProfileProperty, registryNameProperty };
+    private static readonly SettingsProperty[] serializedProperties = new SettingsProperty[12]{ useStdType1Property, useStdType1OnlyProperty, ignoreOpacityProperty, conformanceLevelProperty, useEncodingProperty, useBookmarksProperty, embedCmapProperty, embedFontsProperty, useAnsiEncodingProperty, subsetFontsProperty, iccProfileProperty, registryNameProperty };
 
     public bool UseStandardType1Fonts
     {
@@ -267,7 +267,7 @@ namespace Dalronia.Configuration
       return names;
     }
 
-    protected override SettingsBase.SettingsProperty[] Properties
+    protected override SettingsProperty[] Properties
     {
       get
       {
@@ -275,7 +275,7 @@ namespace Dalronia.Configuration
       }
     }
 
-    protected override SettingsBase.SettingsProperty[] SerializedProperties
+    protected override SettingsProperty[] SerializedProperties
     {
       get
       {

@@ -8,8 +8,8 @@ namespace Dalronia.Configuration
 		/// <summary>
 		/// Defaults to 96 px per inch and is limited to 36 to 600.
 		/// </summary>
-		private static readonly SettingsBase.DoubleProperty PixelsPerInchProperty =
-			new SettingsBase.DoubleProperty("px-per-inch", 0, 96.0)
+		private static readonly DoubleProperty PixelsPerInchProperty =
+			new DoubleProperty("px-per-inch", 0, 96.0)
 			{
 				DisplayName = "Pixels Per Inch",
 				Description = "Input resolution. Defines physical length of 1px.",
@@ -18,8 +18,8 @@ namespace Dalronia.Configuration
 				Max = 600.0
 			};
 
-		private static readonly SettingsBase.BoolProperty RasterWmfProperty =
-			new SettingsBase.BoolProperty("raster-wmf", 1, true)
+		private static readonly BoolProperty RasterWmfProperty =
+			new BoolProperty("raster-wmf", 1, true)
 			{
 				DisplayName = "Raster WMF",
 				Description = "Supports WMF image format through rasterization.",
@@ -29,8 +29,8 @@ namespace Dalronia.Configuration
 		/// <summary>
 		/// The same list serves both as serialized and as visible properties.
 		/// </summary>
-		private static readonly SettingsBase.SettingsProperty[] AllProperties =
-			new SettingsBase.SettingsProperty[] { PixelsPerInchProperty, RasterWmfProperty };
+		private static readonly SettingsProperty[] AllProperties =
+			new SettingsProperty[] { PixelsPerInchProperty, RasterWmfProperty };
 
 		public GeneralInputOptions() : base("general-input")
 		{
@@ -58,12 +58,12 @@ namespace Dalronia.Configuration
 			set { RasterWmfProperty.SetValue(this, value); }
 		}
 
-		protected override SettingsBase.SettingsProperty[] SerializedProperties
+		protected override SettingsProperty[] SerializedProperties
 		{
 			get { return AllProperties; }
 		}
 
-		protected override SettingsBase.SettingsProperty[] Properties
+		protected override SettingsProperty[] Properties
 		{
 			get { return AllProperties; }
 		}
