@@ -1,4 +1,5 @@
 using Dalronia.Drawing.Imaging;
+using Dalronia.Drawing.PixelConversion;
 using System;
 
 namespace Dalronia.Drawing.PixelEffects
@@ -24,20 +25,20 @@ namespace Dalronia.Drawing.PixelEffects
         }
         public override void Apply(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count, PixelData[][] buffers)
         {
-            PixelFormat2 format32bppArgb = Dalronia.Drawing.PixelConversion.Format32bppArgb.Instance;
+            PixelFormat2 format32bppArgb = Format32bppArgb.Instance;
             // Formats are matched by reference to the shared ARGB instance, so an equal but
             // separate format object takes the buffered path.
             if (ReferenceEquals(sourceFormat, format32bppArgb))
             {
                 if (ReferenceEquals(targetFormat, format32bppArgb))
                 {
-                    Dalronia.Drawing.PixelConversion.PixelCopier.Instance.OffsetByPercent(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
+                    PixelCopier.Instance.OffsetByPercent(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
                     return;
                 }
                 // One scratch buffer is enough because only the target side needs a conversion
                 // after OffsetByPercent.
                 FilterBase.EnsureBuffers(1, count, ref buffers);
-                Dalronia.Drawing.PixelConversion.PixelCopier.Instance.OffsetByPercent(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
+                PixelCopier.Instance.OffsetByPercent(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
                 targetFormat.Converter.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
                 return;
             }
@@ -45,14 +46,14 @@ namespace Dalronia.Drawing.PixelEffects
             {
                 FilterBase.EnsureBuffers(1, count, ref buffers);
                 sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
-                Dalronia.Drawing.PixelConversion.PixelCopier.Instance.OffsetByPercent(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
+                PixelCopier.Instance.OffsetByPercent(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
                 return;
             }
             // Neither side is ARGB, so there are two buffers: one for the converted input and one
             // for the OffsetByPercent output before FromArgb.
             FilterBase.EnsureBuffers(2, count, ref buffers);
             sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
-            Dalronia.Drawing.PixelConversion.PixelCopier.Instance.OffsetByPercent(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
+            PixelCopier.Instance.OffsetByPercent(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
             targetFormat.Converter.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
         }
     }
@@ -80,16 +81,16 @@ namespace Dalronia.Drawing.PixelEffects
         }
         public override void Apply(PixelData[] source, int sourceIndex, PixelFormat2 sourceFormat, PixelData[] target, int targetIndex, PixelFormat2 targetFormat, int count, PixelData[][] buffers)
         {
-            PixelFormat2 format32bppArgb = Dalronia.Drawing.PixelConversion.Format32bppArgb.Instance;
+            PixelFormat2 format32bppArgb = Format32bppArgb.Instance;
             if (ReferenceEquals(sourceFormat, format32bppArgb))
             {
                 if (ReferenceEquals(targetFormat, format32bppArgb))
                 {
-                    Dalronia.Drawing.PixelConversion.PixelCopier.Instance.ScaleByPercent(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
+                    PixelCopier.Instance.ScaleByPercent(source, sourceIndex, format32bppArgb, target, targetIndex, count, percent);
                     return;
                 }
                 FilterBase.EnsureBuffers(1, count, ref buffers);
-                Dalronia.Drawing.PixelConversion.PixelCopier.Instance.ScaleByPercent(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
+                PixelCopier.Instance.ScaleByPercent(source, sourceIndex, format32bppArgb, buffers[0], 0, count, percent);
                 targetFormat.Converter.FromArgb(buffers[0], 0, format32bppArgb, target, targetIndex, targetFormat, count);
                 return;
             }
@@ -97,12 +98,12 @@ namespace Dalronia.Drawing.PixelEffects
             {
                 FilterBase.EnsureBuffers(1, count, ref buffers);
                 sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
-                Dalronia.Drawing.PixelConversion.PixelCopier.Instance.ScaleByPercent(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
+                PixelCopier.Instance.ScaleByPercent(buffers[0], 0, format32bppArgb, target, targetIndex, count, percent);
                 return;
             }
             FilterBase.EnsureBuffers(2, count, ref buffers);
             sourceFormat.Converter.CopyPixels(source, sourceIndex, sourceFormat, buffers[0], 0, format32bppArgb, count);
-            Dalronia.Drawing.PixelConversion.PixelCopier.Instance.ScaleByPercent(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
+            PixelCopier.Instance.ScaleByPercent(buffers[0], 0, format32bppArgb, buffers[1], 0, count, percent);
             targetFormat.Converter.FromArgb(buffers[1], 0, format32bppArgb, target, targetIndex, targetFormat, count);
         }
     }
